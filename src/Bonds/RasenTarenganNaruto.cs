@@ -328,7 +328,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             // Clones that are still alive vanish instead of staying behind if the move is cut
             // short.
             foreach (FanClone each in fan)
-                if (each.clone) each.clone.Vanish(forward: true);
+                if (each.clone) each.clone.Vanish(puff: true);
             fan.Clear();
             PlayCrossfade("FullBody, Override", "BufferEmpty", 0.3f);
             base.OnExit();

@@ -423,7 +423,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             ShakeEmitter.CreateSimpleShakeEmitter(target, new Wave { amplitude = 5f, frequency = 25f, cycleOffset = 0f }, 0.6f, combo.radius * 4f, true);
             foreach (ShadowSwapNaruto.RowClone each in row)
             {
-                if (each != null && each.clone) each.clone.Vanish(forward: true);
+                if (each != null && each.clone) each.clone.Vanish(puff: true);
                 // Clearing clones after Vanish keeps OnExit from vanishing them a second time.
                 if (each != null) each.clone = null;
             }
@@ -433,7 +433,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         {
             if (orb) Object.Destroy(orb);
             foreach (ShadowSwapNaruto.RowClone each in row)
-                if (each != null && each.clone) each.clone.Vanish(forward: true);
+                if (each != null && each.clone) each.clone.Vanish(puff: true);
             PlayCrossfade("FullBody, Override", "BufferEmpty", 0.3f);
             base.OnExit();
         }

@@ -203,7 +203,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // The impact point is his feet at the moment of the burst.
             var at = characterBody.footPosition;
             if (moving) Move();
-            else BossStrike.Hit(characterBody, body => BossStrike.InCircle(at, 15, body, 10, 6), 3, BossStrike.Away(at, 3200, 700));
+            else BossStrike.Hit(characterBody, body => BossStrike.InCircle(at, 15, body, 10, 6), 3, BossStrike.Away(at, 3200, 700), DamageTypeCombo.Generic);
             if (FourTailsContent.burstEffect) EffectManager.SpawnEffect(FourTailsContent.burstEffect, new EffectData { origin = characterBody.corePosition, scale = 15 }, true);
             if (FourTailsContent.roarRingEffect) EffectManager.SpawnEffect(FourTailsContent.roarRingEffect, new EffectData { origin = at, scale = 15 }, true);
             BossStrike.Shake(at, 4f, 0.8f, 120);

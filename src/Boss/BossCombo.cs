@@ -1,3 +1,4 @@
+using EntityStates;
 using NarutoShippudenMod.Modules;
 using NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates;
 using RoR2;

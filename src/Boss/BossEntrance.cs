@@ -1,3 +1,4 @@
+using EntityStates;
 using KizunaMod;
 using NarutoShippudenMod.Survivors.NarutoShippuden.FourTails;
 using RoR2;

@@ -6,6 +6,7 @@ using R2API.Networking.Interfaces;
 using RoR2;
 using EntityStates;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
+using NarutoShippudenMod.Survivors.NarutoShippuden.Clones;
 using NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode;
 
 namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss

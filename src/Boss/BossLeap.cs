@@ -1,3 +1,4 @@
+using EntityStates;
 using KizunaMod;
 using RoR2;
 using UnityEngine;

@@ -40,7 +40,7 @@ public class BossRoar : FourState
             // The roar line plays with the first wave only.
             if (waves == 0)
             {
-                Say(NarutoVoiceLines.FourRoar, loud: true);
+                Say(NarutoVoiceLines.FourRoar, important: true);
                 Util.PlaySound(FourTailsSounds.roar, gameObject);
             }
             waves++;

@@ -33,7 +33,7 @@ public class BossFoxLeaps : FourState
         int stand = BossFoxJump.PickStation(characterBody.footPosition, -1);
         if (stand < 0)
         {
-            var prey = Prey();
+            var prey = Prey(null);
             if (prey)
                 outer.SetNextState(BossFoxJump.Onto(characterBody, prey.gameObject,
                     characterBody.footPosition, 0, -1, true));
@@ -321,7 +321,7 @@ public class BossFoxRoar : FourState
         base.OnEnter();
         Face(FloorCenter); // the idle trail will take it from here
         Play("FourRoar", 0.8f, 0.08f);
-        Say(NarutoVoiceLines.FourRoar, loud: true);
+        Say(NarutoVoiceLines.FourRoar, important: true);
         Util.PlaySound(FourTailsSounds.roar, gameObject);
         if (!NetworkServer.active) return;
         var body = Prey(target);

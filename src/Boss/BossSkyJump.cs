@@ -1,3 +1,4 @@
+using EntityStates;
 using NarutoShippudenMod.Survivors.NarutoShippuden.Components;
 using NarutoShippudenMod.Survivors.NarutoShippuden.FourTails;
 using RoR2;

@@ -80,6 +80,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
         public float damage;
         public int order;
         public float born;
+        public CharacterBody escort;
     }
 
     public class CloneActivity : MonoBehaviour

@@ -210,9 +210,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
             float health = owner.maxHealth * 0.4f;
             float damage = owner.damage * 0.35f;
 
-            CharacterBody cloaker = Bonds.NarutoKizuna.CloakGiver(owner, position);
+            CharacterBody cloaker = NarutoKizuna.CloakGiver(owner, position);
             if (cloaker)
-                Bonds.NarutoKizuna.Cloaked(ref health, ref damage);
+                NarutoKizuna.Cloaked(ref health, ref damage);
 
             // Taken before the spawn so the setup callback captures this clone's number. A higher
             // number always means a later summon, which MakeRoom uses to find the oldest clones.
@@ -259,7 +259,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
             }
 
             if (cloaker)
-                Bonds.NarutoKizuna.WearCloak(body, cloaker);
+                NarutoKizuna.WearCloak(body, cloaker);
 
             if (puff)
                 Puff(position + Vector3.up, 1.2f);

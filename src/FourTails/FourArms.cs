@@ -160,7 +160,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             {
                 // Only the authority computes the lunge and the chain, so on other copies they
                 // stay empty and the motion below is skipped.
-                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), speed: 10f, altitude: 25f, forward: 2f, rise: 5f);
+                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), range: 10f, angle: 25f, stop: 2f, max: 5f);
                 chain = Components.AirChain.Get(gameObject);
             }
 

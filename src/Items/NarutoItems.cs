@@ -20,6 +20,24 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items {
     public static ExplicitPickupDropTable kcmDropTable;
 
     /// <summary>
+    /// The items' own content first, then their defs with pickup models, the rival's two drop
+    /// tables (Red Cloak for the Four-Tails branch, Shared Chakra for the Kurama branch), the texts,
+    /// and the hook that keeps each body's behaviors in step with its inventory.
+    /// </summary>
+    public static void Init(AssetBundle bundle) {
+      RasenganItem.Init(bundle);
+      RedCloakItem.Init(bundle);
+      SharedChakraItem.Init(bundle);
+      rasengan = CreateItem("NarutoShippudenRasengan", "RASENGAN", bundle.LoadAsset<Sprite>("texNarutoShippudenRasenganReadyBuffIcon"), RasenganItem.PickupModel());
+      redCloak = CreateItem("NarutoShippudenRedCloak", "REDCLOAK", bundle.LoadAsset<Sprite>("texNarutoShippudenRedCloakBuffIcon"), RedCloakItem.PickupModel());
+      sharedChakra = CreateItem("NarutoShippudenSharedChakra", "SHAREDCHAKRA", bundle.LoadAsset<Sprite>("texNarutoShippudenSharedChakraBuffIcon"), SharedChakraItem.PickupModel());
+      dropTable = Table("NarutoShippudenBossDropTable", rasengan, redCloak);
+      kcmDropTable = Table("NarutoShippudenKcmDropTable", rasengan, sharedChakra);
+      AddTokens();
+      CharacterBody.onBodyInventoryChangedGlobal += OnInventoryChanged;
+    }
+
+    /// <summary>
     /// Two entries at weight 1 each, so each item is picked half the time. DontUnloadUnusedAsset
     /// keeps this runtime-made table from being unloaded when no scene refers to it.
     /// canDropBeReplaced false keeps the rolled pickup from being swapped.

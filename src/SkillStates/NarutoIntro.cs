@@ -293,7 +293,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             // and 5 at 245; fanCount must stay above 1 to avoid dividing by zero.
             float angle = Mathf.Lerp(fanFrom, fanTo, index / (float)(fanCount - 1));
             Vector3 position = Clones.ShadowClones.OnGround(feet + Quaternion.AngleAxis(angle, Vector3.up) * forward * fanRadius, 2f, 6f);
-            ScenicClone clone = ScenicClone.Spawn(model, "ShadowSealClone");
+            ScenicClone clone = ScenicClone.Spawn(model, "ShadowSealClone", 0f);
             if (!clone)
             {
                 return;

@@ -1,4 +1,5 @@
 using System;
+using EntityStates;
 using NarutoShippudenMod.Modules;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
 using NarutoShippudenMod.Survivors.NarutoShippuden.Clones;
@@ -285,7 +286,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 }
                 if (isAuthority
                     && (burstAge >= recover || (burstAge >= minimumRecover
-                        && SkillCancel.Requested(skillLocator, inputBank))))
+                        && SkillCancel.Requested(skillLocator, inputBank, true))))
                 {
                     outer.SetNextStateToMain();
                 }

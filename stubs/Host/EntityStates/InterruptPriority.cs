@@ -1,0 +1,12 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace EntityStates
+{
+    public enum InterruptPriority
+    {
+        Death,
+        PrioritySkill,
+        Skill,
+        Any,
+    }
+}

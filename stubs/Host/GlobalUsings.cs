@@ -1,0 +1,26 @@
+// Stand-in for the host: the namespaces every stand-in file sees.
+global using System;
+global using System.Collections;
+global using System.Collections.Generic;
+global using System.Collections.ObjectModel;
+global using System.Linq;
+global using UnityEngine;
+global using UnityEngine.Networking;
+global using UnityEngine.Rendering;
+global using UnityEngine.UI;
+global using UnityEngine.Events;
+global using UnityEngine.AddressableAssets;
+global using UnityEngine.ResourceManagement.AsyncOperations;
+global using RoR2;
+global using RoR2.Skills;
+global using RoR2.Projectile;
+global using RoR2.CharacterAI;
+global using RoR2.Achievements;
+global using RoR2.UI;
+global using EntityStates;
+global using KinematicCharacterController;
+global using Object = UnityEngine.Object;
+global using Random = UnityEngine.Random;
+global using UnityEngine.SceneManagement;
+global using R2API.Networking.Interfaces;
+global using UnityEngine.EventSystems;

@@ -1,0 +1,10 @@
+// Stand-in for the R2API modding library: not the real code; it holds only the members this plug-in calls.
+
+namespace R2API.Networking
+{
+    public enum NetworkDestination
+    {
+        Server,
+        Clients,
+    }
+}

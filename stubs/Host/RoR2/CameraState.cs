@@ -1,0 +1,11 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2
+{
+    public struct CameraState
+    {
+        public Quaternion rotation;
+        public Vector3 position;
+        public float fov;
+    }
+}

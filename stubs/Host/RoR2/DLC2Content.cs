@@ -1,0 +1,12 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2
+{
+    public class DLC2Content
+    {
+        public static class Buffs
+        {
+            public static BuffDef DisableAllSkills;
+        }
+    }
+}

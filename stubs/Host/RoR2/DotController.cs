@@ -1,0 +1,14 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2
+{
+    public class DotController : NetworkBehaviour
+    {
+        public static void InflictDot(ref InflictDotInfo p0) { }
+        public enum DotIndex
+        {
+            None,
+            Burn,
+        }
+    }
+}

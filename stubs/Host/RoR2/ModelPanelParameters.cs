@@ -1,0 +1,13 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2
+{
+    public class ModelPanelParameters : MonoBehaviour
+    {
+        public Transform focusPointTransform;
+        public Transform cameraPositionTransform;
+        public Quaternion modelRotation;
+        public float minDistance;
+        public float maxDistance;
+    }
+}

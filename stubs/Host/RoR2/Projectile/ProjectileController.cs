@@ -1,0 +1,11 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2.Projectile
+{
+    public class ProjectileController : NetworkBehaviour
+    {
+        public GameObject owner;
+        public GameObject ghostPrefab;
+        public float procCoefficient;
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2.Projectile
+{
+    public class ProjectileDamage : MonoBehaviour
+    {
+        public DamageTypeCombo damageType;
+        public float damage;
+        public bool crit;
+    }
+}

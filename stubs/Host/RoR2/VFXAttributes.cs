@@ -1,0 +1,14 @@
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+
+namespace RoR2
+{
+    public class VFXAttributes : MonoBehaviour
+    {
+        public bool DoNotPool;
+        public VFXPriority vfxPriority;
+        public enum VFXPriority
+        {
+            Always,
+        }
+    }
+}

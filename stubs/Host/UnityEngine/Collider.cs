@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+
+namespace UnityEngine
+{
+    public class Collider : Component
+    {
+        public bool enabled { get; set; }
+        public PhysicMaterial sharedMaterial;
+        public Bounds bounds { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+// Stand-in for the Unity engine: not the real code. The base of the UI components; inert.
+
+namespace UnityEngine.EventSystems
+{
+    public class UIBehaviour : MonoBehaviour
+    {
+    }
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+
+namespace UnityEngine.Rendering
+{
+    public enum BlendMode
+    {
+        SrcAlpha,
+        One,
+        OneMinusSrcAlpha,
+    }
+}

@@ -1,0 +1,10 @@
+// Replacement of the KizunaMod bond framework, written from its callers in this plug-in.
+
+namespace KizunaMod
+{
+    public class KizunaValleyStage
+    {
+        public object Core;
+        public float CharacterScale;
+    }
+}
