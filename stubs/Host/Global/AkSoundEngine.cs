@@ -6,4 +6,6 @@ public class AkSoundEngine
     public static uint PostEvent(string p0, GameObject p1) { return default; }
     public static AKRESULT SetGameObjectOutputBusVolume(ulong p0, ulong p1, float p2) { return default; }
     public static ulong GetAkGameObjectID(GameObject p0) { return default; }
+    public static AKRESULT AddBasePath(string basePath) { return default; }
+    public static AKRESULT LoadBank(string bankName, out uint bankID) { bankID = default; return default; }
 }
