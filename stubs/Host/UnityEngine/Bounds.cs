@@ -1,16 +1,65 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: an axis-aligned box, real math.
 
 namespace UnityEngine
 {
     public struct Bounds
     {
-        public Vector3 size { get; set; }
-        public void Encapsulate(Bounds p0) { }
-        public void Encapsulate(Vector3 point) { }
-        public Vector3 max { get; set; }
-        public Vector3 min { get; set; }
-        public Vector3 center { get; set; }
-        public Vector3 extents { get; set; }
-        public Bounds(Vector3 p0, Vector3 p1) { }
+        Vector3 m_Center;
+        Vector3 m_Extents;
+
+        public Bounds(Vector3 center, Vector3 size)
+        {
+            m_Center = center;
+            m_Extents = size * 0.5f;
+        }
+
+        public Vector3 center
+        {
+            get => m_Center;
+            set => m_Center = value;
+        }
+
+        public Vector3 extents
+        {
+            get => m_Extents;
+            set => m_Extents = value;
+        }
+
+        public Vector3 size
+        {
+            get => m_Extents * 2f;
+            set => m_Extents = value * 0.5f;
+        }
+
+        public Vector3 min
+        {
+            get => m_Center - m_Extents;
+            set => SetMinMax(value, max);
+        }
+
+        public Vector3 max
+        {
+            get => m_Center + m_Extents;
+            set => SetMinMax(min, value);
+        }
+
+        public void SetMinMax(Vector3 min, Vector3 max)
+        {
+            m_Extents = (max - min) * 0.5f;
+            m_Center = min + m_Extents;
+        }
+
+        public void Encapsulate(Vector3 point)
+        {
+            SetMinMax(Vector3.Min(min, point), Vector3.Max(max, point));
+        }
+
+        public void Encapsulate(Bounds bounds)
+        {
+            Encapsulate(bounds.center - bounds.extents);
+            Encapsulate(bounds.center + bounds.extents);
+        }
+
+        public override string ToString() => $"Center: {m_Center}, Extents: {m_Extents}";
     }
 }

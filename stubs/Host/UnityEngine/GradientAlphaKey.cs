@@ -1,9 +1,16 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: an alpha key of a Gradient.
 
 namespace UnityEngine
 {
     public struct GradientAlphaKey
     {
-        public GradientAlphaKey(float alpha, float time) { }
+        public float alpha;
+        public float time;
+
+        public GradientAlphaKey(float alpha, float time)
+        {
+            this.alpha = alpha;
+            this.time = time;
+        }
     }
 }

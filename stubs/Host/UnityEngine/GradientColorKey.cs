@@ -1,9 +1,16 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a colour key of a Gradient.
 
 namespace UnityEngine
 {
     public struct GradientColorKey
     {
-        public GradientColorKey(Color col, float time) { }
+        public Color color;
+        public float time;
+
+        public GradientColorKey(Color col, float time)
+        {
+            color = col;
+            this.time = time;
+        }
     }
 }

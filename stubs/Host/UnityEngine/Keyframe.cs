@@ -1,9 +1,28 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: one key of an AnimationCurve.
 
 namespace UnityEngine
 {
     public struct Keyframe
     {
-        public Keyframe(float time, float value) { }
+        public float time;
+        public float value;
+        public float inTangent;
+        public float outTangent;
+
+        public Keyframe(float time, float value)
+        {
+            this.time = time;
+            this.value = value;
+            inTangent = 0f;
+            outTangent = 0f;
+        }
+
+        public Keyframe(float time, float value, float inTangent, float outTangent)
+        {
+            this.time = time;
+            this.value = value;
+            this.inTangent = inTangent;
+            this.outTangent = outTangent;
+        }
     }
 }

@@ -1,10 +1,13 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a set of physics layers, one bit a layer.
 
 namespace UnityEngine
 {
     public struct LayerMask
     {
-        public static implicit operator int(LayerMask m) { return default; }
-        public static implicit operator LayerMask(int i) { return default; }
+        public int value;
+
+        public static implicit operator int(LayerMask mask) => mask.value;
+
+        public static implicit operator LayerMask(int value) => new LayerMask { value = value };
     }
 }

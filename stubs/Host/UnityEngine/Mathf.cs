@@ -1,38 +1,105 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: float math helpers, real.
 
 namespace UnityEngine
 {
     public struct Mathf
     {
-        public static float Max(float a, float b) { return default; }
-        public static float Clamp01(float p0) { return default; }
-        public static float Lerp(float p0, float p1, float p2) { return default; }
-        public static float Min(float a, float b) { return default; }
-        public static float Sin(float p0) { return default; }
-        public static float Abs(float v) { return default; }
-        public static float Clamp(float v, float a, float b) { return default; }
-        public static int Min(int a, int b) { return default; }
-        public static float Cos(float p0) { return default; }
         public const float PI = 3.14159274f;
-        public static float MoveTowards(float p0, float p1, float p2) { return default; }
-        public static int Max(int a, int b) { return default; }
-        public static int RoundToInt(float p0) { return default; }
-        public static float SmoothStep(float p0, float p1, float p2) { return default; }
-        public const float Deg2Rad = 0.0174532924f;
-        public static float Repeat(float p0, float p1) { return default; }
-        public static int Clamp(int v, int a, int b) { return default; }
-        public static int FloorToInt(float p0) { return default; }
+        public const float Deg2Rad = PI / 180f;
+        public const float Rad2Deg = 180f / PI;
         public const float Infinity = float.PositiveInfinity;
-        public const float Rad2Deg = 57.29578f;
-        public static float Exp(float p0) { return default; }
-        public static float InverseLerp(float p0, float p1, float p2) { return default; }
-        public static float Pow(float p0, float p1) { return default; }
-        public static float Sqrt(float p0) { return default; }
-        public static float Atan2(float p0, float p1) { return default; }
-        public static float Acos(float p0) { return default; }
-        public static float Asin(float p0) { return default; }
-        public static float Sign(float p0) { return default; }
-        public static float DeltaAngle(float p0, float p1) { return default; }
-        public static float MoveTowardsAngle(float p0, float p1, float p2) { return default; }
+        public const float NegativeInfinity = float.NegativeInfinity;
+        public static readonly float Epsilon = float.Epsilon;
+
+        public static float Sin(float f) => (float)Math.Sin(f);
+        public static float Cos(float f) => (float)Math.Cos(f);
+        public static float Asin(float f) => (float)Math.Asin(f);
+        public static float Acos(float f) => (float)Math.Acos(f);
+        public static float Atan2(float y, float x) => (float)Math.Atan2(y, x);
+        public static float Sqrt(float f) => (float)Math.Sqrt(f);
+        public static float Pow(float f, float p) => (float)Math.Pow(f, p);
+        public static float Exp(float power) => (float)Math.Exp(power);
+        public static float Abs(float f) => Math.Abs(f);
+        public static float Sign(float f) => f >= 0f ? 1f : -1f;
+        public static float Min(float a, float b) => a < b ? a : b;
+        public static int Min(int a, int b) => a < b ? a : b;
+        public static float Max(float a, float b) => a > b ? a : b;
+        public static int Max(int a, int b) => a > b ? a : b;
+        public static float Floor(float f) => (float)Math.Floor(f);
+        public static int FloorToInt(float f) => (int)Math.Floor(f);
+        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
+
+        /// <summary>Rounds to the nearest integer; halves go to the even one.</summary>
+        public static int RoundToInt(float f) => (int)Math.Round(f);
+
+        public static float Clamp(float value, float min, float max)
+        {
+            if (value < min)
+            {
+                return min;
+            }
+            return value > max ? max : value;
+        }
+
+        public static int Clamp(int value, int min, int max)
+        {
+            if (value < min)
+            {
+                return min;
+            }
+            return value > max ? max : value;
+        }
+
+        public static float Clamp01(float value) => Clamp(value, 0f, 1f);
+
+        public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
+
+        public static float InverseLerp(float a, float b, float value)
+        {
+            return a != b ? Clamp01((value - a) / (b - a)) : 0f;
+        }
+
+        public static float MoveTowards(float current, float target, float maxDelta)
+        {
+            if (Math.Abs(target - current) <= maxDelta)
+            {
+                return target;
+            }
+            return current + Sign(target - current) * maxDelta;
+        }
+
+        public static float SmoothStep(float from, float to, float t)
+        {
+            t = Clamp01(t);
+            t = -2f * t * t * t + 3f * t * t;
+            return to * t + from * (1f - t);
+        }
+
+        /// <summary>t wrapped into [0, length).</summary>
+        public static float Repeat(float t, float length)
+        {
+            return Clamp(t - Floor(t / length) * length, 0f, length);
+        }
+
+        /// <summary>The shortest difference between two angles in degrees, in [-180, 180].</summary>
+        public static float DeltaAngle(float current, float target)
+        {
+            float delta = Repeat(target - current, 360f);
+            if (delta > 180f)
+            {
+                delta -= 360f;
+            }
+            return delta;
+        }
+
+        public static float MoveTowardsAngle(float current, float target, float maxDelta)
+        {
+            float delta = DeltaAngle(current, target);
+            if (-maxDelta < delta && delta < maxDelta)
+            {
+                return target;
+            }
+            return MoveTowards(current, current + delta, maxDelta);
+        }
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the shapes a particle system emits from.
 
 namespace UnityEngine
 {
     public enum ParticleSystemShapeType
     {
+        Cone,
         Circle,
         SkinnedMeshRenderer,
     }

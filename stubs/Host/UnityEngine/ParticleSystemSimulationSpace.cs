@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a particle system setting.
 
 namespace UnityEngine
 {
     public enum ParticleSystemSimulationSpace
     {
+        Local,
         World,
     }
 }

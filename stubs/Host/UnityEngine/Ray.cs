@@ -1,12 +1,32 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a ray, its direction kept normalized.
 
 namespace UnityEngine
 {
     public struct Ray
     {
-        public Vector3 direction { get; set; }
-        public Vector3 origin { get; set; }
-        public Ray(Vector3 origin, Vector3 direction) { }
-        public Vector3 GetPoint(float p0) { return default; }
+        Vector3 m_Origin;
+        Vector3 m_Direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            m_Origin = origin;
+            m_Direction = direction.normalized;
+        }
+
+        public Vector3 origin
+        {
+            get => m_Origin;
+            set => m_Origin = value;
+        }
+
+        public Vector3 direction
+        {
+            get => m_Direction;
+            set => m_Direction = value.normalized;
+        }
+
+        public Vector3 GetPoint(float distance) => m_Origin + m_Direction * distance;
+
+        public override string ToString() => $"Origin: {m_Origin}, Dir: {m_Direction}";
     }
 }

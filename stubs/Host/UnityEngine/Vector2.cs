@@ -1,18 +1,44 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a 2D vector, real math.
 
 namespace UnityEngine
 {
     public struct Vector2
     {
-        public Vector2(float x, float y) { }
-        public static Vector2 operator *(Vector2 a, float d) { return default; }
         public float x;
         public float y;
-        public static Vector2 operator +(Vector2 a, Vector2 b) { return default; }
-        public static Vector2 zero { get; set; }
-        public static Vector2 operator -(Vector2 a, Vector2 b) { return default; }
-        public Vector2 normalized { get { return default; } }
-        public float magnitude { get; set; }
-        public static Vector2 operator /(Vector2 a, float d) { return default; }
+
+        public Vector2(float x, float y)
+        {
+            this.x = x;
+            this.y = y;
+        }
+
+        public static Vector2 zero => new Vector2(0f, 0f);
+        public static Vector2 one => new Vector2(1f, 1f);
+
+        public float sqrMagnitude => x * x + y * y;
+        public float magnitude => (float)Math.Sqrt(x * x + y * y);
+
+        public Vector2 normalized
+        {
+            get
+            {
+                float length = magnitude;
+                return length > 1e-5f ? this / length : zero;
+            }
+        }
+
+        public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
+        public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
+        public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
+        public static Vector2 operator *(Vector2 a, float d) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator *(float d, Vector2 a) => new Vector2(a.x * d, a.y * d);
+        public static Vector2 operator /(Vector2 a, float d) => new Vector2(a.x / d, a.y / d);
+        public static bool operator ==(Vector2 a, Vector2 b) => (a - b).sqrMagnitude < 9.99999944e-11f;
+        public static bool operator !=(Vector2 a, Vector2 b) => !(a == b);
+
+        public override bool Equals(object other) => other is Vector2 v && x == v.x && y == v.y;
+        public override int GetHashCode() => x.GetHashCode() ^ (y.GetHashCode() << 2);
+        public override string ToString() => $"({x:F2}, {y:F2})";
     }
 }

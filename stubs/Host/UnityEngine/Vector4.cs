@@ -1,11 +1,28 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a 4D vector (shader values), real math.
 
 namespace UnityEngine
 {
     public struct Vector4
     {
-        public Vector4(float x, float y, float z, float w) { }
+        public float x;
+        public float y;
         public float z;
         public float w;
+
+        public Vector4(float x, float y, float z, float w)
+        {
+            this.x = x;
+            this.y = y;
+            this.z = z;
+            this.w = w;
+        }
+
+        public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
+
+        public static Vector4 operator +(Vector4 a, Vector4 b) => new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w);
+        public static Vector4 operator -(Vector4 a, Vector4 b) => new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w);
+        public static Vector4 operator *(Vector4 a, float d) => new Vector4(a.x * d, a.y * d, a.z * d, a.w * d);
+
+        public override string ToString() => $"({x:F2}, {y:F2}, {z:F2}, {w:F2})";
     }
 }
