@@ -1,18 +1,57 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a part of a GameObject. Its lookups go through its object.
 
 namespace UnityEngine
 {
     public class Component : Object
     {
-        public GameObject gameObject { get; set; }
-        public T GetComponent<T>() { return default; }
-        public Transform transform { get; set; }
-        public T[] GetComponentsInChildren<T>(bool includeInactive) { return default; }
-        public T[] GetComponents<T>() { return default; }
-        public T[] GetComponentsInChildren<T>() { return default; }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive) { return default; }
-        public T GetComponentInChildren<T>(bool includeInactive) { return default; }
-        public T GetComponentInParent<T>() { return default; }
-        public bool TryGetComponent<T>(out T component) { component = default; return default; }
+        internal GameObject m_GameObject;
+
+        public GameObject gameObject => m_GameObject;
+
+        public Transform transform => m_GameObject?.transform;
+
+        internal override string GetName() => m_GameObject is null ? base.GetName() : m_GameObject.name;
+
+        internal override void SetName(string value)
+        {
+            if (m_GameObject is null)
+            {
+                base.SetName(value);
+            }
+            else
+            {
+                m_GameObject.name = value;
+            }
+        }
+
+        /// <summary>Called once the component is on its object (colliders join the physics world here).</summary>
+        internal virtual void OnAttached()
+        {
+        }
+
+        /// <summary>Called when the component is destroyed.</summary>
+        internal virtual void OnDetached()
+        {
+        }
+
+        public T GetComponent<T>() => m_GameObject.GetComponent<T>();
+
+        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
+
+        public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
+
+        public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
+
+        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
+
+        public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
+
+        public T[] GetComponentsInChildren<T>() => m_GameObject.GetComponentsInChildren<T>(false);
+
+        public T[] GetComponentsInChildren<T>(bool includeInactive) => m_GameObject.GetComponentsInChildren<T>(includeInactive);
+
+        public Component[] GetComponentsInChildren(Type type, bool includeInactive) => m_GameObject.GetComponentsInChildren(type, includeInactive);
+
+        public T GetComponentInParent<T>() => m_GameObject.GetComponentInParent<T>();
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: how an object is kept and shown in the editor (held, no effect).
 
 namespace UnityEngine
 {
     public enum HideFlags
     {
+        None,
         DontUnloadUnusedAsset,
     }
 }

@@ -1,12 +1,43 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: per-renderer material values, kept by property id.
 
 namespace UnityEngine
 {
     public class MaterialPropertyBlock
     {
-        public MaterialPropertyBlock() { }
-        public void SetFloat(int p0, float p1) { }
-        public void SetVector(int p0, Vector4 p1) { }
-        public void SetColor(int p0, Color p1) { }
+        internal Dictionary<int, float> floats = new Dictionary<int, float>();
+        internal Dictionary<int, Vector4> vectors = new Dictionary<int, Vector4>();
+        internal Dictionary<int, Color> colors = new Dictionary<int, Color>();
+
+        public MaterialPropertyBlock()
+        {
+        }
+
+        public void SetFloat(int nameID, float value)
+        {
+            floats[nameID] = value;
+        }
+
+        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
+
+        public void SetVector(int nameID, Vector4 value)
+        {
+            vectors[nameID] = value;
+        }
+
+        public Vector4 GetVector(int nameID) => vectors.TryGetValue(nameID, out Vector4 value) ? value : Vector4.zero;
+
+        public void SetColor(int nameID, Color value)
+        {
+            colors[nameID] = value;
+        }
+
+        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color value) ? value : new Color(0f, 0f, 0f, 0f);
+
+        internal void CopyFrom(MaterialPropertyBlock other)
+        {
+            floats = new Dictionary<int, float>(other.floats);
+            vectors = new Dictionary<int, Vector4>(other.vectors);
+            colors = new Dictionary<int, Color>(other.colors);
+        }
     }
 }

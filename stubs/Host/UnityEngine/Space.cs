@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the frame a rotation is given in.
 
 namespace UnityEngine
 {
     public enum Space
     {
+        World,
         Self,
     }
 }

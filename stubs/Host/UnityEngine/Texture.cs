@@ -1,8 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a texture, with no pixels drawn.
 
 namespace UnityEngine
 {
     public class Texture : Object
     {
+        public virtual int width { get; protected set; }
+        public virtual int height { get; protected set; }
     }
 }

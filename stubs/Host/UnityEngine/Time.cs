@@ -1,14 +1,26 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the game clock, moved only by StandIn.Engine's fixed steps.
 
 namespace UnityEngine
 {
     public class Time
     {
-        public static float fixedDeltaTime { get; set; }
-        public static float fixedTime { get; set; }
-        public static float deltaTime { get; set; }
-        public static float time { get; set; }
-        public static float unscaledTime { get; set; }
-        public static float unscaledDeltaTime { get; set; }
+        static double clock;
+
+        public static float fixedDeltaTime => StandIn.Engine.step;
+        public static float deltaTime => StandIn.Engine.step;
+        public static float unscaledDeltaTime => StandIn.Engine.step;
+        public static float time => (float)clock;
+        public static float fixedTime => (float)clock;
+        public static float unscaledTime => (float)clock;
+
+        internal static void Advance(double seconds)
+        {
+            clock += seconds;
+        }
+
+        internal static void Restart()
+        {
+            clock = 0;
+        }
     }
 }

@@ -1,9 +1,18 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's Addressables: game assets by address are the host's own art, a
+// blank object named after the address's last part (see Resources).
+
+using UnityEngine.ResourceManagement.AsyncOperations;
 
 namespace UnityEngine.AddressableAssets
 {
     public static class Addressables
     {
-        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key) { return default; }
+        /// <summary>A load that is already done.</summary>
+        public static AsyncOperationHandle<T> LoadAssetAsync<T>(object key)
+        {
+            string address = key?.ToString() ?? string.Empty;
+            object asset = typeof(Object).IsAssignableFrom(typeof(T)) ? Resources.Builtin(typeof(T), Resources.NameOf(address)) : null;
+            return new AsyncOperationHandle<T>((T)asset);
+        }
     }
 }

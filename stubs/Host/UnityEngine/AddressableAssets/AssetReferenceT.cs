@@ -1,9 +1,15 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's Addressables: a reference to a game asset by its id (kept, not loaded).
 
 namespace UnityEngine.AddressableAssets
 {
+    [Serializable]
     public class AssetReferenceT<T>
     {
-        public AssetReferenceT(string p0) { }
+        public AssetReferenceT(string guid)
+        {
+            AssetGUID = guid;
+        }
+
+        public string AssetGUID { get; }
     }
 }

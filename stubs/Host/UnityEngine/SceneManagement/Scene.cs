@@ -1,9 +1,14 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the one scene the stand-in world has.
 
 namespace UnityEngine.SceneManagement
 {
     public struct Scene
     {
-        public bool isLoaded { get; set; }
+        internal Scene(bool isLoaded)
+        {
+            this.isLoaded = isLoaded;
+        }
+
+        public bool isLoaded { get; }
     }
 }

@@ -1,9 +1,16 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's Addressables: a load operation, always complete.
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public struct AsyncOperationHandle<T>
     {
-        public T WaitForCompletion() { return default; }
+        internal AsyncOperationHandle(T result)
+        {
+            Result = result;
+        }
+
+        public T Result { get; }
+
+        public T WaitForCompletion() => Result;
     }
 }
