@@ -115,6 +115,7 @@ namespace StandIn
             behaviours.RemoveAll(b => b.destroyed);
             frameCount = 0;
             Time.Restart();
+            Keyboard.Release();
             resetDone?.Invoke();
         }
 

@@ -1,5 +1,5 @@
 // Stand-in for the host: what the game was asked to show or play (effects, sounds, voice, chat, damage,
-// states, buffs, unlocks), kept in order so that a run can be read.
+// states, buffs, unlocks, log lines), kept in order with the game time, so that a run can be read.
 
 namespace StandIn
 {
@@ -11,14 +11,20 @@ namespace StandIn
             public string text;
             public float time;
 
-            public override string ToString() => kind + ": " + text;
+            public override string ToString() => $"[{time:F2}] {kind}: {text}";
         }
 
         public static readonly List<Entry> entries = new List<Entry>();
 
+        /// <summary>Raised for every entry as it is added.</summary>
         public static event Action<Entry> added;
 
-        public static void Add(string kind, string text) { }
+        public static void Add(string kind, string text)
+        {
+            var entry = new Entry { kind = kind, text = text, time = Time.time };
+            entries.Add(entry);
+            added?.Invoke(entry);
+        }
 
         public static IEnumerable<Entry> Of(string kind) { return entries.Where(entry => entry.kind == kind); }
 

@@ -1,9 +1,24 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the log, which goes to the record (kind "log").
+
+using StandIn;
 
 namespace UnityEngine
 {
     public class Debug
     {
-        public static void Log(string p0) { }
+        public static void Log(object message)
+        {
+            Record.Add("log", message?.ToString() ?? "Null");
+        }
+
+        public static void LogWarning(object message)
+        {
+            Record.Add("log", "Warning: " + (message?.ToString() ?? "Null"));
+        }
+
+        public static void LogError(object message)
+        {
+            Record.Add("log", "Error: " + (message?.ToString() ?? "Null"));
+        }
     }
 }

@@ -133,6 +133,11 @@ namespace UnityEngine
             {
                 return componentType == m_Transform.GetType() ? null : ReplaceTransform(componentType);
             }
+            if (typeof(NetworkBehaviour).IsAssignableFrom(componentType) && GetComponent<NetworkIdentity>() is null)
+            {
+                // a networked script needs its object's NetworkIdentity
+                AddComponent(typeof(NetworkIdentity));
+            }
             Component component = Copier.Create(componentType);
             Attach(component);
             if (component is ParticleSystem && GetComponent<ParticleSystemRenderer>() is null)

@@ -1,11 +1,15 @@
-// Stand-in for the Unity engine: not the real code. The keyboard: the host presses and releases keys.
+// Stand-in for the Unity engine: keyboard input, read from StandIn.Keyboard.
+
+using StandIn;
 
 namespace UnityEngine
 {
     public static class Input
     {
-        public static bool GetKey(KeyCode key) { return default; }
-        public static bool GetKeyDown(KeyCode key) { return default; }
-        public static bool GetKeyUp(KeyCode key) { return default; }
+        public static bool GetKey(KeyCode key) => Keyboard.IsHeld(key);
+
+        public static bool GetKeyDown(KeyCode key) => Keyboard.WentDown(key);
+
+        public static bool GetKeyUp(KeyCode key) => Keyboard.WentUp(key);
     }
 }

@@ -1,9 +1,45 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: keyboard keys (letters and digits).
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
+        None,
+        A,
+        B,
+        C,
+        D,
+        E,
+        F,
+        G,
+        H,
+        I,
+        J,
+        K,
+        L,
+        M,
+        N,
+        O,
+        P,
+        Q,
+        R,
+        S,
+        T,
+        U,
+        V,
+        W,
         X,
+        Y,
+        Z,
+        Alpha0,
+        Alpha1,
+        Alpha2,
+        Alpha3,
+        Alpha4,
+        Alpha5,
+        Alpha6,
+        Alpha7,
+        Alpha8,
+        Alpha9,
     }
 }

@@ -1,9 +1,39 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's networking: what makes an object networked. It gets a unique id
+// when it wakes, by which it can be found (NetworkServer.FindLocalObject). The one process is host,
+// server and client, so it always has authority.
 
 namespace UnityEngine.Networking
 {
     public class NetworkIdentity : MonoBehaviour
     {
-        public NetworkInstanceId netId { get; set; }
+        static uint lastId;
+        static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
+
+        [NonSerialized] NetworkInstanceId m_NetId;
+
+        public NetworkInstanceId netId => m_NetId;
+
+        public bool isServer => !m_NetId.IsEmpty();
+
+        public bool hasAuthority => true;
+
+        void Awake()
+        {
+            if (m_NetId.IsEmpty())
+            {
+                m_NetId = new NetworkInstanceId(++lastId);
+                spawned[m_NetId.Value] = this;
+            }
+        }
+
+        void OnDestroy()
+        {
+            spawned.Remove(m_NetId.Value);
+        }
+
+        internal static GameObject Find(NetworkInstanceId id)
+        {
+            return spawned.TryGetValue(id.Value, out NetworkIdentity identity) && identity ? identity.gameObject : null;
+        }
     }
 }

@@ -1,10 +1,28 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's networking: the id of a networked object (0 is none).
 
 namespace UnityEngine.Networking
 {
     public struct NetworkInstanceId
     {
-        public uint Value { get; set; }
-        public NetworkInstanceId(uint p0) { }
+        public NetworkInstanceId(uint value)
+        {
+            Value = value;
+        }
+
+        public uint Value { get; }
+
+        public static NetworkInstanceId Invalid => new NetworkInstanceId(uint.MaxValue);
+
+        public bool IsEmpty() => Value == 0;
+
+        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
+
+        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
+
+        public override bool Equals(object other) => other is NetworkInstanceId id && id.Value == Value;
+
+        public override int GetHashCode() => (int)Value;
+
+        public override string ToString() => Value.ToString();
     }
 }

@@ -1,16 +1,69 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine's networking: reads back what a NetworkWriter wrote.
+
+using System.IO;
+using System.Text;
 
 namespace UnityEngine.Networking
 {
     public class NetworkReader
     {
-        public Vector3 ReadVector3() { return default; }
-        public int ReadInt32() { return default; }
-        public bool ReadBoolean() { return default; }
-        public float ReadSingle() { return default; }
-        public GameObject ReadGameObject() { return default; }
-        public NetworkInstanceId ReadNetworkId() { return default; }
-        public string ReadString() { return default; }
-        public byte ReadByte() { return default; }
+        readonly BinaryReader reader;
+
+        public NetworkReader(byte[] buffer)
+        {
+            reader = new BinaryReader(new MemoryStream(buffer, false));
+        }
+
+        public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
+        {
+        }
+
+        public byte ReadByte() => reader.ReadByte();
+        public int ReadInt32() => reader.ReadInt32();
+        public uint ReadUInt32() => reader.ReadUInt32();
+        public float ReadSingle() => reader.ReadSingle();
+        public bool ReadBoolean() => reader.ReadBoolean();
+
+        public string ReadString()
+        {
+            int length = reader.ReadUInt16();
+            return Encoding.UTF8.GetString(reader.ReadBytes(length));
+        }
+
+        public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
+
+        public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
+
+        public Color ReadColor() => new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
+
+        public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
+
+        /// <summary>The object with the id that was written, or null when it is gone or was none.</summary>
+        public GameObject ReadGameObject()
+        {
+            uint id = ReadPackedUInt32();
+            return id == 0 ? null : NetworkServer.FindLocalObject(new NetworkInstanceId(id));
+        }
+
+        public uint ReadPackedUInt32()
+        {
+            uint value = 0;
+            int shift = 0;
+            byte part;
+            do
+            {
+                part = reader.ReadByte();
+                value |= (uint)(part & 0x7F) << shift;
+                shift += 7;
+            }
+            while ((part & 0x80) != 0);
+            return value;
+        }
+
+        public byte[] ReadBytesAndSize()
+        {
+            int length = (int)ReadPackedUInt32();
+            return reader.ReadBytes(length);
+        }
     }
 }
