@@ -1,11 +1,32 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a collider. Colliders on active objects are what the Physics queries
+// find; their shapes are placed in the world by their transform (position, rotation, lossyScale).
 
 namespace UnityEngine
 {
-    public class Collider : Component
+    public abstract class Collider : Component
     {
-        public bool enabled { get; set; }
+        public bool enabled { get; set; } = true;
+
+        public bool isTrigger { get; set; }
+
         public PhysicMaterial sharedMaterial;
-        public Bounds bounds { get; set; }
+
+        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
+
+        /// <summary>The world-space box around the shape.</summary>
+        public Bounds bounds => Shape().Bounds();
+
+        internal override void OnAttached()
+        {
+            Physics.colliders.Add(this);
+        }
+
+        internal override void OnDetached()
+        {
+            Physics.colliders.Remove(this);
+        }
+
+        /// <summary>The shape in world space.</summary>
+        internal abstract PhysicsShape Shape();
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: whether a physics query finds trigger colliders (by default it does).
 
 namespace UnityEngine
 {
     public enum QueryTriggerInteraction
     {
+        UseGlobal,
         Ignore,
         Collide,
     }

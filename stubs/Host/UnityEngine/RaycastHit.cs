@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: what a ray or sphere cast hit.
 
 namespace UnityEngine
 {
@@ -8,5 +8,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; set; }
+        public Transform transform => collider ? collider.transform : null;
     }
 }

@@ -1,13 +1,18 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a rigid body. It keeps its settings; nothing is simulated.
 
 namespace UnityEngine
 {
     public class Rigidbody : Component
     {
         public bool isKinematic { get; set; }
-        public bool useGravity { get; set; }
-        public float mass { get; set; }
+        public bool useGravity { get; set; } = true;
+        public float mass { get; set; } = 1f;
         public Vector3 velocity { get; set; }
-        public Vector3 position { get; set; }
+
+        public Vector3 position
+        {
+            get => transform.position;
+            set => transform.position = value;
+        }
     }
 }
