@@ -1,6 +1,9 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Wwise sound engine (a game global): the result of a call.
 
 public enum AKRESULT
 {
+    AK_NotImplemented,
     AK_Success,
+    AK_Fail,
+    AK_FileNotFound,
 }

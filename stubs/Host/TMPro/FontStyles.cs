@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for TextMesh Pro (a library the game ships): text types, drawing nothing.
 
 namespace TMPro
 {
     public enum FontStyles
     {
+        Normal,
         Bold,
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine (TextMesh Pro): not the real code. A font; inert.
+// Stand-in for TextMesh Pro (a library the game ships): text types, drawing nothing.
 
 namespace TMPro
 {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for TextMesh Pro (a library the game ships): text types, drawing nothing.
 
 namespace TMPro
 {

@@ -1,21 +1,94 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: an animator that animates nothing. It keeps the parameters, layer
+// weights, speed and played states set on it (PlayingState reads the last state back). Without a controller it has no layers and no states,
+// as a placeholder model has none.
 
 namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public void SetFloat(string p0, float p1) { }
-        public int GetLayerIndex(string p0) { return default; }
-        public float GetFloat(string p0) { return default; }
-        public static int StringToHash(string p0) { return default; }
-        public bool HasState(int p0, int p1) { return default; }
+        readonly Dictionary<string, float> floats = new Dictionary<string, float>();
+        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
+        readonly HashSet<string> triggers = new HashSet<string>();
+        readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
+        readonly Dictionary<int, string> playing = new Dictionary<int, string>();
+
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
-        public float speed { get; set; }
-        public void SetLayerWeight(int p0, int p1) { }
-        public void CrossFadeInFixedTime(string p0, float p1, int p2) { }
-        public void Play(string p0, int p1, float p2) { }
-        public void Update(float p0) { }
-        public void SetLayerWeight(int p0, float p1) { }
-        public AnimatorControllerParameter[] parameters { get; set; }
+
+        public float speed { get; set; } = 1f;
+
+        /// <summary>The controller's parameters; none without a controller.</summary>
+        public AnimatorControllerParameter[] parameters => runtimeAnimatorController ? runtimeAnimatorController.parameters : new AnimatorControllerParameter[0];
+
+        /// <summary>A number for a name, the same each time (FNV-1a).</summary>
+        public static int StringToHash(string name)
+        {
+            unchecked
+            {
+                uint hash = 2166136261;
+                foreach (char c in name)
+                {
+                    hash = (hash ^ c) * 16777619;
+                }
+                return (int)hash;
+            }
+        }
+
+        public void SetFloat(string name, float value)
+        {
+            floats[name] = value;
+        }
+
+        public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
+
+        public void SetBool(string name, bool value)
+        {
+            bools[name] = value;
+        }
+
+        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
+
+        public void SetTrigger(string name)
+        {
+            triggers.Add(name);
+        }
+
+        /// <summary>The index of a layer of the controller; -1 when there is no such layer.</summary>
+        public int GetLayerIndex(string layerName)
+        {
+            return runtimeAnimatorController ? Array.IndexOf(runtimeAnimatorController.layers, layerName) : -1;
+        }
+
+        public void SetLayerWeight(int layerIndex, float weight)
+        {
+            if (layerIndex >= 0)
+            {
+                layerWeights[layerIndex] = weight;
+            }
+        }
+
+        /// <summary>Whether the controller has that state; it never does, as no controller has states here.</summary>
+        public bool HasState(int layerIndex, int stateID) => false;
+
+        public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+        {
+            playing[Math.Max(0, layer)] = stateName;
+        }
+
+        public void CrossFadeInFixedTime(string stateName, float fixedTransitionDuration, int layer = -1)
+        {
+            playing[Math.Max(0, layer)] = stateName;
+        }
+
+        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
+        {
+            playing[Math.Max(0, layer)] = stateName;
+        }
+
+        /// <summary>The state last played or faded to on a layer (a stand-in addition, for reading a run).</summary>
+        public string PlayingState(int layer = 0) => playing.TryGetValue(layer, out string state) ? state : null;
+
+        public void Update(float deltaTime)
+        {
+        }
     }
 }

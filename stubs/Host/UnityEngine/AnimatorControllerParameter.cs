@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a parameter of an animator controller.
 
 namespace UnityEngine
 {

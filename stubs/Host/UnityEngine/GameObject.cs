@@ -3,6 +3,7 @@
 // active in the hierarchy wake at once (Awake, then OnEnable); see StandIn.Engine for the loop.
 
 using StandIn;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 
 namespace UnityEngine
@@ -133,17 +134,25 @@ namespace UnityEngine
             {
                 return componentType == m_Transform.GetType() ? null : ReplaceTransform(componentType);
             }
+            // what the engine adds first for a component that requires it
             if (typeof(NetworkBehaviour).IsAssignableFrom(componentType) && GetComponent<NetworkIdentity>() is null)
             {
-                // a networked script needs its object's NetworkIdentity
                 AddComponent(typeof(NetworkIdentity));
+            }
+            if (typeof(UIBehaviour).IsAssignableFrom(componentType) && !(m_Transform is RectTransform))
+            {
+                ReplaceTransform(typeof(RectTransform));
             }
             Component component = Copier.Create(componentType);
             Attach(component);
+            // and what comes with it
             if (component is ParticleSystem && GetComponent<ParticleSystemRenderer>() is null)
             {
-                // a particle system always comes with its renderer
                 AddComponent(typeof(ParticleSystemRenderer));
+            }
+            if (component is TextMesh && GetComponent<MeshRenderer>() is null)
+            {
+                AddComponent(typeof(MeshRenderer));
             }
             if (component is MonoBehaviour behaviour && activeInHierarchy)
             {

@@ -1,11 +1,11 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a light (lights nothing; keeps its settings).
 
 namespace UnityEngine
 {
     public class Light : Behaviour
     {
-        public float intensity { get; set; }
-        public float range { get; set; }
-        public Color color { get; set; }
+        public float intensity { get; set; } = 1f;
+        public float range { get; set; } = 10f;
+        public Color color { get; set; } = Color.white;
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: which way a line faces.
 
 namespace UnityEngine
 {
     public enum LineAlignment
     {
         View,
+        TransformZ,
     }
 }

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: how a line's texture is laid along it.
 
 namespace UnityEngine
 {
     public enum LineTextureMode
     {
         Stretch,
+        Tile,
     }
 }

@@ -1,10 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the renderer that comes with a particle system (draws nothing).
 
 namespace UnityEngine
 {
     public class ParticleSystemRenderer : Renderer
     {
-        public float maxParticleSize;
+        public float maxParticleSize = 0.5f;
         public ParticleSystemRenderMode renderMode;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: the engine's built-in primitive shapes.
 
 namespace UnityEngine
 {

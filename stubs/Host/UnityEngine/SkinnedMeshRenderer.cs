@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a renderer of a skinned mesh and its bones (draws nothing).
 
 namespace UnityEngine
 {
@@ -6,9 +6,9 @@ namespace UnityEngine
     {
         public bool updateWhenOffscreen { get; set; }
         public Mesh sharedMesh { get; set; }
-        public Transform[] bones { get; set; }
-        public void GetPropertyBlock(MaterialPropertyBlock p0) { }
-        public void SetPropertyBlock(MaterialPropertyBlock p0) { }
+        public Transform[] bones { get; set; } = new Transform[0];
         public bool forceRenderingOff;
+
+        internal override Mesh DrawnMesh() => sharedMesh;
     }
 }

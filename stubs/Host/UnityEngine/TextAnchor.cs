@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a setting kept by the object it is set on.
 
 namespace UnityEngine
 {

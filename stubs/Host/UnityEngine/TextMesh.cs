@@ -1,16 +1,16 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: 3D text (drawn by the MeshRenderer that comes with it; keeps its settings).
 
 namespace UnityEngine
 {
     public class TextMesh : Component
     {
-        public string text;
+        public string text = string.Empty;
         public Font font;
         public int fontSize;
-        public float characterSize;
+        public float characterSize = 1f;
         public TextAnchor anchor;
         public TextAlignment alignment;
         public FontStyle fontStyle;
-        public Color color;
+        public Color color = Color.white;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code. The base of the UI components; inert.
+// Stand-in for the Unity engine: the base of the UI components, which sit on a RectTransform.
 
 namespace UnityEngine.EventSystems
 {

@@ -1,9 +1,10 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: whether a renderer casts shadows (held, nothing is drawn).
 
 namespace UnityEngine.Rendering
 {
     public enum ShadowCastingMode
     {
         Off,
+        On,
     }
 }

@@ -1,11 +1,11 @@
-// Stand-in for the Unity engine: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the Unity engine: a UI graphic (draws nothing; keeps its colour and settings).
 
 namespace UnityEngine.UI
 {
     public class Graphic : UIBehaviour
     {
-        public Color color { get; set; }
-        public RectTransform rectTransform { get; set; }
-        public bool raycastTarget { get; set; }
+        public Color color { get; set; } = Color.white;
+        public bool raycastTarget { get; set; } = true;
+        public RectTransform rectTransform => (RectTransform)transform;
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: not the real code. A UI graphic; inert.
+// Stand-in for the Unity engine: a UI graphic that can be masked (draws nothing).
 
 namespace UnityEngine.UI
 {
