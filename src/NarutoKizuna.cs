@@ -78,26 +78,26 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             }
 
             //only while Naruto has the mod's own body out
-            Kizuna.RegisterCharacter("NarutoShippudenBody",
+            Kizuna.RegisterCharacter("QuaneniaNarutoShippudenBody",
                 FormController.Shown, chargeEffect);
 
-            Kizuna.RegisterPart<RasenganChidoriNaruto>("RasenganChidori", "NarutoShippudenBody");
-            Kizuna.RegisterPart<RasenTarenganNaruto>("RasenTarengan", "NarutoShippudenBody");
-            Kizuna.RegisterPart<TeamSevenFumaNaruto>("TeamSevenFuma", "NarutoShippudenBody");
-            Kizuna.RegisterPart<DoubleRasenganNaruto>("DoubleRasengan", "NarutoShippudenBody");
+            Kizuna.RegisterPart<RasenganChidoriNaruto>("RasenganChidori", "QuaneniaNarutoShippudenBody");
+            Kizuna.RegisterPart<RasenTarenganNaruto>("RasenTarengan", "QuaneniaNarutoShippudenBody");
+            Kizuna.RegisterPart<TeamSevenFumaNaruto>("TeamSevenFuma", "QuaneniaNarutoShippudenBody");
+            Kizuna.RegisterPart<DoubleRasenganNaruto>("DoubleRasengan", "QuaneniaNarutoShippudenBody");
             Content.AddEntityState(typeof(RasenganChidoriNaruto));
             Content.AddEntityState(typeof(RasenTarenganNaruto));
             Content.AddEntityState(typeof(TeamSevenFumaNaruto));
             Content.AddEntityState(typeof(DoubleRasenganNaruto));
 
-            Kizuna.RegisterPart<NineBeastsNaruto>("NineBeasts", "NarutoShippudenBody");
-            Kizuna.RegisterPart<ShadowSwapNaruto>("ShadowSwap", "NarutoShippudenBody");
+            Kizuna.RegisterPart<NineBeastsNaruto>("NineBeasts", "QuaneniaNarutoShippudenBody");
+            Kizuna.RegisterPart<ShadowSwapNaruto>("ShadowSwap", "QuaneniaNarutoShippudenBody");
             Content.AddEntityState(typeof(NineBeastsNaruto));
             Content.AddEntityState(typeof(ShadowSwapNaruto));
 
-            Kizuna.RegisterPart<ThousandReflectionsNaruto>("ThousandReflections", "NarutoShippudenBody");
+            Kizuna.RegisterPart<ThousandReflectionsNaruto>("ThousandReflections", "QuaneniaNarutoShippudenBody");
             Content.AddEntityState(typeof(ThousandReflectionsNaruto));
-            Kizuna.RegisterPart<WhirlpoolPrisonNaruto>("WhirlpoolPrison", "NarutoShippudenBody");
+            Kizuna.RegisterPart<WhirlpoolPrisonNaruto>("WhirlpoolPrison", "QuaneniaNarutoShippudenBody");
             Content.AddEntityState(typeof(WhirlpoolPrisonNaruto));
 
             //home ground - 木ノ葉隠れの里
@@ -130,7 +130,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         private static void OnWaterCloneBurst(Kizuna.Signal signal)
         {
             if (!signal.source) return;
-            foreach (var naruto in Kizuna.Partners(signal.source, "NarutoShippudenBody"))
+            foreach (var naruto in Kizuna.Partners(signal.source, "QuaneniaNarutoShippudenBody"))
             {
                 // 900 is 30 squared, which matches waterCloneRange.
                 if ((naruto.corePosition - signal.point).sqrMagnitude > 900f) continue;
@@ -197,7 +197,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             Kizuna.Later(chibakuDelay, () =>
             {
                 if (!sasuke) return;
-                foreach (var naruto in Kizuna.Partners(sasuke, "NarutoShippudenBody"))
+                foreach (var naruto in Kizuna.Partners(sasuke, "QuaneniaNarutoShippudenBody"))
                 {
                     ShadowClones.OrderRasenganAt(naruto, core, chibakuRange, core);
                     Kizuna.Thread(sasuke, naruto);
@@ -278,7 +278,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             // A clone's hit is credited to its owner. OwnerOf can return null, and then the Is
             // check below fails.
             var owner = ShadowClones.IsClone(body) ? OwnerOf(body) : body;
-            if (!Kizuna.Is(owner, "NarutoShippudenBody")) return;
+            if (!Kizuna.Is(owner, "QuaneniaNarutoShippudenBody")) return;
 
             var source = body.gameObject;
             // The Rasengan signal is limited to once per 0.5s for each owner, shared across all of
@@ -383,7 +383,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         private static void OnSasukeFinisher(Kizuna.Signal signal)
         {
             if (!signal.source) return;
-            foreach (var naruto in Kizuna.Partners(signal.source, "NarutoShippudenBody"))
+            foreach (var naruto in Kizuna.Partners(signal.source, "QuaneniaNarutoShippudenBody"))
             {
                 ShadowClones.OrderFinisherAround(naruto, signal.source.corePosition, counterRange);
                 Kizuna.Thread(signal.source, naruto);
@@ -393,7 +393,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         private static void OnTakaPerfectDodge(Kizuna.Signal signal)
         {
             if (!signal.source || !signal.other) return;
-            foreach (var naruto in Kizuna.Partners(signal.source, "NarutoShippudenBody"))
+            foreach (var naruto in Kizuna.Partners(signal.source, "QuaneniaNarutoShippudenBody"))
             {
                 ShadowClones.OrderRasenganAround(naruto, signal.source.corePosition, counterRange, signal.other);
                 Kizuna.Thread(signal.source, naruto);

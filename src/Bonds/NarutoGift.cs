@@ -64,7 +64,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (!attacker || !report.victimBody || !report.victim || !report.victim.alive) return;
             if (report.victimTeamIndex == report.attackerTeamIndex) return;
             if (KizunaKit.IsEcho(report.damageInfo) || ShadowClones.IsClone(attacker) || ShadowClones.IsNaruto(attacker)) return;
-            foreach (CharacterBody naruto in KizunaGifts.Givers("NarutoShippudenBody"))
+            foreach (CharacterBody naruto in KizunaGifts.Givers("QuaneniaNarutoShippudenBody"))
             {
                 if (!KizunaGifts.Receives(naruto, attacker)) continue; // only a target of his bond
 

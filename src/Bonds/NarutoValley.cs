@@ -24,7 +24,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
         protected override GameObject MakeModel()
         {
-            GameObject body = BodyCatalog.FindBodyPrefab("NarutoShippudenBody");
+            GameObject body = BodyCatalog.FindBodyPrefab("QuaneniaNarutoShippudenBody");
             SurvivorDef survivor = SurvivorCatalog.FindSurvivorDefFromBody(body);
             Animator animator = survivor && survivor.displayPrefab
                 ? survivor.displayPrefab.GetComponentInChildren<Animator>(true)
