@@ -51,6 +51,7 @@ namespace NarutoShippudenMod.Forms
         private Vector3 modelScale = Vector3.one;
 
         private bool shown;
+        private int phase;
         private float shownAt;
         private float pendingUntil = -1f;
         private float leavingUntil = -1f;
@@ -89,13 +90,17 @@ namespace NarutoShippudenMod.Forms
         /// </summary>
         public static void Register(FormDefinition definition)
         {
-            // A later registration for the same body name replaces the earlier one.
-            definitions[definition.bodyName] = definition;
+            // A body may have several forms; its pick in the form row says which one it uses.
+            if (!definitions.TryGetValue(definition.bodyName, out List<FormDefinition> forms))
+            {
+                definitions[definition.bodyName] = forms = new List<FormDefinition>();
+            }
+            forms.Add(definition);
 
             KizunaSkillList.Register(definition.bodyName, () => LobbyRows(definition));
         }
 
-        private static readonly Dictionary<string, FormDefinition> definitions = new Dictionary<string, FormDefinition>();
+        private static readonly Dictionary<string, List<FormDefinition>> definitions = new Dictionary<string, List<FormDefinition>>();
 
         private static IEnumerable<KizunaSkillList.Row> LobbyRows(FormDefinition definition)
         {
@@ -127,12 +132,14 @@ namespace NarutoShippudenMod.Forms
 
             // Bodies without a registered form get null, so every static entry point quietly does
             // nothing for them.
-            if (name == null || !definitions.TryGetValue(name, out FormDefinition definition))
+            if (name == null || !definitions.TryGetValue(name, out List<FormDefinition> forms))
             {
                 return null;
             }
 
-            return definition;
+            // The form whose choice sits in one of the body's skill slots (the form row); without
+            // one, the first registered.
+            return forms.Find(form => form.choice && body.GetComponents<GenericSkill>().Any(skill => skill.skillDef == form.choice)) ?? forms[0];
         }
 
         /// <summary>
@@ -303,9 +310,18 @@ namespace NarutoShippudenMod.Forms
 
             Refresh();
 
+            // A phase change while shown brings that phase's skills, look and camera.
+            if (shown && definition.Phase(body) != phase)
+            {
+                SwapSkills(false);
+                UpdateCamera(false);
+                Show(true);
+                definition.onPhaseChanged?.Invoke(body, model, phase);
+            }
+
             if (animator && definition.animatorParameter != null)
             {
-                animator.SetFloat(definition.animatorParameter, shown ? 1f : 0f);
+                animator.SetFloat(definition.animatorParameter, AnimatorValue(shown));
             }
 
             if (body.hasEffectiveAuthority && KeyPressed())
@@ -392,6 +408,7 @@ namespace NarutoShippudenMod.Forms
 
                 if (gauge.value <= 0f)
                 {
+                    gauge.ranDry = true;
                     ServerExit(body);
                 }
             }
@@ -429,6 +446,7 @@ namespace NarutoShippudenMod.Forms
         private void Show(bool on)
         {
             shown = on;
+            phase = definition.Phase(body);
             // Resets on every change, so the minimum form age counts from the latest reveal.
             shownAt = Time.time;
 
@@ -436,9 +454,11 @@ namespace NarutoShippudenMod.Forms
 
             if (children)
             {
+                string[] formSkin = definition.formSkinRenderers?.Invoke(body);
+
                 foreach (string name in definition.formRenderers)
                 {
-                    SetActive(children, name, on);
+                    SetActive(children, name, on && (formSkin == null || Array.IndexOf(formSkin, name) >= 0));
                 }
 
                 string[] skin = definition.skinRenderers?.Invoke(body);
@@ -460,7 +480,7 @@ namespace NarutoShippudenMod.Forms
 
             if (animator && definition.animatorParameter != null)
             {
-                animator.SetFloat(definition.animatorParameter, on ? 1f : 0f);
+                animator.SetFloat(definition.animatorParameter, AnimatorValue(on));
             }
 
             SwapSkills(on);
@@ -475,6 +495,11 @@ namespace NarutoShippudenMod.Forms
             {
                 EndFormStates();
             }
+        }
+
+        private float AnimatorValue(bool on)
+        {
+            return !on ? 0f : definition.animatorValueOf != null ? definition.animatorValueOf(body) : 1f;
         }
 
         private static void SetActive(ChildLocator children, string name, bool active)
@@ -503,7 +528,7 @@ namespace NarutoShippudenMod.Forms
             overridden = on;
 
             GenericSkill[] slots = { locator.primary, locator.secondary, locator.utility, locator.special };
-            SkillDef[] defs = { definition.primary, definition.secondary, definition.utility, definition.special };
+            SkillDef[] defs = definition.Skills(phase);
 
             for (int i = 0; i < slots.Length; i++)
             {
@@ -645,9 +670,10 @@ namespace NarutoShippudenMod.Forms
             if (on && !cameraOverridden && body.hasEffectiveAuthority && target.cameraParams)
             {
                 CharacterCameraParamsData data = target.cameraParams.data;
+                (Vector3 position, float pivot) = definition.cameraOf != null ? definition.cameraOf(body) : (definition.cameraPosition, definition.cameraPivotOffset);
 
-                data.idealLocalCameraPos = definition.cameraPosition;
-                data.pivotVerticalOffset = definition.cameraPivotOffset;
+                data.idealLocalCameraPos = position;
+                data.pivotVerticalOffset = pivot;
 
                 cameraHandle = target.AddParamsOverride(new CameraParamsOverrideRequest
                 {

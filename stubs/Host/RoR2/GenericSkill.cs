@@ -5,6 +5,7 @@ namespace RoR2
     public class GenericSkill : MonoBehaviour
     {
         public SkillFamily skillFamily { get; set; }
+        public SkillDef skillDef { get; set; }
         public CharacterBody characterBody { get; set; }
         public int stock;
         public float rechargeStopwatch;
