@@ -446,7 +446,11 @@ namespace NarutoShippudenMod.Forms
         private void Show(bool on)
         {
             shown = on;
-            phase = definition.Phase(body);
+            // The phase is taken as the form shows; the skills of that phase come off with it.
+            if (on)
+            {
+                phase = definition.Phase(body);
+            }
             // Resets on every change, so the minimum form age counts from the latest reveal.
             shownAt = Time.time;
 
