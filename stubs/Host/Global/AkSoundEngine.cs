@@ -16,6 +16,11 @@ public class AkSoundEngine
         return ++lastPlayingId;
     }
 
+    /// <summary>Stops a playing event; nothing plays here, so there is nothing to stop.</summary>
+    public static void StopPlayingID(uint playingID)
+    {
+    }
+
     public static AKRESULT SetGameObjectOutputBusVolume(GameObject emitter, GameObject listener, float volume) => AKRESULT.AK_Success;
 
     public static AKRESULT SetGameObjectOutputBusVolume(ulong emitterId, ulong listenerId, float volume) => AKRESULT.AK_Success;
