@@ -69,7 +69,7 @@ namespace StandIn
         {
             for (Transform t = gameObject.transform; t != null; t = t.m_Parent)
             {
-                if (t.m_Parent is object && t.m_Parent.gameObject.Equals(park))
+                if (t.m_Parent is object && ReferenceEquals(t.m_Parent.gameObject, park))
                 {
                     return true;
                 }
@@ -419,16 +419,12 @@ namespace StandIn
     }
 
     /// <summary>Compares by reference, for the engine's own sets (Object's == treats all destroyed objects as equal).</summary>
-    internal sealed class ReferenceComparer : IEqualityComparer<object>, IEqualityComparer<GameObject>
+    internal sealed class ReferenceComparer : IEqualityComparer<object>
     {
         public static readonly ReferenceComparer instance = new ReferenceComparer();
 
         public new bool Equals(object a, object b) => ReferenceEquals(a, b);
 
         public int GetHashCode(object obj) => RuntimeHelpers.GetHashCode(obj);
-
-        public bool Equals(GameObject a, GameObject b) => ReferenceEquals(a, b);
-
-        public int GetHashCode(GameObject obj) => RuntimeHelpers.GetHashCode(obj);
     }
 }
