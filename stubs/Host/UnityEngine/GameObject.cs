@@ -18,11 +18,11 @@ namespace UnityEngine
         {
         }
 
-        public GameObject(string name) : this(name, null, false)
+        public GameObject(string name) : this(name, false)
         {
         }
 
-        public GameObject(string name, params Type[] components) : this(name, null, false)
+        public GameObject(string name, params Type[] components) : this(name, false)
         {
             foreach (Type type in components)
             {
@@ -30,7 +30,7 @@ namespace UnityEngine
             }
         }
 
-        GameObject(string name, Transform parent, bool parked)
+        GameObject(string name, bool parked)
         {
             this.name = name;
             m_Transform = new Transform();
@@ -43,7 +43,7 @@ namespace UnityEngine
         }
 
         /// <summary>A new object already under the hidden prefab root, so nothing on it wakes.</summary>
-        internal static GameObject CreateParked(string name) => new GameObject(name, null, true);
+        internal static GameObject CreateParked(string name) => new GameObject(name, true);
 
         public Transform transform => m_Transform;
 

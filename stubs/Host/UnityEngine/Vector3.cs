@@ -15,13 +15,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y)
-        {
-            this.x = x;
-            this.y = y;
-            z = 0f;
-        }
-
         public float this[int index]
         {
             get
@@ -50,7 +43,6 @@ namespace UnityEngine
         public static Vector3 one => new Vector3(1f, 1f, 1f);
         public static Vector3 up => new Vector3(0f, 1f, 0f);
         public static Vector3 down => new Vector3(0f, -1f, 0f);
-        public static Vector3 left => new Vector3(-1f, 0f, 0f);
         public static Vector3 right => new Vector3(1f, 0f, 0f);
         public static Vector3 forward => new Vector3(0f, 0f, 1f);
         public static Vector3 back => new Vector3(0f, 0f, -1f);
@@ -208,11 +200,6 @@ namespace UnityEngine
                 axis = Cross(from, to).normalized;
             }
             return Quaternion.AngleAxis(angle * t * Mathf.Rad2Deg, axis) * from * length;
-        }
-
-        public static Vector3 Reflect(Vector3 direction, Vector3 normal)
-        {
-            return direction - 2f * Dot(normal, direction) * normal;
         }
 
         public static Vector3 Min(Vector3 a, Vector3 b) => new Vector3(Math.Min(a.x, b.x), Math.Min(a.y, b.y), Math.Min(a.z, b.z));
