@@ -41,7 +41,6 @@ namespace StandIn
         static readonly List<KeyValuePair<Object, float>> pendingDestroys = new List<KeyValuePair<Object, float>>();
         static readonly Dictionary<Type, Dictionary<string, MethodInfo>> messageCache = new Dictionary<Type, Dictionary<string, MethodInfo>>();
         static readonly Dictionary<Type, int> executionOrders = new Dictionary<Type, int>();
-        static int wakeSequence;
         static GameObject park;
 
         /// <summary>The hidden inactive root under which prefabs and assets are kept.</summary>
@@ -206,7 +205,6 @@ namespace StandIn
             {
                 behaviour.awoken = true;
                 behaviour.executionOrder = ExecutionOrder(behaviour.GetType());
-                behaviour.wakeSequence = ++wakeSequence;
                 Register(behaviour);
                 Send(behaviour, "Awake");
             }

@@ -10,6 +10,5 @@ namespace UnityEngine
         [NonSerialized] internal bool started;
         [NonSerialized] internal bool enabledLive;
         [NonSerialized] internal int executionOrder;
-        [NonSerialized] internal int wakeSequence;
     }
 }
