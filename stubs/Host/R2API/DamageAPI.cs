@@ -2,13 +2,40 @@
 
 namespace R2API
 {
+    // Damage types of the mods' own, beyond the game's flags. An attack carries its set in an internal
+    // field (moddedDamageTypes on DamageInfo, BlastAttack and OverlapAttack); the attacks copy it into the
+    // DamageInfos they deal.
     public static class DamageAPI
     {
-        public static ModdedDamageType ReserveDamageType() { return default; }
-        public static bool HasModdedDamageType(DamageInfo p0, ModdedDamageType p1) { return default; }
-        public static void AddModdedDamageType(BlastAttack p0, ModdedDamageType p1) { }
+        private static int reserved;
+
         public enum ModdedDamageType
         {
+        }
+
+        public static ModdedDamageType ReserveDamageType()
+        {
+            return (ModdedDamageType)reserved++;
+        }
+
+        public static void AddModdedDamageType(DamageInfo damageInfo, ModdedDamageType type)
+        {
+            damageInfo.moddedDamageTypes.Add(type);
+        }
+
+        public static void AddModdedDamageType(BlastAttack blastAttack, ModdedDamageType type)
+        {
+            // TEMP until the attacks part is in main: blastAttack.moddedDamageTypes.Add(type);
+        }
+
+        public static void AddModdedDamageType(OverlapAttack overlapAttack, ModdedDamageType type)
+        {
+            // TEMP until the attacks part is in main: overlapAttack.moddedDamageTypes.Add(type);
+        }
+
+        public static bool HasModdedDamageType(DamageInfo damageInfo, ModdedDamageType type)
+        {
+            return damageInfo != null && damageInfo.moddedDamageTypes.Contains(type);
         }
     }
 }

@@ -4,7 +4,12 @@ namespace RoR2
 {
     public class BuffDef : ScriptableObject
     {
+        public BuffIndex buffIndex = BuffIndex.None;
+        public Sprite iconSprite;
+        public Color buffColor = Color.white;
+        // A stackable buff counts its stacks; another is on or off.
+        public bool canStack;
+        public bool isDebuff;
         public bool isHidden;
-        public BuffIndex buffIndex;
     }
 }

@@ -2,16 +2,33 @@
 
 namespace RoR2
 {
+    // A body's model: which renderers it has, how many things hide it, and the overlays on it. Nothing is drawn.
     public class CharacterModel : MonoBehaviour
     {
-        public RendererInfo[] baseRendererInfos;
         public CharacterBody body;
+        public RendererInfo[] baseRendererInfos = new RendererInfo[0];
+        // Above zero the model is hidden.
         public int invisibilityCount;
+        public readonly List<TemporaryOverlayInstance> temporaryOverlays = new List<TemporaryOverlayInstance>();
+
+        [Serializable]
         public struct RendererInfo
         {
+            public Renderer renderer;
+            public Material defaultMaterial;
+            public ShadowCastingMode defaultShadowCastingMode;
+            public bool ignoreOverlays;
+            public bool hideOnDeath;
         }
+
         public struct LightInfo
         {
+        }
+
+        private void Awake()
+        {
+            if (!body)
+                body = GetComponentInParent<CharacterBody>();
         }
     }
 }

@@ -2,11 +2,14 @@
 
 namespace RoR2
 {
+    // The first expansion's items that the plug-in names. ItemCatalog puts them after RoR2Content's.
     public class DLC1Content
     {
         public static class Items
         {
-            public static ItemDef ExtraLifeVoid;
+            public static ItemDef ExtraLifeVoid = RoR2Content.MakeItem("ExtraLifeVoid");
+
+            internal static ItemDef[] all => new[] { ExtraLifeVoid };
         }
     }
 }

@@ -2,11 +2,15 @@
 
 namespace RoR2
 {
+    // The second expansion's buffs that the plug-in names. BuffCatalog puts them after RoR2Content's.
     public class DLC2Content
     {
         public static class Buffs
         {
-            public static BuffDef DisableAllSkills;
+            // No skill can be used while it lasts (read by the skills).
+            public static BuffDef DisableAllSkills = RoR2Content.Make("bdDisableAllSkills", true);
+
+            internal static BuffDef[] all => new[] { DisableAllSkills };
         }
     }
 }

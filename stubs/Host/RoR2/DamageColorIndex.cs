@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // The colour of a damage number: nothing is drawn here.
     public enum DamageColorIndex
     {
         Default,

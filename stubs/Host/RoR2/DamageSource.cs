@@ -2,9 +2,14 @@
 
 namespace RoR2
 {
+    // Flags: the skill slot a hit came from (the plug-in tests Special as the bit 8).
+    [Flags]
     public enum DamageSource
     {
-        Primary,
-        Secondary,
+        NoneSpecified = 0,
+        Primary = 1,
+        Secondary = 2,
+        Utility = 4,
+        Special = 8,
     }
 }

@@ -4,14 +4,29 @@ namespace RoR2
 {
     public struct DamageTypeCombo
     {
-        public static DamageTypeCombo GenericSpecial { get; set; }
         public DamageType damageType;
-        public static DamageTypeCombo Generic { get; set; }
-        public static DamageTypeCombo GenericPrimary { get; set; }
-        public static DamageTypeCombo GenericSecondary { get; set; }
-        public static DamageTypeCombo GenericUtility { get; set; }
-        public static implicit operator DamageTypeCombo(DamageType dt) { return default; }
         public DamageSource damageSource;
-        public static DamageTypeCombo operator |(DamageTypeCombo a, DamageType b) { return default; }
+
+        public DamageTypeCombo(DamageType damageType, DamageSource damageSource)
+        {
+            this.damageType = damageType;
+            this.damageSource = damageSource;
+        }
+
+        public static DamageTypeCombo Generic => new DamageTypeCombo(DamageType.Generic, DamageSource.NoneSpecified);
+        public static DamageTypeCombo GenericPrimary => new DamageTypeCombo(DamageType.Generic, DamageSource.Primary);
+        public static DamageTypeCombo GenericSecondary => new DamageTypeCombo(DamageType.Generic, DamageSource.Secondary);
+        public static DamageTypeCombo GenericUtility => new DamageTypeCombo(DamageType.Generic, DamageSource.Utility);
+        public static DamageTypeCombo GenericSpecial => new DamageTypeCombo(DamageType.Generic, DamageSource.Special);
+
+        public static implicit operator DamageTypeCombo(DamageType damageType)
+        {
+            return new DamageTypeCombo(damageType, DamageSource.NoneSpecified);
+        }
+
+        public static DamageTypeCombo operator |(DamageTypeCombo a, DamageType b)
+        {
+            return new DamageTypeCombo(a.damageType | b, a.damageSource);
+        }
     }
 }

@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // What a body is worth when it dies: a holder (no gold, experience or drops are handed out here).
     public class DeathRewards : MonoBehaviour
     {
         public uint goldReward;

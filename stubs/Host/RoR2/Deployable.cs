@@ -2,8 +2,17 @@
 
 namespace RoR2
 {
+    // Something a master has out (CharacterMaster.AddDeployable). onUndeploy runs when the master drops it.
     public class Deployable : MonoBehaviour
     {
-        public UnityEvent onUndeploy;
+        public CharacterMaster ownerMaster;
+        public UnityEvent onUndeploy = new UnityEvent();
+
+        // Gone, so no longer counted.
+        private void OnDestroy()
+        {
+            if (ownerMaster)
+                ownerMaster.RemoveDeployable(this);
+        }
     }
 }

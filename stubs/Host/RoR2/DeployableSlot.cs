@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // The game's own slots aren't used: every slot here is one R2API's DeployableAPI registered.
     public enum DeployableSlot
     {
     }

@@ -2,8 +2,10 @@
 
 namespace RoR2
 {
+    // A body's size class for navigation: a holder.
     public enum HullClassification
     {
+        Human,
         Golem,
     }
 }

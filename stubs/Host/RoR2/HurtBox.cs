@@ -2,19 +2,31 @@
 
 namespace RoR2
 {
+    // Where a body can be hit: a collider on the entityPrecise layer (20) with this beside it.
     public class HurtBox : MonoBehaviour
     {
         public HealthComponent healthComponent;
         public HurtBoxGroup hurtBoxGroup;
+        public short indexInGroup = -1;
+        // Targets of searches (BullseyeSearch) and of sniper aim.
         public bool isBullseye;
         public bool isSniperTarget;
         public DamageModifier damageModifier;
-        public short indexInGroup;
-        public TeamIndex teamIndex { get; set; }
-        public Collider collider { get; set; }
+
         public enum DamageModifier
         {
             Normal,
+        }
+
+        public Collider collider => GetComponent<Collider>();
+
+        public TeamIndex teamIndex
+        {
+            get
+            {
+                CharacterBody body = healthComponent ? healthComponent.body : null;
+                return body && body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None;
+            }
         }
     }
 }

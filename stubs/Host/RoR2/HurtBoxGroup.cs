@@ -2,8 +2,10 @@
 
 namespace RoR2
 {
+    // The hurt boxes of a model, and the one that stands for the whole body.
     public class HurtBoxGroup : MonoBehaviour
     {
         public HurtBox[] hurtBoxes;
+        public HurtBox mainHurtBox;
     }
 }

@@ -2,7 +2,9 @@
 
 namespace RoR2
 {
+    // A component beside a HealthComponent that sees each hit before it lands and may change or reject it.
     public interface IOnIncomingDamageServerReceiver
     {
+        void OnIncomingDamageServer(DamageInfo damageInfo);
     }
 }

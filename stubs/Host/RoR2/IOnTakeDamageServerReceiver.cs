@@ -2,7 +2,9 @@
 
 namespace RoR2
 {
+    // A component beside a HealthComponent that is told of each hit that landed.
     public interface IOnTakeDamageServerReceiver
     {
+        void OnTakeDamageServer(DamageReport damageReport);
     }
 }

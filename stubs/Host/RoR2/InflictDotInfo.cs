@@ -2,12 +2,14 @@
 
 namespace RoR2
 {
+    // A damage over time to start on a victim (DotController.InflictDot).
     public struct InflictDotInfo
     {
         public GameObject attackerObject;
         public GameObject victimObject;
-        public float? totalDamage { get; set; }
         public DotController.DotIndex dotIndex;
+        // The whole damage it deals over its duration; without it, half the attacker's damage a second.
+        public float? totalDamage { get; set; }
         public float damageMultiplier;
     }
 }

@@ -4,7 +4,7 @@ namespace RoR2
 {
     public class ItemDef : ScriptableObject
     {
-        public ItemIndex itemIndex { get; set; }
+        public ItemIndex itemIndex { get; set; } = ItemIndex.None;
         public string nameToken;
         public string pickupToken;
         public string descriptionToken;

@@ -2,8 +2,9 @@
 
 namespace RoR2
 {
+    // An item's place in the ItemCatalog; None until the catalog is built.
     public enum ItemIndex
     {
-        None,
+        None = -1,
     }
 }

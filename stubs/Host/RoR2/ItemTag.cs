@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // No tag is used.
     public enum ItemTag
     {
     }

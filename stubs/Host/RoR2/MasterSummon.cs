@@ -2,19 +2,54 @@
 
 namespace RoR2
 {
+    // Summons a master at a place: of the summoner's team (or the override), owned by the summoner's master,
+    // with a copy of the given inventory; then its body is spawned.
     public class MasterSummon
     {
-        public MasterSummon() { }
         public GameObject masterPrefab;
         public Vector3 position;
         public Quaternion rotation;
         public GameObject summonerBodyObject;
+        public TeamIndex? teamIndexOverride;
         public bool ignoreTeamMemberLimit;
-        public Action<CharacterMaster> preSpawnSetupCallback;
-        public CharacterMaster Perform() { return default; }
+        public bool? useAmbientLevel;
         public Inventory inventoryToCopy;
         public Func<ItemIndex, bool> inventoryItemCopyFilter;
-        public TeamIndex? teamIndexOverride;
-        public bool? useAmbientLevel;
+        // Runs on the new master before its body spawns.
+        public Action<CharacterMaster> preSpawnSetupCallback;
+
+        public MasterSummon()
+        {
+        }
+
+        public CharacterMaster Perform()
+        {
+            if (!masterPrefab || !masterPrefab.GetComponent<CharacterMaster>())
+                return null;
+            GameObject masterObject = Object.Instantiate(masterPrefab, position, rotation);
+            CharacterMaster master = masterObject.GetComponent<CharacterMaster>();
+
+            CharacterBody summoner = summonerBodyObject ? summonerBodyObject.GetComponent<CharacterBody>() : null;
+            if (teamIndexOverride.HasValue)
+                master.teamIndex = teamIndexOverride.Value;
+            else if (summoner && summoner.teamComponent)
+                master.teamIndex = summoner.teamComponent.teamIndex;
+
+            if (summoner && summoner.master)
+            {
+                MinionOwnership ownership = master.minionOwnership ? master.minionOwnership : masterObject.AddComponent<MinionOwnership>();
+                ownership.ownerMaster = summoner.master;
+            }
+
+            if (inventoryToCopy)
+            {
+                Inventory inventory = master.inventory ? master.inventory : masterObject.AddComponent<Inventory>();
+                inventory.CopyItemsFrom(inventoryToCopy, inventoryItemCopyFilter ?? Inventory.defaultItemCopyFilterDelegate);
+            }
+
+            preSpawnSetupCallback?.Invoke(master);
+            master.SpawnBody(position, rotation);
+            return master;
+        }
     }
 }

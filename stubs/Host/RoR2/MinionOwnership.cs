@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // The master a minion (a summoned master) belongs to.
     public class MinionOwnership : NetworkBehaviour
     {
         public CharacterMaster ownerMaster;

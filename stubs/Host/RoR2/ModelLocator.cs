@@ -2,8 +2,10 @@
 
 namespace RoR2
 {
+    // Points a body at its model (a child of the body's object).
     public class ModelLocator : MonoBehaviour
     {
         public Transform modelTransform { get; set; }
+        public Transform modelBaseTransform;
     }
 }

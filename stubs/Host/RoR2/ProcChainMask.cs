@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // Which procs a hit already chained through. No proc here chains, so it stays empty (and equal to default).
     public struct ProcChainMask
     {
     }

@@ -2,6 +2,7 @@
 
 namespace RoR2
 {
+    // A model's ragdoll bones: a holder (nothing falls limp here).
     public class RagdollController : MonoBehaviour
     {
         public Transform[] bones;

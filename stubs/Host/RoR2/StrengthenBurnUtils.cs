@@ -4,6 +4,9 @@ namespace RoR2
 {
     public static class StrengthenBurnUtils
     {
-        public static void CheckDotForUpgrade(Inventory p0, ref InflictDotInfo p1) { }
+        // The item that strengthens burns isn't in this game, so a burn is never upgraded.
+        public static void CheckDotForUpgrade(Inventory inventory, ref InflictDotInfo dotInfo)
+        {
+        }
     }
 }

@@ -2,8 +2,9 @@
 
 namespace RoR2
 {
+    // The team of a projectile or another object without a body.
     public class TeamFilter : NetworkBehaviour
     {
-        public TeamIndex teamIndex { get; set; }
+        public TeamIndex teamIndex { get; set; } = TeamIndex.None;
     }
 }

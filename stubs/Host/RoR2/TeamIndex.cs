@@ -2,12 +2,13 @@
 
 namespace RoR2
 {
+    // The plug-in walks the teams from Neutral up to Count.
     public enum TeamIndex
     {
-        None,
-        Monster,
+        None = -1,
+        Neutral = 0,
         Player,
-        Neutral,
+        Monster,
         Count,
     }
 }

@@ -2,11 +2,27 @@
 
 namespace RoR2
 {
+    // A material laid over a model for a while. Nothing is drawn: the model only lists it until it is destroyed.
     public class TemporaryOverlayInstance
     {
-        public void Destroy() { }
+        public GameObject gameObject;
         public Material originalMaterial;
         public bool animateShaderAlpha;
-        public void AddToCharacterModel(CharacterModel p0) { }
+        private CharacterModel model;
+
+        public void AddToCharacterModel(CharacterModel characterModel)
+        {
+            if (!characterModel || model == characterModel)
+                return;
+            model = characterModel;
+            model.temporaryOverlays.Add(this);
+        }
+
+        public void Destroy()
+        {
+            if (model)
+                model.temporaryOverlays.Remove(this);
+            model = null;
+        }
     }
 }

@@ -2,8 +2,12 @@
 
 namespace RoR2
 {
+    // Makes overlays; each is kept by the model it is added to.
     public static class TemporaryOverlayManager
     {
-        public static TemporaryOverlayInstance AddOverlay(GameObject p0) { return default; }
+        public static TemporaryOverlayInstance AddOverlay(GameObject gameObject)
+        {
+            return new TemporaryOverlayInstance { gameObject = gameObject };
+        }
     }
 }
