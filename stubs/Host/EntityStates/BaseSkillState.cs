@@ -1,8 +1,10 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A state that a skill started.
 
 namespace EntityStates
 {
     public class BaseSkillState : BaseState
     {
+        // The skill slot whose execution started this state.
+        public GenericSkill activatorSkillSlot { get; set; }
     }
 }

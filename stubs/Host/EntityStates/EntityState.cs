@@ -1,45 +1,156 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The base of every entity state: what a state
+// machine runs, with the body's common components at hand and its own age.
 
 namespace EntityStates
 {
     public class EntityState
     {
-        public CharacterBody characterBody { get; set; }
-        public GameObject gameObject { get; set; }
-        public CharacterMotor characterMotor { get; set; }
-        public float fixedAge { get; set; }
-        public bool isAuthority { get; set; }
-        public virtual void OnEnter() { }
-        public virtual void FixedUpdate() { }
-        public virtual void OnExit() { }
-        public CharacterDirection characterDirection { get; set; }
         public EntityStateMachine outer;
-        public virtual InterruptPriority GetMinimumInterruptPriority() { return default; }
-        public virtual void PlayCrossfade(string p0, string p1, string p2, float p3, float p4) { }
-        public virtual void OnSerialize(NetworkWriter writer) { }
-        public virtual void OnDeserialize(NetworkReader reader) { }
-        public virtual void Update() { }
-        public virtual void PlayCrossfade(string p0, string p1, float p2) { }
-        public virtual TeamIndex GetTeam() { return default; }
-        public float age { get; set; }
-        public InputBankTest inputBank { get; set; }
-        public Transform transform { get; set; }
-        public virtual Transform GetModelTransform() { return default; }
-        public static void Destroy(GameObject p0) { }
-        public virtual Transform FindModelChild(string p0) { return default; }
-        public ModelLocator modelLocator { get; set; }
-        public SkillLocator skillLocator { get; set; }
-        public HealthComponent healthComponent { get; set; }
-        public T GetComponent<T>() { return default; }
-        public virtual Animator GetModelAnimator() { return default; }
-        public CameraTargetParams cameraTargetParams { get; set; }
-        public bool hasCharacterMotor { get; set; }
-        public bool hasInputBank { get; set; }
-        public bool hasCharacterDirection { get; set; }
-        public GameObject Instantiate(GameObject p0, Transform p1) { return default; }
-        public void PlayAnimation(string p0, string p1) { }
-        public ChildLocator GetModelChildLocator() { return default; }
-        public static void Destroy(GameObject p0, float p1) { }
-        public AimAnimator GetAimAnimator() { return default; }
+
+        public float fixedAge { get; protected set; }
+        public float age { get; protected set; }
+
+        // There is one process here, host and client at once, so every state has authority.
+        public bool isAuthority => true;
+
+        public GameObject gameObject => outer ? outer.gameObject : null;
+        public Transform transform => outer ? outer.transform : null;
+
+        public CharacterBody characterBody => Common<CharacterBody>();
+        public CharacterMotor characterMotor => Common<CharacterMotor>();
+        public CharacterDirection characterDirection => Common<CharacterDirection>();
+        public InputBankTest inputBank => Common<InputBankTest>();
+        public SkillLocator skillLocator => Common<SkillLocator>();
+        public HealthComponent healthComponent => Common<HealthComponent>();
+        public ModelLocator modelLocator => Common<ModelLocator>();
+        public CameraTargetParams cameraTargetParams => Common<CameraTargetParams>();
+
+        public bool hasCharacterMotor => characterMotor;
+        public bool hasCharacterDirection => characterDirection;
+        public bool hasInputBank => inputBank;
+
+        T Common<T>() where T : Component
+        {
+            return outer ? outer.Common<T>() : null;
+        }
+
+        public virtual void OnEnter()
+        {
+        }
+
+        public virtual void OnExit()
+        {
+        }
+
+        public virtual void FixedUpdate()
+        {
+            fixedAge += Time.fixedDeltaTime;
+        }
+
+        public virtual void Update()
+        {
+            age += Time.deltaTime;
+        }
+
+        public virtual InterruptPriority GetMinimumInterruptPriority()
+        {
+            return InterruptPriority.Any;
+        }
+
+        public virtual void OnSerialize(NetworkWriter writer)
+        {
+        }
+
+        public virtual void OnDeserialize(NetworkReader reader)
+        {
+        }
+
+        public T GetComponent<T>() where T : Component
+        {
+            return outer ? outer.GetComponent<T>() : null;
+        }
+
+        public virtual TeamIndex GetTeam()
+        {
+            TeamComponent team = GetComponent<TeamComponent>();
+            return team ? team.teamIndex : TeamIndex.None;
+        }
+
+        public virtual Transform GetModelTransform()
+        {
+            ModelLocator locator = modelLocator;
+            return locator ? locator.modelTransform : null;
+        }
+
+        public virtual Animator GetModelAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<Animator>() : null;
+        }
+
+        public ChildLocator GetModelChildLocator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<ChildLocator>() : null;
+        }
+
+        public virtual Transform FindModelChild(string childName)
+        {
+            ChildLocator locator = GetModelChildLocator();
+            return locator ? locator.FindChild(childName) : null;
+        }
+
+        public AimAnimator GetAimAnimator()
+        {
+            Transform model = GetModelTransform();
+            return model ? model.GetComponent<AimAnimator>() : null;
+        }
+
+        // The animator is an inert holder here; these only pass the request on to it when there is one.
+        public void PlayAnimation(string layerName, string animationStateName)
+        {
+            Animator animator = GetModelAnimator();
+            if (!animator)
+            {
+                return;
+            }
+            animator.Play(animationStateName, animator.GetLayerIndex(layerName), 0f);
+        }
+
+        public virtual void PlayCrossfade(string layerName, string animationStateName, float crossfadeDuration)
+        {
+            Animator animator = GetModelAnimator();
+            if (!animator)
+            {
+                return;
+            }
+            animator.CrossFadeInFixedTime(animationStateName, crossfadeDuration, animator.GetLayerIndex(layerName));
+        }
+
+        public virtual void PlayCrossfade(string layerName, string animationStateName, string playbackRateParam, float duration, float crossfadeDuration)
+        {
+            Animator animator = GetModelAnimator();
+            if (!animator)
+            {
+                return;
+            }
+            animator.SetFloat(playbackRateParam, 1f);
+            animator.CrossFadeInFixedTime(animationStateName, crossfadeDuration, animator.GetLayerIndex(layerName));
+        }
+
+        public GameObject Instantiate(GameObject original, Transform parent)
+        {
+            return Object.Instantiate(original, parent);
+        }
+
+        public static void Destroy(GameObject obj)
+        {
+            Object.Destroy(obj);
+        }
+
+        public static void Destroy(GameObject obj, float delay)
+        {
+            Object.Destroy(obj, delay);
+        }
     }
 }

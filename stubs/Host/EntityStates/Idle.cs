@@ -1,9 +1,8 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A state that does nothing (a weapon machine at rest).
 
 namespace EntityStates
 {
     public class Idle : EntityState
     {
-        public Idle() { }
     }
 }

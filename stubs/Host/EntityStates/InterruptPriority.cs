@@ -1,12 +1,15 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. How hard a state is to interrupt, lowest first.
 
 namespace EntityStates
 {
     public enum InterruptPriority
     {
-        Death,
-        PrioritySkill,
-        Skill,
         Any,
+        Skill,
+        PrioritySkill,
+        Pain,
+        Stun,
+        Frozen,
+        Death,
     }
 }

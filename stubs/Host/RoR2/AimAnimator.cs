@@ -1,4 +1,5 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. Points a model's head and arms along the aim; an
+// inert holder here.
 
 namespace RoR2
 {

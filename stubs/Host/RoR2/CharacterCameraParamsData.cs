@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. Where the camera sits behind a body.
 
 namespace RoR2
 {

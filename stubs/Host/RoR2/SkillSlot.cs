@@ -1,13 +1,13 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The four skill slots of a body.
 
 namespace RoR2
 {
     public enum SkillSlot
     {
+        None = -1,
         Primary,
-        None,
-        Special,
-        Utility,
         Secondary,
+        Utility,
+        Special,
     }
 }

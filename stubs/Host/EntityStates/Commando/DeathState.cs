@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The Commando's death state, a plain death here.
 
 namespace EntityStates.Commando
 {

@@ -1,13 +1,21 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The skills one slot can hold (the loadout's choices).
 
 namespace RoR2.Skills
 {
     public class SkillFamily : ScriptableObject
     {
-        public Variant[] variants;
+        public Variant[] variants = Array.Empty<Variant>();
+        public uint defaultVariantIndex;
+
+        // Given by the skill catalog.
+        public int catalogIndex { get; internal set; } = -1;
+
+        public SkillDef defaultSkillDef => defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
+
         public struct Variant
         {
             public SkillDef skillDef;
+            public UnlockableDef unlockableDef;
         }
     }
 }

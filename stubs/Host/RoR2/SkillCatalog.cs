@@ -1,0 +1,46 @@
+// Stand-in for the game (Risk of Rain 2): not the real code. The skill defs and families of the content, by index.
+
+namespace RoR2
+{
+    public static class SkillCatalog
+    {
+        static SkillDef[] skillDefs = Array.Empty<SkillDef>();
+        static SkillFamily[] skillFamilies = Array.Empty<SkillFamily>();
+
+        // The game takes the skill defs registered with ContentAddition.AddSkillDef, in order.
+        internal static void SetSkillDefs(SkillDef[] defs)
+        {
+            skillDefs = defs.ToArray();
+            for (int i = 0; i < skillDefs.Length; i++)
+            {
+                skillDefs[i].skillIndex = i;
+            }
+        }
+
+        // The game takes the skill families registered with ContentAddition.AddSkillFamily, in order.
+        internal static void SetSkillFamilies(SkillFamily[] families)
+        {
+            skillFamilies = families.ToArray();
+            for (int i = 0; i < skillFamilies.Length; i++)
+            {
+                skillFamilies[i].catalogIndex = i;
+            }
+        }
+
+        public static SkillDef GetSkillDef(int skillDefIndex)
+        {
+            return skillDefIndex >= 0 && skillDefIndex < skillDefs.Length ? skillDefs[skillDefIndex] : null;
+        }
+
+        // -1 when no skill def has that name.
+        public static int FindSkillIndexByName(string skillName)
+        {
+            return Array.FindIndex(skillDefs, def => def.skillName == skillName);
+        }
+
+        public static SkillFamily GetSkillFamily(int skillFamilyIndex)
+        {
+            return skillFamilyIndex >= 0 && skillFamilyIndex < skillFamilies.Length ? skillFamilies[skillFamilyIndex] : null;
+        }
+    }
+}
