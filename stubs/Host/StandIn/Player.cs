@@ -3,6 +3,8 @@
 
 namespace StandIn
 {
+    // Before the bodies' states, so they read this frame's keys.
+    [DefaultExecutionOrder(-100)]
     public class Player : MonoBehaviour
     {
         static readonly string[] keys = { "primary", "secondary", "utility", "special", "jump", "sprint", "forward", "back", "left", "right" };

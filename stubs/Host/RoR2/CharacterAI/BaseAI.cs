@@ -4,6 +4,8 @@
 
 namespace RoR2.CharacterAI
 {
+    // Before the bodies' states, so they read this frame's input.
+    [DefaultExecutionOrder(-100)]
     public class BaseAI : MonoBehaviour
     {
         // A driver is kept this long before the drivers are looked through again.
