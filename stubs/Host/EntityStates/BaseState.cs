@@ -56,6 +56,11 @@ namespace EntityStates
             StartAimMode(duration, false);
         }
 
+        // Kicks the camera; there is no camera here.
+        protected void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax)
+        {
+        }
+
         public HitBoxGroup FindHitBoxGroup(string groupName)
         {
             Transform model = GetModelTransform();

@@ -1,10 +1,12 @@
-// Stand-in for the game (Risk of Rain 2): not the real code. Turns a body toward the way it wants to face
-// (moveVector) at its turn speed, and keeps it facing its aim for a while when a state asks.
+// Stand-in for the game (Risk of Rain 2): not the real code. Turns a body's model base (targetTransform, or
+// the body itself without one) toward the way it wants to face (moveVector) at its turn speed, and keeps it
+// facing its aim for a while when a state asks.
 
 namespace RoR2
 {
     public class CharacterDirection : NetworkBehaviour
     {
+        public Transform targetTransform;
         public Vector3 moveVector;
         public float turnSpeed = 720f;
 
@@ -23,13 +25,15 @@ namespace RoR2
                     return;
                 }
                 yaw = Mathf.Atan2(value.x, value.z) * Mathf.Rad2Deg;
-                transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+                Apply();
             }
         }
 
+        Transform turned => targetTransform ? targetTransform : transform;
+
         void Awake()
         {
-            forward = transform.forward;
+            forward = turned.forward;
         }
 
         void FixedUpdate()
@@ -50,8 +54,13 @@ namespace RoR2
             {
                 float wantedYaw = Mathf.Atan2(want.x, want.z) * Mathf.Rad2Deg;
                 yaw = Mathf.MoveTowardsAngle(yaw, wantedYaw, turnSpeed * dt);
-                transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+                Apply();
             }
+        }
+
+        void Apply()
+        {
+            turned.rotation = Quaternion.Euler(0f, yaw, 0f);
         }
 
         // The body faces its aim for this long (BaseState.StartAimMode); snapping turns it now.

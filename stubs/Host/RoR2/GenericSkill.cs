@@ -17,6 +17,7 @@ namespace RoR2
             public SkillOverridePriority priority;
         }
 
+        public string skillName;
         public SkillFamily skillFamily { get; set; }
         public bool hideInCharacterSelect;
 
