@@ -1,4 +1,5 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A body's place in the BodyCatalog. None is the
+// default value, so the catalog counts from 1.
 
 namespace RoR2
 {

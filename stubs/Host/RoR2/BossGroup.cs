@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The bosses of an event, as one combat squad.
 
 namespace RoR2
 {

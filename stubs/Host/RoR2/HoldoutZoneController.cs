@@ -1,9 +1,38 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The teleporter's zone: a sphere that charges while
+// a living player's body is inside it.
 
 namespace RoR2
 {
     public class HoldoutZoneController : NetworkBehaviour
     {
-        public bool IsBodyInChargingRadius(CharacterBody p0) { return default; }
+        public float currentRadius = 60f;
+        public float baseChargeDuration = 90f;
+        public float charge;
+
+        public bool IsBodyInChargingRadius(CharacterBody p0)
+        {
+            return p0 && (p0.corePosition - transform.position).sqrMagnitude <= currentRadius * currentRadius;
+        }
+
+        private void FixedUpdate()
+        {
+            TeleporterInteraction teleporter = GetComponent<TeleporterInteraction>();
+            if (!teleporter || !teleporter.isCharging || !PlayerInside())
+                return;
+            charge = Mathf.Min(1f, charge + Time.fixedDeltaTime / baseChargeDuration);
+            if (charge >= 1f)
+                teleporter.Charged();
+        }
+
+        private bool PlayerInside()
+        {
+            foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances ?? Enumerable.Empty<PlayerCharacterMasterController>())
+            {
+                CharacterBody body = player && player.master ? player.master.GetBody() : null;
+                if (body && body.healthComponent && body.healthComponent.alive && IsBodyInChargingRadius(body))
+                    return true;
+            }
+            return false;
+        }
     }
 }

@@ -1,11 +1,55 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The run: its difficulty, its stages, its players;
+// at its end, the game-over report.
 
 namespace RoR2
 {
     public class Run : NetworkBehaviour
     {
         public static Run instance { get; set; }
-        public int livingPlayerCount;
+        public static event Action<Run> onRunStartGlobal;
+        public static event Action<Run> onRunDestroyGlobal;
+        /// <summary>The run ended, won or lost: what the achievements that grant at the end read.</summary>
+        public static event Action<Run, RunReport> onClientGameOverGlobal;
+
+        /// <summary>The difficulty chosen (1 Drizzle, 2 Rainstorm, 3 Monsoon).</summary>
+        public float difficultyCoefficient;
         public float compensatedDifficultyCoefficient;
+        public int stageClearCount;
+
+        /// <summary>The players whose body is alive.</summary>
+        public int livingPlayerCount
+        {
+            get
+            {
+                int count = 0;
+                foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances ?? Enumerable.Empty<PlayerCharacterMasterController>())
+                {
+                    CharacterBody body = player && player.master ? player.master.GetBody() : null;
+                    if (body && body.healthComponent && body.healthComponent.alive)
+                        count++;
+                }
+                return count;
+            }
+        }
+
+        internal void Begin(float difficulty)
+        {
+            instance = this;
+            difficultyCoefficient = difficulty;
+            compensatedDifficultyCoefficient = difficulty;
+            onRunStartGlobal?.Invoke(this);
+        }
+
+        internal void GameOver(bool cleared)
+        {
+            onClientGameOverGlobal?.Invoke(this, new RunReport { gameEnding = new GameEndingDef { isWin = cleared } });
+        }
+
+        private void OnDestroy()
+        {
+            if (instance == this)
+                instance = null;
+            onRunDestroyGlobal?.Invoke(this);
+        }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The parts of a skin, kept apart from the SkinDef.
 
 namespace RoR2
 {
@@ -10,19 +10,25 @@ namespace RoR2
         public MeshReplacement[] meshReplacements;
         public ProjectileGhostReplacement[] projectileGhostReplacements;
         public CharacterModel.LightInfo[] lightReplacements;
+
         public struct GameObjectActivation
         {
             public GameObject gameObject;
             public bool shouldActivate;
         }
+
         public struct MinionSkinReplacement
         {
             public GameObject minionBodyPrefab;
             public SkinDef minionSkin;
         }
+
         public struct MeshReplacement
         {
+            public Renderer renderer;
+            public Mesh mesh;
         }
+
         public struct ProjectileGhostReplacement
         {
         }

@@ -1,10 +1,28 @@
-// Stand-in for the BepInEx mod loader: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the BepInEx mod loader: not the real code. A key setting, read through UnityEngine.Input; in the
+// file it is the key's name.
 
 namespace BepInEx.Configuration
 {
     public struct KeyboardShortcut
     {
-        public KeyboardShortcut(KeyCode p0) { }
+        public KeyboardShortcut(KeyCode mainKey)
+        {
+            MainKey = mainKey;
+        }
+
         public KeyCode MainKey { get; set; }
+
+        /// <summary>Pressed this frame.</summary>
+        public bool IsDown() => Input.GetKeyDown(MainKey);
+
+        /// <summary>Held down.</summary>
+        public bool IsPressed() => Input.GetKey(MainKey);
+
+        public override string ToString() => MainKey.ToString();
+
+        public static KeyboardShortcut Deserialize(string text)
+        {
+            return new KeyboardShortcut((KeyCode)Enum.Parse(typeof(KeyCode), text.Trim(), true));
+        }
     }
 }

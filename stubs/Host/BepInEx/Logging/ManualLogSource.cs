@@ -1,4 +1,4 @@
-// Stand-in for the BepInEx mod loader: not the real code. A named log.
+// Stand-in for the BepInEx mod loader: not the real code. A named log: each line goes to the record, kind "log".
 
 namespace BepInEx.Logging
 {
@@ -11,8 +11,13 @@ namespace BepInEx.Logging
             SourceName = sourceName;
         }
 
-        public void LogInfo(object data) { }
-        public void LogWarning(object data) { }
-        public void LogError(object data) { }
+        public void LogInfo(object data) { Write("Info", data); }
+        public void LogWarning(object data) { Write("Warning", data); }
+        public void LogError(object data) { Write("Error", data); }
+
+        private void Write(string level, object data)
+        {
+            StandIn.Record.Add("log", "[" + level + ":" + SourceName + "] " + data);
+        }
     }
 }

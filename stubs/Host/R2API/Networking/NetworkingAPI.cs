@@ -1,9 +1,47 @@
-// Stand-in for the R2API modding library: not the real code; it holds only the members this plug-in calls.
+// Stand-in for the R2API modding library: not the real code. Network messages: one process is host, server and
+// client, so a message sent is written to bytes and, on the next frame, read into a fresh instance whose
+// OnReceived runs.
 
 namespace R2API.Networking
 {
     public static class NetworkingAPI
     {
-        public static void RegisterMessageType<T>() { }
+        private sealed class Sent
+        {
+            public Type type;
+            public byte[] bytes;
+            public NetworkDestination destination;
+        }
+
+        private static readonly HashSet<Type> registered = new HashSet<Type>();
+        private static List<Sent> queue = new List<Sent>();
+
+        public static void RegisterMessageType<T>() where T : INetMessage
+        {
+            registered.Add(typeof(T));
+        }
+
+        internal static void Send(INetMessage message, NetworkDestination destination)
+        {
+            if (!registered.Contains(message.GetType()))
+                throw new InvalidOperationException("network message type not registered: " + message.GetType().FullName);
+            var writer = new NetworkWriter();
+            message.Serialize(writer);
+            queue.Add(new Sent { type = message.GetType(), bytes = null, destination = destination }); // TODO: writer bytes
+        }
+
+        /// <summary>Delivers what was sent before this call (the game's frame loop calls it once a frame).</summary>
+        internal static void DeliverQueued()
+        {
+            List<Sent> due = queue;
+            queue = new List<Sent>();
+            foreach (Sent sent in due)
+            {
+                var message = (INetMessage)Activator.CreateInstance(sent.type, true);
+                message.Deserialize(new NetworkReader()); // TODO: reader from bytes
+                StandIn.Record.Add("net", sent.type.Name + " -> " + sent.destination);
+                message.OnReceived();
+            }
+        }
     }
 }
