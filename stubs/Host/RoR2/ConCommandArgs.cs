@@ -1,11 +1,23 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The words typed after a console command's name.
+
+using System.Globalization;
 
 namespace RoR2
 {
     public struct ConCommandArgs
     {
-        public int Count { get; set; }
-        public string this[int i] { get { return default; } }
-        public float GetArgFloat(int p0) { return default; }
+        internal List<string> userArgs;
+        internal string commandName;
+
+        public int Count => userArgs != null ? userArgs.Count : 0;
+
+        public string this[int i] => userArgs[i];
+
+        public float GetArgFloat(int p0)
+        {
+            if (p0 >= Count || !float.TryParse(userArgs[p0], NumberStyles.Float, CultureInfo.InvariantCulture, out float value))
+                throw new ArgumentException(commandName + ": argument " + p0 + " is not a number");
+            return value;
+        }
     }
 }

@@ -1,7 +1,9 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. Marks a static method (ConCommandArgs) as a console
+// command.
 
 namespace RoR2
 {
+    [AttributeUsage(AttributeTargets.Method, AllowMultiple = true)]
     public class ConCommandAttribute : System.Attribute
     {
         public ConCommandAttribute() { }

@@ -1,9 +1,9 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. There is no pause screen here.
 
 namespace RoR2
 {
     public static class PauseManager
     {
-        public static bool PauseScreenIsOpen() { return default; }
+        public static bool PauseScreenIsOpen() { return false; }
     }
 }
