@@ -1,5 +1,5 @@
-// Stand-in for the game (Risk of Rain 2): not the real code. The game's application object: each fixed frame it
-// delivers the network messages sent before, then raises onFixedUpdate. onLoad is raised once the content is in.
+// Stand-in for the game (Risk of Rain 2): not the real code. The game's application object: it raises
+// onFixedUpdate each fixed frame. onLoad is raised once the content is in.
 
 namespace RoR2
 {
@@ -16,7 +16,6 @@ namespace RoR2
 
         private void FixedUpdate()
         {
-            R2API.Networking.NetworkingAPI.DeliverQueued();
             onFixedUpdate?.Invoke();
         }
 

@@ -16,6 +16,11 @@ namespace R2API.Networking
         private static readonly HashSet<Type> registered = new HashSet<Type>();
         private static List<Sent> queue = new List<Sent>();
 
+        static NetworkingAPI()
+        {
+            StandIn.Engine.frameStarting += DeliverQueued;
+        }
+
         public static void RegisterMessageType<T>() where T : INetMessage
         {
             registered.Add(typeof(T));
@@ -30,8 +35,8 @@ namespace R2API.Networking
             queue.Add(new Sent { type = message.GetType(), bytes = null, destination = destination }); // TODO: writer bytes
         }
 
-        /// <summary>Delivers what was sent before this call (the game's frame loop calls it once a frame).</summary>
-        internal static void DeliverQueued()
+        // At the start of each frame: what was sent before it.
+        private static void DeliverQueued()
         {
             List<Sent> due = queue;
             queue = new List<Sent>();
