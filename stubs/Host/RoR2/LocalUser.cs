@@ -1,5 +1,6 @@
 // Stand-in for the game (Risk of Rain 2): not the real code. The player at this machine: a profile, the network
-// user of the run, and the body it plays (looked at every fixed frame, for the achievements' body requirement).
+// user of the run, and the body it plays (the host looks at it every fixed frame, for the achievements' body
+// requirement).
 
 namespace RoR2
 {
@@ -15,11 +16,6 @@ namespace RoR2
 
         /// <summary>The achievements installed for this user.</summary>
         internal readonly List<BaseAchievement> achievements = new List<BaseAchievement>();
-
-        public LocalUser()
-        {
-            RoR2Application.onFixedUpdate += RefreshBody;
-        }
 
         internal void RefreshBody()
         {
