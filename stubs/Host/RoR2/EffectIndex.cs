@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code.
+// Stand-in for the game (Risk of Rain 2): not the real code. An effect's place in the EffectCatalog.
 
 namespace RoR2
 {

@@ -1,4 +1,5 @@
-// Stand-in for the game (Risk of Rain 2): not the real code. One box of a HitBoxGroup: its transform gives centre and size.
+// Stand-in for the game (Risk of Rain 2): not the real code. One box of a HitBoxGroup: a unit box placed by its
+// transform (world position and rotation), sized by the transform's lossyScale.
 
 namespace RoR2
 {

@@ -1,13 +1,17 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The game's physics layers, by index and as a mask.
 
 namespace RoR2
 {
     public struct LayerIndex
     {
-        public LayerMask mask;
-        public static LayerIndex world;
-        public static LayerIndex entityPrecise;
         public int intVal;
-        public static LayerIndex ragdoll;
+
+        public LayerMask mask => 1 << intVal;
+
+        public static LayerIndex defaultLayer = new LayerIndex { intVal = 0 };
+        public static LayerIndex world = new LayerIndex { intVal = 11 };
+        public static LayerIndex debris = new LayerIndex { intVal = 13 };
+        public static LayerIndex ragdoll = new LayerIndex { intVal = 18 };
+        public static LayerIndex entityPrecise = new LayerIndex { intVal = 20 };
     }
 }

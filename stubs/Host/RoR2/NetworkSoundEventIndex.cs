@@ -1,9 +1,9 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A sound event's place in the NetworkSoundEventCatalog.
 
 namespace RoR2
 {
     public enum NetworkSoundEventIndex
     {
-        Invalid,
+        Invalid = -1,
     }
 }

@@ -1,9 +1,26 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A camera shake source: there is no camera here, so it
+// only keeps its settings and goes away when its time is up.
 
 namespace RoR2
 {
     public class ShakeEmitter : MonoBehaviour
     {
-        public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 p0, Wave p1, float p2, float p3, bool p4) { return default; }
+        public Wave wave;
+        public float duration;
+        public float radius;
+        public bool scaleShakeRadiusWithLocalScale;
+
+        public static ShakeEmitter CreateSimpleShakeEmitter(Vector3 position, Wave wave, float duration, float radius, bool scaleShakeRadiusWithLocalScale)
+        {
+            GameObject obj = new GameObject("ShakeEmitter");
+            obj.transform.position = position;
+            ShakeEmitter emitter = obj.AddComponent<ShakeEmitter>();
+            emitter.wave = wave;
+            emitter.duration = duration;
+            emitter.radius = radius;
+            emitter.scaleShakeRadiusWithLocalScale = scaleShakeRadiusWithLocalScale;
+            Destroy(obj, duration);
+            return emitter;
+        }
     }
 }

@@ -4,6 +4,19 @@ namespace RoR2
 {
     public static class TeleportHelper
     {
-        public static void TeleportBody(CharacterBody p0, Vector3 p1) { }
+        /// <summary>Moves a body so that its feet stand at `position`, through its motor when it has one.</summary>
+        public static void TeleportBody(CharacterBody body, Vector3 position)
+        {
+            if (!body)
+            {
+                return;
+            }
+            Vector3 target = position + (body.transform.position - body.footPosition);
+            if (body.characterMotor)
+            {
+                body.characterMotor.Motor.SetPosition(target, true);
+            }
+            body.transform.position = target;
+        }
     }
 }

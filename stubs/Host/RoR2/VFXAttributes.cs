@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. Holds an effect's pooling and priority settings.
 
 namespace RoR2
 {
@@ -6,6 +6,7 @@ namespace RoR2
     {
         public bool DoNotPool;
         public VFXPriority vfxPriority;
+
         public enum VFXPriority
         {
             Always,

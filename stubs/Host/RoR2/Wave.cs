@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. The shape of a camera shake.
 
 namespace RoR2
 {

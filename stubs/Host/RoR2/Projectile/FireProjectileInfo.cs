@@ -1,4 +1,5 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls. What
+// ProjectileManager.FireProjectile launches, from where, for whom.
 
 namespace RoR2.Projectile
 {

@@ -1,8 +1,10 @@
-// Stand-in for the game (Risk of Rain 2): not the real code; it holds only the members this plug-in calls.
+// Stand-in for the game (Risk of Rain 2): not the real code. A projectile's component that is told when the
+// projectile touches a collider.
 
 namespace RoR2.Projectile
 {
     public interface IProjectileImpactBehavior
     {
+        void OnProjectileImpact(ProjectileImpactInfo impactInfo);
     }
 }
