@@ -1,13 +1,9 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using RoR2;
-using RoR2.Skills;
-using EntityStates;
-using BepInEx.Configuration;
-
 namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
 {
+    /// <summary>
+    /// Marks the Body states that hold a Rasengan in the hand. RasenganCast clears the cast when
+    /// the Body machine is in a state without this mark.
+    /// </summary>
     public interface IRasenganCast
     {
     }

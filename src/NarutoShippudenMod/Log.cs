@@ -1,19 +1,27 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using RoR2;
-using RoR2.Skills;
-using EntityStates;
-using BepInEx.Configuration;
+using BepInEx.Logging;
 
 namespace NarutoShippudenMod
 {
+    // The plug-in's log: the loader's ManualLogSource, handed over by the plug-in in Awake.
     public static class Log
     {
-        public static void Info(string p0) { }
-        public static void Error(string p0) { }
-        public static void Warning(string p0) { }
-        public static void ErrorAssetBundle(string p0, string p1) { }
+        private static ManualLogSource logSource;
+
+        internal static void Init(ManualLogSource source)
+        {
+            logSource = source;
+        }
+
+        public static void Info(string message) => logSource?.LogInfo(message);
+
+        public static void Warning(string message) => logSource?.LogWarning(message);
+
+        public static void Error(string message) => logSource?.LogError(message);
+
+        public static void ErrorAssetBundle(string assetName, string bundleName)
+        {
+            Error($"failed to load asset {assetName} from the asset bundle {bundleName}");
+        }
     }
 }
 

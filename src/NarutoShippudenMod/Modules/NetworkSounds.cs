@@ -1,13 +1,12 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
 using RoR2;
-using RoR2.Skills;
-using EntityStates;
-using BepInEx.Configuration;
 
 namespace NarutoShippudenMod.Modules
 {
+    /// <summary>
+    /// A sound the server plays for everyone by its index (EffectManager.SimpleSoundEffect, an
+    /// OverlapAttack's impactSound). Made by Content.CreateAndAddNetworkSounds, which sets its
+    /// eventName; the index is valid once the game has built its catalogs.
+    /// </summary>
     public class NetworkSounds : NetworkSoundEventDef
     {
     }

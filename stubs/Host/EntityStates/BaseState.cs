@@ -4,6 +4,7 @@ namespace EntityStates
 {
     public class BaseState : EntityState
     {
+        protected void AddRecoil(float verticalMin, float verticalMax, float horizontalMin, float horizontalMax) { }
         public float damageStat;
         public virtual bool RollCrit() { return default; }
         public virtual Ray GetAimRay() { return default; }

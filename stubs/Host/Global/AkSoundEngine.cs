@@ -2,6 +2,7 @@
 
 public class AkSoundEngine
 {
+    public static void StopPlayingID(uint in_playingID) { }
     public static AKRESULT SetGameObjectOutputBusVolume(GameObject p0, GameObject p1, float p2) { return default; }
     public static uint PostEvent(string p0, GameObject p1) { return default; }
     public static AKRESULT SetGameObjectOutputBusVolume(ulong p0, ulong p1, float p2) { return default; }

@@ -4,6 +4,10 @@ namespace RoR2
 {
     public class BuffDef : ScriptableObject
     {
+        public Color buffColor;
+        public bool canStack;
+        public bool isDebuff;
+        public Sprite iconSprite;
         public bool isHidden;
         public BuffIndex buffIndex;
     }

@@ -4,6 +4,14 @@ namespace RoR2
 {
     public class CharacterBody : NetworkBehaviour
     {
+        public Texture portraitIcon;
+        public Color bodyColor;
+        public GameObject defaultCrosshairPrefab;
+        public Transform aimOriginTransform;
+        public float baseAttackSpeed;
+        public float baseCrit;
+        public float baseAcceleration;
+        public float baseJumpPower;
         public Vector3 corePosition { get; set; }
         public HealthComponent healthComponent { get; set; }
         public Vector3 footPosition { get; set; }

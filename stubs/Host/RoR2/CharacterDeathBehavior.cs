@@ -4,6 +4,8 @@ namespace RoR2
 {
     public class CharacterDeathBehavior : MonoBehaviour
     {
+        public EntityStateMachine deathStateMachine;
+        public EntityStateMachine[] idleStateMachine;
         public SerializableEntityStateType deathState;
     }
 }

@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class CharacterDirection : NetworkBehaviour
     {
+        public Transform targetTransform;
         public Vector3 forward { get; set; }
         public Vector3 moveVector;
         public float turnSpeed;

@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class CharacterMaster : NetworkBehaviour
     {
+        public GameObject bodyPrefab;
         public MinionOwnership minionOwnership { get; set; }
         public CharacterBody GetBody() { return default; }
         public void TrueKill() { }

@@ -9,6 +9,9 @@ namespace RoR2
         public int invisibilityCount;
         public struct RendererInfo
         {
+            public Renderer renderer;
+            public Material defaultMaterial;
+            public bool ignoreOverlays;
         }
         public struct LightInfo
         {

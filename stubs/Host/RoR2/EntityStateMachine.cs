@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class EntityStateMachine : MonoBehaviour
     {
+        public string customName;
         public void SetNextStateToMain() { }
         public static EntityStateMachine FindByCustomName(GameObject gameObject, string customName) { return default; }
         public void SetNextState(EntityState newNextState) { }

@@ -4,6 +4,8 @@ namespace RoR2
 {
     public class GenericSkill : MonoBehaviour
     {
+        public string skillName;
+        public bool hideInCharacterSelect;
         public SkillFamily skillFamily { get; set; }
         public SkillDef skillDef { get; set; }
         public CharacterBody characterBody { get; set; }

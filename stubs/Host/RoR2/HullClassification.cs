@@ -4,6 +4,7 @@ namespace RoR2
 {
     public enum HullClassification
     {
+        Human,
         Golem,
     }
 }

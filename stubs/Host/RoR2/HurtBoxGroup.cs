@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class HurtBoxGroup : MonoBehaviour
     {
+        public HurtBox mainHurtBox;
         public HurtBox[] hurtBoxes;
     }
 }

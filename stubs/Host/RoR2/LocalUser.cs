@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class LocalUser
     {
+        public Rewired.Player inputPlayer { get; set; }
         public MPEventSystem eventSystem { get; set; }
     }
 }

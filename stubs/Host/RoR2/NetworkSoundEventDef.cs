@@ -4,6 +4,7 @@ namespace RoR2
 {
     public class NetworkSoundEventDef : ScriptableObject
     {
+        public string eventName;
         public NetworkSoundEventIndex index;
     }
 }

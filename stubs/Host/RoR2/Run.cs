@@ -7,5 +7,7 @@ namespace RoR2
         public static Run instance { get; set; }
         public int livingPlayerCount;
         public float compensatedDifficultyCoefficient;
+        public static event Action<Run, RunReport> onClientGameOverGlobal;
+        public float difficultyCoefficient;
     }
 }

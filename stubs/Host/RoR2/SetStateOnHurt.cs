@@ -4,6 +4,8 @@ namespace RoR2
 {
     public class SetStateOnHurt : NetworkBehaviour
     {
+        public EntityStateMachine targetStateMachine;
+        public EntityStateMachine[] idleStateMachine;
         public bool canBeStunned;
         public void SetStun(float p0) { }
         public bool canBeHitStunned;

@@ -4,6 +4,15 @@ namespace RoR2
 {
     public class SurvivorDef : ScriptableObject
     {
+        public string cachedName;
+        public GameObject bodyPrefab;
+        public UnlockableDef unlockableDef;
+        public string displayNameToken;
+        public string descriptionToken;
+        public string outroFlavorToken;
+        public string mainEndingEscapeFailureFlavorToken;
+        public Color primaryColor;
+        public float desiredSortPosition;
         public GameObject displayPrefab;
     }
 }

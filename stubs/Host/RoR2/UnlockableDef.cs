@@ -4,5 +4,8 @@ namespace RoR2
 {
     public class UnlockableDef : ScriptableObject
     {
+        public string cachedName;
+        public string nameToken;
+        public Sprite achievementIcon;
     }
 }

@@ -4,6 +4,7 @@ namespace UnityEngine
 {
     public class AssetBundle : Object
     {
+        public static AssetBundle LoadFromFile(string path) { return default; }
         public T LoadAsset<T>(string p0) { return default; }
     }
 }

@@ -4,6 +4,7 @@ namespace UnityEngine
 {
     public class GameObject : Object
     {
+        public T[] GetComponents<T>() { return default; }
         public Transform transform { get; set; }
         public T AddComponent<T>() { return default; }
         public T GetComponent<T>() { return default; }

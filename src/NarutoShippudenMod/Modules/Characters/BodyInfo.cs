@@ -1,29 +1,29 @@
-using System;
-using System.Collections.Generic;
 using UnityEngine;
-using RoR2;
-using RoR2.Skills;
-using EntityStates;
-using BepInEx.Configuration;
 
 namespace NarutoShippudenMod.Modules.Characters
 {
+    /// <summary>
+    /// What a survivor's body is: its names, look in the lobby, crosshair and drop pod, and its
+    /// base stats at level 1 (Prefabs.CreateBodyPrefab adds the growth per level).
+    /// </summary>
     public class BodyInfo
     {
-        public BodyInfo() { }
         public string bodyName;
         public string bodyNameToken;
         public string subtitleNameToken;
+
         public Texture characterPortrait;
-        public Color bodyColor;
-        public float sortPosition;
-        public object crosshair;
-        public object podPrefab;
-        public float maxHealth;
-        public float healthRegen;
+        public Color bodyColor = Color.white;
+        public float sortPosition = 100f;
+
+        public GameObject crosshair;
+        public GameObject podPrefab;
+
+        public float maxHealth = 100f;
+        public float healthRegen = 1f;
         public float armor;
-        public float damage;
-        public float moveSpeed;
-        public int jumpCount;
+        public float damage = 12f;
+        public float moveSpeed = 7f;
+        public int jumpCount = 1;
     }
 }

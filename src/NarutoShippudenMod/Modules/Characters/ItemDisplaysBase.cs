@@ -1,14 +1,10 @@
-using System;
-using System.Collections.Generic;
-using UnityEngine;
-using RoR2;
-using RoR2.Skills;
-using EntityStates;
-using BepInEx.Configuration;
-
 namespace NarutoShippudenMod.Modules.Characters
 {
-    public class ItemDisplaysBase
+    /// <summary>
+    /// Where the game's items show on a survivor's model. This survivor has none
+    /// (NarutoShippudenSurvivor.itemDisplays is null), so nothing is set up from it.
+    /// </summary>
+    public abstract class ItemDisplaysBase
     {
     }
 }

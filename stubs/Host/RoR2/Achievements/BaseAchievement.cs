@@ -4,6 +4,7 @@ namespace RoR2.Achievements
 {
     public class BaseAchievement
     {
+        public void Grant() { }
         public virtual void OnBodyRequirementMet() { }
         public void SetServerTracked(bool p0) { }
         public virtual void OnBodyRequirementBroken() { }

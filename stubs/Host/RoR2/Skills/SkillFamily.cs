@@ -7,6 +7,7 @@ namespace RoR2.Skills
         public Variant[] variants;
         public struct Variant
         {
+            public UnlockableDef unlockableDef;
             public SkillDef skillDef;
         }
     }
