@@ -6,9 +6,9 @@ namespace RoR2
     // priority, the other machines idle. The death state takes the body away (destroys it) when it is done.
     public class CharacterDeathBehavior : MonoBehaviour
     {
-        public SerializableEntityStateType deathState;
         public EntityStateMachine deathStateMachine;
         public EntityStateMachine[] idleStateMachine;
+        public SerializableEntityStateType deathState;
 
         // False when there is no death state to enter.
         internal bool OnDeath()

@@ -5,7 +5,7 @@ namespace RoR2
     // The hurt boxes of a model, and the one that stands for the whole body.
     public class HurtBoxGroup : MonoBehaviour
     {
-        public HurtBox[] hurtBoxes;
         public HurtBox mainHurtBox;
+        public HurtBox[] hurtBoxes;
     }
 }

@@ -9,13 +9,15 @@ namespace RoR2
         public bool canBeStunned = true;
         public bool canBeHitStunned = true;
         public bool canBeFrozen = true;
+        public EntityStateMachine targetStateMachine;
+        public EntityStateMachine[] idleStateMachine;
 
         public void SetStun(float duration)
         {
             HealthComponent health = GetComponent<HealthComponent>();
             if (!canBeStunned || duration <= 0f || (health && !health.alive))
                 return;
-            EntityStateMachine machine = EntityStateMachine.FindByCustomName(gameObject, "Body");
+            EntityStateMachine machine = targetStateMachine ? targetStateMachine : EntityStateMachine.FindByCustomName(gameObject, "Body");
             if (!machine)
                 return;
             // A stun already on is stretched rather than started again.
@@ -26,7 +28,7 @@ namespace RoR2
             }
             if (!machine.SetInterruptState(new StunState { duration = duration }, InterruptPriority.PrioritySkill))
                 return;
-            foreach (EntityStateMachine other in GetComponents<EntityStateMachine>())
+            foreach (EntityStateMachine other in idleStateMachine ?? GetComponents<EntityStateMachine>())
             {
                 if (other != machine)
                     other.SetNextState(new Idle());

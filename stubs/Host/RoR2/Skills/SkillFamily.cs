@@ -14,8 +14,8 @@ namespace RoR2.Skills
 
         public struct Variant
         {
-            public SkillDef skillDef;
             public UnlockableDef unlockableDef;
+            public SkillDef skillDef;
         }
     }
 }
