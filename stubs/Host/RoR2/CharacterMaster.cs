@@ -112,7 +112,7 @@ namespace RoR2
                 return;
             deployables.RemoveAt(i);
             deployable.ownerMaster = null;
-            // TEMP until the engine part is in main: deployable.onUndeploy?.Invoke();
+            deployable.onUndeploy?.Invoke();
         }
 
         public int GetDeployableCount(DeployableSlot slot)

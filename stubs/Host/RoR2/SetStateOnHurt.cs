@@ -2,8 +2,8 @@
 
 namespace RoR2
 {
-    // Puts a hurt body's "Body" machine into a stun (SetStun, or a hit flagged Stun1s or Shock5s); its other
-    // machines idle meanwhile.
+    // Puts a hurt body's machine (targetStateMachine, or "Body") into a stun (SetStun, or a hit flagged Stun1s
+    // or Shock5s); its other machines (idleStateMachine, or all) idle meanwhile.
     public class SetStateOnHurt : NetworkBehaviour
     {
         public bool canBeStunned = true;
@@ -26,7 +26,7 @@ namespace RoR2
                 stun.duration = Mathf.Max(stun.duration, stun.fixedAge + duration);
                 return;
             }
-            if (!machine.SetInterruptState(new StunState { duration = duration }, InterruptPriority.PrioritySkill))
+            if (!machine.SetInterruptState(new StunState { duration = duration }, InterruptPriority.Stun))
                 return;
             foreach (EntityStateMachine other in idleStateMachine ?? GetComponents<EntityStateMachine>())
             {
@@ -56,7 +56,7 @@ namespace RoR2
 
             public override InterruptPriority GetMinimumInterruptPriority()
             {
-                return InterruptPriority.PrioritySkill;
+                return InterruptPriority.Frozen;
             }
         }
     }
