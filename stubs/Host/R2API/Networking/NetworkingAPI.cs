@@ -32,7 +32,7 @@ namespace R2API.Networking
                 throw new InvalidOperationException("network message type not registered: " + message.GetType().FullName);
             var writer = new NetworkWriter();
             message.Serialize(writer);
-            queue.Add(new Sent { type = message.GetType(), bytes = null, destination = destination }); // TODO: writer bytes
+            queue.Add(new Sent { type = message.GetType(), bytes = writer.ToArray(), destination = destination });
         }
 
         // At the start of each frame: what was sent before it.
@@ -43,7 +43,7 @@ namespace R2API.Networking
             foreach (Sent sent in due)
             {
                 var message = (INetMessage)Activator.CreateInstance(sent.type, true);
-                message.Deserialize(new NetworkReader()); // TODO: reader from bytes
+                message.Deserialize(new NetworkReader(sent.bytes));
                 StandIn.Record.Add("net", sent.type.Name + " -> " + sent.destination);
                 message.OnReceived();
             }
