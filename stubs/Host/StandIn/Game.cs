@@ -360,8 +360,9 @@ namespace StandIn
             if (prefab)
                 return prefab;
 
-            var holder = new GameObject(bodyName);
-            holder.SetActive(false);
+            // Built as a prefab (parked: nothing on it wakes), each part under it before its components.
+            GameObject holder = GameObject.CreateParked(bodyName);
+            holder.AddComponent<NetworkIdentity>();
             holder.AddComponent<TeamComponent>();
             holder.AddComponent<HealthComponent>();
             holder.AddComponent<InputBankTest>();
@@ -404,11 +405,9 @@ namespace StandIn
             machine.initialStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
             machine.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
 
-            prefab = R2API.PrefabAPI.InstantiateClone(holder, bodyName, true);
-            Object.DestroyImmediate(holder);
-            BodyCatalog.Register(prefab);
-            builtBodies[bodyName] = prefab;
-            return prefab;
+            BodyCatalog.Register(holder);
+            builtBodies[bodyName] = holder;
+            return holder;
         }
 
         private static Player PlayerOf(CharacterBody body)
