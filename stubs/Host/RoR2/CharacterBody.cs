@@ -27,6 +27,8 @@ namespace RoR2
         public Transform coreTransform;
         public Texture portraitIcon;
         public Color bodyColor = Color.white;
+        public GameObject defaultCrosshairPrefab;
+        public Transform aimOriginTransform;
         public int skinIndex;
         public bool shouldAim;
 

@@ -6,6 +6,7 @@ namespace RoR2
 {
     public class LocalUser
     {
+        public Rewired.Player inputPlayer { get; set; }
         public MPEventSystem eventSystem { get; set; }
         public UserProfile userProfile { get; } = new UserProfile();
         public NetworkUser currentNetworkUser { get; internal set; }
