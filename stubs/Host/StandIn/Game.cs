@@ -98,8 +98,8 @@ namespace StandIn
         }
 
         /// <summary>
-        /// Spawns a body of the catalog for the local player: a master with the player's input, the chosen skills
-        /// and skin (those unlocked), and a HUD.
+        /// Spawns a body of the catalog for the local player: a master with the player's input (the run's master
+        /// again if the player has one: its old body goes), the chosen skills and skin (those unlocked), and a HUD.
         /// </summary>
         public static CharacterBody SpawnPlayer(string bodyName, Vector3 position)
         {
@@ -107,16 +107,25 @@ namespace StandIn
             if (!bodyPrefab)
                 throw new ArgumentException("no body named " + bodyName + " in the catalog");
 
-            CharacterMaster master = NewMaster("PlayerMaster", bodyPrefab, TeamIndex.Player, o =>
-            {
-                o.AddComponent<PlayerCharacterMasterController>();
-                o.AddComponent<Player>();
-            });
             NetworkUser user = localUser.currentNetworkUser;
-            PlayerCharacterMasterController player = master.GetComponent<PlayerCharacterMasterController>();
-            player.networkUser = user;
-            if (user)
-                user.master = master;
+            CharacterMaster master = user ? user.master : null;
+            if (master)
+            {
+                if (master.GetBody())
+                    Object.DestroyImmediate(master.GetBody().gameObject);
+                master.bodyPrefab = bodyPrefab;
+            }
+            else
+            {
+                master = NewMaster("PlayerMaster", bodyPrefab, TeamIndex.Player, o =>
+                {
+                    o.AddComponent<PlayerCharacterMasterController>();
+                    o.AddComponent<Player>();
+                });
+                master.GetComponent<PlayerCharacterMasterController>().networkUser = user;
+                if (user)
+                    user.master = master;
+            }
 
             CharacterBody body = master.SpawnBody(position, Quaternion.identity);
             ApplyLoadout(body, bodyName);
