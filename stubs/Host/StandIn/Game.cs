@@ -171,7 +171,8 @@ namespace StandIn
             return NewMaster(bodyName + "Master", BuiltBody(bodyName), TeamIndex.Player, null).SpawnBody(position, Quaternion.identity);
         }
 
-        /// <summary>Holds or releases a key on a player's body: primary, secondary, utility, special, jump, sprint.</summary>
+        /// <summary>Holds or releases a key on a player's body: primary, secondary, utility, special, jump, sprint, or
+        /// forward, back, left, right to walk.</summary>
         public static void Hold(CharacterBody body, string key, bool down)
         {
             PlayerOf(body).Hold(key, down);
@@ -206,7 +207,7 @@ namespace StandIn
             }
         }
 
-        /// <summary>Ends the run, cleared (won) or lost: the game-over report, then the run is gone.</summary>
+        /// <summary>Ends the run, cleared (won) or lost: the game-over report, then the run is gone with the player's master and body.</summary>
         public static void EndRun(bool cleared)
         {
             Run run = Run.instance;
@@ -214,6 +215,15 @@ namespace StandIn
                 return;
             run.GameOver(cleared);
             AchievementManager.Uninstall(localUser);
+            NetworkUser user = localUser.currentNetworkUser;
+            if (user && user.master)
+            {
+                if (user.master.GetBody())
+                    Object.DestroyImmediate(user.master.GetBody().gameObject);
+                Object.DestroyImmediate(user.master.gameObject);
+            }
+            if (user)
+                Object.DestroyImmediate(user.gameObject);
             Object.DestroyImmediate(run.gameObject);
         }
 
@@ -319,7 +329,7 @@ namespace StandIn
         // picture, texts, panels, tooltip and key display.
         private static void MakeHud()
         {
-            if (UnityEngine.Object.FindObjectsOfType<HUD>().Any(h => h.localUser == localUser))
+            if (Object.FindObjectsOfType<HUD>().Any(h => h.localUser == localUser))
                 return;
             var holder = new GameObject("HUD", typeof(RectTransform));
             holder.SetActive(false);
