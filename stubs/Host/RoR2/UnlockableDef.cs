@@ -8,6 +8,5 @@ namespace RoR2
         public string cachedName;
         public string nameToken;
         public Sprite achievementIcon;
-        public bool hidden;
     }
 }

@@ -14,11 +14,6 @@ namespace RoR2
             return !unlockableDef || unlockables.Contains(unlockableDef.cachedName);
         }
 
-        public bool HasUnlockable(string unlockableName)
-        {
-            return unlockables.Contains(unlockableName);
-        }
-
         /// <summary>Unlocks it (recorded, kind "unlock", by name) unless it already was.</summary>
         public void GrantUnlockable(string unlockableName)
         {

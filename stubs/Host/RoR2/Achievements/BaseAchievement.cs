@@ -10,8 +10,8 @@ namespace RoR2.Achievements
         public UserProfile userProfile;
         internal AchievementDef achievementDef;
 
-        protected BodyIndex requiredBodyIndex = BodyIndex.None;
-        protected bool meetsBodyRequirement { get; private set; }
+        private BodyIndex requiredBodyIndex = BodyIndex.None;
+        private bool meetsBodyRequirement;
 
         private BaseServerAchievement serverTracker;
 
