@@ -1,14 +1,166 @@
-// The start: plays the mod loader and the game around the plug-in (filled by the example's issue).
+// The start: plays the mod loader and the game around the plug-in. It wakes the plug-in from its built dll as
+// the loader does, lets the game take the content, starts a run and a stage, spawns the survivor for the local
+// player, then runs typed lines (from the arguments, split at ';', or else from stdin) and prints what the game
+// was asked to show: states, damage, buffs, effects, sounds, chat, unlocks, console and log lines.
 using System;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using BepInEx;
+using BepInEx.Configuration;
+using RoR2;
+using StandIn;
+using UnityEngine;
 
 namespace Example
 {
     internal static class Program
     {
+        private const string BodyName = "QuaneniaNarutoShippudenBody";
+        private static Assembly plugin;
+        private static CharacterBody player;
+        private static float yaw;
+
         private static int Main(string[] args)
         {
-            Console.WriteLine("example host: not written yet");
+            Paths.ConfigPath = Path.Combine(AppContext.BaseDirectory, "config");
+            Record.added += entry => Console.WriteLine($"{entry.time,7:0.00}s  {entry.kind,-7} {entry.text}");
+
+            plugin = Assembly.LoadFrom(Path.Combine(AppContext.BaseDirectory, "NarutoShippudenMod.dll"));
+            Game.LoadPlugin(plugin);
+            Game.LoadContent();
+            Game.StartRun();
+            Game.StartStage();
+            Spawn();
+
+            var lines = args.Length > 0 ? string.Join(" ", args).Split(';') : ReadAll(Console.In);
+            foreach (string line in lines)
+            {
+                string text = line.Trim();
+                if (text.Length == 0 || text.StartsWith("#"))
+                    continue;
+                Console.WriteLine("> " + text);
+                try
+                {
+                    Run(text.Split(new[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries));
+                }
+                catch (Exception e) when (e is FormatException || e is IndexOutOfRangeException || e is ArgumentException)
+                {
+                    Console.WriteLine("  cannot do that: " + e.Message);
+                }
+            }
             return 0;
+        }
+
+        private static string[] ReadAll(TextReader reader) => reader.ReadToEnd().Split('\n');
+
+        private static void Run(string[] words)
+        {
+            switch (words[0].ToLowerInvariant())
+            {
+                case "survivor": Describe(); break;
+                case "hold": Hold(words[1], Number(words, 2, 0.1f)); break;
+                case "aim":
+                    yaw = Number(words, 1, 0f);
+                    Game.Aim(player, yaw, Number(words, 2, 0f));
+                    break;
+                case "wait": Engine.Run(Number(words, 1, 1f)); break;
+                case "monster": Game.SpawnMonster(Number(words, 2, 1000f), Ahead(Number(words, 1, 5f)), words.Length > 3 ? words[3] : "MonsterBody"); break;
+                case "ally": Game.SpawnAlly(words[1], Ahead(Number(words, 2, 3f))); break;
+                case "give": Give(words[1], (int)Number(words, 2, 1f)); break;
+                case "console": Game.Command(string.Join(" ", words.Skip(1))); break;
+                case "choose": Game.Choose(BodyName, (int)Number(words, 1, 0f), (int)Number(words, 2, 0f)); break;
+                case "skin": Game.ChooseSkin(BodyName, (int)Number(words, 1, 0f)); break;
+                case "respawn": Spawn(); break;
+                case "teleporter": Game.StartTeleporter(Ahead(10f), Game.SpawnMonster(Number(words, 1, 1000f), Ahead(8f), "TeleporterBossBody")); break;
+                case "charge": Game.ChargeTeleporter(); break;
+                case "falseson": Game.DefeatFalseSon(); break;
+                case "endrun":
+                    Game.StartRun(Number(words, 2, 3f));
+                    Game.StartStage();
+                    Spawn();
+                    Game.EndRun(words.Length < 2 || words[1] != "lost");
+                    break;
+                //case "bond": KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]); break;
+                //case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
+                case "stats": Stats(); break;
+                default: Console.WriteLine("  unknown: " + words[0]); break;
+            }
+        }
+
+        private static void Spawn()
+        {
+            player = Game.SpawnPlayer(BodyName, Vector3.zero);
+            yaw = 0f;
+        }
+
+        // Holds a key for some seconds, letting time pass, then lets it go; "form" is the form key of the config.
+        private static void Hold(string key, float seconds)
+        {
+            if (key == "form")
+            {
+                KeyCode code = FormKey();
+                Keyboard.Hold(code, true);
+                Engine.Run(seconds);
+                Keyboard.Hold(code, false);
+            }
+            else
+            {
+                Game.Hold(player, key, true);
+                Engine.Run(seconds);
+                Game.Hold(player, key, false);
+            }
+            Engine.Step();
+        }
+
+        private static KeyCode FormKey()
+        {
+            var field = plugin.GetTypes().First(t => t.Name == "FourTailsContent").GetField("key");
+            return field.GetValue(null) is ConfigEntry<KeyboardShortcut> entry ? entry.Value.MainKey : KeyCode.X;
+        }
+
+        private static Vector3 Ahead(float distance)
+        {
+            Vector3 from = player ? player.footPosition : Vector3.zero;
+            return from + Quaternion.Euler(0f, yaw, 0f) * Vector3.forward * distance;
+        }
+
+        private static CharacterBody Partner(string bodyName)
+        {
+            return CharacterBody.readOnlyInstancesList.FirstOrDefault(body => body.name.StartsWith(bodyName)) ?? Game.SpawnAlly(bodyName, Ahead(3f));
+        }
+
+        private static void Give(string itemName, int count)
+        {
+            ItemIndex item = ItemCatalog.FindItemIndex(itemName);
+            if (item == ItemIndex.None)
+                throw new ArgumentException("no item named " + itemName);
+            player.master.inventory.GiveItem(item, count);
+            Console.WriteLine($"  gave {count} {Language.GetString(ItemCatalog.GetItemDef(item).nameToken)}");
+        }
+
+        private static void Describe()
+        {
+            GameObject prefab = BodyCatalog.FindBodyPrefab(BodyName);
+            CharacterBody body = prefab.GetComponent<CharacterBody>();
+            Console.WriteLine($"  {BodyName}: {Language.GetString(body.baseNameToken)}, {Language.GetString(body.subtitleNameToken)}");
+            Console.WriteLine($"  health {body.baseMaxHealth}, regen {body.baseRegen}, armor {body.baseArmor}, damage {body.baseDamage}, speed {body.baseMoveSpeed}, jumps {body.baseJumpCount}");
+            foreach (GenericSkill slot in prefab.GetComponents<GenericSkill>())
+                Console.WriteLine($"  {slot.skillName}: " + string.Join(", ", slot.skillFamily.variants.Select(v => Language.GetString(v.skillDef.skillNameToken) + (v.unlockableDef ? " (locked behind " + v.unlockableDef.cachedName + ")" : ""))));
+            Stats();
+        }
+
+        private static void Stats()
+        {
+            if (!player)
+                return;
+            Console.WriteLine($"  player: health {player.healthComponent.health:0.0}/{player.healthComponent.fullHealth:0.0}, damage {player.damage:0.0}, attack speed {player.attackSpeed:0.00}, move speed {player.moveSpeed:0.00}, armor {player.armor:0.0}");
+        }
+
+        private static float Number(string[] words, int index, float fallback)
+        {
+            return words.Length > index ? float.Parse(words[index], CultureInfo.InvariantCulture) : fallback;
         }
     }
 }
