@@ -25,12 +25,12 @@ namespace R2API
 
         public static void AddModdedDamageType(BlastAttack blastAttack, ModdedDamageType type)
         {
-            // TEMP until the attacks part is in main: blastAttack.moddedDamageTypes.Add(type);
+            blastAttack.moddedDamageTypes.Add(type);
         }
 
         public static void AddModdedDamageType(OverlapAttack overlapAttack, ModdedDamageType type)
         {
-            // TEMP until the attacks part is in main: overlapAttack.moddedDamageTypes.Add(type);
+            overlapAttack.moddedDamageTypes.Add(type);
         }
 
         public static bool HasModdedDamageType(DamageInfo damageInfo, ModdedDamageType type)
