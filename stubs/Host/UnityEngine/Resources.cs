@@ -42,6 +42,7 @@ namespace UnityEngine
             if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
             {
                 GameObject prefab = GameObject.CreateParked(name);
+                RoR2.Projectile.HostProjectileArt.Furnish(prefab);
                 return type == typeof(GameObject) ? prefab : (Object)(prefab.GetComponent(type) ?? prefab.AddComponent(type));
             }
             Object made = typeof(ScriptableObject).IsAssignableFrom(type)
