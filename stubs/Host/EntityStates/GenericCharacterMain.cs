@@ -70,7 +70,7 @@ namespace EntityStates
             }
             jumpInputReceived = false;
             CharacterMotor motor = characterMotor;
-            if (motor.jumpCount >= body.baseJumpCount /* TEMP until the body part is in main: body.maxJumpCount */)
+            if (motor.jumpCount >= body.maxJumpCount)
             {
                 return;
             }
@@ -82,7 +82,7 @@ namespace EntityStates
                 velocity.x = along.x;
                 velocity.z = along.z;
             }
-            velocity.y = 15f; // TEMP until the body part is in main: body.jumpPower
+            velocity.y = body.jumpPower;
             motor.velocity = velocity;
             motor.Motor.ForceUnground();
             motor.jumpCount++;

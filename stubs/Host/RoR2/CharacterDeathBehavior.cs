@@ -14,7 +14,7 @@ namespace RoR2
         internal bool OnDeath()
         {
             EntityStateMachine machine = deathStateMachine ? deathStateMachine : EntityStateMachine.FindByCustomName(gameObject, "Body");
-            Type type = null; // TEMP until the states part is in main: deathState.stateType;
+            Type type = deathState.stateType;
             if (!machine || type == null)
                 return false;
             machine.SetInterruptState((EntityState)Activator.CreateInstance(type), InterruptPriority.Death);

@@ -7,7 +7,6 @@ namespace RoR2
     public class CharacterMotor : BaseCharacterController
     {
         const float gravity = -30f;
-        const float acceleration = 80f;
         // A wall lower than this is stepped onto; the ground is looked for this far under the feet.
         const float stepHeight = 0.5f;
         const float groundSnap = 0.2f;
@@ -80,6 +79,7 @@ namespace RoR2
 
             CharacterBody body = GetComponent<CharacterBody>();
             Vector3 wanted = moveDirection * (body ? body.moveSpeed : 0f);
+            float acceleration = body ? body.acceleration : 80f;
             wanted.y = 0f;
             float control = isGrounded ? 1f : disableAirControlUntilCollision ? 0f : airControl;
             Vector3 flat = Vector3.MoveTowards(new Vector3(velocity.x, 0f, velocity.z), wanted, acceleration * control * dt);

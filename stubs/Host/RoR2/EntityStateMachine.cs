@@ -14,6 +14,9 @@ namespace RoR2
         // The state waiting for the next fixed frame; still set while the current state exits toward it.
         public EntityState nextState { get; private set; }
 
+        // The priority the waiting state was set with.
+        InterruptPriority nextStatePriority;
+
         // The object's components the states use, looked up once found. Made per object in Awake: a copied
         // prefab would otherwise share its dictionary.
         Dictionary<Type, Component> common;
@@ -76,8 +79,14 @@ namespace RoR2
 
         public void SetNextState(EntityState newNextState)
         {
+            SetNextState(newNextState, InterruptPriority.Any);
+        }
+
+        void SetNextState(EntityState newNextState, InterruptPriority priority)
+        {
             newNextState.outer = this;
             nextState = newNextState;
+            nextStatePriority = priority;
         }
 
         public void SetNextStateToMain()
@@ -85,10 +94,14 @@ namespace RoR2
             SetNextState(EntityStateCatalog.InstantiateState(mainStateType.stateType ?? typeof(Idle)));
         }
 
+        // The current state must allow it, and a waiting interrupt is only replaced by one at least as strong.
         public bool CanInterruptState(InterruptPriority interruptPriority)
         {
-            EntityState current = nextState ?? state;
-            return current == null || current.GetMinimumInterruptPriority() <= interruptPriority;
+            if (nextState != null && interruptPriority < nextStatePriority)
+            {
+                return false;
+            }
+            return state == null || state.GetMinimumInterruptPriority() <= interruptPriority;
         }
 
         public bool SetInterruptState(EntityState newNextState, InterruptPriority interruptPriority)
@@ -97,7 +110,7 @@ namespace RoR2
             {
                 return false;
             }
-            SetNextState(newNextState);
+            SetNextState(newNextState, interruptPriority);
             return true;
         }
 

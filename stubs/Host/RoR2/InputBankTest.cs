@@ -22,13 +22,17 @@ namespace RoR2
 
         public Vector3 moveVector { get; set; }
 
-        // The aim starts at the body's middle.
+        // The aim starts at the body's aim origin, or its middle without one.
         public Vector3 aimOrigin
         {
             get
             {
                 CharacterBody body = GetComponent<CharacterBody>();
-                return body ? body.corePosition : transform.position;
+                if (!body)
+                {
+                    return transform.position;
+                }
+                return body.aimOriginTransform ? body.aimOriginTransform.position : body.corePosition;
             }
         }
 

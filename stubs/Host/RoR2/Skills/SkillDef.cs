@@ -92,7 +92,10 @@ namespace RoR2.Skills
             {
                 skillSlot.rechargeStopwatch = 0f;
             }
-            // TEMP until the body part is in main: body.OnSkillActivatedServer(skillSlot);
+            if (body)
+            {
+                body.OnSkillActivatedServer(skillSlot);
+            }
         }
 
         // The activation state; a stepped state is told its step.
