@@ -1,12 +1,21 @@
-// Replacement of the KizunaMod bond framework, written from its callers in this plug-in.
+// Replacement of the KizunaMod framework, written from its callers in this plug-in: the item tier of
+// the bond items (Ichiraku's), which the rival's drop tables hand out. The tier is kept here.
 
-namespace KizunaMod
+namespace KizunaMod.Ichiraku
 {
-    public class Ichiraku
+    public static class KizunaTier
     {
-        public class KizunaTier
+        private static readonly HashSet<ItemDef> items = new HashSet<ItemDef>();
+
+        /// <summary>The item is of the Kizuna tier.</summary>
+        public static void Assign(ItemDef item)
         {
-            public static void Assign(ItemDef p0) { }
+            if (item) items.Add(item);
+        }
+
+        public static bool Has(ItemDef item)
+        {
+            return item && items.Contains(item);
         }
     }
 }

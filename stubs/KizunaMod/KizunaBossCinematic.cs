@@ -1,16 +1,36 @@
-// Replacement of the KizunaMod bond framework, written from its callers in this plug-in.
+// Replacement of the KizunaMod framework, written from its callers in this plug-in: a rival's
+// cinematic moment, a camera hold on him for a while. Nothing is drawn here; the hold is kept.
 
 namespace KizunaMod
 {
     public static class KizunaBossCinematic
     {
-        public static void Stop(CharacterBody p0) { }
-        public static void Play(CharacterBody p0, object p1, float p2) { }
-        public class Kind
+        public enum Kind
         {
-            public static object Burst;
-            public static object Awakening;
-            public static object Arrival;
+            Arrival,
+            Burst,
+            Awakening,
+        }
+
+        private static readonly Dictionary<CharacterBody, (Kind kind, float until)> holds = new Dictionary<CharacterBody, (Kind kind, float until)>();
+
+        public static void Play(CharacterBody boss, Kind kind, float seconds)
+        {
+            if (boss) holds[boss] = (kind, Time.time + seconds);
+        }
+
+        public static void Stop(CharacterBody boss)
+        {
+            if (boss) holds.Remove(boss);
+        }
+
+        /// <summary>The hold the camera keeps on the boss now, if any.</summary>
+        public static Kind? Playing(CharacterBody boss)
+        {
+            if (!boss || !holds.TryGetValue(boss, out var hold)) return null;
+            if (Time.time < hold.until) return hold.kind;
+            holds.Remove(boss);
+            return null;
         }
     }
 }

@@ -1,8 +1,9 @@
-// Replacement of the KizunaMod bond framework, written from its callers in this plug-in.
+// Replacement of the KizunaMod framework, written from its callers in this plug-in: the expansion the
+// framework's items belong to. None is made here, so the items appear in every run.
 
 namespace KizunaMod
 {
-    public class KizunaExpansion
+    public static class KizunaExpansion
     {
         public static object def;
     }
