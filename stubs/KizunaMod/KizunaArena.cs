@@ -75,21 +75,48 @@ namespace KizunaMod
             ShakeEmitter.CreateSimpleShakeEmitter(center, new Wave { amplitude = 2f, frequency = 20f, cycleOffset = 0f }, seconds, radius * 3f, true);
         }
 
-        /// <summary>Throws the body through the air onto the point, landing there in about a second.</summary>
+        /// <summary>Throws the body through the air onto the point, along a leap's arc.</summary>
         public void Throw(CharacterBody body, Vector3 to)
         {
             if (!body || !body.characterMotor) return;
-            const float flight = 1.2f;
-            const float gravity = 30f;
-            Vector3 launch = (to - body.footPosition) / flight + Vector3.up * (0.5f * gravity * flight);
-            body.characterMotor.Motor.ForceUnground(0.2f);
-            body.characterMotor.velocity = launch;
+            var thrown = body.GetComponent<KizunaThrown>();
+            if (!thrown) thrown = body.gameObject.AddComponent<KizunaThrown>();
+            thrown.leap = KizunaLeap.Plan(body.footPosition, to, 40f, 1f, 2.5f, 10f);
+            thrown.age = 0f;
         }
 
         /// <summary>The duel moves: the floor is now around the clearing.</summary>
         public void MoveDuel(Vector3 clearing)
         {
             center = clearing;
+        }
+    }
+}
+
+namespace KizunaMod
+{
+    /// <summary>Carries a thrown body along its arc, then lets it go where it lands.</summary>
+    internal class KizunaThrown : MonoBehaviour
+    {
+        public KizunaLeap leap;
+        public float age;
+
+        private void FixedUpdate()
+        {
+            var body = GetComponent<CharacterBody>();
+            var motor = body ? body.characterMotor : null;
+            if (!motor || leap == null)
+            {
+                Destroy(this);
+                return;
+            }
+            age += Time.fixedDeltaTime;
+            float t = Mathf.Clamp01(age / leap.Duration);
+            motor.velocity = Vector3.zero;
+            motor.moveDirection = Vector3.zero;
+            if (t < 1f) motor.Motor.ForceUnground(0.1f);
+            motor.Motor.SetPosition(leap.At(t) + (transform.position - body.footPosition), false);
+            if (t >= 1f) Destroy(this);
         }
     }
 }
