@@ -24,11 +24,13 @@ namespace KizunaMod
         /// <summary>
         /// What the encounter does: the rival's master comes in on the monster team, his body stands
         /// at the point with its rival component, and a ring arena is laid around him. Null for a key
-        /// nobody registered.
+        /// nobody registered. The rival is named by its key or by its body's name.
         /// </summary>
         public static CharacterBody Spawn(string key, Vector3 position)
         {
-            if (!rivals.TryGetValue(key, out var rival) || !rival.master) return null;
+            if (!rivals.TryGetValue(key, out var rival))
+                rival = rivals.Values.FirstOrDefault(each => each.master && BodyOf(each.master) == key);
+            if (rival == null || !rival.master) return null;
             var master = Object.Instantiate(rival.master).GetComponent<CharacterMaster>();
             master.teamIndex = TeamIndex.Monster;
             var body = master.SpawnBody(position, Quaternion.identity);
@@ -37,6 +39,12 @@ namespace KizunaMod
             if (!boss) boss = body.gameObject.AddComponent<KizunaRivalBoss>();
             KizunaArena.Ring(position, arenaRadius, body.transform.forward).rival = boss;
             return body;
+        }
+
+        private static string BodyOf(GameObject masterPrefab)
+        {
+            var master = masterPrefab.GetComponent<CharacterMaster>();
+            return master && master.bodyPrefab ? master.bodyPrefab.name : null;
         }
     }
 }
