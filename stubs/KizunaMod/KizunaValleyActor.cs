@@ -47,9 +47,14 @@ namespace KizunaMod
         {
             var locator = bodyPrefab ? bodyPrefab.GetComponent<ModelLocator>() : null;
             if (!locator || !locator.modelTransform) return null;
-            var copy = Object.Instantiate(locator.modelTransform.gameObject);
+            // Made under an inactive holder, so the stripped components never wake.
+            var holder = new GameObject("KizunaValleyHolder");
+            holder.SetActive(false);
+            var copy = Object.Instantiate(locator.modelTransform.gameObject, holder.transform);
             foreach (var component in copy.GetComponentsInChildren<Component>(true))
                 if (component && Array.IndexOf(strip, component.GetType().Name) >= 0) Object.DestroyImmediate(component);
+            copy.transform.SetParent(null);
+            Object.Destroy(holder);
             return copy;
         }
 
