@@ -162,9 +162,13 @@ namespace NarutoShippudenMod.Modules.BaseStates
             base.OnExit();
         }
 
+        /// <summary>
+        /// Skill until the early exit, then anything. A swing still waiting to begin (its duration
+        /// not set yet) can't be cut in on either.
+        /// </summary>
         public override InterruptPriority GetMinimumInterruptPriority()
         {
-            return stopwatch >= duration * earlyExitPercentTime ? InterruptPriority.Any : InterruptPriority.Skill;
+            return duration > 0f && stopwatch >= duration * earlyExitPercentTime ? InterruptPriority.Any : InterruptPriority.Skill;
         }
 
         public override void OnSerialize(NetworkWriter writer)
