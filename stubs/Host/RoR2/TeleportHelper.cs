@@ -12,7 +12,7 @@ namespace RoR2
                 return;
             }
             Vector3 target = position + (body.transform.position - body.footPosition);
-            if (body.characterMotor)
+            if (body.characterMotor && body.characterMotor.Motor)
             {
                 body.characterMotor.Motor.SetPosition(target, true);
             }
