@@ -82,8 +82,8 @@ namespace Example
                     Spawn();
                     Game.EndRun(words.Length < 2 || words[1] != "lost");
                     break;
-                //case "bond": KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]); break;
-                //case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
+                case "bond": KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]); break;
+                case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
                 case "stats": Stats(); break;
                 default: Console.WriteLine("  unknown: " + words[0]); break;
             }
