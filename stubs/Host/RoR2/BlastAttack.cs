@@ -64,13 +64,14 @@ namespace RoR2
             return new Result { hitCount = nearest.Count };
         }
 
+        // The filtering is about the attacker alone: AlwaysHit hits it too, NeverHitSelf spares it; others go by team.
         private bool Passes(HealthComponent health)
         {
-            if (attackerFiltering == AttackerFiltering.AlwaysHit)
+            if (health.gameObject == attacker)
             {
-                return true;
+                return attackerFiltering == AttackerFiltering.AlwaysHit;
             }
-            return health.gameObject != attacker && FriendlyFireManager.ShouldSplashHitProceed(health, teamIndex);
+            return FriendlyFireManager.ShouldSplashHitProceed(health, teamIndex);
         }
 
         private float DistanceTo(HurtBox hurtBox)
