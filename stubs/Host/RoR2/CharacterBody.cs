@@ -42,14 +42,11 @@ namespace RoR2
         public float baseDamage = 12f;
         public float levelDamage;
         public float baseAttackSpeed = 1f;
-        public float levelAttackSpeed;
         public float baseCrit = 1f;
-        public float levelCrit;
         public float baseMoveSpeed = 7f;
         public float levelMoveSpeed;
         public float baseAcceleration = 80f;
         public float baseJumpPower = 15f;
-        public float levelJumpPower;
         public int baseJumpCount = 1;
         public float sprintingSpeedMultiplier = 1.45f;
 
@@ -267,8 +264,8 @@ namespace RoR2
             regen = baseRegen + levelRegen * levels + args.baseRegenAdd;
             armor = baseArmor + levelArmor * levels + args.armorAdd;
             damage = (baseDamage + levelDamage * levels) * (1f + args.damageMultAdd);
-            attackSpeed = (baseAttackSpeed + levelAttackSpeed * levels) * (1f + args.attackSpeedMultAdd);
-            crit = baseCrit + levelCrit * levels;
+            attackSpeed = baseAttackSpeed * (1f + args.attackSpeedMultAdd);
+            crit = baseCrit;
 
             // Slow60 leaves 40% of the speed; Entangle roots.
             float reduction = args.moveSpeedReductionMultAdd + (HasBuff(RoR2Content.Buffs.Slow60) ? 1.5f : 0f);
@@ -279,7 +276,7 @@ namespace RoR2
                 moveSpeed = 0f;
 
             acceleration = baseAcceleration;
-            jumpPower = baseJumpPower + levelJumpPower * levels;
+            jumpPower = baseJumpPower;
             maxJumpCount = baseJumpCount;
         }
 

@@ -16,9 +16,7 @@ namespace RoR2
         {
             public Renderer renderer;
             public Material defaultMaterial;
-            public ShadowCastingMode defaultShadowCastingMode;
             public bool ignoreOverlays;
-            public bool hideOnDeath;
         }
 
         public struct LightInfo

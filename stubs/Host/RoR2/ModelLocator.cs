@@ -6,6 +6,5 @@ namespace RoR2
     public class ModelLocator : MonoBehaviour
     {
         public Transform modelTransform { get; set; }
-        public Transform modelBaseTransform;
     }
 }
