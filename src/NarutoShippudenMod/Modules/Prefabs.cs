@@ -37,9 +37,9 @@ namespace NarutoShippudenMod.Modules
 
         /// <summary>
         /// The body: its parts on the root, a copy of the model under "ModelBase" (feet at the
-        /// bottom of the capsule) and the aim origin. The model gets its
-        /// CharacterModel and a main hurt box. State machines and skills are added afterwards by
-        /// the survivor.
+        /// bottom of the capsule) and the aim origin. The model gets a main hurt box; its
+        /// CharacterModel is set up apart (SetupCharacterModel), and the state machines and skills
+        /// are added afterwards by the survivor.
         /// </summary>
         public static GameObject CreateBodyPrefab(GameObject modelAsset, BodyInfo bodyInfo)
         {
