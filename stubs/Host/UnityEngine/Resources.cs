@@ -49,6 +49,9 @@ namespace UnityEngine
                 ? ScriptableObject.CreateInstance(type)
                 : (Object)Activator.CreateInstance(type, true);
             made.name = name;
+            // A material is never without a shader: a blank one.
+            if (made is Material material)
+                material.shader = new Shader { name = "Standard" };
             return made;
         }
     }
