@@ -1,0 +1,64 @@
+using System.IO;
+using BepInEx;
+using RoR2;
+using StandIn;
+using UnityEngine;
+using Xunit;
+
+// The plug-in and the host stand-in keep static state: tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace NarutoShippudenMod.Tests
+{
+    /// <summary>
+    /// Does the host's part as the example does: wakes the plug-in once as the mod loader would and lets the
+    /// game take its content; then each test gets a fresh world, run and stage, and the survivor for the player.
+    /// </summary>
+    internal static class Host
+    {
+        public const string Naruto = "QuaneniaNarutoShippudenBody";
+        private static bool loaded;
+
+        public static CharacterBody Start(float difficulty = 1f)
+        {
+            if (!loaded)
+            {
+                Paths.ConfigPath = Path.Combine(Path.GetTempPath(), "naruto-tests-" + System.Environment.ProcessId);
+                Game.LoadPlugin(typeof(NarutoShippudenPlugin).Assembly);
+                Game.LoadContent();
+                loaded = true;
+            }
+            Engine.Reset();
+            StandIn.Record.Clear();
+            Random.InitState(7);
+            Game.StartRun(difficulty);
+            Game.StartStage();
+            return Game.SpawnPlayer(Naruto, Vector3.zero);
+        }
+
+        /// <summary>The survivor, past his spawn intro and standing in his main state.</summary>
+        public static CharacterBody Ready(float difficulty = 1f)
+        {
+            CharacterBody player = Start(difficulty);
+            Engine.Run(3f);
+            return player;
+        }
+
+        /// <summary>Holds a player's key for some seconds of game time, then lets it go.</summary>
+        public static void Hold(CharacterBody player, string key, float seconds)
+        {
+            Game.Hold(player, key, true);
+            Engine.Run(seconds);
+            Game.Hold(player, key, false);
+            Engine.Step();
+        }
+
+        /// <summary>A monster of the given health this far in front of the player (who faces +z until aimed).</summary>
+        public static CharacterBody Monster(CharacterBody player, float distance, float health = 1000f)
+        {
+            return Game.SpawnMonster(health, player.footPosition + Vector3.forward * distance);
+        }
+
+        public static float Lost(CharacterBody body) => body.healthComponent.fullHealth - body.healthComponent.health;
+    }
+}
