@@ -82,7 +82,12 @@ namespace Example
                     Spawn();
                     Game.EndRun(words.Length < 2 || words[1] != "lost");
                     break;
-                case "bond": KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]); break;
+                case "bond":
+                    // The partner's own mod would declare it a bond character; the host plays that mod here.
+                    KizunaMod.Kizuna.RegisterCharacter(words[2], null, null);
+                    if (!KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]))
+                        Console.WriteLine("  no bond: the two must be partners standing together, with an enemy near");
+                    break;
                 case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
                 case "stats": Stats(); break;
                 default: Console.WriteLine("  unknown: " + words[0]); break;
