@@ -1,4 +1,4 @@
-// Replacement of the KizunaMod framework: the namespaces every file sees.
+// Replacement of the KizunaMod framework, written from its callers in this plug-in: the namespaces every file sees.
 global using System;
 global using System.Collections.Generic;
 global using System.Linq;

@@ -253,7 +253,7 @@ namespace KizunaMod
             float bestDistance = targetRange * targetRange;
             foreach (var body in CharacterBody.readOnlyInstancesList)
             {
-                if (!Alive(body) || TeamOf(body) == team) continue;
+                if (!Alive(body) || TeamOf(body) == team || TeamOf(body) == TeamIndex.Neutral) continue;
                 float distance = (body.footPosition - from).sqrMagnitude;
                 if (distance > bestDistance) continue;
                 best = body;
