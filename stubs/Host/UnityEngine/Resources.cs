@@ -51,7 +51,7 @@ namespace UnityEngine
             made.name = name;
             // A material is never without a shader: a blank one.
             if (made is Material material)
-                material.shader = new Shader { name = "Standard" };
+                material.shader = Shader.Find("Standard");
             return made;
         }
     }
