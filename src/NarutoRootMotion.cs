@@ -384,6 +384,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
 
             NarutoShippudenMod.Modules.Content.AddEntityState(typeof(NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates.RasenShurikenDash));
 
+            NarutoShippudenMod.Modules.Content.AddEntityState(typeof(NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates.UzumakiRendan));
+
+            NarutoShippudenMod.Modules.Content.AddEntityState(typeof(NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates.TalkNoJutsu));
+
             // The clone states get registered along with the caster's own states in this same
             // call.
             NarutoShippudenMod.Modules.Content.AddEntityState(typeof(NarutoShippudenMod.Survivors.NarutoShippuden.Clones.CloneAppear));
