@@ -67,10 +67,6 @@ namespace RoR2
             if (!body)
                 return null;
             body.master = this;
-            // A body that asks for a first state of its own (an entrance) starts its Body machine in it.
-            EntityStateMachine machine = EntityStateMachine.FindByCustomName(bodyObject, "Body");
-            if (machine && body.preferredInitialStateType.stateType != null)
-                machine.initialStateType = body.preferredInitialStateType;
             if (body.teamComponent)
                 body.teamComponent.teamIndex = teamIndex;
             body.RecalculateStats();

@@ -128,6 +128,10 @@ namespace StandIn
             }
 
             CharacterBody body = master.SpawnBody(position, Quaternion.identity);
+            // A player's entry (no pod): a body that asks for a first state of its own starts its Body machine in it.
+            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
+            if (machine && body.preferredInitialStateType.stateType != null)
+                machine.initialStateType = body.preferredInitialStateType;
             ApplyLoadout(body, bodyName);
             MakeHud();
             localUser.RefreshBody();
@@ -418,6 +422,8 @@ namespace StandIn
             group.hurtBoxes = new[] { hurtBox };
             group.mainHurtBox = hurtBox;
             hurtBox.hurtBoxGroup = group;
+            // Its core is the middle of the body, where the hurt box is.
+            body.coreTransform = hurtBoxHolder.transform;
 
             EntityStateMachine machine = holder.AddComponent<EntityStateMachine>();
             machine.customName = "Body";
