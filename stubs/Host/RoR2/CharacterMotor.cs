@@ -1,6 +1,6 @@
 // Stand-in for the game (Risk of Rain 2): not the real code. Moves a body each fixed frame: walking toward
 // moveDirection at the body's speed (in the air only as far as air control allows), gravity, root motion,
-// stopping at walls and standing on the world's ground below the feet.
+// stopping at walls and at other bodies, and standing on the world's ground below the feet.
 
 namespace RoR2
 {
@@ -99,7 +99,7 @@ namespace RoR2
         {
             Vector3 position = transform.position;
             float feet = FeetOffset();
-            float height = Mathf.Max(-2f * feet, 1f);
+            float height = Height();
 
             // Sideways, up to a wall in the way, and no more speed into it.
             Vector3 flat = new Vector3(delta.x, 0f, delta.z);
@@ -123,6 +123,7 @@ namespace RoR2
                     disableAirControlUntilCollision = false;
                 }
             }
+            flat = PastBodies(position, flat);
             position += flat;
 
             // Up or down, onto the ground when falling onto it or walking over it.
@@ -146,6 +147,47 @@ namespace RoR2
             }
             position.y = newFeetY - feet;
             transform.position = position;
+        }
+
+        // Other living bodies, as upright cylinders of their capsules, are not walked into; along them is free.
+        Vector3 PastBodies(Vector3 position, Vector3 flat)
+        {
+            float feetY = position.y + FeetOffset();
+            float height = Height();
+            foreach (CharacterBody other in CharacterBody.readOnlyInstancesList)
+            {
+                CharacterMotor motor = other.characterMotor;
+                if (!motor || motor == this || !motor.enabled || (other.healthComponent && !other.healthComponent.alive))
+                {
+                    continue;
+                }
+                Vector3 otherPosition = other.transform.position;
+                float otherFeetY = otherPosition.y + motor.FeetOffset();
+                if (otherFeetY >= feetY + height || feetY >= otherFeetY + motor.Height())
+                {
+                    continue;
+                }
+                Vector3 between = otherPosition - position;
+                between.y = 0f;
+                float distance = between.magnitude;
+                if (distance < 1e-4f)
+                {
+                    continue;
+                }
+                Vector3 toward = between / distance;
+                float into = Vector3.Dot(flat, toward);
+                float room = Mathf.Max(0f, distance - capsuleRadius - motor.capsuleRadius);
+                if (into > room)
+                {
+                    flat -= toward * (into - room);
+                }
+            }
+            return flat;
+        }
+
+        float Height()
+        {
+            return Mathf.Max(-2f * FeetOffset(), 1f);
         }
 
         // From the object's position down to the bottom of its capsule (as the body finds its feet).
