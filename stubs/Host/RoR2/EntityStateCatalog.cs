@@ -4,17 +4,15 @@ namespace RoR2
 {
     public static class EntityStateCatalog
     {
-        static Type[] stateTypes = Array.Empty<Type>();
         static readonly Dictionary<Type, int> indices = new Dictionary<Type, int>();
 
         // The game takes the state types registered with ContentAddition.AddEntityState, in order.
         internal static void SetStateTypes(Type[] types)
         {
-            stateTypes = types.ToArray();
             indices.Clear();
-            for (int i = 0; i < stateTypes.Length; i++)
+            for (int i = 0; i < types.Length; i++)
             {
-                indices[stateTypes[i]] = i;
+                indices[types[i]] = i;
             }
         }
 
@@ -22,11 +20,6 @@ namespace RoR2
         public static int GetStateIndex(Type stateType)
         {
             return stateType != null && indices.TryGetValue(stateType, out int index) ? index : -1;
-        }
-
-        public static Type GetStateType(int stateIndex)
-        {
-            return stateIndex >= 0 && stateIndex < stateTypes.Length ? stateTypes[stateIndex] : null;
         }
 
         public static EntityState InstantiateState(Type stateType)

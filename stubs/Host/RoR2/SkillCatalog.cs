@@ -5,7 +5,6 @@ namespace RoR2
     public static class SkillCatalog
     {
         static SkillDef[] skillDefs = Array.Empty<SkillDef>();
-        static SkillFamily[] skillFamilies = Array.Empty<SkillFamily>();
 
         // The game takes the skill defs registered with ContentAddition.AddSkillDef, in order.
         internal static void SetSkillDefs(SkillDef[] defs)
@@ -20,10 +19,9 @@ namespace RoR2
         // The game takes the skill families registered with ContentAddition.AddSkillFamily, in order.
         internal static void SetSkillFamilies(SkillFamily[] families)
         {
-            skillFamilies = families.ToArray();
-            for (int i = 0; i < skillFamilies.Length; i++)
+            for (int i = 0; i < families.Length; i++)
             {
-                skillFamilies[i].catalogIndex = i;
+                families[i].catalogIndex = i;
             }
         }
 
@@ -36,11 +34,6 @@ namespace RoR2
         public static int FindSkillIndexByName(string skillName)
         {
             return Array.FindIndex(skillDefs, def => def.skillName == skillName);
-        }
-
-        public static SkillFamily GetSkillFamily(int skillFamilyIndex)
-        {
-            return skillFamilyIndex >= 0 && skillFamilyIndex < skillFamilies.Length ? skillFamilies[skillFamilyIndex] : null;
         }
     }
 }
