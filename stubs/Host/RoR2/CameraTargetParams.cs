@@ -18,16 +18,12 @@ namespace RoR2
 
         public CharacterCameraParams cameraParams;
 
-        // The overrides in place, by handle. Made per object: a copied prefab would otherwise share it.
-        Dictionary<int, CameraParamsOverrideRequest> overrides;
+        // The overrides in place, by handle. Made again in Awake, so that a copy of a prefab never shares it.
+        Dictionary<int, CameraParamsOverrideRequest> overrides = new Dictionary<int, CameraParamsOverrideRequest>();
         int lastId;
 
         public CameraParamsOverrideHandle AddParamsOverride(CameraParamsOverrideRequest request, float transitionDuration)
         {
-            if (overrides == null)
-            {
-                overrides = new Dictionary<int, CameraParamsOverrideRequest>();
-            }
             lastId++;
             overrides[lastId] = request;
             return new CameraParamsOverrideHandle { id = lastId };
@@ -36,7 +32,7 @@ namespace RoR2
         // Gives back an empty handle, for the caller to keep.
         public CameraParamsOverrideHandle RemoveParamsOverride(CameraParamsOverrideHandle handle, float transitionDuration)
         {
-            overrides?.Remove(handle.id);
+            overrides.Remove(handle.id);
             return default;
         }
 

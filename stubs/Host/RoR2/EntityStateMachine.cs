@@ -17,9 +17,9 @@ namespace RoR2
         // The priority the waiting state was set with.
         InterruptPriority nextStatePriority;
 
-        // The object's components the states use, looked up once found. Made per object in Awake: a copied
-        // prefab would otherwise share its dictionary.
-        Dictionary<Type, Component> common;
+        // The object's components the states use, looked up once found. Made again in Awake, so that a copy of
+        // a prefab never shares the prefab's dictionary.
+        Dictionary<Type, Component> common = new Dictionary<Type, Component>();
 
         void Awake()
         {
@@ -28,7 +28,6 @@ namespace RoR2
 
         internal T Common<T>() where T : Component
         {
-            common ??= new Dictionary<Type, Component>();
             if (common.TryGetValue(typeof(T), out Component found) && found)
             {
                 return (T)found;

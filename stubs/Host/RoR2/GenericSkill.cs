@@ -28,8 +28,8 @@ namespace RoR2
         public SkillDef baseSkill { get; private set; }
         public SkillDef skillDef { get; private set; }
 
-        // Made per object in Awake: a copied prefab would otherwise share its list.
-        List<SkillOverride> overrides;
+        // Made again in Awake, so that a copy of a prefab never shares the prefab's list.
+        List<SkillOverride> overrides = new List<SkillOverride>();
 
         public CharacterBody characterBody => GetComponent<CharacterBody>();
 
@@ -68,14 +68,13 @@ namespace RoR2
 
         public void SetSkillOverride(object source, SkillDef newSkillDef, SkillOverridePriority priority)
         {
-            overrides ??= new List<SkillOverride>();
             overrides.Add(new SkillOverride { source = source, skillDef = newSkillDef, priority = priority });
             Assign();
         }
 
         public void UnsetSkillOverride(object source, SkillDef oldSkillDef, SkillOverridePriority priority)
         {
-            int index = overrides == null ? -1 : overrides.FindLastIndex(o => o.source == source && o.skillDef == oldSkillDef && o.priority == priority);
+            int index = overrides.FindLastIndex(o => o.source == source && o.skillDef == oldSkillDef && o.priority == priority);
             if (index < 0)
             {
                 return;
@@ -90,7 +89,7 @@ namespace RoR2
             SkillDef wanted = baseSkill;
             SkillOverridePriority best = default;
             bool found = false;
-            foreach (SkillOverride o in overrides ?? new List<SkillOverride>())
+            foreach (SkillOverride o in overrides)
             {
                 if (!found || o.priority >= best)
                 {
