@@ -97,6 +97,9 @@ namespace NarutoShippudenMod.Modules
             capsule.radius = capsuleRadius;
             capsule.height = capsuleHeight;
             capsule.center = Vector3.zero;
+            // A body's rigid body is kinematic: the motor moves it.
+            Rigidbody rigidbody = bodyPrefab.AddComponent<Rigidbody>();
+            rigidbody.isKinematic = true;
             KinematicCharacterMotor kinematicMotor = bodyPrefab.AddComponent<KinematicCharacterMotor>();
             kinematicMotor.Capsule = capsule;
             kinematicMotor.SetCapsuleDimensions(capsuleRadius, capsuleHeight, 0f);

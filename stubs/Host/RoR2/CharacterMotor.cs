@@ -150,6 +150,7 @@ namespace RoR2
         }
 
         // Other living bodies, as upright cylinders of their capsules, are not walked into; along them is free.
+        // A body whose rigid body this motor ignores is passed through.
         Vector3 PastBodies(Vector3 position, Vector3 flat)
         {
             float feetY = position.y + FeetOffset();
@@ -158,6 +159,11 @@ namespace RoR2
             {
                 CharacterMotor motor = other.characterMotor;
                 if (!motor || motor == this || !motor.enabled || (other.healthComponent && !other.healthComponent.alive))
+                {
+                    continue;
+                }
+                Rigidbody rigidbody = other.GetComponent<Rigidbody>();
+                if (rigidbody && ignoredRigidbodies != null && Array.IndexOf(ignoredRigidbodies, rigidbody) >= 0)
                 {
                     continue;
                 }
