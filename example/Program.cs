@@ -81,6 +81,10 @@ namespace Example
                     Game.StartStage();
                     Spawn();
                     Game.EndRun(words.Length < 2 || words[1] != "lost");
+                    // Back from the game-over screen, the player starts the next run (what the profile unlocked stays).
+                    Game.StartRun();
+                    Game.StartStage();
+                    Spawn();
                     break;
                 case "bond":
                     // The partner's own mod would declare it a bond character; the host plays that mod here.
@@ -161,6 +165,9 @@ namespace Example
             if (!player)
                 return;
             Console.WriteLine($"  player: health {player.healthComponent.health:0.0}/{player.healthComponent.fullHealth:0.0}, damage {player.damage:0.0}, attack speed {player.attackSpeed:0.00}, move speed {player.moveSpeed:0.00}, armor {player.armor:0.0}");
+            ModelSkinController skins = player.modelLocator.modelTransform.GetComponent<ModelSkinController>();
+            Console.WriteLine($"  loadout: " + string.Join(", ", player.GetComponents<GenericSkill>().Select(slot => $"{slot.skillName} {Language.GetString(slot.skillDef.skillNameToken)}"))
+                + $", skin {Language.GetString(skins.skins[player.skinIndex].nameToken)}");
         }
 
         private static float Number(string[] words, int index, float fallback)

@@ -18,17 +18,19 @@ namespace StandIn
         // Bodies built at run time, by name.
         private static readonly Dictionary<string, GameObject> builtBodies = new Dictionary<string, GameObject>();
 
-        /// <summary>The player at this machine; its profile keeps what it has unlocked (a fresh one after Engine.Reset).</summary>
+        /// <summary>The player at this machine; its profile keeps what it has unlocked and its loadout (a fresh one after Engine.Reset).</summary>
         public static LocalUser localUser { get; private set; } = new LocalUser();
 
         static Game()
         {
-            // Each frame the local user looks at the body it plays; a reset starts a new user.
+            // Each frame the local user looks at the body it plays; a reset starts a new user, with the first loadout.
             Engine.frameStarting += () => localUser.RefreshBody();
             Engine.resetDone += () =>
             {
                 AchievementManager.Uninstall(localUser);
                 localUser = new LocalUser();
+                chosenVariants.Clear();
+                chosenSkins.Clear();
             };
         }
 
