@@ -124,8 +124,8 @@ namespace RoR2
             StandIn.Record.Add("damage", text);
         }
 
-        // Death: the death state (CharacterDeathBehavior) or, without one, the body goes after 2 s; the
-        // global death event; the master loses the body.
+        // Death: the rewards, the death state (CharacterDeathBehavior) or, without one, the body goes after 2 s;
+        // the global death event; the master loses the body.
         private void Die(DamageReport report)
         {
             if (died)
@@ -133,6 +133,9 @@ namespace RoR2
             died = true;
             GameObject killer = report.damageInfo.attacker;
             StandIn.Record.Add("death", gameObject.name + (killer ? " by " + killer.name : ""));
+            DeathRewards rewards = GetComponent<DeathRewards>();
+            if (rewards)
+                rewards.OnKilledServer(report);
 
             CharacterDeathBehavior deathBehavior = GetComponent<CharacterDeathBehavior>();
             if (!deathBehavior || !deathBehavior.OnDeath())

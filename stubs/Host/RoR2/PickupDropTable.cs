@@ -4,5 +4,7 @@ namespace RoR2
 {
     public class PickupDropTable : ScriptableObject
     {
+        /// <summary>One pickup rolled from the table, or null when it has none.</summary>
+        internal virtual ItemDef GenerateDrop() => null;
     }
 }
