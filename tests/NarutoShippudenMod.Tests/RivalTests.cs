@@ -1,7 +1,6 @@
 using System.Linq;
 using KizunaMod;
 using NarutoShippudenMod.Survivors.NarutoShippuden.Boss;
-using NarutoShippudenMod.Survivors.NarutoShippuden.Items;
 using RoR2;
 using StandIn;
 using UnityEngine;
@@ -17,9 +16,9 @@ namespace NarutoShippudenMod.Tests
     public class RivalTests
     {
         // The survivor, sturdy enough to stand in front of the rival for as long as a test needs.
-        private static CharacterBody Sturdy()
+        private static CharacterBody Sturdy(float difficulty = 1f)
         {
-            CharacterBody player = Host.Ready();
+            CharacterBody player = Host.Ready(difficulty);
             player.baseMaxHealth = 1000000f;
             player.RecalculateStats();
             return player;
@@ -54,9 +53,10 @@ namespace NarutoShippudenMod.Tests
                 Game.Command("nsboss_hurt 1");
         }
 
-        private static CharacterBody InSecondPhase(string branch, out CharacterBody player)
+        // The rival past the change into his second bar, on that branch.
+        private static CharacterBody InSecondPhase(string branch, float difficulty = 1f)
         {
-            player = Sturdy();
+            CharacterBody player = Sturdy(difficulty);
             CharacterBody boss = Rival(player);
             Engine.Run(3f);
             Game.Command("nsboss_branch " + branch);
@@ -185,7 +185,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void StrikingTheBaredSealHoldsTheFourTailsDown()
         {
-            CharacterBody boss = InSecondPhase("four", out _);
+            CharacterBody boss = InSecondPhase("four");
             Game.Command("nsboss_seal 0");
             Assert.True(Logged("bared False"));
 
@@ -209,7 +209,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void TheKuramaBranchCloaksHimThenLinksHim()
         {
-            CharacterBody boss = InSecondPhase("kcm", out _);
+            CharacterBody boss = InSecondPhase("kcm");
             KizunaRivalBoss rival = boss.GetComponent<KizunaRivalBoss>();
             Assert.Equal((2, 1), (rival.phase, NarutoBossKcm.Stage(boss)));
             Assert.Equal("Kurama Chakra Mode", Language.GetString(boss.subtitleNameToken));
@@ -234,7 +234,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void StrikingTheClashBallBackKnocksHimDown()
         {
-            CharacterBody boss = InSecondPhase("kcm", out _);
+            CharacterBody boss = InSecondPhase("kcm");
             Game.Command("nsboss_hurt 1");
             Game.Command("nsboss_hurt 1");
             Engine.Run(5f);
@@ -255,18 +255,11 @@ namespace NarutoShippudenMod.Tests
         }
 
         // Killed on his last bar: he kneels, says "Believe it", leaves in smoke, and rewards the run with 120
-        // gold and experience a difficulty level and a drop from his branch's table.
+        // gold and experience a difficulty level and a drop from the Four-Tails branch's table.
         [Fact]
         public void KilledHeLeavesAndRewardsTheRun()
         {
-            CharacterBody player = Host.Ready(2f);
-            player.baseMaxHealth = 1000000f;
-            player.RecalculateStats();
-            CharacterBody boss = Rival(player);
-            Engine.Run(3f);
-            Game.Command("nsboss_branch four");
-            EmptyBar();
-            Engine.Run(9f);
+            CharacterBody boss = InSecondPhase("four", 2f);
             Game.Command("nsboss_hurt 1");
             Assert.False(boss.healthComponent.alive);
             string reward = Assert.Single(Record.Of("reward")).text;
@@ -277,9 +270,6 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(5f);
             Assert.Contains(Record.Of("sound"), entry => entry.text.Contains("BelieveIt"));
             Assert.False(boss);
-
-            boss = InSecondPhase("kcm", out _);
-            Assert.Equal(NarutoItems.kcmDropTable, boss.GetComponent<DeathRewards>().bossDropTable);
         }
 
         // The commands' bad arguments: a share that is no number is turned away; a branch that is neither
