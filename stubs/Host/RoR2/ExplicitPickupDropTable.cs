@@ -22,6 +22,7 @@ namespace RoR2
             }
             return pickupEntries.LastOrDefault(entry => entry.pickupDef)?.pickupDef;
         }
+
         public class PickupDefEntry
         {
             public PickupDefEntry() { }
