@@ -18,14 +18,6 @@ namespace NarutoShippudenMod.Tests
         private const string Talk = "Skills.Quanenia.NarutoShippuden.Talk";
         private const string Kurama = "Skills.Quanenia.NarutoShippuden.KuramaMode";
 
-        // The survivor once his spawn intro (and its invincibility) is over.
-        private static CharacterBody Playing()
-        {
-            CharacterBody player = Host.Start();
-            Engine.Run(4f);
-            return player;
-        }
-
         private static bool Unlocked(string name) => StandIn.Record.Of("unlock").Any(e => e.text == name);
 
         private static bool Entered(string state) => StandIn.Record.Of("state").Any(e => e.text == "QuaneniaNarutoShippudenBody(Clone)/Body: " + state);
@@ -91,7 +83,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void BeatingTheTeleporterBossAfterFallingBelowATenthUnlocksRendan()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             CharacterBody boss = Teleporter(player, 10f);
             player.healthComponent.TakeDamage(new DamageInfo { damage = 140f, attacker = boss.gameObject, position = player.corePosition });
             Engine.Step();
@@ -112,7 +104,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void NeverGiveUpCountsOnlyADipDuringThatFight()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             CharacterBody monster = Host.Monster(player, 20f);
             player.healthComponent.TakeDamage(new DamageInfo { damage = 140f, attacker = monster.gameObject, position = player.corePosition });
             Engine.Step();
@@ -132,7 +124,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void ChargingTheTeleporterInItsZoneWithoutHurtingItsBossUnlocksTalk()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             CharacterBody boss = Teleporter(player, 1000f, 8f);
             Engine.Run(1f);
             // An ally's blow on the boss is not his own.
@@ -153,7 +145,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void HurtingTheBossOrLeavingTheZoneKeepsTalkLocked()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             CharacterBody boss = Teleporter(player, 1000f);
             Host.Hold(player, "primary", 0.3f);
             Assert.True(Host.Lost(boss) > 0f);
@@ -172,7 +164,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void BeatingMithrixWithoutRunningDryUnlocksTheKuramaChoice()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             // In and out of the Four-Tails by his own hand: the gauge is emptied, but it never ran dry.
             FormGauge.Of(player).value = 30f;
             Engine.Step();
@@ -197,7 +189,7 @@ namespace NarutoShippudenMod.Tests
         [Fact]
         public void AGaugeThatRanDryKeepsKuramaLocked()
         {
-            CharacterBody player = Playing();
+            CharacterBody player = Host.Ready();
             FormGauge.Of(player).value = 30f;
             Engine.Step();
             PressFormKey();
