@@ -89,6 +89,7 @@ namespace Example
                         Console.WriteLine("  no bond: the two must be partners standing together, with an enemy near");
                     break;
                 case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
+                case "display": Game.ShowDisplay(BodyName); break;
                 case "stats": Stats(); break;
                 default: Console.WriteLine("  unknown: " + words[0]); break;
             }

@@ -207,6 +207,38 @@ namespace StandIn
             }
         }
 
+        /// <summary>
+        /// The character select shows the survivor's lobby display to the local player: a copy of the display prefab
+        /// on a mannequin slot of the local network user. Destroying the slot takes it away.
+        /// </summary>
+        public static GameObject ShowDisplay(string bodyName)
+        {
+            SurvivorDef survivor = SurvivorCatalog.FindSurvivorDefFromBody(BodyCatalog.FindBodyPrefab(bodyName));
+            if (!survivor || !survivor.displayPrefab)
+                throw new ArgumentException("no survivor display for " + bodyName);
+            var slot = new GameObject("SurvivorMannequinSlot").AddComponent<RoR2.SurvivorMannequins.SurvivorMannequinSlotController>();
+            slot.networkUser = localUser.currentNetworkUser;
+            return Object.Instantiate(survivor.displayPrefab, slot.transform);
+        }
+
+        /// <summary>
+        /// Runs the action as a remote client's machine would: NetworkServer.active reads false while it runs. What
+        /// it sends to the server arrives on the next frame, where the server receives it.
+        /// </summary>
+        public static void AsClient(Action action)
+        {
+            bool was = NetworkServer.playingClient;
+            NetworkServer.playingClient = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                NetworkServer.playingClient = was;
+            }
+        }
+
         /// <summary>Ends the run, cleared (won) or lost: the game-over report, then the run is gone with the player's master and body.</summary>
         public static void EndRun(bool cleared)
         {

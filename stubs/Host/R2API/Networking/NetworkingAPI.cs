@@ -1,6 +1,9 @@
 // Stand-in for the R2API modding library: not the real code. Network messages: one process is host, server and
 // client, so a message sent is written to bytes and, on the next frame, read into a fresh instance whose
-// OnReceived runs.
+// OnReceived runs: on the server for one sent to the server, on a remote client (NetworkServer.active false)
+// for one sent to the clients. The receipt is recorded (kind "net") with the fields as they were read.
+
+using System.Reflection;
 
 namespace R2API.Networking
 {
@@ -35,6 +38,17 @@ namespace R2API.Networking
             queue.Add(new Sent { type = message.GetType(), bytes = writer.ToArray(), destination = destination });
         }
 
+        // The message's fields as "name=value", an object by its name.
+        private static string Fields(INetMessage message)
+        {
+            var fields = message.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            return string.Join(", ", fields.Select(field =>
+            {
+                object value = field.GetValue(message);
+                return field.Name + "=" + (value is Object unityObject ? (unityObject ? unityObject.name : "none") : value);
+            }));
+        }
+
         // At the start of each frame: what was sent before it.
         private static void DeliverQueued()
         {
@@ -44,8 +58,11 @@ namespace R2API.Networking
             {
                 var message = (INetMessage)Activator.CreateInstance(sent.type, true);
                 message.Deserialize(new NetworkReader(sent.bytes));
-                StandIn.Record.Add("net", sent.type.Name + " -> " + sent.destination);
-                message.OnReceived();
+                StandIn.Record.Add("net", sent.type.Name + " -> " + sent.destination + ": " + Fields(message));
+                if (sent.destination == NetworkDestination.Clients)
+                    StandIn.Game.AsClient(message.OnReceived);
+                else
+                    message.OnReceived();
             }
         }
     }
