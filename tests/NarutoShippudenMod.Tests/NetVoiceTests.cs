@@ -38,7 +38,6 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = Host.Ready();
             CharacterBody monster = Host.Monster(player, 40f);
-            Engine.Run(1f);
             Learned.Add(player, 3f);
             Learned.Add(monster, 3f);
             Game.AsClient(() =>
@@ -79,7 +78,8 @@ namespace NarutoShippudenMod.Tests
         public void HeavyHitsAreVoicedFourSecondsApartAndClonesStaySilent()
         {
             CharacterBody player = Host.Ready();
-            Engine.Run(2.5f);
+            // His intro line has ended: a line still being said isn't cut by a hurt line.
+            Engine.Run(1.5f);
             int Hurts() => Voice().Count(line => line.Contains("_Hurt_"));
             var hurts = new List<int>();
             foreach ((float wait, float share) in new[] { (0f, 0.1f), (0f, 0.2f), (3f, 0.2f), (1.2f, 0.2f) })
