@@ -67,6 +67,7 @@ namespace Example
                     break;
                 case "wait": Engine.Run(Number(words, 1, 1f)); break;
                 case "monster": Game.SpawnMonster(Number(words, 2, 1000f), Ahead(Number(words, 1, 5f)), words.Length > 3 ? words[3] : "MonsterBody"); break;
+                case "wall": Game.PlaceWall(Ahead(Number(words, 1, 3f)), Quaternion.Euler(0f, yaw, 0f), Number(words, 2, 6f)); break;
                 case "ally": Game.SpawnAlly(words[1], Ahead(Number(words, 2, 3f))); break;
                 case "give": Give(words[1], (int)Number(words, 2, 1f)); break;
                 case "console": Game.Command(string.Join(" ", words.Skip(1))); break;
@@ -101,6 +102,7 @@ namespace Example
         }
 
         // Holds a key for some seconds, letting time pass, then lets it go; "form" is the form key of the config.
+        // Keys joined by '+' are held together (e.g. "forward+jump").
         private static void Hold(string key, float seconds)
         {
             if (key == "form")
@@ -112,9 +114,12 @@ namespace Example
             }
             else
             {
-                Game.Hold(player, key, true);
+                string[] keys = key.Split('+');
+                foreach (string one in keys)
+                    Game.Hold(player, one, true);
                 Engine.Run(seconds);
-                Game.Hold(player, key, false);
+                foreach (string one in keys)
+                    Game.Hold(player, one, false);
             }
             Engine.Step();
         }
@@ -160,7 +165,7 @@ namespace Example
         {
             if (!player)
                 return;
-            Console.WriteLine($"  player: health {player.healthComponent.health:0.0}/{player.healthComponent.fullHealth:0.0}, damage {player.damage:0.0}, attack speed {player.attackSpeed:0.00}, move speed {player.moveSpeed:0.00}, armor {player.armor:0.0}");
+            Console.WriteLine($"  player: health {player.healthComponent.health:0.0}/{player.healthComponent.fullHealth:0.0}, damage {player.damage:0.0}, attack speed {player.attackSpeed:0.00}, move speed {player.moveSpeed:0.00}, armor {player.armor:0.0}, feet at {player.footPosition}");
         }
 
         private static float Number(string[] words, int index, float fallback)

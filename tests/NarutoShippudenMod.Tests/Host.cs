@@ -40,7 +40,7 @@ namespace NarutoShippudenMod.Tests
         public static CharacterBody Ready(float difficulty = 1f)
         {
             CharacterBody player = Start(difficulty);
-            Engine.Run(3f);
+            Engine.Run(3.6f);
             return player;
         }
 

@@ -171,6 +171,22 @@ namespace StandIn
             return NewMaster(bodyName + "Master", BuiltBody(bodyName), TeamIndex.Player, null).SpawnBody(position, Quaternion.identity);
         }
 
+        /// <summary>A wall of the stage's level: a world-layer slab 20 m wide, 1 m thick and this high, standing on the
+        /// floor with its near face at the position, across the way the rotation faces.</summary>
+        public static GameObject PlaceWall(Vector3 position, Quaternion facing, float height)
+        {
+            var wall = new GameObject("Wall");
+            wall.layer = LayerIndex.world.intVal;
+            wall.transform.position = position + facing * Vector3.forward * 0.5f;
+            wall.transform.rotation = facing;
+            if (Stage.instance)
+                wall.transform.SetParent(Stage.instance.transform, true);
+            BoxCollider box = wall.AddComponent<BoxCollider>();
+            box.size = new Vector3(20f, height, 1f);
+            box.center = new Vector3(0f, height * 0.5f, 0f);
+            return wall;
+        }
+
         /// <summary>Holds or releases a key on a player's body: primary, secondary, utility, special, jump, sprint, or
         /// forward, back, left, right to walk.</summary>
         public static void Hold(CharacterBody body, string key, bool down)
@@ -370,7 +386,7 @@ namespace StandIn
 
         // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye)
         // on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in GenericCharacterMain,
-        // a motor.
+        // a motor, and stuns taken on its Body machine.
         private static GameObject BuiltBody(string bodyName)
         {
             if (builtBodies.TryGetValue(bodyName, out GameObject built) && built)
@@ -389,6 +405,7 @@ namespace StandIn
             holder.AddComponent<KinematicCharacterMotor>();
             holder.AddComponent<CharacterMotor>();
             holder.AddComponent<SkillLocator>();
+            holder.AddComponent<SetStateOnHurt>();
             CharacterBody body = holder.AddComponent<CharacterBody>();
             body.baseNameToken = bodyName;
             body.baseMaxHealth = 100f;
