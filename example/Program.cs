@@ -67,7 +67,11 @@ namespace Example
                     break;
                 case "wait": Engine.Run(Number(words, 1, 1f)); break;
                 case "monster": Game.SpawnMonster(Number(words, 2, 1000f), Ahead(Number(words, 1, 5f)), words.Length > 3 ? words[3] : "MonsterBody"); break;
-                case "ally": Game.SpawnAlly(words[1], Ahead(Number(words, 2, 3f))); break;
+                case "ally":
+                    // An ally of another mod is one of its bond characters (see "bond").
+                    KizunaMod.Kizuna.RegisterCharacter(words[1], null, null);
+                    Game.SpawnAlly(words[1], Ahead(Number(words, 2, 3f)));
+                    break;
                 case "give": Give(words[1], (int)Number(words, 2, 1f)); break;
                 case "console": Game.Command(string.Join(" ", words.Skip(1))); break;
                 case "choose": Game.Choose(BodyName, (int)Number(words, 1, 0f), (int)Number(words, 2, 0f)); break;
@@ -87,6 +91,15 @@ namespace Example
                     KizunaMod.Kizuna.RegisterCharacter(words[2], null, null);
                     if (!KizunaMod.Kizuna.StartBond(player, Partner(words[2]), words[1]))
                         Console.WriteLine("  no bond: the two must be partners standing together, with an enemy near");
+                    break;
+                case "signal": Signal(words[1], words[2], words.Length > 3 && words[3] == "clone"); break;
+                case "mark":
+                    // The partner's mod marks the enemies: its check holds for every monster.
+                    KizunaMod.Kizuna.RegisterCheck(words[1], body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster);
+                    break;
+                case "valley":
+                    if (!KizunaMod.KizunaValley.Play(words.Length > 1 ? words[1] : "Shippuden", Ahead(10f) + Vector3.up))
+                        Console.WriteLine("  no valley actor registered for that key");
                     break;
                 case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
                 case "stats": Stats(); break;
@@ -134,6 +147,18 @@ namespace Example
         private static CharacterBody Partner(string bodyName)
         {
             return CharacterBody.readOnlyInstancesList.FirstOrDefault(body => body.name.StartsWith(bodyName)) ?? Game.SpawnAlly(bodyName, Ahead(3f));
+        }
+
+        // The partner's mod raises a signal from its body, about one of the player's clones or the enemy nearest it.
+        private static void Signal(string name, string partnerName, bool atClone)
+        {
+            KizunaMod.Kizuna.RegisterCharacter(partnerName, null, null);
+            CharacterBody partner = Partner(partnerName);
+            CharacterBody other = atClone
+                ? CharacterBody.readOnlyInstancesList.FirstOrDefault(body => body.name.StartsWith(BodyName.Replace("Body", "CloneBody")))
+                : CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
+                    .OrderBy(body => (body.corePosition - partner.corePosition).sqrMagnitude).FirstOrDefault();
+            KizunaMod.Kizuna.Raise(name, new KizunaMod.Kizuna.Signal { source = partner, other = other, point = other ? other.corePosition : partner.corePosition });
         }
 
         private static void Give(string itemName, int count)

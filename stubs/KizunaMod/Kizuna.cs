@@ -92,9 +92,10 @@ namespace KizunaMod
             list.Add(handler);
         }
 
-        /// <summary>Runs every handler of the signal now, each on its own, over a copy of the list.</summary>
+        /// <summary>Recorded, then runs every handler of the signal now, each on its own, over a copy of the list.</summary>
         public static void Raise(string signal, Signal data)
         {
+            StandIn.Record.Add("signal", signal + " from " + (data.source ? data.source.name : "nobody") + (data.other ? " at " + data.other.name : ""));
             if (!handlers.TryGetValue(signal, out var list)) return;
             foreach (var handler in list.ToArray())
             {

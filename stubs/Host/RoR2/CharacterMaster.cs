@@ -67,9 +67,10 @@ namespace RoR2
             if (!body)
                 return null;
             body.master = this;
-            // A body that asks for a first state of its own (an entrance) starts its Body machine in it.
+            // A player's body that asks for a first state of its own (an entrance) starts its Body machine in it, as a
+            // player's entry does; other bodies (summons, monsters) start in their machine's own first state.
             EntityStateMachine machine = EntityStateMachine.FindByCustomName(bodyObject, "Body");
-            if (machine && body.preferredInitialStateType.stateType != null)
+            if (machine && body.preferredInitialStateType.stateType != null && playerCharacterMasterController)
                 machine.initialStateType = body.preferredInitialStateType;
             if (body.teamComponent)
                 body.teamComponent.teamIndex = teamIndex;

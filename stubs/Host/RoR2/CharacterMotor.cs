@@ -41,9 +41,15 @@ namespace RoR2
             }
         }
 
+        // A grounded body sticks to the ground under a push that would lift it slower than 6 m/s, unless it always applies.
         public void ApplyForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
         {
-            velocity += force / mass;
+            Vector3 change = force / mass;
+            if (isGrounded && !alwaysApply && change.y < 6f)
+            {
+                change.y = 0f;
+            }
+            velocity += change;
             if (disableAirControlUntilCollision)
             {
                 this.disableAirControlUntilCollision = true;

@@ -172,13 +172,13 @@ namespace RoR2
             return health - before;
         }
 
-        // Pushes the body: its motor's velocity, or its rigidbody's, changes by force / mass.
+        // Pushes the body: through its motor, or its rigidbody's velocity changes by force / mass.
         public void TakeDamageForce(Vector3 force, bool alwaysApply = false, bool disableAirControlUntilCollision = false)
         {
             if (!body)
                 return;
             if (body.characterMotor)
-                body.characterMotor.velocity += force / Mathf.Max(1f, body.characterMotor.mass);
+                body.characterMotor.ApplyForce(force, alwaysApply, disableAirControlUntilCollision);
             else if (body.rigidbody)
                 body.rigidbody.velocity += force / Mathf.Max(1f, body.rigidbody.mass);
         }
