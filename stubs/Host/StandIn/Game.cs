@@ -130,10 +130,6 @@ namespace StandIn
             }
 
             CharacterBody body = master.SpawnBody(position, Quaternion.identity);
-            // A player's entry (no pod): a body that asks for a first state of its own starts its Body machine in it.
-            EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
-            if (machine && body.preferredInitialStateType.stateType != null)
-                machine.initialStateType = body.preferredInitialStateType;
             ApplyLoadout(body, bodyName);
             MakeHud();
             localUser.RefreshBody();
