@@ -91,6 +91,9 @@ namespace NarutoShippudenMod.Tests
             CharacterBody player = Sturdy();
             CharacterBody boss = Rival(player);
             CharacterBody ally = Game.SpawnAlly("AllyBody", player.footPosition + Vector3.back * 10f);
+            // Sturdy too: his clones fight whoever they see.
+            ally.baseMaxHealth = 1000000f;
+            ally.RecalculateStats();
             NarutoBossBrain brain = boss.GetComponent<NarutoBossBrain>();
             Engine.Run(4f);
             Assert.Equal(player, brain.Target);
