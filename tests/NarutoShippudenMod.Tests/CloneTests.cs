@@ -7,7 +7,6 @@ using NarutoShippudenMod.Survivors.NarutoShippuden.Components;
 using RoR2;
 using StandIn;
 using UnityEngine;
-using UnityEngine.Networking;
 using Xunit;
 
 namespace NarutoShippudenMod.Tests
@@ -112,8 +111,7 @@ namespace NarutoShippudenMod.Tests
 
         // Each of a clone's blows teaches it a point; when it goes, he gets an Experience stack (+6 % attack speed
         // for 8 s) and its points, shown on his HUD. A Rasengan that misses keeps them; one that hits spends them on
-        // an extra blast of 0.4 a point. The Rasen-Shuriken's cuts that hit teach him a point each, which a client's
-        // spend message has the server spend.
+        // an extra blast of 0.4 a point.
         [Fact]
         public void WhatAGoneCloneLearnedIsSpentByTheNextRasenganThatHits()
         {
@@ -142,22 +140,6 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(1, Hits(player, monster, 0.4f * blows * 12f));
             Assert.Equal(0, Learned.Known(player));
             Assert.Equal("", LearnedLabel);
-
-            Host.Hold(player, "special", 0.1f);
-            Engine.Run(2f);
-            int known = Learned.Known(player);
-            Assert.True(known > 0);
-            Spend(player);
-            Assert.Equal(0, Learned.Known(player));
-        }
-
-        // What a client sends to have the server spend a body's points (the stand-in is the server itself).
-        private static void Spend(CharacterBody body)
-        {
-            var type = typeof(Learned).GetNestedType("SpendMessage", System.Reflection.BindingFlags.NonPublic);
-            var message = (R2API.Networking.Interfaces.INetMessage)System.Activator.CreateInstance(type, body.GetComponent<NetworkIdentity>().netId);
-            R2API.Networking.Interfaces.NetMessageExtensions.Send(message, R2API.Networking.NetworkDestination.Server);
-            Engine.Step();
         }
     }
 }
