@@ -59,6 +59,36 @@ namespace NarutoShippudenMod.Tests
             return Game.SpawnMonster(health, player.footPosition + Vector3.forward * distance);
         }
 
+        /// <summary>The survivor with his form row on Kurama Chakra Mode, unlocked for this run's player, past his intro.</summary>
+        public static CharacterBody ReadyKurama()
+        {
+            Start();
+            Game.Unlock("Skills.Quanenia.NarutoShippuden.KuramaMode");
+            Game.Choose(Naruto, 4, 1);
+            CharacterBody player = Game.SpawnPlayer(Naruto, Vector3.zero);
+            Game.Choose(Naruto, 4, 0);
+            Engine.Run(3f);
+            return player;
+        }
+
+        /// <summary>Presses the form key (X, the config's default) for one frame.</summary>
+        public static void PressForm()
+        {
+            Keyboard.Hold(KeyCode.X, true);
+            Engine.Step();
+            Keyboard.Hold(KeyCode.X, false);
+            Engine.Step();
+        }
+
+        /// <summary>Charges the form gauge as play does: the player swings through weak monsters beside him, and kills them.</summary>
+        public static void Charge(CharacterBody player, int kills = 9)
+        {
+            for (int i = 0; i < kills; i++)
+                Monster(player, 2f, 10f);
+            Hold(player, "primary", 0.3f);
+            Engine.Run(1f);
+        }
+
         public static float Lost(CharacterBody body) => body.healthComponent.fullHealth - body.healthComponent.health;
     }
 }

@@ -368,8 +368,8 @@ namespace StandIn
             return part;
         }
 
-        // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye)
-        // on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in GenericCharacterMain,
+        // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye, its
+        // middle the body's core) on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in GenericCharacterMain,
         // a motor.
         private static GameObject BuiltBody(string bodyName)
         {
@@ -418,6 +418,7 @@ namespace StandIn
             group.hurtBoxes = new[] { hurtBox };
             group.mainHurtBox = hurtBox;
             hurtBox.hurtBoxGroup = group;
+            body.coreTransform = hurtBoxHolder.transform;
 
             EntityStateMachine machine = holder.AddComponent<EntityStateMachine>();
             machine.customName = "Body";
