@@ -53,5 +53,183 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal("Uzumaki Combo", Skills(player)[0]);
             Assert.True(player.HasBuff(KyuubiResidue.residueBuff));
         }
+
+        [Fact]
+        public void KuramaChakraModeComesOnTheKeyAndLeavesOnIt()
+        {
+            CharacterBody player = Host.ReadyKurama();
+            Host.Charge(player);
+            Assert.Equal(31, player.GetBuffCount(FourTailsContent.chakraBuff)); // 9 kills × 3 and 9 hits × 0.5
+            Host.PressForm();
+            Assert.Equal("KuramaEnter", Body(player));
+            Engine.Run(1.5f);
+            Assert.True(player.HasBuff(KuramaContent.formBuff));
+            Assert.Equal(new[] { "Kurama's Flurry", "Rasenrangan", "Kurama's Flash", "Rasenkyūgan" }, Skills(player));
+            Assert.Equal(12f * 1.67f, player.damage, 2);
+
+            Host.Monster(player, 6f);
+            StandIn.Record.Clear();
+            Host.Hold(player, "utility", 0.1f);
+            Engine.Run(0.5f);
+            Assert.Contains(50.1f, Hits()); // 2.5 × 12 × 1.67
+
+            Host.PressForm();
+            Engine.Run(0.5f);
+            Assert.False(player.HasBuff(KuramaContent.formBuff));
+            Assert.Equal("Uzumaki Combo", Skills(player)[0]);
+            Assert.True(player.HasBuff(KuramaContent.sharedBuff));
+        }
+
+        [Fact]
+        public void LinkModeComesWithTwentyMasteryLevels()
+        {
+            CharacterBody player = Host.ReadyKurama();
+            FormMastery.AddLevels(player.master, 20);
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(1.5f);
+            Assert.Equal(new[] { "Kurama Link Combo", "Mini Tailed Beast Ball", "Kurama's Head", "Tailed Beast Ball" }, Skills(player));
+            Assert.Equal(12f * 1.8f * 2.2f, player.damage, 2);
+            Assert.Equal(15f + 20f, player.armor);
+
+            Host.Monster(player, 3f);
+            StandIn.Record.Clear();
+            Host.Hold(player, "primary", 0.1f);
+            Engine.Run(0.5f);
+            Assert.Contains(76f, Hits()); // 1.6 × 12 × (1 + 0.04 × 20) × 2.2
+
+            Host.PressForm();
+            Engine.Run(0.5f);
+            Assert.Equal("Uzumaki Combo", Skills(player)[0]);
+        }
+
+        // The form row: Four-Tails by default, Kurama only once unlocked (beating Mithrix without the gauge
+        // running dry), and then only for a body that picks it.
+        [Fact]
+        public void TheFormRowPicksTheForm()
+        {
+            CharacterBody player = Host.Ready();
+            Game.Choose(Host.Naruto, 4, 1);
+            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            Game.Choose(Host.Naruto, 4, 0);
+            Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
+            Engine.Run(3f);
+
+            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
+            Host.Hold(player, "primary", 0.3f);
+            Assert.Contains(StandIn.Record.Of("unlock"), entry => entry.text == "Skills.Quanenia.NarutoShippuden.KuramaMode");
+
+            Game.Choose(Host.Naruto, 4, 1);
+            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            Game.Choose(Host.Naruto, 4, 0);
+            Engine.Run(3f);
+            Host.Charge(player);
+            Host.PressForm();
+            Assert.Equal("KuramaEnter", Body(player));
+        }
+
+        // Four-Tails: +1 a 1 % of health lost to others (not to himself), +3 a kill, nothing while in form; the
+        // key needs 25.
+        [Fact]
+        public void TheFourTailsGaugeFillsFromHurtAndKills()
+        {
+            CharacterBody player = Host.Ready();
+            CharacterBody monster = Host.Monster(player, 10f);
+            Engine.Run(1f);
+            player.healthComponent.TakeDamage(new DamageInfo { attacker = monster.gameObject, damage = 15.3f * 1.15f });
+            player.healthComponent.TakeDamage(new DamageInfo { attacker = player.gameObject, damage = 30f });
+            Engine.Step();
+            Assert.Equal(11, player.GetBuffCount(FourTailsContent.chakraBuff));
+            Host.Charge(player, 4);
+            Assert.Equal(23, player.GetBuffCount(FourTailsContent.chakraBuff));
+            Host.PressForm();
+            Assert.Equal("ShippudenMain", Body(player));
+
+            Host.Charge(player, 1);
+            Host.PressForm();
+            Assert.Equal("FourTailsEnter", Body(player));
+            Engine.Run(0.7f);
+            int gauge = player.GetBuffCount(FourTailsContent.chakraBuff);
+            player.healthComponent.TakeDamage(new DamageInfo { attacker = monster.gameObject, damage = 50f });
+            Engine.Run(1f);
+            Assert.Equal(gauge - 5, player.GetBuffCount(FourTailsContent.chakraBuff));
+        }
+
+        // The drain ends the form when the gauge runs dry: a collapse, so no residue for the Four-Tails, and
+        // a dry gauge this run keeps Mithrix's defeat from unlocking Kurama.
+        [Fact]
+        public void ADryGaugeEndsTheFormAndBarsTheKuramaUnlock()
+        {
+            CharacterBody player = Host.Ready();
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(5f);
+            Assert.True(player.HasBuff(FourTailsContent.formBuff));
+            Engine.Run(1f);
+            Assert.False(player.HasBuff(FourTailsContent.formBuff));
+            Assert.Equal("Uzumaki Combo", Skills(player)[0]);
+            Assert.False(player.HasBuff(KyuubiResidue.residueBuff));
+
+            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
+            Host.Hold(player, "primary", 0.3f);
+            Assert.Empty(StandIn.Record.Of("unlock"));
+        }
+
+        // Kurama's way out: gauge left over keeps the shared cloak 20 s a full gauge; a collapse withdraws him
+        // for 6 s and sends his clones off.
+        [Fact]
+        public void KuramaLeavesWithTheCloakSharedOrWithdrawn()
+        {
+            CharacterBody player = Host.ReadyKurama();
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(1f);
+            Host.PressForm();
+            Engine.Step();
+            Assert.True(player.HasBuff(KuramaContent.sharedBuff));
+
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(8f);
+            Assert.False(player.HasBuff(KuramaContent.formBuff));
+            Assert.True(player.HasBuff(KuramaContent.exhaustedBuff));
+            Assert.Empty(Survivors.NarutoShippuden.Clones.ShadowClones.CloneBodiesOf(player));
+        }
+
+        // Mastery: +4 % damage a level, and the gauge fills 1.25 % faster a level.
+        [Fact]
+        public void MasteryRaisesDamageAndFill()
+        {
+            CharacterBody player = Host.Ready();
+            FormMastery.AddLevels(player.master, 10);
+            Engine.Run(0.1f);
+            Assert.Equal(12f * 1.4f, player.damage, 2);
+            Host.Charge(player);
+            Assert.Equal(30, player.GetBuffCount(FourTailsContent.chakraBuff)); // 9 × 3 × 1.125
+        }
+
+        // The phase follows mastery while the form is up: at 20 the Link skills replace Kurama's, and leaving
+        // gives back his own.
+        [Fact]
+        public void TheLinkSkillsComeInWhenMasteryReachesTwentyInForm()
+        {
+            CharacterBody player = Host.ReadyKurama();
+            FormMastery.AddLevels(player.master, 19);
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(1.5f);
+            Assert.Equal("Kurama's Flurry", Skills(player)[0]);
+
+            FormMastery.Of(player).experience = FormMastery.Needed(19) - 1f;
+            Host.Monster(player, 3f);
+            Host.Hold(player, "primary", 0.1f);
+            Engine.Run(0.3f);
+            Assert.Equal(new[] { "Kurama Link Combo", "Mini Tailed Beast Ball", "Kurama's Head", "Tailed Beast Ball" }, Skills(player));
+
+            Engine.Run(1f);
+            Host.PressForm();
+            Engine.Run(0.5f);
+            Assert.Equal(new[] { "Uzumaki Combo", "Rasengan", "Henge: Fuma Shuriken", "Wind Style: Rasen-Shuriken" }, Skills(player));
+        }
     }
 }

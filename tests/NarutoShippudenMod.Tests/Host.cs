@@ -53,10 +53,10 @@ namespace NarutoShippudenMod.Tests
             Engine.Step();
         }
 
-        /// <summary>A monster of the given health this far in front of the player (who faces +z until aimed).</summary>
-        public static CharacterBody Monster(CharacterBody player, float distance, float health = 1000f)
+        /// <summary>A monster of the given health (and body name) this far in front of the player (who faces +z until aimed).</summary>
+        public static CharacterBody Monster(CharacterBody player, float distance, float health = 1000f, string name = "MonsterBody")
         {
-            return Game.SpawnMonster(health, player.footPosition + Vector3.forward * distance);
+            return Game.SpawnMonster(health, player.footPosition + Vector3.forward * distance, name);
         }
 
         /// <summary>The survivor with his form row on Kurama Chakra Mode, unlocked for this run's player, past his intro.</summary>
