@@ -91,6 +91,8 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(new[] { "Kurama Link Combo", "Mini Tailed Beast Ball", "Kurama's Head", "Tailed Beast Ball" }, Skills(player));
             Assert.Equal(12f * 1.8f * 2.2f, player.damage, 2);
             Assert.Equal(15f + 20f, player.armor);
+            ChildLocator model = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
+            Assert.Equal((true, false), (model.FindChild("LinkBody").gameObject.activeSelf, model.FindChild("KuramaBody").gameObject.activeSelf));
 
             Host.Monster(player, 3f);
             StandIn.Record.Clear();
@@ -230,6 +232,20 @@ namespace NarutoShippudenMod.Tests
             Host.PressForm();
             Engine.Run(0.5f);
             Assert.Equal(new[] { "Uzumaki Combo", "Rasengan", "Henge: Fuma Shuriken", "Wind Style: Rasen-Shuriken" }, Skills(player));
+        }
+
+        // The HUD's form slot: the gauge in percent, the key with the mastery level, the phase's name.
+        [Fact]
+        public void TheHudShowsTheGaugeTheKeyAndThePhase()
+        {
+            CharacterBody player = Host.ReadyKurama();
+            FormMastery.AddLevels(player.master, 20);
+            Host.Charge(player);
+            GameObject slot = Object.FindObjectsOfType<RectTransform>().Select(rect => rect.gameObject).Single(chip => chip.name == "FormSlot");
+            var texts = slot.GetComponentsInChildren<TMPro.TextMeshProUGUI>().ToDictionary(text => text.name, text => text.text);
+            Assert.Equal("39", texts["CooldownText"]); // (9 × 3 + 9 × 0.5) × 1.25
+            Assert.Equal("X/↑  Lv20", texts["SkillKeyText"]);
+            Assert.Equal("Kurama Link Mode", Language.GetString(slot.GetComponent<RoR2.UI.TooltipProvider>().titleToken));
         }
     }
 }
