@@ -18,17 +18,19 @@ namespace StandIn
         // Bodies built at run time, by name.
         private static readonly Dictionary<string, GameObject> builtBodies = new Dictionary<string, GameObject>();
 
-        /// <summary>The player at this machine; its profile keeps what it has unlocked (a fresh one after Engine.Reset).</summary>
+        /// <summary>The player at this machine; its profile keeps what it has unlocked and its loadout (a fresh one after Engine.Reset).</summary>
         public static LocalUser localUser { get; private set; } = new LocalUser();
 
         static Game()
         {
-            // Each frame the local user looks at the body it plays; a reset starts a new user.
+            // Each frame the local user looks at the body it plays; a reset starts a new user, with the first loadout.
             Engine.frameStarting += () => localUser.RefreshBody();
             Engine.resetDone += () =>
             {
                 AchievementManager.Uninstall(localUser);
                 localUser = new LocalUser();
+                chosenVariants.Clear();
+                chosenSkins.Clear();
             };
         }
 
@@ -171,6 +173,22 @@ namespace StandIn
             return NewMaster(bodyName + "Master", BuiltBody(bodyName), TeamIndex.Player, null).SpawnBody(position, Quaternion.identity);
         }
 
+        /// <summary>A wall of the stage's level: a world-layer slab 20 m wide, 1 m thick and this high, standing on the
+        /// floor with its near face at the position, across the way the rotation faces.</summary>
+        public static GameObject PlaceWall(Vector3 position, Quaternion facing, float height)
+        {
+            var wall = new GameObject("Wall");
+            wall.layer = LayerIndex.world.intVal;
+            wall.transform.position = position + facing * Vector3.forward * 0.5f;
+            wall.transform.rotation = facing;
+            if (Stage.instance)
+                wall.transform.SetParent(Stage.instance.transform, true);
+            BoxCollider box = wall.AddComponent<BoxCollider>();
+            box.size = new Vector3(20f, height, 1f);
+            box.center = new Vector3(0f, height * 0.5f, 0f);
+            return wall;
+        }
+
         /// <summary>Holds or releases a key on a player's body: primary, secondary, utility, special, jump, sprint, or
         /// forward, back, left, right to walk.</summary>
         public static void Hold(CharacterBody body, string key, bool down)
@@ -204,6 +222,38 @@ namespace StandIn
             catch (TargetInvocationException e)
             {
                 Record.Add("console", e.InnerException.Message);
+            }
+        }
+
+        /// <summary>
+        /// The character select shows the survivor's lobby display to the local player: a copy of the display prefab
+        /// on a mannequin slot of the local network user. Destroying the slot takes it away.
+        /// </summary>
+        public static GameObject ShowDisplay(string bodyName)
+        {
+            SurvivorDef survivor = SurvivorCatalog.FindSurvivorDefFromBody(BodyCatalog.FindBodyPrefab(bodyName));
+            if (!survivor || !survivor.displayPrefab)
+                throw new ArgumentException("no survivor display for " + bodyName);
+            var slot = new GameObject("SurvivorMannequinSlot").AddComponent<RoR2.SurvivorMannequins.SurvivorMannequinSlotController>();
+            slot.networkUser = localUser.currentNetworkUser;
+            return Object.Instantiate(survivor.displayPrefab, slot.transform);
+        }
+
+        /// <summary>
+        /// Runs the action as a remote client's machine would: NetworkServer.active reads false while it runs. What
+        /// it sends to the server arrives on the next frame, where the server receives it.
+        /// </summary>
+        public static void AsClient(Action action)
+        {
+            bool was = NetworkServer.playingClient;
+            NetworkServer.playingClient = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                NetworkServer.playingClient = was;
             }
         }
 
@@ -369,8 +419,8 @@ namespace StandIn
         }
 
         // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye, its
-        // middle the body's core) on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in GenericCharacterMain,
-        // a motor.
+        // middle the body's core) on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in
+        // GenericCharacterMain, a motor, and stuns taken on its Body machine.
         private static GameObject BuiltBody(string bodyName)
         {
             if (builtBodies.TryGetValue(bodyName, out GameObject built) && built)
@@ -389,6 +439,7 @@ namespace StandIn
             holder.AddComponent<KinematicCharacterMotor>();
             holder.AddComponent<CharacterMotor>();
             holder.AddComponent<SkillLocator>();
+            holder.AddComponent<SetStateOnHurt>();
             CharacterBody body = holder.AddComponent<CharacterBody>();
             body.baseNameToken = bodyName;
             body.baseMaxHealth = 100f;
