@@ -97,6 +97,7 @@ namespace NarutoShippudenMod.Tests
 
             boss.healthComponent.TakeDamage(new DamageInfo { attacker = ally.gameObject, damage = 300f, position = boss.corePosition });
             Engine.Run(6f);
+            RunUntil(boss, "BossMain", 1f); // he turns between moves
             Assert.Equal(ally, brain.Target);
             Engine.Run(1.4f);
             Assert.DoesNotContain(Record.Of("log"), entry => entry.text.Contains("the rival: "));
