@@ -91,6 +91,8 @@ namespace NarutoShippudenMod.Tests
             CharacterBody player = Sturdy();
             CharacterBody boss = Rival(player);
             CharacterBody ally = Game.SpawnAlly("AllyBody", player.footPosition + Vector3.back * 10f);
+            ally.baseMaxHealth = 1000000f; // his army's blows reach the ally too
+            ally.RecalculateStats();
             NarutoBossBrain brain = boss.GetComponent<NarutoBossBrain>();
             Engine.Run(4f);
             Assert.Equal(player, brain.Target);
