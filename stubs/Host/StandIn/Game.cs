@@ -418,9 +418,9 @@ namespace StandIn
             return part;
         }
 
-        // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye)
-        // on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in GenericCharacterMain,
-        // a motor, and stuns taken on its Body machine.
+        // A plain body, built once a name and registered in the catalog: a capsule hurt box (main and bullseye, its
+        // middle the body's core) on the entityPrecise layer, a model with a ChildLocator, a "Body" state machine in
+        // GenericCharacterMain, a motor, and stuns taken on its Body machine.
         private static GameObject BuiltBody(string bodyName)
         {
             if (builtBodies.TryGetValue(bodyName, out GameObject built) && built)
