@@ -157,13 +157,6 @@ namespace KizunaMod
             published.Add(new Published { owner = owner, key = key, transform = transform });
         }
 
-        public static Transform PublishedBy(GameObject owner, string key)
-        {
-            foreach (var entry in published)
-                if (entry.owner && entry.owner == owner && entry.key == key && entry.transform) return entry.transform;
-            return null;
-        }
-
         /// <summary>A short-lived link drawn between the two bodies: cosmetic, recorded as an effect.</summary>
         public static void Thread(CharacterBody from, CharacterBody to)
         {

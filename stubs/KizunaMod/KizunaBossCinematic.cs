@@ -24,13 +24,5 @@ namespace KizunaMod
             if (boss) holds.Remove(boss);
         }
 
-        /// <summary>The hold the camera keeps on the boss now, if any.</summary>
-        public static Kind? Playing(CharacterBody boss)
-        {
-            if (!boss || !holds.TryGetValue(boss, out var hold)) return null;
-            if (Time.time < hold.until) return hold.kind;
-            holds.Remove(boss);
-            return null;
-        }
     }
 }

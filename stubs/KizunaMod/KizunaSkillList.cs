@@ -35,13 +35,5 @@ namespace KizunaMod
             return new Row { skill = skill, color = color };
         }
 
-        /// <summary>The rows the lobby shows for the body, read now.</summary>
-        public static List<Row> Rows(string bodyName)
-        {
-            var rows = new List<Row>();
-            if (lists.TryGetValue(bodyName, out var list))
-                foreach (var make in list) rows.AddRange(make());
-            return rows;
-        }
     }
 }

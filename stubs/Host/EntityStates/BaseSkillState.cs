@@ -4,7 +4,5 @@ namespace EntityStates
 {
     public class BaseSkillState : BaseState
     {
-        // The skill slot whose execution started this state.
-        public GenericSkill activatorSkillSlot { get; set; }
     }
 }

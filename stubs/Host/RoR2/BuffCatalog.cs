@@ -22,10 +22,5 @@ namespace RoR2
             return i >= 0 && i < buffDefs.Length ? buffDefs[i] : null;
         }
 
-        public static BuffIndex FindBuffIndex(string name)
-        {
-            BuffDef def = buffDefs.FirstOrDefault(d => d.name == name);
-            return def ? def.buffIndex : BuffIndex.None;
-        }
     }
 }

@@ -46,11 +46,6 @@ namespace RoR2
             instancesList.Remove(this);
         }
 
-        public GameObject GetBodyObject()
-        {
-            return bodyInstanceObject ? bodyInstanceObject : null;
-        }
-
         public CharacterBody GetBody()
         {
             return bodyInstanceObject ? bodyInstanceObject.GetComponent<CharacterBody>() : null;

@@ -152,18 +152,6 @@ namespace RoR2
             }
         }
 
-        public void RemoveAllStocks()
-        {
-            stock = 0;
-            rechargeStopwatch = 0f;
-        }
-
-        public void Reset()
-        {
-            stock = maxStock;
-            rechargeStopwatch = 0f;
-        }
-
         // Below the full stock the stopwatch runs; each full interval gives rechargeStock back.
         internal void RunRecharge(float deltaTime)
         {

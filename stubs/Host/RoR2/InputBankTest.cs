@@ -49,7 +49,6 @@ namespace RoR2
             public bool hasPressBeenClaimed;
 
             public bool justPressed => down && !wasDown;
-            public bool justReleased => !down && wasDown;
 
             // The button's state for a new frame.
             public void PushState(bool newState)

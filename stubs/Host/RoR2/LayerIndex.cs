@@ -8,9 +8,7 @@ namespace RoR2
 
         public LayerMask mask => 1 << intVal;
 
-        public static LayerIndex defaultLayer = new LayerIndex { intVal = 0 };
         public static LayerIndex world = new LayerIndex { intVal = 11 };
-        public static LayerIndex debris = new LayerIndex { intVal = 13 };
         public static LayerIndex ragdoll = new LayerIndex { intVal = 18 };
         public static LayerIndex entityPrecise = new LayerIndex { intVal = 20 };
     }

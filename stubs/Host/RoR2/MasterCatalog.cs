@@ -7,8 +7,6 @@ namespace RoR2
     {
         private static GameObject[] masterPrefabs = new GameObject[0];
 
-        public static int masterCount => masterPrefabs.Length;
-
         internal static void SetMasterPrefabs(GameObject[] prefabs)
         {
             masterPrefabs = prefabs.Where(prefab => prefab).Distinct().ToArray();

@@ -25,15 +25,5 @@ namespace RoR2
             }
         }
 
-        public static SkillDef GetSkillDef(int skillDefIndex)
-        {
-            return skillDefIndex >= 0 && skillDefIndex < skillDefs.Length ? skillDefs[skillDefIndex] : null;
-        }
-
-        // -1 when no skill def has that name.
-        public static int FindSkillIndexByName(string skillName)
-        {
-            return Array.FindIndex(skillDefs, def => def.skillName == skillName);
-        }
     }
 }

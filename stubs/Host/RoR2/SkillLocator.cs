@@ -18,8 +18,6 @@ namespace RoR2
             public Sprite icon;
         }
 
-        public GenericSkill[] allSkills => GetComponents<GenericSkill>();
-
         public GenericSkill GetSkill(SkillSlot skillSlot)
         {
             switch (skillSlot)
@@ -32,14 +30,5 @@ namespace RoR2
             }
         }
 
-        public SkillSlot FindSkillSlot(GenericSkill skill)
-        {
-            if (!skill) return SkillSlot.None;
-            if (skill == primary) return SkillSlot.Primary;
-            if (skill == secondary) return SkillSlot.Secondary;
-            if (skill == utility) return SkillSlot.Utility;
-            if (skill == special) return SkillSlot.Special;
-            return SkillSlot.None;
-        }
     }
 }

@@ -8,17 +8,10 @@ namespace RoR2
         public int mask;
 
         public static TeamMask all => new TeamMask { mask = (1 << (int)TeamIndex.Count) - 1 };
-        public static TeamMask allButNeutral => new TeamMask { mask = all.mask & ~(1 << (int)TeamIndex.Neutral) };
 
         public bool HasTeam(TeamIndex team)
         {
             return team >= 0 && team < TeamIndex.Count && (mask & (1 << (int)team)) != 0;
-        }
-
-        public void AddTeam(TeamIndex team)
-        {
-            if (team >= 0 && team < TeamIndex.Count)
-                mask |= 1 << (int)team;
         }
 
         public void RemoveTeam(TeamIndex team)

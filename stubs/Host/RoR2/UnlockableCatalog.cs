@@ -6,11 +6,6 @@ namespace RoR2
     {
         private static readonly Dictionary<string, UnlockableDef> byName = new Dictionary<string, UnlockableDef>();
 
-        public static UnlockableDef GetUnlockableDef(string name)
-        {
-            return name != null && byName.TryGetValue(name, out UnlockableDef def) ? def : null;
-        }
-
         internal static void SetUnlockableDefs(IEnumerable<UnlockableDef> unlockableDefs)
         {
             byName.Clear();

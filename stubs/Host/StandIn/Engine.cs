@@ -57,12 +57,6 @@ namespace StandIn
             }
         }
 
-        /// <summary>Moves an object under the hidden root: it becomes a prefab and gets no more messages.</summary>
-        public static void Park(GameObject prefab)
-        {
-            prefab.transform.SetParent(prefabRoot, false);
-        }
-
         /// <summary>Whether the object is a prefab or asset kept under the hidden root.</summary>
         public static bool IsParked(GameObject gameObject)
         {

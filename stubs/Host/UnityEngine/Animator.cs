@@ -7,8 +7,6 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, float> floats = new Dictionary<string, float>();
-        readonly Dictionary<string, bool> bools = new Dictionary<string, bool>();
-        readonly HashSet<string> triggers = new HashSet<string>();
         readonly Dictionary<int, float> layerWeights = new Dictionary<int, float>();
         readonly Dictionary<int, string> playing = new Dictionary<int, string>();
 
@@ -40,18 +38,6 @@ namespace UnityEngine
 
         public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
 
-        public void SetBool(string name, bool value)
-        {
-            bools[name] = value;
-        }
-
-        public bool GetBool(string name) => bools.TryGetValue(name, out bool value) && value;
-
-        public void SetTrigger(string name)
-        {
-            triggers.Add(name);
-        }
-
         /// <summary>The index of a layer of the controller; -1 when there is no such layer.</summary>
         public int GetLayerIndex(string layerName)
         {
@@ -78,14 +64,6 @@ namespace UnityEngine
         {
             playing[Math.Max(0, layer)] = stateName;
         }
-
-        public void CrossFade(string stateName, float normalizedTransitionDuration, int layer = -1)
-        {
-            playing[Math.Max(0, layer)] = stateName;
-        }
-
-        /// <summary>The state last played or faded to on a layer (a stand-in addition, for reading a run).</summary>
-        public string PlayingState(int layer = 0) => playing.TryGetValue(layer, out string state) ? state : null;
 
         public void Update(float deltaTime)
         {

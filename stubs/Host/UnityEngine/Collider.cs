@@ -11,8 +11,6 @@ namespace UnityEngine
 
         public PhysicMaterial sharedMaterial;
 
-        public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
-
         /// <summary>The world-space box around the shape.</summary>
         public Bounds bounds => Shape().Bounds();
 

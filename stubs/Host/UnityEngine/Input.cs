@@ -6,10 +6,6 @@ namespace UnityEngine
 {
     public static class Input
     {
-        public static bool GetKey(KeyCode key) => Keyboard.IsHeld(key);
-
         public static bool GetKeyDown(KeyCode key) => Keyboard.WentDown(key);
-
-        public static bool GetKeyUp(KeyCode key) => Keyboard.WentUp(key);
     }
 }

@@ -17,8 +17,6 @@ namespace UnityEngine
             m_Positions[index] = position;
         }
 
-        public Vector3 GetPosition(int index) => m_Positions[index];
-
         public float widthMultiplier { get; set; } = 1f;
         public AnimationCurve widthCurve { get; set; } = new AnimationCurve(new Keyframe(0f, 1f));
         public bool useWorldSpace { get; set; } = true;

@@ -120,7 +120,5 @@ namespace UnityEngine
         {
             keywords.Add(keyword);
         }
-
-        public bool IsKeywordEnabled(string keyword) => keywords.Contains(keyword);
     }
 }

@@ -77,10 +77,6 @@ namespace UnityEngine
             Engine.DestroyNow(obj);
         }
 
-        public static void DontDestroyOnLoad(Object target)
-        {
-        }
-
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll<T>();
 
         public static T FindObjectOfType<T>() where T : Object => Engine.FindAll<T>().FirstOrDefault();

@@ -43,8 +43,6 @@ namespace UnityEngine
         internal Settings settings = new Settings();
         bool playing = true;
 
-        public bool isPlaying => playing;
-
         public MainModule main => new MainModule(this);
         public EmissionModule emission => new EmissionModule(this);
         public ShapeModule shape => new ShapeModule(this);

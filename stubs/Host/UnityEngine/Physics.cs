@@ -136,9 +136,5 @@ namespace UnityEngine
             return Linecast(start, end, out _, layerMask, queryTriggerInteraction);
         }
 
-        /// <summary>Nothing collides in the stand-in world, so there is nothing to ignore; kept for callers.</summary>
-        public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-        {
-        }
     }
 }

@@ -45,8 +45,6 @@ namespace UnityEngine
             }
         }
 
-        public Color GetPixel(int x, int y) => pixels[Mathf.Clamp(y, 0, height - 1) * width + Mathf.Clamp(x, 0, width - 1)];
-
         public void SetPixels(Color[] colors)
         {
             Array.Copy(colors, pixels, Math.Min(colors.Length, pixels.Length));

@@ -12,12 +12,6 @@ namespace BepInEx.Configuration
 
         public KeyCode MainKey { get; set; }
 
-        /// <summary>Pressed this frame.</summary>
-        public bool IsDown() => Input.GetKeyDown(MainKey);
-
-        /// <summary>Held down.</summary>
-        public bool IsPressed() => Input.GetKey(MainKey);
-
         public override string ToString() => MainKey.ToString();
 
         public static KeyboardShortcut Deserialize(string text)

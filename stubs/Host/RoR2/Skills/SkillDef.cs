@@ -107,10 +107,6 @@ namespace RoR2.Skills
                 return null;
             }
             EntityState state = EntityStateCatalog.InstantiateState(type);
-            if (state is BaseSkillState skillState)
-            {
-                skillState.activatorSkillSlot = skillSlot;
-            }
             if (state is SteppedSkillDef.IStepSetter setter && skillSlot.skillInstanceData is SteppedSkillDef.InstanceData data)
             {
                 setter.SetStep(data.step);

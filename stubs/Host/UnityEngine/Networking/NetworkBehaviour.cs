@@ -7,8 +7,6 @@ namespace UnityEngine.Networking
     {
         public bool isServer => NetworkServer.active;
 
-        public bool isClient => NetworkClient.active;
-
         public bool hasAuthority => true;
 
         public NetworkInstanceId netId

@@ -32,10 +32,6 @@ namespace UnityEngine.Networking
 
         public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
 
-        public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
-
-        public Color ReadColor() => new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
-
         public NetworkInstanceId ReadNetworkId() => new NetworkInstanceId(ReadPackedUInt32());
 
         /// <summary>The object with the id that was written, or null when it is gone or was none.</summary>
@@ -60,10 +56,5 @@ namespace UnityEngine.Networking
             return value;
         }
 
-        public byte[] ReadBytesAndSize()
-        {
-            int length = (int)ReadPackedUInt32();
-            return reader.ReadBytes(length);
-        }
     }
 }

@@ -75,14 +75,5 @@ namespace UnityEngine.Networking
             while (value != 0);
         }
 
-        /// <summary>A byte array with its length in front.</summary>
-        public void WriteBytesFull(byte[] buffer)
-        {
-            WritePackedUInt32((uint)(buffer?.Length ?? 0));
-            if (buffer != null)
-            {
-                writer.Write(buffer);
-            }
-        }
     }
 }
