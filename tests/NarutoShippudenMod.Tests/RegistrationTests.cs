@@ -43,6 +43,12 @@ namespace NarutoShippudenMod.Tests
             Assert.True(EntityStateCatalog.GetStateIndex(typeof(TalkNoJutsu)) >= 0);
 
             Assert.Equal("Naruto (Shippuden)", Language.GetString("QUANENIA_NARUTOSHIPPUDEN_NAME"));
+            foreach (string spanish in new[] { "es-419", "es-ES" })
+            {
+                Language.currentLanguageName = spanish;
+                Assert.Equal("El ninja más imprevisible", Language.GetString("QUANENIA_NARUTOSHIPPUDEN_SUBTITLE"));
+            }
+            Language.currentLanguageName = Language.english;
             string config = File.ReadAllText(Directory.GetFiles(Paths.ConfigPath).Single());
             Assert.Contains("Form key = X", config);
         }
