@@ -230,7 +230,6 @@ namespace KizunaMod
                 part.combo = KizunaCombo.Of(move);
                 part.target = target;
                 part.forward = forward;
-                part.right = Vector3.Cross(Vector3.up, forward);
                 part.partner = other;
                 if (!machine.SetInterruptState(part, InterruptPriority.Death)) continue;
                 started = true;

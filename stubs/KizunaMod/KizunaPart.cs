@@ -12,7 +12,7 @@ namespace KizunaMod
         public Vector3 target;
         /// <summary>Level unit vector from the pair toward the target, and the one to its right.</summary>
         public Vector3 forward;
-        public Vector3 right;
+        public Vector3 right => Vector3.Cross(Vector3.up, forward);
         /// <summary>The other half's body.</summary>
         public CharacterBody partner;
 
@@ -23,7 +23,6 @@ namespace KizunaMod
         {
             base.OnEnter();
             if (combo == null && !string.IsNullOrEmpty(move)) combo = KizunaCombo.Of(move);
-            right = Vector3.Cross(Vector3.up, forward);
         }
 
         public override void FixedUpdate()
@@ -172,7 +171,6 @@ namespace KizunaMod
             GameObject other = reader.ReadGameObject();
             partner = other ? other.GetComponent<CharacterBody>() : null;
             combo = KizunaCombo.Of(move);
-            right = Vector3.Cross(Vector3.up, forward);
         }
     }
 }
