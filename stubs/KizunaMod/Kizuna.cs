@@ -227,7 +227,6 @@ namespace KizunaMod
                 if (!machine) continue;
                 KizunaPart part = make();
                 part.move = move;
-                part.combo = KizunaCombo.Of(move);
                 part.target = target;
                 part.forward = forward;
                 part.partner = other;

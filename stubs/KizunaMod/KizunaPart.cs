@@ -22,7 +22,7 @@ namespace KizunaMod
         public override void OnEnter()
         {
             base.OnEnter();
-            if (combo == null && !string.IsNullOrEmpty(move)) combo = KizunaCombo.Of(move);
+            combo = KizunaCombo.Of(move);
         }
 
         public override void FixedUpdate()
@@ -170,7 +170,6 @@ namespace KizunaMod
             forward = reader.ReadVector3();
             GameObject other = reader.ReadGameObject();
             partner = other ? other.GetComponent<CharacterBody>() : null;
-            combo = KizunaCombo.Of(move);
         }
     }
 }
