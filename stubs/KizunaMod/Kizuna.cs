@@ -222,7 +222,8 @@ namespace KizunaMod
             bool started = false;
             foreach (var (body, other) in new[] { (starter, partner), (partner, starter) })
             {
-                if (!halves.TryGetValue(BodyCatalog.GetBodyName(body.bodyIndex), out var make)) continue;
+                string name = BodyCatalog.GetBodyName(body.bodyIndex);
+                if (!halves.TryGetValue(name, out var make)) continue;
                 var machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
                 if (!machine) continue;
                 KizunaPart part = make();
@@ -232,7 +233,7 @@ namespace KizunaMod
                 part.partner = other;
                 if (!machine.SetInterruptState(part, InterruptPriority.Death)) continue;
                 started = true;
-                var effect = characters[BodyCatalog.GetBodyName(body.bodyIndex)].chargeEffect;
+                var effect = characters[name].chargeEffect;
                 if (effect) EffectManager.SpawnEffect(effect, new EffectData { origin = body.corePosition, scale = 1f }, true);
             }
             if (started) Thread(starter, partner);
