@@ -43,15 +43,7 @@ namespace KizunaMod
         private static readonly Dictionary<string, Func<CharacterBody, bool>> checks = new Dictionary<string, Func<CharacterBody, bool>>();
         private static readonly Dictionary<string, List<Action<Signal>>> handlers = new Dictionary<string, List<Action<Signal>>>();
         private static readonly Dictionary<string, GameObject> shared = new Dictionary<string, GameObject>();
-        private static readonly List<Published> published = new List<Published>();
         private static readonly Dictionary<BuffDef, Look> looks = new Dictionary<BuffDef, Look>();
-
-        private class Published
-        {
-            public GameObject owner;
-            public string key;
-            public Transform transform;
-        }
 
         /// <summary>Declares a bond character. While its gate holds it takes part in no bond.</summary>
         public static void RegisterCharacter(string bodyName, Func<CharacterBody, bool> gate, GameObject chargeEffect)
@@ -150,11 +142,12 @@ namespace KizunaMod
             shared[key] = prefab;
         }
 
-        /// <summary>Lets the partner's part find a live transform of this body on this peer.</summary>
+        /// <summary>
+        /// Lets the partner's part find a live transform of this body on this peer. The partner's half
+        /// is another mod's and nothing here looks the transform up, so nothing is kept.
+        /// </summary>
         public static void Publish(GameObject owner, string key, Transform transform)
         {
-            published.RemoveAll(entry => !entry.owner || !entry.transform || (entry.owner == owner && entry.key == key));
-            published.Add(new Published { owner = owner, key = key, transform = transform });
         }
 
         /// <summary>A short-lived link drawn between the two bodies: cosmetic, recorded as an effect.</summary>

@@ -1,5 +1,5 @@
 // Replacement of the KizunaMod framework, written from its callers in this plug-in: extra rows of a
-// character's skill list in the lobby (a transformation's key and its skills). Kept; nothing drawn.
+// character's skill list in the lobby (a transformation's key and its skills). Nothing is drawn or kept.
 
 namespace KizunaMod
 {
@@ -17,12 +17,9 @@ namespace KizunaMod
             public SkillDef skill;
         }
 
-        private static readonly Dictionary<string, List<Func<IEnumerable<Row>>>> lists = new Dictionary<string, List<Func<IEnumerable<Row>>>>();
-
+        /// <summary>The rows are read when the lobby is drawn, which it isn't here.</summary>
         public static void Register(string bodyName, Func<IEnumerable<Row>> rows)
         {
-            if (!lists.TryGetValue(bodyName, out var list)) lists[bodyName] = list = new List<Func<IEnumerable<Row>>>();
-            list.Add(rows);
         }
 
         public static Row Key(Sprite icon, string nameToken, string descriptionToken, Color color, string keyLabel)
@@ -34,6 +31,5 @@ namespace KizunaMod
         {
             return new Row { skill = skill, color = color };
         }
-
     }
 }
