@@ -9,7 +9,6 @@ namespace KizunaMod
         {
             public CharacterBody giver;
             public CharacterBody receiver;
-            public float amount;
         }
 
         private static readonly List<Gift> gifts = new List<Gift>();
@@ -40,14 +39,11 @@ namespace KizunaMod
             return found;
         }
 
-        /// <summary>Links the giver to the receiver, or renews the link; it lasts while both live.</summary>
+        /// <summary>Links the giver to the receiver, once; it lasts while both live. Nothing reads the amount.</summary>
         public static void Give(CharacterBody giver, CharacterBody receiver, float amount)
         {
-            if (!giver || !receiver) return;
-            Prune();
-            var gift = gifts.Find(each => each.giver == giver && each.receiver == receiver);
-            if (gift == null) gifts.Add(gift = new Gift { giver = giver, receiver = receiver });
-            gift.amount = amount;
+            if (!giver || !receiver || Receives(giver, receiver)) return;
+            gifts.Add(new Gift { giver = giver, receiver = receiver });
         }
 
         /// <summary>The live bodies of that name that gave to someone.</summary>
