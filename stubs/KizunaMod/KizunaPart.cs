@@ -34,7 +34,7 @@ namespace KizunaMod
 
         public override void OnExit()
         {
-            if (hidden) SetHidden(false);
+            SetHidden(false);
             base.OnExit();
         }
 
