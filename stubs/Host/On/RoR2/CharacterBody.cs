@@ -16,26 +16,12 @@ namespace On.RoR2
 
         internal static void CallRecalculateStats(global::RoR2.CharacterBody self, orig_RecalculateStats game)
         {
-            orig_RecalculateStats call = game;
-            if (RecalculateStats != null)
-                foreach (hook_RecalculateStats hook in RecalculateStats.GetInvocationList())
-                {
-                    orig_RecalculateStats inner = call;
-                    call = s => hook(inner, s);
-                }
-            call(self);
+            HookChain.Wrap(game, RecalculateStats, (hook, inner) => s => hook(inner, s))(self);
         }
 
         internal static void CallOnBuffFirstStackGained(global::RoR2.CharacterBody self, global::RoR2.BuffDef buffDef, orig_OnBuffFirstStackGained game)
         {
-            orig_OnBuffFirstStackGained call = game;
-            if (OnBuffFirstStackGained != null)
-                foreach (hook_OnBuffFirstStackGained hook in OnBuffFirstStackGained.GetInvocationList())
-                {
-                    orig_OnBuffFirstStackGained inner = call;
-                    call = (s, b) => hook(inner, s, b);
-                }
-            call(self, buffDef);
+            HookChain.Wrap(game, OnBuffFirstStackGained, (hook, inner) => (s, b) => hook(inner, s, b))(self, buffDef);
         }
     }
 }

@@ -12,14 +12,7 @@ namespace On.RoR2
 
         internal static void CallTakeDamageProcess(global::RoR2.HealthComponent self, global::RoR2.DamageInfo damageInfo, orig_TakeDamageProcess game)
         {
-            orig_TakeDamageProcess call = game;
-            if (TakeDamageProcess != null)
-                foreach (hook_TakeDamageProcess hook in TakeDamageProcess.GetInvocationList())
-                {
-                    orig_TakeDamageProcess inner = call;
-                    call = (s, d) => hook(inner, s, d);
-                }
-            call(self, damageInfo);
+            HookChain.Wrap(game, TakeDamageProcess, (hook, inner) => (s, d) => hook(inner, s, d))(self, damageInfo);
         }
     }
 }

@@ -12,14 +12,7 @@ namespace On.RoR2.UI
 
         internal static void CallAwake(global::RoR2.UI.HUD self, orig_Awake game)
         {
-            orig_Awake call = game;
-            if (Awake != null)
-                foreach (hook_Awake hook in Awake.GetInvocationList())
-                {
-                    orig_Awake inner = call;
-                    call = s => hook(inner, s);
-                }
-            call(self);
+            HookChain.Wrap(game, Awake, (hook, inner) => s => hook(inner, s))(self);
         }
     }
 }
