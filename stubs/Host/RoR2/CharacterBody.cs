@@ -299,10 +299,13 @@ namespace RoR2
 
         public int GetBuffCount(BuffDef buffDef)
         {
-            if (!buffDef || buffs == null)
-                return 0;
-            int i = (int)buffDef.buffIndex;
-            return i >= 0 && i < buffs.Length ? buffs[i] : 0;
+            return buffDef ? GetBuffCount(buffDef.buffIndex) : 0;
+        }
+
+        private int GetBuffCount(BuffIndex buffIndex)
+        {
+            int i = (int)buffIndex;
+            return buffs != null && i >= 0 && i < buffs.Length ? buffs[i] : 0;
         }
 
         public void AddBuff(BuffDef buffDef)
@@ -315,11 +318,6 @@ namespace RoR2
         {
             if (buffDef)
                 ChangeBuffCount(buffDef.buffIndex, -1);
-        }
-
-        public void SetBuffCount(BuffIndex buffIndex, int count)
-        {
-            SetBuffCountInternal(buffIndex, Mathf.Max(0, count));
         }
 
         // A stackable buff gains a stack with its own timer; another is refreshed if it is on already.
@@ -369,16 +367,15 @@ namespace RoR2
 
         private void ChangeBuffCount(BuffIndex buffIndex, int change)
         {
-            int i = (int)buffIndex;
-            int count = buffs != null && i >= 0 && i < buffs.Length ? buffs[i] : 0;
-            SetBuffCountInternal(buffIndex, Mathf.Max(0, count + change));
+            SetBuffCount(buffIndex, GetBuffCount(buffIndex) + change);
         }
 
-        private void SetBuffCountInternal(BuffIndex buffIndex, int count)
+        public void SetBuffCount(BuffIndex buffIndex, int count)
         {
             BuffDef buffDef = BuffCatalog.GetBuffDef(buffIndex);
             if (!buffDef || buffs == null)
                 return;
+            count = Mathf.Max(0, count);
             int i = (int)buffIndex;
             if (i >= buffs.Length)
                 Array.Resize(ref buffs, BuffCatalog.buffCount);
