@@ -228,8 +228,6 @@ namespace RoR2
                 }
             }
 
-            if (level != TeamLevel())
-                statsDirty = true;
             if (statsDirty)
                 RecalculateStats();
         }
