@@ -2,7 +2,7 @@
 
 namespace RoR2
 {
-    // Every master prefab of the content, each given its index in that order.
+    // Every master prefab of the content.
     public static class MasterCatalog
     {
         private static GameObject[] masterPrefabs = new GameObject[0];
@@ -12,19 +12,9 @@ namespace RoR2
             masterPrefabs = prefabs.Where(prefab => prefab).Distinct().ToArray();
         }
 
-        public static GameObject GetMasterPrefab(int masterIndex)
-        {
-            return masterIndex >= 0 && masterIndex < masterPrefabs.Length ? masterPrefabs[masterIndex] : null;
-        }
-
-        public static int FindMasterIndex(string name)
-        {
-            return Array.FindIndex(masterPrefabs, prefab => prefab.name == name);
-        }
-
         public static GameObject FindMasterPrefab(string name)
         {
-            return GetMasterPrefab(FindMasterIndex(name));
+            return Array.Find(masterPrefabs, prefab => prefab.name == name);
         }
     }
 }
