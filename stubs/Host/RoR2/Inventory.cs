@@ -57,11 +57,6 @@ namespace RoR2
             return GetItemCount(itemDef);
         }
 
-        public void CopyItemsFrom(Inventory other)
-        {
-            CopyItemsFrom(other, defaultItemCopyFilterDelegate);
-        }
-
         // The other's counts replace this one's, for the items the filter lets through.
         public void CopyItemsFrom(Inventory other, Func<ItemIndex, bool> filter)
         {
