@@ -18,10 +18,6 @@ namespace RoR2
         // Runs on the new master before its body spawns.
         public Action<CharacterMaster> preSpawnSetupCallback;
 
-        public MasterSummon()
-        {
-        }
-
         public CharacterMaster Perform()
         {
             if (!masterPrefab || !masterPrefab.GetComponent<CharacterMaster>())
