@@ -43,10 +43,8 @@ namespace NarutoShippudenMod.Forms
         public static void Add(GameObject bodyPrefab, SkillDef[] variants, UnlockableDef[] unlocks)
         {
             GenericSkill row = Skills.CreateGenericSkillWithSkillFamily(bodyPrefab, "Form", true);
-            for (int i = 0; i < variants.Length; i++)
-            {
-                Skills.AddSkillToFamily(row.skillFamily, variants[i], i < unlocks.Length ? unlocks[i] : null);
-            }
+            Skills.AddSkillsToFamily(row.skillFamily, variants);
+            Skills.AddUnlockablesToFamily(row.skillFamily, unlocks);
         }
     }
 }

@@ -64,25 +64,16 @@ namespace NarutoShippudenMod.Modules
             return skill;
         }
 
-        /// <summary>Appends a variant; the first variant of a family is its default.</summary>
-        public static void AddSkillToFamily(SkillFamily family, SkillDef skillDef, UnlockableDef unlockableDef = null)
+        /// <summary>Appends the variants in order; the first variant of a family is its default.</summary>
+        public static void AddSkillsToFamily(SkillFamily family, SkillDef[] skillDefs)
         {
-            SkillFamily.Variant[] variants = new SkillFamily.Variant[family.variants.Length + 1];
+            SkillFamily.Variant[] variants = new SkillFamily.Variant[family.variants.Length + skillDefs.Length];
             family.variants.CopyTo(variants, 0);
-            variants[variants.Length - 1] = new SkillFamily.Variant
+            for (int i = 0; i < skillDefs.Length; i++)
             {
-                skillDef = skillDef,
-                unlockableDef = unlockableDef
-            };
-            family.variants = variants;
-        }
-
-        private static void AddSkillsToFamily(SkillFamily family, SkillDef[] skillDefs)
-        {
-            foreach (SkillDef skillDef in skillDefs)
-            {
-                AddSkillToFamily(family, skillDef);
+                variants[family.variants.Length + i] = new SkillFamily.Variant { skillDef = skillDefs[i] };
             }
+            family.variants = variants;
         }
 
         public static void AddPrimarySkills(GameObject body, params SkillDef[] skillDefs)
