@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Globalization;
 using System.Linq;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
 using NarutoShippudenMod.Survivors.NarutoShippuden.Clones;
@@ -17,12 +16,8 @@ namespace NarutoShippudenMod.Tests
     {
         private static List<CharacterBody> Clones(CharacterBody player) => ShadowClones.CloneBodiesOf(player);
 
-        // Every hit one body dealt another, as the damage numbers showed them (to a tenth).
-        private static IEnumerable<float> Hits(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")
-            .Where(e => e.text.StartsWith(from.name + " -> " + to.name + ":"))
-            .Select(e => float.Parse(e.text.Split(' ')[3], CultureInfo.InvariantCulture));
-
-        private static int Hits(CharacterBody from, CharacterBody to, float amount) => Hits(from, to).Count(h => Mathf.Abs(h - amount) <= 0.06f);
+        // The hits one body dealt another of about this amount.
+        private static int Hits(CharacterBody from, CharacterBody to, float amount) => Host.Hits(from, to).Count(h => Mathf.Abs(h - amount) <= 0.06f);
 
         // The player's HUD: its lit clone marks and the learned-points label.
         private static CloneHud Hud => Object.FindObjectsOfType<CloneHud>().Single();
@@ -80,13 +75,13 @@ namespace NarutoShippudenMod.Tests
             CharacterBody near = Game.SpawnMonster(1000f, clone.footPosition + away * 4f, "Near");
             CharacterBody hit = Game.SpawnMonster(1000f, player.footPosition - away * 3f, "Hit");
             Engine.Run(2f);
-            Assert.NotEmpty(Hits(clone, near));
-            Assert.Empty(Hits(clone, hit));
+            Assert.NotEmpty(Host.Hits(clone, near));
+            Assert.Empty(Host.Hits(clone, hit));
 
             AimAt(player, hit);
             Host.Hold(player, "primary", 0.3f);
             Engine.Run(2.5f);
-            Assert.NotEmpty(Hits(clone, hit));
+            Assert.NotEmpty(Host.Hits(clone, hit));
         }
 
         // His Rasengan orders his clones into theirs at the enemy nearest his aim: 4 drill ticks of 0.75, then a
@@ -120,7 +115,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody clone = Clones(player).Single();
             CharacterBody monster = Host.Monster(player, 4f, 5000f);
             Engine.Run(26f);
-            int blows = Hits(clone, monster).Count();
+            int blows = Host.Hits(clone, monster).Count();
             Assert.False(clone);
             Assert.Equal(1, player.GetBuffCount(ShippudenBuffs.experienceBuff));
             Assert.Equal(1.06f, player.attackSpeed, 3);

@@ -20,11 +20,6 @@ namespace NarutoShippudenMod.Tests
                 .Select(slot => Language.GetString(slot.skillDef.skillNameToken)).ToArray();
         }
 
-        // The hits the player dealt since the test began, as the game showed them.
-        private static float[] Hits() => StandIn.Record.Of("damage")
-            .Where(entry => entry.text.StartsWith("QuaneniaNarutoShippudenBody(Clone) -> MonsterBody"))
-            .Select(entry => float.Parse(entry.text.Split(": ")[1].Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-
         private static string Body(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
 
         [Fact]
@@ -41,11 +36,11 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(new[] { "Chakra Arms", "Chakra Hand", "Crater Leap", "Chakra Roar" }, Skills(player));
             Assert.Equal((75f, 8.75f), (player.armor, player.moveSpeed));
 
-            Host.Monster(player, 3f);
+            CharacterBody monster = Host.Monster(player, 3f);
             StandIn.Record.Clear();
             Host.Hold(player, "primary", 0.1f);
             Engine.Run(1f);
-            Assert.Contains(26.4f, Hits());
+            Assert.Contains(26.4f, Host.Hits(player, monster));
 
             Host.PressForm();
             Engine.Run(0.5f);
@@ -67,11 +62,11 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(new[] { "Kurama's Flurry", "Rasenrangan", "Kurama's Flash", "Rasenkyūgan" }, Skills(player));
             Assert.Equal(12f * 1.67f, player.damage, 2);
 
-            Host.Monster(player, 6f);
+            CharacterBody monster = Host.Monster(player, 6f);
             StandIn.Record.Clear();
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.Contains(50.1f, Hits()); // 2.5 × 12 × 1.67
+            Assert.Contains(50.1f, Host.Hits(player, monster)); // 2.5 × 12 × 1.67
 
             Host.PressForm();
             Engine.Run(0.5f);
@@ -94,11 +89,11 @@ namespace NarutoShippudenMod.Tests
             ChildLocator model = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
             Assert.Equal((true, false), (model.FindChild("LinkBody").gameObject.activeSelf, model.FindChild("KuramaBody").gameObject.activeSelf));
 
-            Host.Monster(player, 3f);
+            CharacterBody monster = Host.Monster(player, 3f);
             StandIn.Record.Clear();
             Host.Hold(player, "primary", 0.1f);
             Engine.Run(0.5f);
-            Assert.Contains(76f, Hits()); // 1.6 × 12 × (1 + 0.04 × 20) × 2.2
+            Assert.Contains(76f, Host.Hits(player, monster)); // 1.6 × 12 × (1 + 0.04 × 20) × 2.2
 
             Host.PressForm();
             Engine.Run(0.5f);

@@ -1,4 +1,7 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using BepInEx;
 using RoR2;
 using StandIn;
@@ -90,5 +93,13 @@ namespace NarutoShippudenMod.Tests
         }
 
         public static float Lost(CharacterBody body) => body.healthComponent.fullHealth - body.healthComponent.health;
+
+        /// <summary>Every hit one body dealt another, as the damage numbers showed them (to a tenth).</summary>
+        public static IEnumerable<float> Hits(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")
+            .Where(e => e.text.StartsWith(from.name + " -> " + to.name + ":"))
+            .Select(e => float.Parse(e.text.Split(' ')[3], CultureInfo.InvariantCulture));
+
+        /// <summary>What one body's own hits took from another, in all.</summary>
+        public static float Dealt(CharacterBody from, CharacterBody to) => Hits(from, to).Sum();
     }
 }

@@ -42,10 +42,6 @@ namespace NarutoShippudenMod.Tests
 
         private static bool Logged(string text) => Record.Of("log").Any(entry => entry.text.Contains(text));
 
-        private static float DealtBy(CharacterBody attacker, CharacterBody victim) => Record.Of("damage")
-            .Where(entry => entry.text.StartsWith(attacker.name + " -> " + victim.name + ":"))
-            .Sum(entry => float.Parse(entry.text.Split(' ')[3], System.Globalization.CultureInfo.InvariantCulture));
-
         // Empties his bar through the console, the army first (it takes half of each blow while it stands).
         private static void EmptyBar()
         {
@@ -78,7 +74,7 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(2.5f);
             Assert.Equal("BossMain", State(boss));
             Assert.False(boss.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
-            Assert.True(DealtBy(boss, player) > 0f);
+            Assert.True(Host.Dealt(boss, player) > 0f);
             Assert.Equal(4, NarutoBossClones.Of(boss, BossCloneRole.Role.Army).Count);
             Assert.Equal((2800f, true), (boss.maxHealth, boss.isChampion));
         }
@@ -115,10 +111,10 @@ namespace NarutoShippudenMod.Tests
             CharacterBody player = Sturdy();
             CharacterBody boss = Rival(player, 12f);
             Engine.Run(3f);
-            Assert.Equal(0f, DealtBy(boss, player));
+            Assert.Equal(0f, Host.Dealt(boss, player));
             RunUntil(boss, "BossCombo", 3f);
             Engine.Run(2f);
-            Assert.True(DealtBy(boss, player) > 0f);
+            Assert.True(Host.Dealt(boss, player) > 0f);
         }
 
         // nsboss_pattern forces the next pattern, whatever its rules say; a name it doesn't know lists the names.

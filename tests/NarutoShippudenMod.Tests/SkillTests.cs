@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using EntityStates;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
@@ -16,11 +15,6 @@ namespace NarutoShippudenMod.Tests
     {
         private const string Talk = "Skills.Quanenia.NarutoShippuden.Talk";
         private const string Rendan = "Skills.Quanenia.NarutoShippuden.Rendan";
-
-        // What one body's own hits took from another, as the damage numbers showed them.
-        private static float Dealt(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")
-            .Where(e => e.text.StartsWith(from.name + " -> " + to.name + ":"))
-            .Sum(e => float.Parse(e.text.Split(' ')[3], CultureInfo.InvariantCulture));
 
         private static EntityState State(CharacterBody body, string machine = "Body") => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
 
@@ -46,7 +40,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 3f);
             Host.Hold(player, "primary", 1.5f);
             Engine.Run(1f);
-            Assert.Equal(3 * 18f + 38.4f + 2 * 9.6f, Dealt(player, monster), 1);
+            Assert.Equal(3 * 18f + 38.4f + 2 * 9.6f, Host.Dealt(player, monster), 1);
             Assert.Equal(1, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
 
@@ -154,7 +148,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "special", 0.1f);
             Engine.Run(2f);
-            Assert.Equal(12 * 9.6f + 96f, Dealt(player, monster), 1);
+            Assert.Equal(12 * 9.6f + 96f, Host.Dealt(player, monster), 1);
             Assert.Contains(StandIn.Record.Of("damage"), e => e.text.StartsWith("? -> " + player.name + ": 13.0 "));
             Assert.Equal(2, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
@@ -167,7 +161,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "special", 0.1f);
             Engine.Run(2f);
-            Assert.Equal(4 * 18f + 96f + 72f, Dealt(player, monster), 1);
+            Assert.Equal(4 * 18f + 96f + 72f, Host.Dealt(player, monster), 1);
             Assert.Equal(4, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
 
