@@ -94,7 +94,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody clone = Clones(player).Single();
             CharacterBody monster = Host.Monster(player, 8f, 5000f);
             Host.Hold(player, "secondary", 0.1f);
-            Assert.IsType<CloneRasengan>(EntityStateMachine.FindByCustomName(clone.gameObject, "Body").state);
+            Assert.IsType<CloneRasengan>(Host.State(clone));
             Engine.Run(1.5f);
             Assert.Equal(4, Hits(clone, monster, 0.75f * 4.2f));
             Assert.Equal(1, Hits(clone, monster, 4.5f * 4.2f));

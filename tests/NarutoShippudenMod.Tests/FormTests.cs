@@ -20,8 +20,6 @@ namespace NarutoShippudenMod.Tests
                 .Select(slot => Language.GetString(slot.skillDef.skillNameToken)).ToArray();
         }
 
-        private static string Body(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
-
         [Fact]
         public void TheFourTailsComesOnTheKeyAndLeavesOnIt()
         {
@@ -30,7 +28,7 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(27, player.GetBuffCount(FourTailsContent.chakraBuff));
 
             Host.PressForm();
-            Assert.Equal("FourTailsEnter", Body(player));
+            Assert.Equal("FourTailsEnter", Host.StateName(player));
             Engine.Run(1f);
             Assert.True(player.HasBuff(FourTailsContent.formBuff));
             Assert.Equal(new[] { "Chakra Arms", "Chakra Hand", "Crater Leap", "Chakra Roar" }, Skills(player));
@@ -56,7 +54,7 @@ namespace NarutoShippudenMod.Tests
             Host.Charge(player);
             Assert.Equal(31, player.GetBuffCount(FourTailsContent.chakraBuff)); // 9 kills × 3 and 9 hits × 0.5
             Host.PressForm();
-            Assert.Equal("KuramaEnter", Body(player));
+            Assert.Equal("KuramaEnter", Host.StateName(player));
             Engine.Run(1.5f);
             Assert.True(player.HasBuff(KuramaContent.formBuff));
             Assert.Equal(new[] { "Kurama's Flurry", "Rasenrangan", "Kurama's Flash", "Rasenkyūgan" }, Skills(player));
@@ -122,7 +120,7 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(3f);
             Host.Charge(player);
             Host.PressForm();
-            Assert.Equal("KuramaEnter", Body(player));
+            Assert.Equal("KuramaEnter", Host.StateName(player));
         }
 
         // Four-Tails: +1 a 1 % of health lost to others (not to himself), +3 a kill, nothing while in form; the
@@ -140,11 +138,11 @@ namespace NarutoShippudenMod.Tests
             Host.Charge(player, 4);
             Assert.Equal(23, player.GetBuffCount(FourTailsContent.chakraBuff));
             Host.PressForm();
-            Assert.Equal("ShippudenMain", Body(player));
+            Assert.Equal("ShippudenMain", Host.StateName(player));
 
             Host.Charge(player, 1);
             Host.PressForm();
-            Assert.Equal("FourTailsEnter", Body(player));
+            Assert.Equal("FourTailsEnter", Host.StateName(player));
             Engine.Run(0.7f);
             int gauge = player.GetBuffCount(FourTailsContent.chakraBuff);
             player.healthComponent.TakeDamage(new DamageInfo { attacker = monster.gameObject, damage = 50f });

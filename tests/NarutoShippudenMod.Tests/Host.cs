@@ -3,6 +3,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using BepInEx;
+using EntityStates;
 using RoR2;
 using StandIn;
 using UnityEngine;
@@ -93,6 +94,12 @@ namespace NarutoShippudenMod.Tests
         }
 
         public static float Lost(CharacterBody body) => body.healthComponent.fullHealth - body.healthComponent.health;
+
+        /// <summary>The state one of the body's machines runs (its Body machine unless another is named).</summary>
+        public static EntityState State(CharacterBody body, string machine = "Body") => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
+
+        /// <summary>The name of the state the body's Body machine runs.</summary>
+        public static string StateName(CharacterBody body) => State(body).GetType().Name;
 
         /// <summary>Every hit one body dealt another, as the damage numbers showed them (to a tenth).</summary>
         public static IEnumerable<float> Hits(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")

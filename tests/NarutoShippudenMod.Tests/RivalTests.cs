@@ -30,14 +30,12 @@ namespace NarutoShippudenMod.Tests
             return KizunaRivals.Spawn("Shippuden", player.footPosition + Vector3.forward * distance);
         }
 
-        private static string State(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
-
         // Lets time pass until the rival stands in that state (a forced pattern waits for his move to end).
         private static void RunUntil(CharacterBody boss, string state, float most = 10f)
         {
-            for (float end = Time.time + most; State(boss) != state && Time.time < end;)
+            for (float end = Time.time + most; Host.StateName(boss) != state && Time.time < end;)
                 Engine.Step();
-            Assert.Equal(state, State(boss));
+            Assert.Equal(state, Host.StateName(boss));
         }
 
         private static bool Logged(string text) => Record.Of("log").Any(entry => entry.text.Contains(text));
@@ -67,12 +65,12 @@ namespace NarutoShippudenMod.Tests
             CharacterBody player = Host.Ready();
             CharacterBody boss = Rival(player, 5f);
             Engine.Run(0.5f);
-            Assert.Equal("BossEntrance", State(boss));
+            Assert.Equal("BossEntrance", Host.StateName(boss));
             Game.Command("nsboss_hurt");
             Assert.Equal(boss.healthComponent.fullHealth, boss.healthComponent.health);
 
             Engine.Run(2.5f);
-            Assert.Equal("BossMain", State(boss));
+            Assert.Equal("BossMain", Host.StateName(boss));
             Assert.False(boss.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Assert.True(Host.Dealt(boss, player) > 0f);
             Assert.Equal(4, NarutoBossClones.Of(boss, BossCloneRole.Role.Army).Count);
@@ -127,7 +125,7 @@ namespace NarutoShippudenMod.Tests
             Game.Command("nsboss_pattern Rasengan");
             Engine.Run(0.1f);
             Assert.True(Logged("nsboss_pattern <None|Army|Squads|Big|"));
-            Assert.Equal("BossMain", State(boss));
+            Assert.Equal("BossMain", Host.StateName(boss));
 
             Game.Command("nsboss_pattern big");
             RunUntil(boss, "BossBigRasengan");
@@ -151,12 +149,12 @@ namespace NarutoShippudenMod.Tests
             for (int i = 0; i < 3; i++)
                 Game.Command("nsboss_hurt");
             Engine.Run(0.1f);
-            Assert.Equal("BossExhausted", State(boss));
+            Assert.Equal("BossExhausted", Host.StateName(boss));
             float before = boss.healthComponent.health;
             Game.Command("nsboss_hurt");
             Assert.Equal(420f, before - boss.healthComponent.health, 1);
             Engine.Run(4.1f);
-            Assert.Equal("BossMain", State(boss));
+            Assert.Equal("BossMain", Host.StateName(boss));
         }
 
         // His first bar can't kill him: it empties into the Four-Tails, a full bar with its title and stats.
@@ -171,7 +169,7 @@ namespace NarutoShippudenMod.Tests
             EmptyBar();
             Engine.Run(0.1f);
             Assert.True(boss.healthComponent.alive);
-            Assert.Equal("BossAwaken", State(boss));
+            Assert.Equal("BossAwaken", Host.StateName(boss));
 
             Engine.Run(9f);
             Assert.Equal(2, rival.phase);
@@ -197,10 +195,10 @@ namespace NarutoShippudenMod.Tests
             Game.Command("nsboss_seal");
             Assert.True(Logged("the seal: 0.50 full"));
             Engine.Run(0.1f);
-            Assert.Equal("BossRoar", State(boss));
+            Assert.Equal("BossRoar", Host.StateName(boss));
             Game.Command("nsboss_seal");
             Engine.Run(0.1f);
-            Assert.Equal("BossSealed", State(boss));
+            Assert.Equal("BossSealed", Host.StateName(boss));
             Assert.True(boss.HasBuff(NarutoBossMechanics.downBuff));
         }
 
@@ -219,7 +217,7 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(1680f, boss.healthComponent.health, 1);
             Game.Command("nsboss_hurt 1");
             Engine.Run(0.1f);
-            Assert.Equal("BossKcmWithdrawn", State(boss));
+            Assert.Equal("BossKcmWithdrawn", Host.StateName(boss));
             Game.Command("nsboss_hurt");
             Assert.Equal(168f * 1.5f, Host.Lost(boss), 1);
 
@@ -249,7 +247,7 @@ namespace NarutoShippudenMod.Tests
             Game.Command("nsboss_ballhit");
             Assert.True(Logged("balls struck: 1"));
             Engine.Run(0.1f);
-            Assert.Equal("BossLinkKnocked", State(boss));
+            Assert.Equal("BossLinkKnocked", Host.StateName(boss));
             Assert.Equal(2240f * 0.06f, before - boss.healthComponent.health, 1);
             Assert.Empty(Object.FindObjectsOfType<BossClashBall>());
         }
@@ -265,7 +263,7 @@ namespace NarutoShippudenMod.Tests
             string reward = Assert.Single(Record.Of("reward")).text;
             Assert.Matches(@": 240 gold and 240 experience, drops (Rasengan|Red Cloak's Fury)$", reward);
             Engine.Run(0.1f);
-            Assert.Equal("BossDeath", State(boss));
+            Assert.Equal("BossDeath", Host.StateName(boss));
 
             Engine.Run(5f);
             Assert.Contains(Record.Of("sound"), entry => entry.text.Contains("BelieveIt"));

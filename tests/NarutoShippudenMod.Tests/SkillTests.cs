@@ -16,8 +16,6 @@ namespace NarutoShippudenMod.Tests
         private const string Talk = "Skills.Quanenia.NarutoShippuden.Talk";
         private const string Rendan = "Skills.Quanenia.NarutoShippuden.Rendan";
 
-        private static EntityState State(CharacterBody body, string machine = "Body") => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
-
         // A fresh survivor with the alternative chosen in a row (2 utility, 3 special), unlocked or not, past his intro.
         private static CharacterBody With(int row, string unlockable)
         {
@@ -54,14 +52,14 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "jump", 0.1f);
             Game.Aim(player, 0f, -30f);
             Host.Hold(player, "primary", 0.1f);
-            Assert.IsType<AirUzumaki>(State(player, "Weapon"));
+            Assert.IsType<AirUzumaki>(Host.State(player, "Weapon"));
             Engine.Run(1.5f);
             Assert.Equal(18f, Host.Lost(monster), 1);
 
             Host.Hold(player, "jump", 0.1f);
             Game.Aim(player, 0f, -50f);
             Host.Hold(player, "primary", 0.1f);
-            Assert.IsType<DiveKick>(State(player));
+            Assert.IsType<DiveKick>(Host.State(player));
             Engine.Run(1f);
             Assert.Equal(18f + 36f, Host.Lost(monster), 1);
         }
@@ -75,7 +73,7 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "secondary", 0.1f);
             Engine.Run(0.6f);
             Assert.Equal(4 * 9f + 54f, Host.Lost(monster), 1);
-            Assert.IsType<SetStateOnHurt.StunState>(State(monster));
+            Assert.IsType<SetStateOnHurt.StunState>(Host.State(monster));
         }
 
         // A Rasengan that touches nothing bursts where its 12 m dash ends: a monster 16 m away takes the burst alone.
@@ -90,10 +88,10 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(54f, Host.Lost(monster), 1);
 
             Host.Hold(player, "secondary", 0.1f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Engine.Run(4f);
             Host.Hold(player, "secondary", 0.1f);
-            Assert.IsType<RasenganForm>(State(player));
+            Assert.IsType<RasenganForm>(Host.State(player));
         }
 
         // Utility: he flies as the Fuma Shuriken, cutting for 2.5 as he passes, and nothing hurts him meanwhile.
@@ -104,7 +102,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.IsType<FumaShuriken>(State(player));
+            Assert.IsType<FumaShuriken>(Host.State(player));
             player.healthComponent.TakeDamage(new DamageInfo { damage = 50f, position = player.corePosition });
             Assert.Equal(0f, Host.Lost(player));
             Engine.Run(1.5f);
@@ -118,7 +116,7 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = With(2, null);
             Host.Hold(player, "utility", 0.1f);
-            Assert.IsType<FumaShuriken>(State(player));
+            Assert.IsType<FumaShuriken>(Host.State(player));
 
             player = With(2, Talk);
             CharacterBody monster = Host.Monster(player, 8f);
@@ -126,16 +124,16 @@ namespace NarutoShippudenMod.Tests
             boss.isBoss = true;
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.IsType<TalkNoJutsu>(State(player));
+            Assert.IsType<TalkNoJutsu>(Host.State(player));
             Assert.True(monster.HasBuff(ShippudenBuffs.listeningBuff));
-            Assert.IsType<SetStateOnHurt.StunState>(State(monster));
+            Assert.IsType<SetStateOnHurt.StunState>(Host.State(monster));
             Assert.True(monster.GetComponent<ListenBubble>());
             Assert.Equal("...", Object.FindObjectsOfType<TextMesh>().Single().text);
             Assert.False(boss.HasBuff(ShippudenBuffs.listeningBuff));
-            Assert.IsType<GenericCharacterMain>(State(boss));
+            Assert.IsType<GenericCharacterMain>(Host.State(boss));
 
             Engine.Run(2.6f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Assert.Equal(14f, player.skillLocator.utility.cooldownRemaining, 0);
         }
 
@@ -193,11 +191,11 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = Host.Start();
             Host.Hold(player, "forward", 1f);
-            Assert.IsType<NarutoIntro>(State(player));
+            Assert.IsType<NarutoIntro>(Host.State(player));
             Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Engine.Run(0.5f);
             Host.Hold(player, "forward", 0.1f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
         }
     }
