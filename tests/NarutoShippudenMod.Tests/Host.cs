@@ -75,6 +75,13 @@ namespace NarutoShippudenMod.Tests
             return player;
         }
 
+        /// <summary>Steps until done, or until this much game time has passed.</summary>
+        public static void RunUntil(System.Func<bool> done, float seconds)
+        {
+            for (float end = Time.time + seconds; !done() && Time.time < end;)
+                Engine.Step();
+        }
+
         /// <summary>Presses the form key (X, the config's default) for one frame.</summary>
         public static void PressForm()
         {

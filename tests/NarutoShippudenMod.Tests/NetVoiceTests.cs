@@ -25,12 +25,6 @@ namespace NarutoShippudenMod.Tests
             Engine.Step();
         }
 
-        private static void RunUntil(System.Func<bool> done, float seconds)
-        {
-            for (float t = 0f; t < seconds && !done(); t += Engine.step)
-                Engine.Step();
-        }
-
         // A remote client only asks; the server, a frame later, spends the points or takes the backlash, and only
         // for Naruto's body. The server tells the clients how many clones the rival's ball has swallowed.
         [Fact]
@@ -65,9 +59,9 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(3f);
             foreach (string line in new[] { "nsboss_branch kcm", "nsboss_hurt 1", "nsboss_hurt 1", "nsboss_pattern KcmClones" })
                 Game.Command(line);
-            RunUntil(() => Record.Of("state").Any(entry => entry.text.EndsWith("BossKcmClones")), 10f);
+            Host.RunUntil(() => Record.Of("state").Any(entry => entry.text.EndsWith("BossKcmClones")), 10f);
             Game.Command("nsboss_pattern KcmBall");
-            RunUntil(() => Net().Any(text => text.StartsWith("SwallowMessage")), 6f);
+            Host.RunUntil(() => Net().Any(text => text.StartsWith("SwallowMessage")), 6f);
             Assert.Equal("SwallowMessage -> Clients: boss=QuaneniaNarutoShippudenBossBody(Clone), count=1", Net().Last());
         }
 

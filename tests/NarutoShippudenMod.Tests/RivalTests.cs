@@ -33,8 +33,7 @@ namespace NarutoShippudenMod.Tests
         // Lets time pass until the rival stands in that state (a forced pattern waits for his move to end).
         private static void RunUntil(CharacterBody boss, string state, float most = 10f)
         {
-            for (float end = Time.time + most; Host.StateName(boss) != state && Time.time < end;)
-                Engine.Step();
+            Host.RunUntil(() => Host.StateName(boss) == state, most);
             Assert.Equal(state, Host.StateName(boss));
         }
 
