@@ -92,8 +92,7 @@ namespace NarutoShippudenMod.Tests
             Assert.False(boss.healthComponent.alive);
             Assert.True(Unlocked(Rendan));
 
-            Game.Choose(Host.Naruto, 3, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            player = Host.SpawnWith(3);
             Engine.Run(4f);
             Host.Monster(player, 2f);
             Host.Hold(player, "special", 0.3f);
@@ -133,8 +132,7 @@ namespace NarutoShippudenMod.Tests
             Game.ChargeTeleporter();
             Assert.True(Unlocked(Talk));
 
-            Game.Choose(Host.Naruto, 2, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            player = Host.SpawnWith(2);
             Engine.Run(4f);
             Host.Monster(player, 5f);
             Host.Hold(player, "utility", 0.3f);
@@ -177,8 +175,7 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "primary", 0.5f);
             Assert.True(Unlocked(Kurama));
 
-            Game.Choose(Host.Naruto, 4, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            player = Host.SpawnWith(4);
             Engine.Run(4f);
             FormGauge.Of(player).value = 30f;
             Engine.Step();

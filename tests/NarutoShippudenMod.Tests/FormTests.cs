@@ -104,9 +104,7 @@ namespace NarutoShippudenMod.Tests
         public void TheFormRowPicksTheForm()
         {
             CharacterBody player = Host.Ready();
-            Game.Choose(Host.Naruto, 4, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, 4, 0);
+            player = Host.SpawnWith(4);
             Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
             Engine.Run(3f);
 
@@ -114,9 +112,7 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "primary", 0.3f);
             Assert.Contains(StandIn.Record.Of("unlock"), entry => entry.text == "Skills.Quanenia.NarutoShippuden.KuramaMode");
 
-            Game.Choose(Host.Naruto, 4, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, 4, 0);
+            player = Host.SpawnWith(4);
             Engine.Run(3f);
             Host.Charge(player);
             Host.PressForm();

@@ -68,10 +68,20 @@ namespace NarutoShippudenMod.Tests
         {
             Start();
             Game.Unlock("Skills.Quanenia.NarutoShippuden.KuramaMode");
-            Game.Choose(Naruto, 4, 1);
-            CharacterBody player = Game.SpawnPlayer(Naruto, Vector3.zero);
-            Game.Choose(Naruto, 4, 0);
+            CharacterBody player = SpawnWith(4);
             Engine.Run(3f);
+            return player;
+        }
+
+        /// <summary>
+        /// A new survivor for the player with the second choice of a loadout row (2 utility, 3 special, 4 form), kept
+        /// only when unlocked; later spawns get the row's first choice again.
+        /// </summary>
+        public static CharacterBody SpawnWith(int row)
+        {
+            Game.Choose(Naruto, row, 1);
+            CharacterBody player = Game.SpawnPlayer(Naruto, Vector3.zero);
+            Game.Choose(Naruto, row, 0);
             return player;
         }
 

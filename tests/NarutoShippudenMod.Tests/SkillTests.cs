@@ -22,9 +22,7 @@ namespace NarutoShippudenMod.Tests
             Host.Start();
             if (unlockable != null)
                 Game.Unlock(unlockable);
-            Game.Choose(Host.Naruto, row, 1);
-            CharacterBody player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, row, 0);
+            CharacterBody player = Host.SpawnWith(row);
             Engine.Run(4f);
             return player;
         }
