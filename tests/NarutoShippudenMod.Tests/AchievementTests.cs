@@ -28,17 +28,9 @@ namespace NarutoShippudenMod.Tests
         // The teleporter's event with a boss of this health this far ahead; it starts charging at once.
         private static CharacterBody Teleporter(CharacterBody player, float bossHealth, float distance = 2f)
         {
-            CharacterBody boss = Game.SpawnMonster(bossHealth, player.footPosition + Vector3.forward * distance, "TeleporterBossBody");
+            CharacterBody boss = Host.Monster(player, distance, bossHealth, "TeleporterBossBody");
             Game.StartTeleporter(player.footPosition + Vector3.forward * 10f, boss);
             return boss;
-        }
-
-        private static void PressFormKey()
-        {
-            Keyboard.Hold(KeyCode.X, true);
-            Engine.Run(0.1f);
-            Keyboard.Hold(KeyCode.X, false);
-            Engine.Step();
         }
 
         [Fact]
@@ -166,12 +158,12 @@ namespace NarutoShippudenMod.Tests
             // In and out of the Four-Tails by his own hand: the gauge is emptied, but it never ran dry.
             FormGauge.Of(player).value = 30f;
             Engine.Step();
-            PressFormKey();
+            Host.PressForm();
             Engine.Run(1f);
-            PressFormKey();
+            Host.PressForm();
             Engine.Run(1.5f);
             Assert.True(Entered("FourTailsEnter"));
-            Game.SpawnMonster(10f, player.footPosition + Vector3.forward * 2f, "BrotherHurtBody");
+            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
             Host.Hold(player, "primary", 0.5f);
             Assert.True(Unlocked(Kurama));
 
@@ -179,7 +171,7 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(4f);
             FormGauge.Of(player).value = 30f;
             Engine.Step();
-            PressFormKey();
+            Host.PressForm();
             Assert.True(Entered(nameof(KuramaEnter)));
         }
 
@@ -189,10 +181,10 @@ namespace NarutoShippudenMod.Tests
             CharacterBody player = Host.Ready();
             FormGauge.Of(player).value = 30f;
             Engine.Step();
-            PressFormKey();
+            Host.PressForm();
             Engine.Run(8f);
             Assert.Equal(0f, FormGauge.Of(player).value);
-            Game.SpawnMonster(10f, player.footPosition + Vector3.forward * 2f, "BrotherHurtBody");
+            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
             Host.Hold(player, "primary", 0.5f);
             Assert.Equal(1, StandIn.Record.Of("death").Count(e => e.text.StartsWith("BrotherHurtBody")));
             Assert.False(Unlocked(Kurama));
