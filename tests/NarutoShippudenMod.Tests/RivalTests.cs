@@ -16,12 +16,13 @@ namespace NarutoShippudenMod.Tests
     public class RivalTests
     {
         // The survivor, sturdy enough to stand in front of the rival for as long as a test needs.
-        private static CharacterBody Sturdy(float difficulty = 1f)
+        private static CharacterBody Sturdy(float difficulty = 1f) => Sturdy(Host.Ready(difficulty));
+
+        private static CharacterBody Sturdy(CharacterBody body)
         {
-            CharacterBody player = Host.Ready(difficulty);
-            player.baseMaxHealth = 1000000f;
-            player.RecalculateStats();
-            return player;
+            body.baseMaxHealth = 1000000f;
+            body.RecalculateStats();
+            return body;
         }
 
         // The rival as KizunaMod's encounter brings him, this far in front of the player.
@@ -83,10 +84,8 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = Sturdy();
             CharacterBody boss = Rival(player);
-            CharacterBody ally = Game.SpawnAlly("AllyBody", player.footPosition + Vector3.back * 10f);
             // Sturdy too: his clones fight whoever they see.
-            ally.baseMaxHealth = 1000000f;
-            ally.RecalculateStats();
+            CharacterBody ally = Sturdy(Game.SpawnAlly("AllyBody", player.footPosition + Vector3.back * 10f));
             NarutoBossBrain brain = boss.GetComponent<NarutoBossBrain>();
             Engine.Run(4f);
             Assert.Equal(player, brain.Target);
