@@ -20,13 +20,6 @@ namespace NarutoShippudenMod.Tests
                 .Select(slot => Language.GetString(slot.skillDef.skillNameToken)).ToArray();
         }
 
-        // The hits the player dealt since the test began, as the game showed them.
-        private static float[] Hits() => StandIn.Record.Of("damage")
-            .Where(entry => entry.text.StartsWith("QuaneniaNarutoShippudenBody(Clone) -> MonsterBody"))
-            .Select(entry => float.Parse(entry.text.Split(": ")[1].Split(' ')[0], System.Globalization.CultureInfo.InvariantCulture)).ToArray();
-
-        private static string Body(CharacterBody body) => EntityStateMachine.FindByCustomName(body.gameObject, "Body").state.GetType().Name;
-
         [Fact]
         public void TheFourTailsComesOnTheKeyAndLeavesOnIt()
         {
@@ -35,17 +28,17 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(27, player.GetBuffCount(FourTailsContent.chakraBuff));
 
             Host.PressForm();
-            Assert.Equal("FourTailsEnter", Body(player));
+            Assert.Equal("FourTailsEnter", Host.StateName(player));
             Engine.Run(1f);
             Assert.True(player.HasBuff(FourTailsContent.formBuff));
             Assert.Equal(new[] { "Chakra Arms", "Chakra Hand", "Crater Leap", "Chakra Roar" }, Skills(player));
             Assert.Equal((75f, 8.75f), (player.armor, player.moveSpeed));
 
-            Host.Monster(player, 3f);
+            CharacterBody monster = Host.Monster(player, 3f);
             StandIn.Record.Clear();
             Host.Hold(player, "primary", 0.1f);
             Engine.Run(1f);
-            Assert.Contains(26.4f, Hits());
+            Assert.Contains(26.4f, Host.Hits(player, monster));
 
             Host.PressForm();
             Engine.Run(0.5f);
@@ -61,17 +54,17 @@ namespace NarutoShippudenMod.Tests
             Host.Charge(player);
             Assert.Equal(31, player.GetBuffCount(FourTailsContent.chakraBuff)); // 9 kills × 3 and 9 hits × 0.5
             Host.PressForm();
-            Assert.Equal("KuramaEnter", Body(player));
+            Assert.Equal("KuramaEnter", Host.StateName(player));
             Engine.Run(1.5f);
             Assert.True(player.HasBuff(KuramaContent.formBuff));
             Assert.Equal(new[] { "Kurama's Flurry", "Rasenrangan", "Kurama's Flash", "Rasenkyūgan" }, Skills(player));
             Assert.Equal(12f * 1.67f, player.damage, 2);
 
-            Host.Monster(player, 6f);
+            CharacterBody monster = Host.Monster(player, 6f);
             StandIn.Record.Clear();
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.Contains(50.1f, Hits()); // 2.5 × 12 × 1.67
+            Assert.Contains(50.1f, Host.Hits(player, monster)); // 2.5 × 12 × 1.67
 
             Host.PressForm();
             Engine.Run(0.5f);
@@ -94,11 +87,11 @@ namespace NarutoShippudenMod.Tests
             ChildLocator model = player.modelLocator.modelTransform.GetComponent<ChildLocator>();
             Assert.Equal((true, false), (model.FindChild("LinkBody").gameObject.activeSelf, model.FindChild("KuramaBody").gameObject.activeSelf));
 
-            Host.Monster(player, 3f);
+            CharacterBody monster = Host.Monster(player, 3f);
             StandIn.Record.Clear();
             Host.Hold(player, "primary", 0.1f);
             Engine.Run(0.5f);
-            Assert.Contains(76f, Hits()); // 1.6 × 12 × (1 + 0.04 × 20) × 2.2
+            Assert.Contains(76f, Host.Hits(player, monster)); // 1.6 × 12 × (1 + 0.04 × 20) × 2.2
 
             Host.PressForm();
             Engine.Run(0.5f);
@@ -111,9 +104,7 @@ namespace NarutoShippudenMod.Tests
         public void TheFormRowPicksTheForm()
         {
             CharacterBody player = Host.Ready();
-            Game.Choose(Host.Naruto, 4, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, 4, 0);
+            player = Host.SpawnWith(4);
             Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
             Engine.Run(3f);
 
@@ -121,13 +112,11 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "primary", 0.3f);
             Assert.Contains(StandIn.Record.Of("unlock"), entry => entry.text == "Skills.Quanenia.NarutoShippuden.KuramaMode");
 
-            Game.Choose(Host.Naruto, 4, 1);
-            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, 4, 0);
+            player = Host.SpawnWith(4);
             Engine.Run(3f);
             Host.Charge(player);
             Host.PressForm();
-            Assert.Equal("KuramaEnter", Body(player));
+            Assert.Equal("KuramaEnter", Host.StateName(player));
         }
 
         // Four-Tails: +1 a 1 % of health lost to others (not to himself), +3 a kill, nothing while in form; the
@@ -145,11 +134,11 @@ namespace NarutoShippudenMod.Tests
             Host.Charge(player, 4);
             Assert.Equal(23, player.GetBuffCount(FourTailsContent.chakraBuff));
             Host.PressForm();
-            Assert.Equal("ShippudenMain", Body(player));
+            Assert.Equal("ShippudenMain", Host.StateName(player));
 
             Host.Charge(player, 1);
             Host.PressForm();
-            Assert.Equal("FourTailsEnter", Body(player));
+            Assert.Equal("FourTailsEnter", Host.StateName(player));
             Engine.Run(0.7f);
             int gauge = player.GetBuffCount(FourTailsContent.chakraBuff);
             player.healthComponent.TakeDamage(new DamageInfo { attacker = monster.gameObject, damage = 50f });

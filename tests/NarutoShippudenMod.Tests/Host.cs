@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
+using System.Linq;
 using BepInEx;
+using EntityStates;
 using RoR2;
 using StandIn;
 using UnityEngine;
@@ -64,11 +68,28 @@ namespace NarutoShippudenMod.Tests
         {
             Start();
             Game.Unlock("Skills.Quanenia.NarutoShippuden.KuramaMode");
-            Game.Choose(Naruto, 4, 1);
-            CharacterBody player = Game.SpawnPlayer(Naruto, Vector3.zero);
-            Game.Choose(Naruto, 4, 0);
+            CharacterBody player = SpawnWith(4);
             Engine.Run(3f);
             return player;
+        }
+
+        /// <summary>
+        /// A new survivor for the player with the second choice of a loadout row (2 utility, 3 special, 4 form), kept
+        /// only when unlocked; later spawns get the row's first choice again.
+        /// </summary>
+        public static CharacterBody SpawnWith(int row)
+        {
+            Game.Choose(Naruto, row, 1);
+            CharacterBody player = Game.SpawnPlayer(Naruto, Vector3.zero);
+            Game.Choose(Naruto, row, 0);
+            return player;
+        }
+
+        /// <summary>Steps until done, or until this much game time has passed.</summary>
+        public static void RunUntil(System.Func<bool> done, float seconds)
+        {
+            for (float end = Time.time + seconds; !done() && Time.time < end;)
+                Engine.Step();
         }
 
         /// <summary>Presses the form key (X, the config's default) for one frame.</summary>
@@ -90,5 +111,19 @@ namespace NarutoShippudenMod.Tests
         }
 
         public static float Lost(CharacterBody body) => body.healthComponent.fullHealth - body.healthComponent.health;
+
+        /// <summary>The state one of the body's machines runs (its Body machine unless another is named).</summary>
+        public static EntityState State(CharacterBody body, string machine = "Body") => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
+
+        /// <summary>The name of the state the body's Body machine runs.</summary>
+        public static string StateName(CharacterBody body) => State(body).GetType().Name;
+
+        /// <summary>Every hit one body dealt another, as the damage numbers showed them (to a tenth).</summary>
+        public static IEnumerable<float> Hits(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")
+            .Where(e => e.text.StartsWith(from.name + " -> " + to.name + ":"))
+            .Select(e => float.Parse(e.text.Split(' ')[3], CultureInfo.InvariantCulture));
+
+        /// <summary>What one body's own hits took from another, in all.</summary>
+        public static float Dealt(CharacterBody from, CharacterBody to) => Hits(from, to).Sum();
     }
 }

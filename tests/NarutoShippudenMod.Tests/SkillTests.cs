@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Linq;
 using EntityStates;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
@@ -17,22 +16,13 @@ namespace NarutoShippudenMod.Tests
         private const string Talk = "Skills.Quanenia.NarutoShippuden.Talk";
         private const string Rendan = "Skills.Quanenia.NarutoShippuden.Rendan";
 
-        // What one body's own hits took from another, as the damage numbers showed them.
-        private static float Dealt(CharacterBody from, CharacterBody to) => StandIn.Record.Of("damage")
-            .Where(e => e.text.StartsWith(from.name + " -> " + to.name + ":"))
-            .Sum(e => float.Parse(e.text.Split(' ')[3], CultureInfo.InvariantCulture));
-
-        private static EntityState State(CharacterBody body, string machine = "Body") => EntityStateMachine.FindByCustomName(body.gameObject, machine).state;
-
         // A fresh survivor with the alternative chosen in a row (2 utility, 3 special), unlocked or not, past his intro.
         private static CharacterBody With(int row, string unlockable)
         {
             Host.Start();
             if (unlockable != null)
                 Game.Unlock(unlockable);
-            Game.Choose(Host.Naruto, row, 1);
-            CharacterBody player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
-            Game.Choose(Host.Naruto, row, 0);
+            CharacterBody player = Host.SpawnWith(row);
             Engine.Run(4f);
             return player;
         }
@@ -46,7 +36,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 3f);
             Host.Hold(player, "primary", 1.5f);
             Engine.Run(1f);
-            Assert.Equal(3 * 18f + 38.4f + 2 * 9.6f, Dealt(player, monster), 1);
+            Assert.Equal(3 * 18f + 38.4f + 2 * 9.6f, Host.Dealt(player, monster), 1);
             Assert.Equal(1, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
 
@@ -60,14 +50,14 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "jump", 0.1f);
             Game.Aim(player, 0f, -30f);
             Host.Hold(player, "primary", 0.1f);
-            Assert.IsType<AirUzumaki>(State(player, "Weapon"));
+            Assert.IsType<AirUzumaki>(Host.State(player, "Weapon"));
             Engine.Run(1.5f);
             Assert.Equal(18f, Host.Lost(monster), 1);
 
             Host.Hold(player, "jump", 0.1f);
             Game.Aim(player, 0f, -50f);
             Host.Hold(player, "primary", 0.1f);
-            Assert.IsType<DiveKick>(State(player));
+            Assert.IsType<DiveKick>(Host.State(player));
             Engine.Run(1f);
             Assert.Equal(18f + 36f, Host.Lost(monster), 1);
         }
@@ -81,7 +71,7 @@ namespace NarutoShippudenMod.Tests
             Host.Hold(player, "secondary", 0.1f);
             Engine.Run(0.6f);
             Assert.Equal(4 * 9f + 54f, Host.Lost(monster), 1);
-            Assert.IsType<SetStateOnHurt.StunState>(State(monster));
+            Assert.IsType<SetStateOnHurt.StunState>(Host.State(monster));
         }
 
         // A Rasengan that touches nothing bursts where its 12 m dash ends: a monster 16 m away takes the burst alone.
@@ -96,10 +86,10 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(54f, Host.Lost(monster), 1);
 
             Host.Hold(player, "secondary", 0.1f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Engine.Run(4f);
             Host.Hold(player, "secondary", 0.1f);
-            Assert.IsType<RasenganForm>(State(player));
+            Assert.IsType<RasenganForm>(Host.State(player));
         }
 
         // Utility: he flies as the Fuma Shuriken, cutting for 2.5 as he passes, and nothing hurts him meanwhile.
@@ -110,7 +100,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.IsType<FumaShuriken>(State(player));
+            Assert.IsType<FumaShuriken>(Host.State(player));
             player.healthComponent.TakeDamage(new DamageInfo { damage = 50f, position = player.corePosition });
             Assert.Equal(0f, Host.Lost(player));
             Engine.Run(1.5f);
@@ -124,7 +114,7 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = With(2, null);
             Host.Hold(player, "utility", 0.1f);
-            Assert.IsType<FumaShuriken>(State(player));
+            Assert.IsType<FumaShuriken>(Host.State(player));
 
             player = With(2, Talk);
             CharacterBody monster = Host.Monster(player, 8f);
@@ -132,16 +122,16 @@ namespace NarutoShippudenMod.Tests
             boss.isBoss = true;
             Host.Hold(player, "utility", 0.1f);
             Engine.Run(0.5f);
-            Assert.IsType<TalkNoJutsu>(State(player));
+            Assert.IsType<TalkNoJutsu>(Host.State(player));
             Assert.True(monster.HasBuff(ShippudenBuffs.listeningBuff));
-            Assert.IsType<SetStateOnHurt.StunState>(State(monster));
+            Assert.IsType<SetStateOnHurt.StunState>(Host.State(monster));
             Assert.True(monster.GetComponent<ListenBubble>());
             Assert.Equal("...", Object.FindObjectsOfType<TextMesh>().Single().text);
             Assert.False(boss.HasBuff(ShippudenBuffs.listeningBuff));
-            Assert.IsType<GenericCharacterMain>(State(boss));
+            Assert.IsType<GenericCharacterMain>(Host.State(boss));
 
             Engine.Run(2.6f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Assert.Equal(14f, player.skillLocator.utility.cooldownRemaining, 0);
         }
 
@@ -154,7 +144,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "special", 0.1f);
             Engine.Run(2f);
-            Assert.Equal(12 * 9.6f + 96f, Dealt(player, monster), 1);
+            Assert.Equal(12 * 9.6f + 96f, Host.Dealt(player, monster), 1);
             Assert.Contains(StandIn.Record.Of("damage"), e => e.text.StartsWith("? -> " + player.name + ": 13.0 "));
             Assert.Equal(2, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
@@ -167,7 +157,7 @@ namespace NarutoShippudenMod.Tests
             CharacterBody monster = Host.Monster(player, 8f);
             Host.Hold(player, "special", 0.1f);
             Engine.Run(2f);
-            Assert.Equal(4 * 18f + 96f + 72f, Dealt(player, monster), 1);
+            Assert.Equal(4 * 18f + 96f + 72f, Host.Dealt(player, monster), 1);
             Assert.Equal(4, player.GetBuffCount(ShippudenBuffs.cloneCountBuff));
         }
 
@@ -199,11 +189,11 @@ namespace NarutoShippudenMod.Tests
         {
             CharacterBody player = Host.Start();
             Host.Hold(player, "forward", 1f);
-            Assert.IsType<NarutoIntro>(State(player));
+            Assert.IsType<NarutoIntro>(Host.State(player));
             Assert.True(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
             Engine.Run(0.5f);
             Host.Hold(player, "forward", 0.1f);
-            Assert.IsType<ShippudenMain>(State(player));
+            Assert.IsType<ShippudenMain>(Host.State(player));
             Assert.False(player.HasBuff(RoR2Content.Buffs.HiddenInvincibility));
         }
     }
