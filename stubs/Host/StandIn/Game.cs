@@ -52,8 +52,6 @@ namespace StandIn
             MasterCatalog.SetMasterPrefabs(ContentAddition.masters.ToArray());
             BuffCatalog.SetBuffDefs(ContentAddition.buffDefs.ToArray());
             ItemCatalog.SetItemDefs(ContentAddition.itemDefs.ToArray());
-            SkillCatalog.SetSkillDefs(ContentAddition.skillDefs.ToArray());
-            SkillCatalog.SetSkillFamilies(ContentAddition.skillFamilies.ToArray());
             EntityStateCatalog.SetStateTypes(ContentAddition.entityStates.ToArray());
             EffectCatalog.SetEffectPrefabs(ContentAddition.effects.ToArray());
             NetworkSoundEventCatalog.SetNetworkSoundEventDefs(ContentAddition.networkSoundEventDefs.ToArray());

@@ -31,9 +31,6 @@ namespace RoR2.Skills
         public bool isCombatSkill = true;
         public bool mustKeyPress;
 
-        // Given by the skill catalog.
-        public int skillIndex { get; internal set; } = -1;
-
         public class BaseSkillInstanceData
         {
         }

@@ -7,9 +7,6 @@ namespace RoR2.Skills
         public Variant[] variants = Array.Empty<Variant>();
         public uint defaultVariantIndex;
 
-        // Given by the skill catalog.
-        public int catalogIndex { get; internal set; } = -1;
-
         public SkillDef defaultSkillDef => defaultVariantIndex < variants.Length ? variants[defaultVariantIndex].skillDef : null;
 
         public struct Variant
