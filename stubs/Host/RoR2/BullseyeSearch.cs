@@ -9,7 +9,6 @@ namespace RoR2
         public TeamMask teamMaskFilter;
         public Vector3 searchOrigin;
         public Vector3 searchDirection;
-        public float minDistanceFilter;
         public float maxDistanceFilter = float.PositiveInfinity;
         /// <summary>Half-angle of the search cone in degrees; 180 searches all around.</summary>
         public float maxAngleFilter = 180f;
@@ -21,10 +20,8 @@ namespace RoR2
 
         public enum SortMode
         {
-            None,
             Distance,
             Angle,
-            DistanceAndAngle,
         }
 
         private struct Candidate
@@ -60,7 +57,7 @@ namespace RoR2
                     }
                     Vector3 to = hurtBox.transform.position - searchOrigin;
                     float distance = to.magnitude;
-                    if (distance < minDistanceFilter || distance > maxDistanceFilter)
+                    if (distance > maxDistanceFilter)
                     {
                         continue;
                     }
@@ -76,26 +73,13 @@ namespace RoR2
                     candidates.Add(new Candidate { hurtBox = hurtBox, distance = distance, angle = angle });
                 }
             }
-            candidates = Sort(candidates);
+            candidates = sortMode == SortMode.Angle
+                ? candidates.OrderBy(candidate => candidate.angle).ToList()
+                : candidates.OrderBy(candidate => candidate.distance).ToList();
             if (filterByDistinctEntity)
             {
                 HashSet<HealthComponent> seen = new HashSet<HealthComponent>();
                 candidates = candidates.Where(candidate => seen.Add(candidate.hurtBox.healthComponent)).ToList();
-            }
-        }
-
-        private List<Candidate> Sort(List<Candidate> list)
-        {
-            switch (sortMode)
-            {
-                case SortMode.Distance:
-                    return list.OrderBy(candidate => candidate.distance).ToList();
-                case SortMode.Angle:
-                    return list.OrderBy(candidate => candidate.angle).ToList();
-                case SortMode.DistanceAndAngle:
-                    return list.OrderBy(candidate => candidate.distance).ThenBy(candidate => candidate.angle).ToList();
-                default:
-                    return list;
             }
         }
 
