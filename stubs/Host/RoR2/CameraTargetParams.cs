@@ -13,32 +13,20 @@ namespace RoR2
 
         public struct CameraParamsOverrideHandle
         {
-            internal int id;
         }
 
         public CharacterCameraParams cameraParams;
 
-        // The overrides in place, by handle. Made again in Awake, so that a copy of a prefab never shares it.
-        Dictionary<int, CameraParamsOverrideRequest> overrides = new Dictionary<int, CameraParamsOverrideRequest>();
-        int lastId;
-
+        // With no camera to move, an override is taken and let go without a trace.
         public CameraParamsOverrideHandle AddParamsOverride(CameraParamsOverrideRequest request, float transitionDuration)
         {
-            lastId++;
-            overrides[lastId] = request;
-            return new CameraParamsOverrideHandle { id = lastId };
+            return default;
         }
 
         // Gives back an empty handle, for the caller to keep.
         public CameraParamsOverrideHandle RemoveParamsOverride(CameraParamsOverrideHandle handle, float transitionDuration)
         {
-            overrides.Remove(handle.id);
             return default;
-        }
-
-        void Awake()
-        {
-            overrides = new Dictionary<int, CameraParamsOverrideRequest>();
         }
     }
 }
