@@ -17,14 +17,9 @@ namespace RoR2
         // The priority the waiting state was set with.
         InterruptPriority nextStatePriority;
 
-        // The object's components the states use, looked up once found. Made again in Awake, so that a copy of
-        // a prefab never shares the prefab's dictionary.
+        // The object's components the states use, looked up once found. A copy of a prefab starts with its own,
+        // empty: Instantiate leaves dictionaries to the new component's constructor.
         Dictionary<Type, Component> common = new Dictionary<Type, Component>();
-
-        void Awake()
-        {
-            common = new Dictionary<Type, Component>();
-        }
 
         internal T Common<T>() where T : Component
         {
