@@ -109,10 +109,8 @@ namespace RoR2
             health.TakeDamage(damageInfo);
             if (GlobalEventManager.instance)
             {
-                if (!damageInfo.rejected)
-                {
-                    GlobalEventManager.instance.OnHitEnemy(damageInfo, health.gameObject);
-                }
+                // OnHitEnemy passes over a rejected hit itself.
+                GlobalEventManager.instance.OnHitEnemy(damageInfo, health.gameObject);
                 GlobalEventManager.instance.OnHitAll(damageInfo, health.gameObject);
             }
             if (hitEffectPrefab)
