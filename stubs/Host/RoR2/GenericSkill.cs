@@ -102,10 +102,6 @@ namespace RoR2
             {
                 return;
             }
-            if (skillDef)
-            {
-                skillDef.OnUnassigned(this);
-            }
             skillDef = wanted;
             skillInstanceData = skillDef ? skillDef.OnAssigned(this) : null;
             rechargeStopwatch = 0f;

@@ -40,10 +40,6 @@ namespace RoR2.Skills
             return null;
         }
 
-        public virtual void OnUnassigned(GenericSkill skillSlot)
-        {
-        }
-
         public virtual Sprite GetCurrentIcon(GenericSkill skillSlot)
         {
             return icon;
