@@ -105,7 +105,7 @@ namespace RoR2
         {
             Vector3 position = transform.position;
             float feet = FeetOffset();
-            float height = Height();
+            float height = Height(feet);
 
             // Sideways, up to a wall in the way, and no more speed into it.
             Vector3 flat = new Vector3(delta.x, 0f, delta.z);
@@ -129,7 +129,7 @@ namespace RoR2
                     disableAirControlUntilCollision = false;
                 }
             }
-            flat = PastBodies(position, flat);
+            flat = PastBodies(position, flat, feet, height);
             position += flat;
 
             // Up or down, onto the ground when falling onto it or walking over it.
@@ -157,10 +157,9 @@ namespace RoR2
 
         // Other living bodies, as upright cylinders of their capsules, are not walked into; along them is free.
         // A body whose rigid body this motor ignores is passed through.
-        Vector3 PastBodies(Vector3 position, Vector3 flat)
+        Vector3 PastBodies(Vector3 position, Vector3 flat, float feet, float height)
         {
-            float feetY = position.y + FeetOffset();
-            float height = Height();
+            float feetY = position.y + feet;
             foreach (CharacterBody other in CharacterBody.readOnlyInstancesList)
             {
                 CharacterMotor motor = other.characterMotor;
@@ -174,8 +173,9 @@ namespace RoR2
                     continue;
                 }
                 Vector3 otherPosition = other.transform.position;
-                float otherFeetY = otherPosition.y + motor.FeetOffset();
-                if (otherFeetY >= feetY + height || feetY >= otherFeetY + motor.Height())
+                float otherFeet = motor.FeetOffset();
+                float otherFeetY = otherPosition.y + otherFeet;
+                if (otherFeetY >= feetY + height || feetY >= otherFeetY + Height(otherFeet))
                 {
                     continue;
                 }
@@ -197,9 +197,10 @@ namespace RoR2
             return flat;
         }
 
-        float Height()
+        // A body's height, from its feet offset.
+        static float Height(float feet)
         {
-            return Mathf.Max(-2f * FeetOffset(), 1f);
+            return Mathf.Max(-2f * feet, 1f);
         }
 
         // From the object's position down to the bottom of its capsule (as the body finds its feet).
