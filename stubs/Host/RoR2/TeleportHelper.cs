@@ -4,19 +4,15 @@ namespace RoR2
 {
     public static class TeleportHelper
     {
-        /// <summary>Moves a body so that its feet stand at `position`, through its motor when it has one.</summary>
+        /// <summary>Moves a body so that its feet stand at `position`. A body's motor keeps no position of its own
+        /// here (KinematicCharacterMotor.SetPosition moves the body's transform), so the transform is set.</summary>
         public static void TeleportBody(CharacterBody body, Vector3 position)
         {
             if (!body)
             {
                 return;
             }
-            Vector3 target = position + (body.transform.position - body.footPosition);
-            if (body.characterMotor && body.characterMotor.Motor)
-            {
-                body.characterMotor.Motor.SetPosition(target, true);
-            }
-            body.transform.position = target;
+            body.transform.position = position + (body.transform.position - body.footPosition);
         }
     }
 }
