@@ -31,9 +31,6 @@ namespace RoR2.Skills
         public bool isCombatSkill = true;
         public bool mustKeyPress;
 
-        // Given by the skill catalog.
-        public int skillIndex { get; internal set; } = -1;
-
         public class BaseSkillInstanceData
         {
         }
@@ -41,10 +38,6 @@ namespace RoR2.Skills
         public virtual BaseSkillInstanceData OnAssigned(GenericSkill skillSlot)
         {
             return null;
-        }
-
-        public virtual void OnUnassigned(GenericSkill skillSlot)
-        {
         }
 
         public virtual Sprite GetCurrentIcon(GenericSkill skillSlot)
