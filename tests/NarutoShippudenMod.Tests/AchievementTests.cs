@@ -174,20 +174,5 @@ namespace NarutoShippudenMod.Tests
             Host.PressForm();
             Assert.True(Entered(nameof(KuramaEnter)));
         }
-
-        [Fact]
-        public void AGaugeThatRanDryKeepsKuramaLocked()
-        {
-            CharacterBody player = Host.Ready();
-            FormGauge.Of(player).value = 30f;
-            Engine.Step();
-            Host.PressForm();
-            Engine.Run(8f);
-            Assert.Equal(0f, FormGauge.Of(player).value);
-            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
-            Host.Hold(player, "primary", 0.5f);
-            Assert.Equal(1, StandIn.Record.Of("death").Count(e => e.text.StartsWith("BrotherHurtBody")));
-            Assert.False(Unlocked(Kurama));
-        }
     }
 }

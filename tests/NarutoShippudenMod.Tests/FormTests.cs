@@ -98,20 +98,19 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal("Uzumaki Combo", Skills(player)[0]);
         }
 
-        // The form row: Four-Tails by default, Kurama only once unlocked (beating Mithrix without the gauge
-        // running dry), and then only for a body that picks it.
+        // The form row: Four-Tails by default and while Kurama is locked, even for a body that picks Kurama;
+        // once unlocked, Kurama for a body that picks it, and still Four-Tails for one that doesn't.
         [Fact]
         public void TheFormRowPicksTheForm()
         {
             CharacterBody player = Host.Ready();
+            Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
             player = Host.SpawnWith(4);
             Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
-            Engine.Run(3f);
 
-            Host.Monster(player, 2f, 10f, "BrotherHurtBody");
-            Host.Hold(player, "primary", 0.3f);
-            Assert.Contains(StandIn.Record.Of("unlock"), entry => entry.text == "Skills.Quanenia.NarutoShippuden.KuramaMode");
-
+            Game.Unlock("Skills.Quanenia.NarutoShippuden.KuramaMode");
+            player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            Assert.Same(FourTailsContent.definition, FormController.DefinitionOf(player));
             player = Host.SpawnWith(4);
             Engine.Run(3f);
             Host.Charge(player);
@@ -163,6 +162,7 @@ namespace NarutoShippudenMod.Tests
 
             Host.Monster(player, 2f, 10f, "BrotherHurtBody");
             Host.Hold(player, "primary", 0.3f);
+            Assert.Contains(StandIn.Record.Of("death"), entry => entry.text.StartsWith("BrotherHurtBody"));
             Assert.Empty(StandIn.Record.Of("unlock"));
         }
 
