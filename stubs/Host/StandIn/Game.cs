@@ -15,8 +15,6 @@ namespace StandIn
         // body name -> the loadout chosen for it: skill row -> variant, and the skin.
         private static readonly Dictionary<string, Dictionary<int, int>> chosenVariants = new Dictionary<string, Dictionary<int, int>>();
         private static readonly Dictionary<string, int> chosenSkins = new Dictionary<string, int>();
-        // Bodies built at run time, by name.
-        private static readonly Dictionary<string, GameObject> builtBodies = new Dictionary<string, GameObject>();
 
         /// <summary>The player at this machine; its profile keeps what it has unlocked and its loadout (a fresh one after Engine.Reset).</summary>
         public static LocalUser localUser { get; private set; } = new LocalUser();
@@ -46,7 +44,6 @@ namespace StandIn
         {
             Language.SetTexts(LanguageAPI.texts);
             BodyCatalog.SetBodyPrefabs(ContentAddition.bodies);
-            builtBodies.Clear();
             SurvivorCatalog.SetSurvivorDefs(ContentAddition.survivorDefs);
             UnlockableCatalog.SetUnlockableDefs(ContentAddition.unlockableDefs);
             MasterCatalog.SetMasterPrefabs(ContentAddition.masters.ToArray());
@@ -423,8 +420,6 @@ namespace StandIn
         // GenericCharacterMain, a motor, and stuns taken on its Body machine.
         private static GameObject BuiltBody(string bodyName)
         {
-            if (builtBodies.TryGetValue(bodyName, out GameObject built) && built)
-                return built;
             GameObject prefab = BodyCatalog.FindBodyPrefab(bodyName);
             if (prefab)
                 return prefab;
@@ -478,7 +473,6 @@ namespace StandIn
             machine.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
 
             BodyCatalog.Register(holder);
-            builtBodies[bodyName] = holder;
             return holder;
         }
 
