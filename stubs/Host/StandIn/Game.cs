@@ -45,7 +45,6 @@ namespace StandIn
             Language.SetTexts(LanguageAPI.texts);
             BodyCatalog.SetBodyPrefabs(ContentAddition.bodies);
             SurvivorCatalog.SetSurvivorDefs(ContentAddition.survivorDefs);
-            UnlockableCatalog.SetUnlockableDefs(ContentAddition.unlockableDefs);
             MasterCatalog.SetMasterPrefabs(ContentAddition.masters.ToArray());
             BuffCatalog.SetBuffDefs(ContentAddition.buffDefs.ToArray());
             ItemCatalog.SetItemDefs(ContentAddition.itemDefs.ToArray());
