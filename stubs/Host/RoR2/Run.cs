@@ -1,4 +1,4 @@
-// Stand-in for the game (Risk of Rain 2): not the real code. The run: its difficulty, its stages, its players;
+// Stand-in for the game (Risk of Rain 2): not the real code. The run: its difficulty, its players;
 // at its end, the game-over report.
 
 namespace RoR2
@@ -6,15 +6,12 @@ namespace RoR2
     public class Run : NetworkBehaviour
     {
         public static Run instance { get; set; }
-        public static event Action<Run> onRunStartGlobal;
-        public static event Action<Run> onRunDestroyGlobal;
         /// <summary>The run ended, won or lost: what the achievements that grant at the end read.</summary>
         public static event Action<Run, RunReport> onClientGameOverGlobal;
 
         /// <summary>The difficulty chosen (1 Drizzle, 2 Rainstorm, 3 Monsoon).</summary>
         public float difficultyCoefficient;
         public float compensatedDifficultyCoefficient;
-        public int stageClearCount;
 
         /// <summary>The players whose body is alive.</summary>
         public int livingPlayerCount
@@ -37,7 +34,6 @@ namespace RoR2
             instance = this;
             difficultyCoefficient = difficulty;
             compensatedDifficultyCoefficient = difficulty;
-            onRunStartGlobal?.Invoke(this);
         }
 
         internal void GameOver(bool cleared)
@@ -49,7 +45,6 @@ namespace RoR2
         {
             if (instance == this)
                 instance = null;
-            onRunDestroyGlobal?.Invoke(this);
         }
     }
 }

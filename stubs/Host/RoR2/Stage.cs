@@ -5,14 +5,12 @@ namespace RoR2
     public class Stage : NetworkBehaviour
     {
         public static Stage instance { get; set; }
-        public static event Action<Stage> onStageStartGlobal;
         public static event Action<Stage> onServerStageBegin;
 
         internal void Begin()
         {
             instance = this;
             onServerStageBegin?.Invoke(this);
-            onStageStartGlobal?.Invoke(this);
         }
 
         private void OnDestroy()

@@ -79,11 +79,7 @@ namespace StandIn
         public static Stage StartStage()
         {
             if (Stage.instance)
-            {
                 Object.DestroyImmediate(Stage.instance.gameObject);
-                if (Run.instance)
-                    Run.instance.stageClearCount++;
-            }
             Stage stage = new GameObject("Stage").AddComponent<Stage>();
             var floor = new GameObject("Floor");
             floor.layer = LayerIndex.world.intVal;
