@@ -17,22 +17,11 @@ namespace RoR2
         private void FixedUpdate()
         {
             TeleporterInteraction teleporter = GetComponent<TeleporterInteraction>();
-            if (!teleporter || !teleporter.isCharging || !PlayerInside())
+            if (!teleporter || !teleporter.isCharging || !Run.LivingPlayerBodies().Any(IsBodyInChargingRadius))
                 return;
             charge = Mathf.Min(1f, charge + Time.fixedDeltaTime / chargeDuration);
             if (charge >= 1f)
                 teleporter.Charged();
-        }
-
-        private bool PlayerInside()
-        {
-            foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances ?? Enumerable.Empty<PlayerCharacterMasterController>())
-            {
-                CharacterBody body = player && player.master ? player.master.GetBody() : null;
-                if (body && body.healthComponent && body.healthComponent.alive && IsBodyInChargingRadius(body))
-                    return true;
-            }
-            return false;
         }
     }
 }

@@ -14,18 +14,16 @@ namespace RoR2
         public float compensatedDifficultyCoefficient;
 
         /// <summary>The players whose body is alive.</summary>
-        public int livingPlayerCount
+        public int livingPlayerCount => LivingPlayerBodies().Count();
+
+        /// <summary>The living bodies of the players (the teleporter's zone charges while one is inside it).</summary>
+        internal static IEnumerable<CharacterBody> LivingPlayerBodies()
         {
-            get
+            foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances)
             {
-                int count = 0;
-                foreach (PlayerCharacterMasterController player in PlayerCharacterMasterController.instances ?? Enumerable.Empty<PlayerCharacterMasterController>())
-                {
-                    CharacterBody body = player && player.master ? player.master.GetBody() : null;
-                    if (body && body.healthComponent && body.healthComponent.alive)
-                        count++;
-                }
-                return count;
+                CharacterBody body = player && player.master ? player.master.GetBody() : null;
+                if (body && body.healthComponent && body.healthComponent.alive)
+                    yield return body;
             }
         }
 
