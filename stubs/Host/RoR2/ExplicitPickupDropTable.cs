@@ -4,7 +4,6 @@ namespace RoR2
 {
     public class ExplicitPickupDropTable : PickupDropTable
     {
-        public HideFlags hideFlags;
         public bool canDropBeReplaced;
         public PickupDefEntry[] pickupEntries;
 
