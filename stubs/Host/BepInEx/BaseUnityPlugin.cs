@@ -1,5 +1,5 @@
 // Stand-in for the BepInEx mod loader: not the real code. The base of a plug-in: the loader gives it its
-// logger, its config file and its info before Awake.
+// logger and its config file before Awake.
 
 using System.IO;
 using BepInEx.Configuration;
@@ -11,7 +11,6 @@ namespace BepInEx
     {
         protected ManualLogSource Logger { get; private set; }
         public ConfigFile Config { get; private set; }
-        public PluginInfo Info { get; private set; }
 
         // Built as the component is added, so they are there when Awake runs: the names come from the
         // class's [BepInPlugin], the file from Paths.ConfigPath.
@@ -19,7 +18,6 @@ namespace BepInEx
         {
             BepInPlugin metadata = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
             string guid = metadata != null ? metadata.GUID : GetType().FullName;
-            Info = new PluginInfo { Metadata = metadata, Location = GetType().Assembly.Location };
             Logger = new ManualLogSource(metadata != null ? metadata.Name : GetType().Name);
             Config = new ConfigFile(Path.Combine(Paths.ConfigPath, guid + ".cfg"), false);
         }
