@@ -14,10 +14,5 @@ namespace R2API
                 clone.AddComponent<NetworkIdentity>();
             return clone;
         }
-
-        public static GameObject InstantiateClone(GameObject p0, string p1)
-        {
-            return InstantiateClone(p0, p1, true);
-        }
     }
 }
