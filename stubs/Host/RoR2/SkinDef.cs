@@ -20,14 +20,10 @@ namespace RoR2
 
         public struct GameObjectActivation
         {
-            public GameObject gameObject;
-            public bool shouldActivate;
         }
 
         public struct MeshReplacement
         {
-            public Renderer renderer;
-            public Mesh mesh;
         }
 
         public struct ProjectileGhostReplacement
@@ -100,36 +96,22 @@ namespace RoR2
             }
         }
 
-        // Reads the parts, from skinDefParams when it is set, else from the skin's own arrays.
+        // Reads the parts from skinDefParams, where the content puts them (the skin's own arrays stay empty).
         private void Bake()
         {
             if (!rootObject)
                 return;
             baked = new Baked();
             Transform root = rootObject.transform;
-            CharacterModel.RendererInfo[] renderers = skinDefParams ? skinDefParams.rendererInfos : rendererInfos;
-            foreach (CharacterModel.RendererInfo info in renderers ?? Array.Empty<CharacterModel.RendererInfo>())
+            foreach (CharacterModel.RendererInfo info in skinDefParams.rendererInfos ?? Array.Empty<CharacterModel.RendererInfo>())
                 if (info.renderer)
                     baked.renderers.Add((PathOf(root, info.renderer.transform), info));
-
-            if (skinDefParams)
-            {
-                foreach (SkinDefParams.GameObjectActivation activation in skinDefParams.gameObjectActivations ?? Array.Empty<SkinDefParams.GameObjectActivation>())
-                    if (activation.gameObject)
-                        baked.activations.Add((PathOf(root, activation.gameObject.transform), activation.shouldActivate));
-                foreach (SkinDefParams.MeshReplacement replacement in skinDefParams.meshReplacements ?? Array.Empty<SkinDefParams.MeshReplacement>())
-                    if (replacement.renderer)
-                        baked.meshes.Add((PathOf(root, replacement.renderer.transform), replacement.mesh));
-            }
-            else
-            {
-                foreach (GameObjectActivation activation in gameObjectActivations ?? Array.Empty<GameObjectActivation>())
-                    if (activation.gameObject)
-                        baked.activations.Add((PathOf(root, activation.gameObject.transform), activation.shouldActivate));
-                foreach (MeshReplacement replacement in meshReplacements ?? Array.Empty<MeshReplacement>())
-                    if (replacement.renderer)
-                        baked.meshes.Add((PathOf(root, replacement.renderer.transform), replacement.mesh));
-            }
+            foreach (SkinDefParams.GameObjectActivation activation in skinDefParams.gameObjectActivations ?? Array.Empty<SkinDefParams.GameObjectActivation>())
+                if (activation.gameObject)
+                    baked.activations.Add((PathOf(root, activation.gameObject.transform), activation.shouldActivate));
+            foreach (SkinDefParams.MeshReplacement replacement in skinDefParams.meshReplacements ?? Array.Empty<SkinDefParams.MeshReplacement>())
+                if (replacement.renderer)
+                    baked.meshes.Add((PathOf(root, replacement.renderer.transform), replacement.mesh));
         }
 
         // "a/b/c" from root down to part; "" for root itself.
