@@ -1,4 +1,4 @@
-// Stand-in for the BepInEx mod loader: not the real code. A typed setting: setting its value saves the file.
+// Stand-in for the BepInEx mod loader: not the real code. A typed setting: its value, the file's or the default.
 
 namespace BepInEx.Configuration
 {
@@ -6,21 +6,13 @@ namespace BepInEx.Configuration
     {
         private T value;
 
-        internal ConfigEntry(ConfigFile file, string section, string key, T defaultValue, string description)
-            : base(file, section, key, typeof(T), defaultValue, description)
+        internal ConfigEntry(string section, string key, T defaultValue, string description)
+            : base(section, key, typeof(T), defaultValue, description)
         {
             value = defaultValue;
         }
 
-        public T Value
-        {
-            get => value;
-            set
-            {
-                this.value = value;
-                File.Save();
-            }
-        }
+        public T Value => value;
 
         internal override string GetSerializedValue() => Write(value);
 

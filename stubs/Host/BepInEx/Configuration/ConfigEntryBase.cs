@@ -6,16 +6,14 @@ namespace BepInEx.Configuration
 {
     public abstract class ConfigEntryBase
     {
-        internal ConfigFile File { get; }
         internal string Section { get; }
         internal string Key { get; }
         internal string Description { get; }
         internal Type SettingType { get; }
         internal object DefaultValue { get; }
 
-        internal ConfigEntryBase(ConfigFile file, string section, string key, Type settingType, object defaultValue, string description)
+        internal ConfigEntryBase(string section, string key, Type settingType, object defaultValue, string description)
         {
-            File = file;
             Section = section;
             Key = key;
             SettingType = settingType;

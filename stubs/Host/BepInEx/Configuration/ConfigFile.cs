@@ -29,7 +29,7 @@ namespace BepInEx.Configuration
                 if (known.Section == section && known.Key == key)
                     return (ConfigEntry<T>)known;
 
-            var entry = new ConfigEntry<T>(this, section, key, defaultValue, description);
+            var entry = new ConfigEntry<T>(section, key, defaultValue, description);
             if (stored.TryGetValue(section + "\n" + key, out string text))
                 entry.SetSerializedValue(text);
             entries.Add(entry);
