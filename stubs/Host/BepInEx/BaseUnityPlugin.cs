@@ -19,7 +19,7 @@ namespace BepInEx
             BepInPlugin metadata = (BepInPlugin)Attribute.GetCustomAttribute(GetType(), typeof(BepInPlugin));
             string guid = metadata != null ? metadata.GUID : GetType().FullName;
             Logger = new ManualLogSource(metadata != null ? metadata.Name : GetType().Name);
-            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, guid + ".cfg"), false);
+            Config = new ConfigFile(Path.Combine(Paths.ConfigPath, guid + ".cfg"));
         }
     }
 }

@@ -9,17 +9,33 @@ namespace BepInEx.Configuration
     public class ConfigFile
     {
         private readonly List<ConfigEntryBase> entries = new List<ConfigEntryBase>();
-        // What the file held at the last read: "section\nkey" -> value text.
+        // What the file held when it was opened: "section\nkey" -> value text.
         private readonly Dictionary<string, string> stored = new Dictionary<string, string>();
 
         public string ConfigFilePath { get; }
 
-        public ConfigFile(string configPath, bool saveOnInit)
+        /// <summary>Opens the file; the settings bound later take the values it holds.</summary>
+        public ConfigFile(string configPath)
         {
             ConfigFilePath = configPath;
-            Reload();
-            if (saveOnInit)
-                Save();
+            if (!File.Exists(ConfigFilePath))
+                return;
+
+            string section = "";
+            foreach (string raw in File.ReadAllLines(ConfigFilePath))
+            {
+                string line = raw.Trim();
+                if (line.Length == 0 || line.StartsWith("#"))
+                    continue;
+                if (line.StartsWith("[") && line.EndsWith("]"))
+                {
+                    section = line.Substring(1, line.Length - 2).Trim();
+                    continue;
+                }
+                int equals = line.IndexOf('=');
+                if (equals > 0)
+                    stored[section + "\n" + line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
+            }
         }
 
         /// <summary>The setting's entry: the value the file holds for it, or the default; the file is saved with it.</summary>
@@ -56,34 +72,6 @@ namespace BepInEx.Configuration
             if (!string.IsNullOrEmpty(folder))
                 Directory.CreateDirectory(folder);
             File.WriteAllText(ConfigFilePath, text.ToString());
-        }
-
-        /// <summary>Reads the file again; the entries already bound take the values it holds.</summary>
-        public void Reload()
-        {
-            stored.Clear();
-            if (!File.Exists(ConfigFilePath))
-                return;
-
-            string section = "";
-            foreach (string raw in File.ReadAllLines(ConfigFilePath))
-            {
-                string line = raw.Trim();
-                if (line.Length == 0 || line.StartsWith("#"))
-                    continue;
-                if (line.StartsWith("[") && line.EndsWith("]"))
-                {
-                    section = line.Substring(1, line.Length - 2).Trim();
-                    continue;
-                }
-                int equals = line.IndexOf('=');
-                if (equals > 0)
-                    stored[section + "\n" + line.Substring(0, equals).Trim()] = line.Substring(equals + 1).Trim();
-            }
-
-            foreach (ConfigEntryBase entry in entries)
-                if (stored.TryGetValue(entry.Section + "\n" + entry.Key, out string text))
-                    entry.SetSerializedValue(text);
         }
     }
 }
