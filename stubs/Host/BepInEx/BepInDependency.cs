@@ -5,11 +5,8 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
-        public string DependencyGUID { get; }
-
         public BepInDependency(string DependencyGUID)
         {
-            this.DependencyGUID = DependencyGUID;
         }
     }
 }
