@@ -15,8 +15,6 @@ namespace StandIn
         // body name -> the loadout chosen for it: skill row -> variant, and the skin.
         private static readonly Dictionary<string, Dictionary<int, int>> chosenVariants = new Dictionary<string, Dictionary<int, int>>();
         private static readonly Dictionary<string, int> chosenSkins = new Dictionary<string, int>();
-        // Bodies built at run time, by name.
-        private static readonly Dictionary<string, GameObject> builtBodies = new Dictionary<string, GameObject>();
 
         /// <summary>The player at this machine; its profile keeps what it has unlocked and its loadout (a fresh one after Engine.Reset).</summary>
         public static LocalUser localUser { get; private set; } = new LocalUser();
@@ -46,9 +44,7 @@ namespace StandIn
         {
             Language.SetTexts(LanguageAPI.texts);
             BodyCatalog.SetBodyPrefabs(ContentAddition.bodies);
-            builtBodies.Clear();
             SurvivorCatalog.SetSurvivorDefs(ContentAddition.survivorDefs);
-            UnlockableCatalog.SetUnlockableDefs(ContentAddition.unlockableDefs);
             MasterCatalog.SetMasterPrefabs(ContentAddition.masters.ToArray());
             BuffCatalog.SetBuffDefs(ContentAddition.buffDefs.ToArray());
             ItemCatalog.SetItemDefs(ContentAddition.itemDefs.ToArray());
@@ -81,11 +77,7 @@ namespace StandIn
         public static Stage StartStage()
         {
             if (Stage.instance)
-            {
                 Object.DestroyImmediate(Stage.instance.gameObject);
-                if (Run.instance)
-                    Run.instance.stageClearCount++;
-            }
             Stage stage = new GameObject("Stage").AddComponent<Stage>();
             var floor = new GameObject("Floor");
             floor.layer = LayerIndex.world.intVal;
@@ -421,8 +413,6 @@ namespace StandIn
         // GenericCharacterMain, a motor, and stuns taken on its Body machine.
         private static GameObject BuiltBody(string bodyName)
         {
-            if (builtBodies.TryGetValue(bodyName, out GameObject built) && built)
-                return built;
             GameObject prefab = BodyCatalog.FindBodyPrefab(bodyName);
             if (prefab)
                 return prefab;
@@ -476,7 +466,6 @@ namespace StandIn
             machine.mainStateType = new SerializableEntityStateType(typeof(GenericCharacterMain));
 
             BodyCatalog.Register(holder);
-            builtBodies[bodyName] = holder;
             return holder;
         }
 
