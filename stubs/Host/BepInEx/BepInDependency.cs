@@ -5,8 +5,11 @@ namespace BepInEx
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public class BepInDependency : Attribute
     {
+        public string DependencyGUID { get; }
+
         public BepInDependency(string DependencyGUID)
         {
+            this.DependencyGUID = DependencyGUID;
         }
     }
 }

@@ -7,11 +7,13 @@ namespace BepInEx
     {
         public string GUID { get; }
         public string Name { get; }
+        public string Version { get; }
 
         public BepInPlugin(string GUID, string Name, string Version)
         {
             this.GUID = GUID;
             this.Name = Name;
+            this.Version = Version;
         }
     }
 }
