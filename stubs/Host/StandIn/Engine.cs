@@ -202,7 +202,7 @@ namespace StandIn
                 Register(behaviour);
                 Send(behaviour, "Awake");
             }
-            if (behaviour.enabled && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy)
+            if (Live(behaviour))
             {
                 Enable(behaviour);
             }
@@ -394,7 +394,7 @@ namespace StandIn
             var found = new List<T>();
             foreach (GameObject gameObject in objects)
             {
-                if (gameObject.destroyed || !gameObject.activeInHierarchy)
+                if (!gameObject.activeInHierarchy)
                 {
                     continue;
                 }
