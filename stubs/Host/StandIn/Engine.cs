@@ -239,7 +239,7 @@ namespace StandIn
         /// <summary>After an object's activeInHierarchy flipped: wakes or disables the behaviours below it that follow it.</summary>
         internal static void ActivationChanged(GameObject root, bool nowActive)
         {
-            foreach (GameObject gameObject in ActiveSubtree(root))
+            foreach (GameObject gameObject in Subtree(root, true))
             {
                 foreach (Component component in gameObject.components.ToArray())
                 {
@@ -258,8 +258,8 @@ namespace StandIn
             }
         }
 
-        /// <summary>The object and the descendants reached through children that are active themselves.</summary>
-        static List<GameObject> ActiveSubtree(GameObject root)
+        /// <summary>The object and its descendants, depth first; with activeOnly, only those reached through children that are active themselves.</summary>
+        static List<GameObject> Subtree(GameObject root, bool activeOnly)
         {
             var found = new List<GameObject>();
             void Walk(Transform transform)
@@ -267,7 +267,7 @@ namespace StandIn
                 found.Add(transform.gameObject);
                 foreach (Transform child in transform.children.ToArray())
                 {
-                    if (child.gameObject.activeSelf)
+                    if (!activeOnly || child.gameObject.activeSelf)
                     {
                         Walk(child);
                     }
@@ -330,16 +330,7 @@ namespace StandIn
 
         static void DestroyGameObject(GameObject root)
         {
-            var all = new List<GameObject>();
-            void Walk(Transform transform)
-            {
-                all.Add(transform.gameObject);
-                foreach (Transform child in transform.children.ToArray())
-                {
-                    Walk(child);
-                }
-            }
-            Walk(root.transform);
+            List<GameObject> all = Subtree(root, false);
             foreach (GameObject gameObject in all)
             {
                 foreach (Component component in gameObject.components.ToArray())
