@@ -6,8 +6,7 @@
 //   2. the event frameStarting is raised (for host parts with per-frame work: input, net messages);
 //   3. Start for behaviours not started yet, then FixedUpdate of every live enabled behaviour;
 //   4. Start for new ones, then Update; Start for new ones, then LateUpdate;
-//   5. the event frameEnding is raised;
-//   6. the destroys that are due take effect (Object.Destroy waits for this point of the frame).
+//   5. the destroys that are due take effect (Object.Destroy waits for this point of the frame).
 // Behaviours run in order of their [DefaultExecutionOrder], then in the order they woke.
 // Messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) are found
 // by name, at any access level, declared on the class or a base class. An exception thrown by one is
@@ -29,9 +28,6 @@ namespace StandIn
 
         /// <summary>Raised at the start of every Step, after the clock advanced, before any behaviour runs.</summary>
         public static event Action frameStarting;
-
-        /// <summary>Raised after LateUpdate, before the due destroys take effect.</summary>
-        public static event Action frameEnding;
 
         /// <summary>Raised by Reset once every scene object is gone and the clock is back at zero.</summary>
         public static event Action resetDone;
@@ -79,7 +75,6 @@ namespace StandIn
             RunPhase("FixedUpdate");
             RunPhase("Update");
             RunPhase("LateUpdate");
-            frameEnding?.Invoke();
             DestroyDue();
             behaviours.RemoveAll(b => b.destroyed);
         }
