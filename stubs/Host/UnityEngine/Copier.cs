@@ -112,7 +112,7 @@ namespace UnityEngine
                 {
                     continue;
                 }
-                Component made = Create(component.GetType());
+                var made = (Component)Create(component.GetType());
                 copy.Attach(made);
                 map[component] = made;
             }
@@ -123,13 +123,14 @@ namespace UnityEngine
             return copy;
         }
 
-        internal static Component Create(Type type)
+        /// <summary>A fresh instance: through its constructor without parameters, or blank when it has none.</summary>
+        internal static object Create(Type type)
         {
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
-                return (Component)Activator.CreateInstance(type, true);
+                return Activator.CreateInstance(type, true);
             }
-            return (Component)FormatterServices.GetUninitializedObject(type);
+            return FormatterServices.GetUninitializedObject(type);
         }
 
         /// <summary>Copies the fields a component's classes declare below Component (Transform's own are copied apart).</summary>
@@ -235,9 +236,7 @@ namespace UnityEngine
             }
             if (type.IsSerializable)
             {
-                object made = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true)
-                    : FormatterServices.GetUninitializedObject(type);
+                object made = Create(type);
                 foreach (FieldInfo field in AllFields(type))
                 {
                     if (!typeof(Delegate).IsAssignableFrom(field.FieldType) && TryCopy(field.GetValue(value), map, depth + 1, out object copied))

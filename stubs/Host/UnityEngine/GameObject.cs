@@ -143,7 +143,7 @@ namespace UnityEngine
             {
                 ReplaceTransform(typeof(RectTransform));
             }
-            Component component = Copier.Create(componentType);
+            var component = (Component)Copier.Create(componentType);
             Attach(component);
             // and what comes with it
             if (component is ParticleSystem && GetComponent<ParticleSystemRenderer>() is null)
