@@ -45,9 +45,9 @@ namespace UnityEngine
             GameObject root = CopyShell(source, Engine.prefabRoot, map);
             foreach (var pair in map.ToArray())
             {
-                if (pair.Key is Component from && !(from is Transform))
+                if (pair.Key is Component from)
                 {
-                    CopyFields(from, pair.Value, from.GetType(), map);
+                    CopyFields(from, pair.Value, map);
                 }
             }
             root.name = source.name + "(Clone)";
@@ -102,10 +102,6 @@ namespace UnityEngine
             to.localRotation = from.localRotation;
             to.localScale = from.localScale;
             map[from] = to;
-            if (from.GetType() != typeof(Transform))
-            {
-                CopyFields(from, to, from.GetType(), map);
-            }
             foreach (Component component in source.components)
             {
                 if (component is Transform)
@@ -134,9 +130,9 @@ namespace UnityEngine
         }
 
         /// <summary>Copies the fields a component's classes declare below Component (Transform's own are copied apart).</summary>
-        static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
+        static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            for (Type t = type; t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+            for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             {
                 if (t == typeof(Transform))
                 {
