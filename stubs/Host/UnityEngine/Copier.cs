@@ -235,7 +235,7 @@ namespace UnityEngine
                 object made = Create(type);
                 foreach (FieldInfo field in AllFields(type))
                 {
-                    if (!typeof(Delegate).IsAssignableFrom(field.FieldType) && TryCopy(field.GetValue(value), map, depth + 1, out object copied))
+                    if (TryCopy(field.GetValue(value), map, depth + 1, out object copied))
                     {
                         field.SetValue(made, copied);
                     }
