@@ -14,26 +14,9 @@ namespace UnityEngine
         Vector3 m_LocalScale = Vector3.one;
 
         /// <summary>The parent; null at the scene's root, and for a prefab's root under the hidden prefab root.</summary>
-        public Transform parent
-        {
-            get => IsPark(m_Parent) ? null : m_Parent;
-            set => SetParent(value, true);
-        }
+        public Transform parent => IsPark(m_Parent) ? null : m_Parent;
 
         static bool IsPark(Transform t) => t is object && ReferenceEquals(t, Engine.prefabRoot);
-
-        public Transform root
-        {
-            get
-            {
-                Transform top = this;
-                while (top.parent is object)
-                {
-                    top = top.parent;
-                }
-                return top;
-            }
-        }
 
         public int childCount => children.Count;
 
@@ -167,32 +150,14 @@ namespace UnityEngine
             set => localRotation = m_Parent is null ? value : Quaternion.Inverse(m_Parent.rotation) * value;
         }
 
-        public Vector3 eulerAngles
-        {
-            get => rotation.eulerAngles;
-            set => rotation = Quaternion.Euler(value);
-        }
-
         /// <summary>The world scale, taken as the product of the scales up the hierarchy.</summary>
         public Vector3 lossyScale => m_Parent is null ? m_LocalScale : Vector3.Scale(m_Parent.lossyScale, m_LocalScale);
 
-        public Vector3 forward
-        {
-            get => rotation * Vector3.forward;
-            set => rotation = Quaternion.LookRotation(value);
-        }
+        public Vector3 forward => rotation * Vector3.forward;
 
-        public Vector3 up
-        {
-            get => rotation * Vector3.up;
-            set => rotation = Quaternion.FromToRotation(Vector3.up, value);
-        }
+        public Vector3 up => rotation * Vector3.up;
 
-        public Vector3 right
-        {
-            get => rotation * Vector3.right;
-            set => rotation = Quaternion.FromToRotation(Vector3.right, value);
-        }
+        public Vector3 right => rotation * Vector3.right;
 
         public Matrix4x4 localToWorldMatrix
         {
@@ -238,11 +203,6 @@ namespace UnityEngine
             }
         }
 
-        public void Rotate(Vector3 eulers)
-        {
-            Rotate(eulers, Space.Self);
-        }
-
         public void Rotate(float xAngle, float yAngle, float zAngle, Space relativeTo)
         {
             Rotate(new Vector3(xAngle, yAngle, zAngle), relativeTo);
@@ -252,25 +212,6 @@ namespace UnityEngine
         {
             Vector3 worldAxis = relativeTo == Space.Self ? TransformDirection(axis) : axis;
             rotation = Quaternion.AngleAxis(angle, worldAxis) * rotation;
-        }
-
-        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
-        {
-            Vector3 direction = worldPosition - position;
-            if (direction.sqrMagnitude > 1e-12f)
-            {
-                rotation = Quaternion.LookRotation(direction, worldUp);
-            }
-        }
-
-        public void LookAt(Vector3 worldPosition)
-        {
-            LookAt(worldPosition, Vector3.up);
-        }
-
-        public void LookAt(Transform target)
-        {
-            LookAt(target.position, Vector3.up);
         }
     }
 }
