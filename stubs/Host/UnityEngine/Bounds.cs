@@ -31,17 +31,9 @@ namespace UnityEngine
             set => m_Extents = value * 0.5f;
         }
 
-        public Vector3 min
-        {
-            get => m_Center - m_Extents;
-            set => SetMinMax(value, max);
-        }
+        public Vector3 min => m_Center - m_Extents;
 
-        public Vector3 max
-        {
-            get => m_Center + m_Extents;
-            set => SetMinMax(min, value);
-        }
+        public Vector3 max => m_Center + m_Extents;
 
         public void SetMinMax(Vector3 min, Vector3 max)
         {

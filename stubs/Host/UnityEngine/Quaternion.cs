@@ -45,8 +45,6 @@ namespace UnityEngine
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 
-        public Quaternion normalized => Normalize(this);
-
         public static Quaternion Normalize(Quaternion q)
         {
             float length = (float)Math.Sqrt(Dot(q, q));
@@ -85,47 +83,6 @@ namespace UnityEngine
         }
 
         public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-        /// <summary>Angles in degrees, each in [0, 360), such that Euler(eulerAngles) gives this rotation.</summary>
-        public Vector3 eulerAngles
-        {
-            get
-            {
-                Quaternion q = Normalize(this);
-                // the matrix entries needed for R = Ry * Rx * Rz
-                float m02 = 2f * (q.x * q.z + q.w * q.y);
-                float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-                float m12 = 2f * (q.y * q.z - q.w * q.x);
-                float m10 = 2f * (q.x * q.y + q.w * q.z);
-                float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-                float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-                float m20 = 2f * (q.x * q.z - q.w * q.y);
-                float ax = (float)Math.Asin(Mathf.Clamp(-m12, -1f, 1f));
-                float ay;
-                float az;
-                if (Math.Abs(m12) < 0.99999f)
-                {
-                    ay = (float)Math.Atan2(m02, m22);
-                    az = (float)Math.Atan2(m10, m11);
-                }
-                else
-                {
-                    ay = (float)Math.Atan2(-m20, m00);
-                    az = 0f;
-                }
-                return new Vector3(Wrap(ax * Mathf.Rad2Deg), Wrap(ay * Mathf.Rad2Deg), Wrap(az * Mathf.Rad2Deg));
-            }
-            set
-            {
-                this = Euler(value);
-            }
-        }
-
-        static float Wrap(float degrees)
-        {
-            float wrapped = Mathf.Repeat(degrees, 360f);
-            return wrapped >= 359.9999f ? 0f : wrapped;
-        }
 
         /// <summary>The rotation whose forward is the given direction and whose up leans toward upwards.</summary>
         public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
@@ -230,8 +187,6 @@ namespace UnityEngine
             return Normalize(new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb));
         }
 
-        public static Quaternion Lerp(Quaternion a, Quaternion b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
-
         static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
         {
             if (Dot(a, b) < 0f)
@@ -240,16 +195,6 @@ namespace UnityEngine
             }
             return Normalize(new Quaternion(
                 a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t));
-        }
-
-        public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-        {
-            float angle = Angle(from, to);
-            if (angle == 0f)
-            {
-                return to;
-            }
-            return SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
         }
 
         public override bool Equals(object other) => other is Quaternion q && x == q.x && y == q.y && z == q.z && w == q.w;
