@@ -36,13 +36,9 @@ namespace UnityEngine
 
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
 
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
-
         public bool TryGetComponent<T>(out T component) => m_GameObject.TryGetComponent(out component);
 
         public T[] GetComponents<T>() => m_GameObject.GetComponents<T>();
-
-        public T GetComponentInChildren<T>() => m_GameObject.GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 

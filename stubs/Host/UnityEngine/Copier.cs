@@ -57,9 +57,8 @@ namespace UnityEngine
             Transform from0 = source.transform;
             if (position.HasValue)
             {
-                Quaternion turn = rotation ?? Quaternion.identity;
-                placed.localPosition = parent != null ? parent.InverseTransformPoint(position.Value) : position.Value;
-                placed.localRotation = parent != null ? Quaternion.Inverse(parent.rotation) * turn : turn;
+                placed.localPosition = position.Value;
+                placed.localRotation = rotation ?? Quaternion.identity;
             }
             else if (parent == null || worldPositionStays)
             {

@@ -10,15 +10,5 @@ namespace UnityEngine
         {
             Record.Add("log", message?.ToString() ?? "Null");
         }
-
-        public static void LogWarning(object message)
-        {
-            Record.Add("log", "Warning: " + (message?.ToString() ?? "Null"));
-        }
-
-        public static void LogError(object message)
-        {
-            Record.Add("log", "Error: " + (message?.ToString() ?? "Null"));
-        }
     }
 }

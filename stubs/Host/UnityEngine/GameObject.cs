@@ -14,10 +14,6 @@ namespace UnityEngine
         Transform m_Transform;
         bool m_ActiveSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }

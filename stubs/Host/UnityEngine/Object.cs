@@ -79,8 +79,6 @@ namespace UnityEngine
 
         public static T[] FindObjectsOfType<T>() where T : Object => Engine.FindAll<T>();
 
-        public static T FindObjectOfType<T>() where T : Object => Engine.FindAll<T>().FirstOrDefault();
-
         /// <summary>A copy: a GameObject with its whole hierarchy (or the matching component of a copied hierarchy), else a plain copy.</summary>
         public static T Instantiate<T>(T original) where T : Object
         {
@@ -100,11 +98,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
         {
             return (T)Copier.Instantiate(original, null, false, position, rotation);
-        }
-
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object
-        {
-            return (T)Copier.Instantiate(original, parent, false, position, rotation);
         }
 
         /// <summary>A plain copy of an asset (not a GameObject or component): its fields, a new identity.</summary>
