@@ -67,11 +67,6 @@ namespace UnityEngine
             floats[name] = value;
         }
 
-        public void SetFloat(int nameID, float value)
-        {
-            SetFloat(Shader.NameOfID(nameID), value);
-        }
-
         public float GetFloat(string name) => floats.TryGetValue(name, out float value) ? value : 0f;
 
         public float GetFloat(int nameID) => GetFloat(Shader.NameOfID(nameID));
@@ -79,11 +74,6 @@ namespace UnityEngine
         public void SetColor(string name, Color value)
         {
             colors[name] = value;
-        }
-
-        public void SetColor(int nameID, Color value)
-        {
-            SetColor(Shader.NameOfID(nameID), value);
         }
 
         public Color GetColor(string name) => colors.TryGetValue(name, out Color value) ? value : new Color(0f, 0f, 0f, 0f);
@@ -94,8 +84,6 @@ namespace UnityEngine
         {
             vectors[name] = value;
         }
-
-        public Vector4 GetVector(string name) => vectors.TryGetValue(name, out Vector4 value) ? value : Vector4.zero;
 
         public void SetTexture(string name, Texture value)
         {

@@ -17,21 +17,15 @@ namespace UnityEngine
             floats[nameID] = value;
         }
 
-        public float GetFloat(int nameID) => floats.TryGetValue(nameID, out float value) ? value : 0f;
-
         public void SetVector(int nameID, Vector4 value)
         {
             vectors[nameID] = value;
         }
 
-        public Vector4 GetVector(int nameID) => vectors.TryGetValue(nameID, out Vector4 value) ? value : Vector4.zero;
-
         public void SetColor(int nameID, Color value)
         {
             colors[nameID] = value;
         }
-
-        public Color GetColor(int nameID) => colors.TryGetValue(nameID, out Color value) ? value : new Color(0f, 0f, 0f, 0f);
 
         internal void CopyFrom(MaterialPropertyBlock other)
         {

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: a 4D vector (shader values), real math.
+// Stand-in for the Unity engine: a 4D vector (shader values).
 
 namespace UnityEngine
 {
@@ -16,8 +16,6 @@ namespace UnityEngine
             this.z = z;
             this.w = w;
         }
-
-        public static Vector4 zero => new Vector4(0f, 0f, 0f, 0f);
 
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2}, {w:F2})";
     }
