@@ -5,17 +5,5 @@ namespace UnityEngine.Networking
 {
     public class NetworkBehaviour : MonoBehaviour
     {
-        public bool isServer => NetworkServer.active;
-
-        public bool hasAuthority => true;
-
-        public NetworkInstanceId netId
-        {
-            get
-            {
-                NetworkIdentity identity = GetComponent<NetworkIdentity>();
-                return identity ? identity.netId : default;
-            }
-        }
     }
 }

@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's networking: what makes an object networked. It gets a unique id
-// when it wakes, by which it can be found (NetworkServer.FindLocalObject). The one process is host,
-// server and client, so it always has authority.
+// when it wakes, by which it can be found (NetworkServer.FindLocalObject).
 
 namespace UnityEngine.Networking
 {
@@ -12,10 +11,6 @@ namespace UnityEngine.Networking
         [NonSerialized] NetworkInstanceId m_NetId;
 
         public NetworkInstanceId netId => m_NetId;
-
-        public bool isServer => !m_NetId.IsEmpty();
-
-        public bool hasAuthority => true;
 
         void Awake()
         {

@@ -11,13 +11,7 @@ namespace UnityEngine.Networking
 
         public uint Value { get; }
 
-        public static NetworkInstanceId Invalid => new NetworkInstanceId(uint.MaxValue);
-
         public bool IsEmpty() => Value == 0;
-
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.Value == b.Value;
-
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.Value != b.Value;
 
         public override bool Equals(object other) => other is NetworkInstanceId id && id.Value == Value;
 

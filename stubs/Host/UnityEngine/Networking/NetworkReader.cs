@@ -14,13 +14,8 @@ namespace UnityEngine.Networking
             reader = new BinaryReader(new MemoryStream(buffer, false));
         }
 
-        public NetworkReader(NetworkWriter writer) : this(writer.ToArray())
-        {
-        }
-
         public byte ReadByte() => reader.ReadByte();
         public int ReadInt32() => reader.ReadInt32();
-        public uint ReadUInt32() => reader.ReadUInt32();
         public float ReadSingle() => reader.ReadSingle();
         public bool ReadBoolean() => reader.ReadBoolean();
 

@@ -16,11 +16,6 @@ namespace UnityEngine.Networking
         {
         }
 
-        public static void Destroy(GameObject obj)
-        {
-            Object.Destroy(obj);
-        }
-
         public static GameObject FindLocalObject(NetworkInstanceId netId) => NetworkIdentity.Find(netId);
     }
 }

@@ -20,7 +20,6 @@ namespace UnityEngine.Networking
 
         public void Write(byte value) => writer.Write(value);
         public void Write(int value) => writer.Write(value);
-        public void Write(uint value) => writer.Write(value);
         public void Write(float value) => writer.Write(value);
         public void Write(bool value) => writer.Write(value);
 
@@ -36,22 +35,6 @@ namespace UnityEngine.Networking
             Write(value.x);
             Write(value.y);
             Write(value.z);
-        }
-
-        public void Write(Quaternion value)
-        {
-            Write(value.x);
-            Write(value.y);
-            Write(value.z);
-            Write(value.w);
-        }
-
-        public void Write(Color value)
-        {
-            Write(value.r);
-            Write(value.g);
-            Write(value.b);
-            Write(value.a);
         }
 
         public void Write(NetworkInstanceId value) => WritePackedUInt32(value.Value);
