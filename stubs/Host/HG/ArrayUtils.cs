@@ -1,8 +1,0 @@
-// Stand-in for the game (Risk of Rain 2): not the real code. The plug-in imports this namespace and calls nothing in it.
-
-namespace HG
-{
-    public static class ArrayUtils
-    {
-    }
-}
