@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine: an animator that animates nothing. It keeps the parameters, layer
-// weights, speed and played states set on it (PlayingState reads the last state back). Without a controller it has no layers and no states,
+// weights, speed and played states set on it. Without a controller it has no layers and no states,
 // as a placeholder model has none.
 
 namespace UnityEngine
