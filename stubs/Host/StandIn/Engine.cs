@@ -6,8 +6,7 @@
 //   2. the event frameStarting is raised (for host parts with per-frame work: input, net messages);
 //   3. Start for behaviours not started yet, then FixedUpdate of every live enabled behaviour;
 //   4. Start for new ones, then Update; Start for new ones, then LateUpdate;
-//   5. the event frameEnding is raised;
-//   6. the destroys that are due take effect (Object.Destroy waits for this point of the frame).
+//   5. the destroys that are due take effect (Object.Destroy waits for this point of the frame).
 // Behaviours run in order of their [DefaultExecutionOrder], then in the order they woke.
 // Messages (Awake, OnEnable, Start, FixedUpdate, Update, LateUpdate, OnDisable, OnDestroy) are found
 // by name, at any access level, declared on the class or a base class. An exception thrown by one is
@@ -29,9 +28,6 @@ namespace StandIn
 
         /// <summary>Raised at the start of every Step, after the clock advanced, before any behaviour runs.</summary>
         public static event Action frameStarting;
-
-        /// <summary>Raised after LateUpdate, before the due destroys take effect.</summary>
-        public static event Action frameEnding;
 
         /// <summary>Raised by Reset once every scene object is gone and the clock is back at zero.</summary>
         public static event Action resetDone;
@@ -79,7 +75,6 @@ namespace StandIn
             RunPhase("FixedUpdate");
             RunPhase("Update");
             RunPhase("LateUpdate");
-            frameEnding?.Invoke();
             DestroyDue();
             behaviours.RemoveAll(b => b.destroyed);
         }
@@ -202,7 +197,7 @@ namespace StandIn
                 Register(behaviour);
                 Send(behaviour, "Awake");
             }
-            if (behaviour.enabled && !behaviour.destroyed && behaviour.gameObject.activeInHierarchy)
+            if (Live(behaviour))
             {
                 Enable(behaviour);
             }
@@ -239,7 +234,7 @@ namespace StandIn
         /// <summary>After an object's activeInHierarchy flipped: wakes or disables the behaviours below it that follow it.</summary>
         internal static void ActivationChanged(GameObject root, bool nowActive)
         {
-            foreach (GameObject gameObject in ActiveSubtree(root))
+            foreach (GameObject gameObject in Subtree(root, true))
             {
                 foreach (Component component in gameObject.components.ToArray())
                 {
@@ -258,8 +253,8 @@ namespace StandIn
             }
         }
 
-        /// <summary>The object and the descendants reached through children that are active themselves.</summary>
-        static List<GameObject> ActiveSubtree(GameObject root)
+        /// <summary>The object and its descendants, depth first; with activeOnly, only those reached through children that are active themselves.</summary>
+        static List<GameObject> Subtree(GameObject root, bool activeOnly)
         {
             var found = new List<GameObject>();
             void Walk(Transform transform)
@@ -267,7 +262,7 @@ namespace StandIn
                 found.Add(transform.gameObject);
                 foreach (Transform child in transform.children.ToArray())
                 {
-                    if (child.gameObject.activeSelf)
+                    if (!activeOnly || child.gameObject.activeSelf)
                     {
                         Walk(child);
                     }
@@ -330,16 +325,7 @@ namespace StandIn
 
         static void DestroyGameObject(GameObject root)
         {
-            var all = new List<GameObject>();
-            void Walk(Transform transform)
-            {
-                all.Add(transform.gameObject);
-                foreach (Transform child in transform.children.ToArray())
-                {
-                    Walk(child);
-                }
-            }
-            Walk(root.transform);
+            List<GameObject> all = Subtree(root, false);
             foreach (GameObject gameObject in all)
             {
                 foreach (Component component in gameObject.components.ToArray())
@@ -394,7 +380,7 @@ namespace StandIn
             var found = new List<T>();
             foreach (GameObject gameObject in objects)
             {
-                if (gameObject.destroyed || !gameObject.activeInHierarchy)
+                if (!gameObject.activeInHierarchy)
                 {
                     continue;
                 }

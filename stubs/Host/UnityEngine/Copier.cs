@@ -45,9 +45,9 @@ namespace UnityEngine
             GameObject root = CopyShell(source, Engine.prefabRoot, map);
             foreach (var pair in map.ToArray())
             {
-                if (pair.Key is Component from && !(from is Transform))
+                if (pair.Key is Component from)
                 {
-                    CopyFields(from, pair.Value, from.GetType(), map);
+                    CopyFields(from, pair.Value, map);
                 }
             }
             root.name = source.name + "(Clone)";
@@ -57,9 +57,8 @@ namespace UnityEngine
             Transform from0 = source.transform;
             if (position.HasValue)
             {
-                Quaternion turn = rotation ?? Quaternion.identity;
-                placed.localPosition = parent != null ? parent.InverseTransformPoint(position.Value) : position.Value;
-                placed.localRotation = parent != null ? Quaternion.Inverse(parent.rotation) * turn : turn;
+                placed.localPosition = position.Value;
+                placed.localRotation = rotation ?? Quaternion.identity;
             }
             else if (parent == null || worldPositionStays)
             {
@@ -102,17 +101,13 @@ namespace UnityEngine
             to.localRotation = from.localRotation;
             to.localScale = from.localScale;
             map[from] = to;
-            if (from.GetType() != typeof(Transform))
-            {
-                CopyFields(from, to, from.GetType(), map);
-            }
             foreach (Component component in source.components)
             {
                 if (component is Transform)
                 {
                     continue;
                 }
-                Component made = Create(component.GetType());
+                var made = (Component)Create(component.GetType());
                 copy.Attach(made);
                 map[component] = made;
             }
@@ -123,19 +118,20 @@ namespace UnityEngine
             return copy;
         }
 
-        internal static Component Create(Type type)
+        /// <summary>A fresh instance: through its constructor without parameters, or blank when it has none.</summary>
+        internal static object Create(Type type)
         {
             if (type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
             {
-                return (Component)Activator.CreateInstance(type, true);
+                return Activator.CreateInstance(type, true);
             }
-            return (Component)FormatterServices.GetUninitializedObject(type);
+            return FormatterServices.GetUninitializedObject(type);
         }
 
         /// <summary>Copies the fields a component's classes declare below Component (Transform's own are copied apart).</summary>
-        static void CopyFields(object from, object to, Type type, Dictionary<object, object> map)
+        static void CopyFields(object from, object to, Dictionary<object, object> map)
         {
-            for (Type t = type; t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
+            for (Type t = from.GetType(); t != null && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             {
                 if (t == typeof(Transform))
                 {
@@ -235,12 +231,10 @@ namespace UnityEngine
             }
             if (type.IsSerializable)
             {
-                object made = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
-                    ? Activator.CreateInstance(type, true)
-                    : FormatterServices.GetUninitializedObject(type);
+                object made = Create(type);
                 foreach (FieldInfo field in AllFields(type))
                 {
-                    if (!typeof(Delegate).IsAssignableFrom(field.FieldType) && TryCopy(field.GetValue(value), map, depth + 1, out object copied))
+                    if (TryCopy(field.GetValue(value), map, depth + 1, out object copied))
                     {
                         field.SetValue(made, copied);
                     }

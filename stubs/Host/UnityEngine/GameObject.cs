@@ -14,10 +14,6 @@ namespace UnityEngine
         Transform m_Transform;
         bool m_ActiveSelf = true;
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false)
         {
         }
@@ -143,7 +139,7 @@ namespace UnityEngine
             {
                 ReplaceTransform(typeof(RectTransform));
             }
-            Component component = Copier.Create(componentType);
+            var component = (Component)Copier.Create(componentType);
             Attach(component);
             // and what comes with it
             if (component is ParticleSystem && GetComponent<ParticleSystemRenderer>() is null)
