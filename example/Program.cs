@@ -199,6 +199,12 @@ namespace Example
             ModelSkinController skins = player.modelLocator.modelTransform.GetComponent<ModelSkinController>();
             Console.WriteLine($"  loadout: " + string.Join(", ", player.GetComponents<GenericSkill>().Select(slot => $"{slot.skillName} {Language.GetString(slot.skillDef.skillNameToken)}"))
                 + $", skin {Language.GetString(skins.skins[player.skinIndex].nameToken)}");
+            // His minions (the clones among them), each in the skin its model wears.
+            foreach (CharacterBody minion in CharacterBody.readOnlyInstancesList.Where(body => body.master && body.master.minionOwnership && body.master.minionOwnership.ownerMaster == player.master))
+            {
+                ModelSkinController worn = minion.modelLocator && minion.modelLocator.modelTransform ? minion.modelLocator.modelTransform.GetComponent<ModelSkinController>() : null;
+                Console.WriteLine($"  minion {minion.name}: skin " + (worn && worn.currentSkinIndex >= 0 ? Language.GetString(worn.skins[worn.currentSkinIndex].nameToken) : "none"));
+            }
         }
 
         private static float Number(string[] words, int index, float fallback)

@@ -58,6 +58,20 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(0, LitMarks);
         }
 
+        // His skin names the skin his clones wear: in Sasuke's Outfit, his clone wears the clone body's Sasuke's Outfit.
+        [Fact]
+        public void HisClonesWearHisSkin()
+        {
+            Host.Start();
+            Game.Unlock("Skins.Quanenia.NarutoShippuden.Mastery");
+            Game.ChooseSkin(Host.Naruto, 1);
+            CharacterBody player = Game.SpawnPlayer(Host.Naruto, Vector3.zero);
+            Engine.Run(4f);
+            Host.Hold(player, "primary", 2f);
+            ModelSkinController worn = Clones(player).Single().modelLocator.modelTransform.GetComponent<ModelSkinController>();
+            Assert.Equal("Sasuke's Outfit", RoR2.Language.GetString(worn.skins[worn.currentSkinIndex].nameToken));
+        }
+
         // A clone comes back to him when he walks off, fights the enemy nearest it, and turns on whatever he hits,
         // walking straight through him on the way (kin pass through each other).
         [Fact]

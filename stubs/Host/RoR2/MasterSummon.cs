@@ -3,7 +3,7 @@
 namespace RoR2
 {
     // Summons a master at a place: of the summoner's team (or the override), owned by the summoner's master,
-    // with a copy of the given inventory; then its body is spawned.
+    // with a copy of the given inventory; then its body is spawned, in the skin the summoner's skin names for it.
     public class MasterSummon
     {
         public GameObject masterPrefab;
@@ -44,8 +44,19 @@ namespace RoR2
             }
 
             preSpawnSetupCallback?.Invoke(master);
-            master.SpawnBody(position, rotation);
+            CharacterBody body = master.SpawnBody(position, rotation);
+            // The summoner's skin names the skin its minions of this body wear; a body it names none for keeps its own.
+            ModelSkinController worn = SkinsOf(summoner), skins = SkinsOf(body);
+            if (worn && worn.currentSkinIndex >= 0 && skins)
+                foreach (SkinDefParams.MinionSkinReplacement replacement in worn.skins[worn.currentSkinIndex].skinDefParams?.minionSkinReplacements ?? Array.Empty<SkinDefParams.MinionSkinReplacement>())
+                    if (replacement.minionBodyPrefab == master.bodyPrefab && Array.IndexOf(skins.skins, replacement.minionSkin) >= 0)
+                        body.skinIndex = Array.IndexOf(skins.skins, replacement.minionSkin);
             return master;
+        }
+
+        private static ModelSkinController SkinsOf(CharacterBody body)
+        {
+            return body && body.modelLocator && body.modelLocator.modelTransform ? body.modelLocator.modelTransform.GetComponent<ModelSkinController>() : null;
         }
     }
 }
