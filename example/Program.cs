@@ -106,7 +106,20 @@ namespace Example
                     if (!KizunaMod.KizunaValley.Play(words.Length > 1 ? words[1] : "Shippuden", Ahead(10f) + Vector3.up))
                         Console.WriteLine("  no valley actor registered for that key");
                     break;
-                case "rival": KizunaMod.KizunaRivals.Spawn(words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody", Ahead(Number(words, 2, 20f))); break;
+                case "rival":
+                    string rival = words.Length > 1 ? words[1] : "QuaneniaNarutoShippudenBossBody";
+                    if (!KizunaMod.KizunaRivals.Spawn(rival, Ahead(Number(words, 2, 20f))))
+                        Console.WriteLine("  no rival registered under " + rival);
+                    break;
+                case "strike": Strike(words[1]); break;
+                case "client":
+                    // A remote client's machine does his skill's step there (it sends its message); the server receives it a frame later.
+                    string[] step = words[1] == "spend" ? new[] { "Learned", "SpendFromAuthority" } : new[] { "RasenShurikenBacklash", "FromAuthority" };
+                    Game.AsClient(() => plugin.GetTypes().First(t => t.Name == step[0]).GetMethod(step[1]).Invoke(null, new object[] { player }));
+                    Engine.Step();
+                    break;
+                case "language": Language.currentLanguageName = words.Length > 1 ? words[1] : Language.english; break;
+                case "hud": Hud(); break;
                 case "display": Game.ShowDisplay(BodyName); break;
                 case "stats": Stats(); break;
                 default: Console.WriteLine("  unknown: " + words[0]); break;
@@ -117,6 +130,7 @@ namespace Example
         {
             player = Game.SpawnPlayer(BodyName, Vector3.zero);
             yaw = 0f;
+            Game.Aim(player, 0f, 0f);
         }
 
         // Holds a key for some seconds, letting time pass, then lets it go; "form" is the form key of the config.
@@ -169,6 +183,26 @@ namespace Example
                 : CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
                     .OrderBy(body => (body.corePosition - partner.corePosition).sqrMagnitude).FirstOrDefault();
             KizunaMod.Kizuna.Raise(name, new KizunaMod.Kizuna.Signal { source = partner, other = other, point = other ? other.corePosition : partner.corePosition });
+        }
+
+        // An ally of another mod strikes the monster nearest it with its own mod's attack: a hit of its damage.
+        private static void Strike(string allyName)
+        {
+            CharacterBody ally = Partner(allyName);
+            CharacterBody monster = CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
+                .OrderBy(body => (body.corePosition - ally.corePosition).sqrMagnitude).FirstOrDefault();
+            if (!monster)
+                throw new ArgumentException("no monster to strike");
+            monster.healthComponent.TakeDamage(new DamageInfo { attacker = ally.gameObject, damage = ally.damage, position = monster.corePosition, procCoefficient = 1f });
+        }
+
+        // What the player's HUD shows now: each active graphic with its text or picture, and its colour (a sweep's fill is its alpha).
+        private static void Hud()
+        {
+            foreach (RoR2.UI.HUD hud in UnityEngine.Object.FindObjectsOfType<RoR2.UI.HUD>())
+                foreach (UnityEngine.UI.Graphic graphic in hud.GetComponentsInChildren<UnityEngine.UI.Graphic>().Where(graphic => graphic.enabled))
+                    Console.WriteLine($"  {graphic.transform.parent.name}/{graphic.name}: "
+                        + (graphic is TMPro.TMP_Text text ? $"\"{text.text}\" " : graphic is UnityEngine.UI.Image image && image.sprite ? image.sprite.name + " " : "") + graphic.color);
         }
 
         private static void Give(string itemName, int count)

@@ -247,7 +247,7 @@ namespace StandIn
             }
         }
 
-        /// <summary>Ends the run, cleared (won) or lost: the game-over report, then the run is gone with the player's master and body.</summary>
+        /// <summary>Ends the run, cleared (won) or lost: the game-over report, then the run is gone with its bodies and masters.</summary>
         public static void EndRun(bool cleared)
         {
             Run run = Run.instance;
@@ -256,12 +256,10 @@ namespace StandIn
             run.GameOver(cleared);
             AchievementManager.Uninstall(localUser);
             NetworkUser user = localUser.currentNetworkUser;
-            if (user && user.master)
-            {
-                if (user.master.GetBody())
-                    Object.DestroyImmediate(user.master.GetBody().gameObject);
-                Object.DestroyImmediate(user.master.gameObject);
-            }
+            foreach (CharacterBody body in CharacterBody.readOnlyInstancesList.ToList())
+                Object.DestroyImmediate(body.gameObject);
+            foreach (CharacterMaster master in CharacterMaster.readOnlyInstancesList.ToList())
+                Object.DestroyImmediate(master.gameObject);
             if (user)
                 Object.DestroyImmediate(user.gameObject);
             Object.DestroyImmediate(run.gameObject);
