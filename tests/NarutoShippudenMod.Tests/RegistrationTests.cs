@@ -7,7 +7,6 @@ using Language = RoR2.Language;
 using NarutoShippudenMod.Survivors.NarutoShippuden;
 using NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates;
 using RoR2;
-using RoR2.CharacterAI;
 using RoR2.Skills;
 using StandIn;
 using UnityEngine;
@@ -31,7 +30,6 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(typeof(ShippudenMain), EntityStateMachine.FindByCustomName(prefab, "Body").mainStateType.stateType);
             Assert.True(EntityStateMachine.FindByCustomName(prefab, "Weapon2"));
             Assert.Equal(7, prefab.GetComponentsInChildren<HitBoxGroup>(true).Length);
-            Assert.NotEmpty(MasterCatalog.FindMasterPrefab("QuaneniaNarutoShippudenMonsterMaster").GetComponents<AISkillDriver>());
             Assert.True(BodyCatalog.FindBodyPrefab("QuaneniaNarutoShippudenCloneBody"));
 
             SkillLocator skills = prefab.GetComponent<SkillLocator>();
@@ -51,6 +49,16 @@ namespace NarutoShippudenMod.Tests
             Language.currentLanguageName = Language.english;
             string config = File.ReadAllText(Directory.GetFiles(Paths.ConfigPath).Single());
             Assert.Contains("Form key = X", config);
+        }
+
+        // Issue 23: a monster of his body comes with his AI master, which sees the player at range and throws Fuma at him.
+        [Fact]
+        public void HisMonsterMasterUsesASightSkillOnThePlayer()
+        {
+            CharacterBody player = Host.Ready();
+            CharacterBody naruto = Host.Monster(player, 30f, 500f, Host.Naruto);
+            Host.RunUntil(() => Host.State(naruto) is FumaShuriken, 3f);
+            Assert.IsType<FumaShuriken>(Host.State(naruto));
         }
 
         // SlotSteppedSkillDef: the combo keeps its step between swings, and goes back to the first

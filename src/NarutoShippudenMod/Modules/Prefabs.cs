@@ -144,12 +144,12 @@ namespace NarutoShippudenMod.Modules
         {
             GameObject hurtBoxObject = new GameObject("MainHurtBox");
             hurtBoxObject.transform.SetParent(model.transform, false);
+            hurtBoxObject.transform.localPosition = new Vector3(0f, capsuleHeight / 2f, 0f);
             hurtBoxObject.layer = LayerIndex.entityPrecise.intVal;
 
             CapsuleCollider collider = hurtBoxObject.AddComponent<CapsuleCollider>();
             collider.radius = capsuleRadius * 0.9f;
             collider.height = capsuleHeight;
-            collider.center = new Vector3(0f, capsuleHeight / 2f, 0f);
 
             HurtBoxGroup group = model.AddComponent<HurtBoxGroup>();
             HurtBox hurtBox = hurtBoxObject.AddComponent<HurtBox>();

@@ -5,7 +5,7 @@ namespace RoR2
     // Every master prefab of the content.
     public static class MasterCatalog
     {
-        private static GameObject[] masterPrefabs = new GameObject[0];
+        internal static GameObject[] masterPrefabs = new GameObject[0];
 
         internal static void SetMasterPrefabs(GameObject[] prefabs)
         {

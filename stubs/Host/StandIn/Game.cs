@@ -146,10 +146,14 @@ namespace StandIn
             localUser.userProfile.GrantUnlockable(unlockableName);
         }
 
-        /// <summary>A plain body of the monster team with this much health (a master of its own; a name of its own if given).</summary>
+        /// <summary>A body of the monster team with this much health: a copy of the catalog's master for that body, as a spawn
+        /// card names it, or a plain body of that name with a bare master of its own when the catalog has none.</summary>
         public static CharacterBody SpawnMonster(float health, Vector3 position, string bodyName = "MonsterBody")
         {
-            CharacterBody body = NewMaster(bodyName + "Master", BuiltBody(bodyName), TeamIndex.Monster, null).SpawnBody(position, Quaternion.identity);
+            GameObject bodyPrefab = BuiltBody(bodyName);
+            GameObject masterPrefab = Array.Find(MasterCatalog.masterPrefabs, m => m.GetComponent<CharacterMaster>().bodyPrefab == bodyPrefab);
+            CharacterMaster master = masterPrefab ? Object.Instantiate(masterPrefab).GetComponent<CharacterMaster>() : NewMaster(bodyName + "Master", bodyPrefab, TeamIndex.Monster, null);
+            CharacterBody body = master.SpawnBody(position, Quaternion.identity);
             body.baseMaxHealth = health;
             body.levelMaxHealth = 0f;
             body.RecalculateStats();
