@@ -131,6 +131,8 @@ namespace Example
             player = Game.SpawnPlayer(BodyName, Vector3.zero);
             yaw = 0f;
             Game.Aim(player, 0f, 0f);
+            // One frame, and he stands on the floor: what is placed ahead of him stands on it too.
+            Engine.Step();
         }
 
         // Holds a key for some seconds, letting time pass, then lets it go; "form" is the form key of the config.
