@@ -47,6 +47,25 @@ namespace NarutoShippudenMod.Tests
             Assert.True(player.HasBuff(KyuubiResidue.residueBuff));
         }
 
+        // The dev meters: his igniting hit burns for the whole hit (the game's half and FullIgnite's), and the next
+        // stage logs what he dealt in this one, the clones' learning as its note.
+        [Fact]
+        public void HisIgniteBurnsTheWholeHitAndTheNextStageLogsHisDamage()
+        {
+            CharacterBody player = Host.Ready();
+            Host.Charge(player);
+            Host.PressForm();
+            Engine.Run(1f);
+            CharacterBody monster = Host.Monster(player, 3f);
+            Host.Hold(player, "primary", 0.1f);
+            Engine.Run(4f);
+            Assert.Equal(12, Host.Hits(player, monster).Count(hit => hit == 2.2f)); // the claw's 26.4: two burns of 6 × 2.2
+
+            Game.StartStage();
+            Assert.Contains(StandIn.Record.Of("log"), entry => entry.text.StartsWith(
+                "[Info:NarutoShippudenMod] [DamageMeter] Naruto: 305 damage in 84 hits over 10 s (29.1/s)\n    experience cashed:"));
+        }
+
         [Fact]
         public void KuramaChakraModeComesOnTheKeyAndLeavesOnIt()
         {

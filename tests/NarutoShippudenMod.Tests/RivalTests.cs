@@ -278,8 +278,8 @@ namespace NarutoShippudenMod.Tests
             Engine.Run(3f);
             Game.Command("nsboss_hurt half");
             Game.Command("nsboss_ballhit half");
-            Assert.Equal(2, Record.Of("console").Count(entry => entry.text.EndsWith("argument 0 is not a number")));
             Assert.Equal(boss.healthComponent.fullHealth, boss.healthComponent.health);
+            Assert.False(Logged("the rival: ") || Logged("balls struck"));
 
             Game.Command("nsboss_branch kcm");
             Game.Command("nsboss_branch tails");
