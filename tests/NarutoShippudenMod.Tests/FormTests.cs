@@ -199,8 +199,8 @@ namespace NarutoShippudenMod.Tests
             Assert.Equal(30, player.GetBuffCount(FourTailsContent.chakraBuff)); // 9 × 3 × 1.125
         }
 
-        // The phase follows mastery while the form is up: at 20 the Link skills replace Kurama's, and leaving
-        // gives back his own.
+        // The phase follows mastery while the form is up: at 20 the Link skills replace Kurama's, ready even when his
+        // were just used, and leaving gives back his own.
         [Fact]
         public void TheLinkSkillsComeInWhenMasteryReachesTwentyInForm()
         {
@@ -210,12 +210,15 @@ namespace NarutoShippudenMod.Tests
             Host.PressForm();
             Engine.Run(1.5f);
             Assert.Equal("Kurama's Flurry", Skills(player)[0]);
+            foreach (string key in new[] { "secondary", "utility", "special" })
+                Host.Hold(player, key, 1.5f);
 
             FormMastery.Of(player).experience = FormMastery.Needed(19) - 1f;
             Host.Monster(player, 3f);
             Host.Hold(player, "primary", 0.1f);
             Engine.Run(0.3f);
             Assert.Equal(new[] { "Kurama Link Combo", "Mini Tailed Beast Ball", "Kurama's Head", "Tailed Beast Ball" }, Skills(player));
+            Assert.All(new[] { player.skillLocator.secondary, player.skillLocator.utility, player.skillLocator.special }, slot => Assert.True(slot.IsReady()));
 
             Engine.Run(1f);
             Host.PressForm();

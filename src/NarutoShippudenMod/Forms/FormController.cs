@@ -62,11 +62,12 @@ namespace NarutoShippudenMod.Forms
 
         /// <summary>
         /// Stock and recharge of one skill slot, parked while the other half
-        /// of the slot is shown.
+        /// of the slot is shown; they belong to the skill that was parked.
         /// </summary>
         private struct SkillState
         {
             public bool saved;
+            public SkillDef def;
             public int stock;
             public float stopwatch;
             public float time;
@@ -598,6 +599,7 @@ namespace NarutoShippudenMod.Forms
             return new SkillState
             {
                 saved = true,
+                def = skill.skillDef,
                 stock = skill.stock,
                 stopwatch = skill.rechargeStopwatch,
                 time = Time.time,
@@ -610,7 +612,7 @@ namespace NarutoShippudenMod.Forms
         /// </summary>
         private static void Restore(GenericSkill skill, SkillState state)
         {
-            if (!state.saved)
+            if (!state.saved || state.def != skill.skillDef)
             {
                 return;
             }
