@@ -182,17 +182,21 @@ namespace Example
             CharacterBody partner = Partner(partnerName);
             CharacterBody other = atClone
                 ? CharacterBody.readOnlyInstancesList.FirstOrDefault(body => body.name.StartsWith(BodyName.Replace("Body", "CloneBody")))
-                : CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
-                    .OrderBy(body => (body.corePosition - partner.corePosition).sqrMagnitude).FirstOrDefault();
+                : NearestMonster(partner);
             KizunaMod.Kizuna.Raise(name, new KizunaMod.Kizuna.Signal { source = partner, other = other, point = other ? other.corePosition : partner.corePosition });
+        }
+
+        private static CharacterBody NearestMonster(CharacterBody to)
+        {
+            return CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
+                .OrderBy(body => (body.corePosition - to.corePosition).sqrMagnitude).FirstOrDefault();
         }
 
         // An ally of another mod strikes the monster nearest it with its own mod's attack: a hit of its damage.
         private static void Strike(string allyName)
         {
             CharacterBody ally = Partner(allyName);
-            CharacterBody monster = CharacterBody.readOnlyInstancesList.Where(body => body.teamComponent && body.teamComponent.teamIndex == TeamIndex.Monster)
-                .OrderBy(body => (body.corePosition - ally.corePosition).sqrMagnitude).FirstOrDefault();
+            CharacterBody monster = NearestMonster(ally);
             if (!monster)
                 throw new ArgumentException("no monster to strike");
             monster.healthComponent.TakeDamage(new DamageInfo { attacker = ally.gameObject, damage = ally.damage, position = monster.corePosition, procCoefficient = 1f });

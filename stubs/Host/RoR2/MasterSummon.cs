@@ -46,17 +46,15 @@ namespace RoR2
             preSpawnSetupCallback?.Invoke(master);
             CharacterBody body = master.SpawnBody(position, rotation);
             // The summoner's skin names the skin its minions of this body wear; a body it names none for keeps its own.
-            ModelSkinController worn = SkinsOf(summoner), skins = SkinsOf(body);
+            ModelSkinController worn = ModelSkinController.Of(summoner), skins = ModelSkinController.Of(body);
             if (worn && worn.currentSkinIndex >= 0 && skins)
                 foreach (SkinDefParams.MinionSkinReplacement replacement in worn.skins[worn.currentSkinIndex].skinDefParams?.minionSkinReplacements ?? Array.Empty<SkinDefParams.MinionSkinReplacement>())
-                    if (replacement.minionBodyPrefab == master.bodyPrefab && Array.IndexOf(skins.skins, replacement.minionSkin) >= 0)
-                        body.skinIndex = Array.IndexOf(skins.skins, replacement.minionSkin);
+                {
+                    int index = Array.IndexOf(skins.skins, replacement.minionSkin);
+                    if (replacement.minionBodyPrefab == master.bodyPrefab && index >= 0)
+                        body.skinIndex = index;
+                }
             return master;
-        }
-
-        private static ModelSkinController SkinsOf(CharacterBody body)
-        {
-            return body && body.modelLocator && body.modelLocator.modelTransform ? body.modelLocator.modelTransform.GetComponent<ModelSkinController>() : null;
         }
     }
 }

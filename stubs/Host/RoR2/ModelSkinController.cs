@@ -16,6 +16,12 @@ namespace RoR2
             ApplySkin(model && model.body ? (int)model.body.skinIndex : 0);
         }
 
+        /// <summary>The skins of the body's model, if it has any.</summary>
+        internal static ModelSkinController Of(CharacterBody body)
+        {
+            return body && body.modelLocator && body.modelLocator.modelTransform ? body.modelLocator.modelTransform.GetComponent<ModelSkinController>() : null;
+        }
+
         public void ApplySkin(int skinIndex)
         {
             if (skins == null || skinIndex < 0 || skinIndex >= skins.Length || !skins[skinIndex])

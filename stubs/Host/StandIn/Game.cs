@@ -357,8 +357,7 @@ namespace StandIn
                         rows[row.Key].SetBaseSkill(variant.skillDef);
                 }
 
-            ModelLocator modelLocator = body.GetComponent<ModelLocator>();
-            ModelSkinController skins = modelLocator && modelLocator.modelTransform ? modelLocator.modelTransform.GetComponent<ModelSkinController>() : null;
+            ModelSkinController skins = ModelSkinController.Of(body);
             if (skins && chosenSkins.TryGetValue(bodyName, out int skin) && skin >= 0 && skin < skins.skins.Length
                 && localUser.userProfile.HasUnlockable(skins.skins[skin].unlockableDef))
             {
