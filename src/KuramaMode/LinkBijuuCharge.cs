@@ -120,7 +120,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 if (head) head.Lower();
                 PlayCrossfade("FullBody, Override", "BufferEmpty", 0.2f);
-                if (NetworkServer.active && LinkContent.bijuuGuardBuff) characterBody.ClearTimedBuffs(LinkContent.bijuuGuardBuff);
+                if (NetworkServer.active && isAuthority && LinkContent.bijuuGuardBuff) characterBody.ClearTimedBuffs(LinkContent.bijuuGuardBuff);
             }
             base.OnExit();
         }
