@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 18: the five achievements grant their unlockables, and what they unlock can be used.
+    // The five achievements grant their unlockables, and what they unlock can be used.
     public class AchievementTests
     {
         private const string Mastery = "Skins.Quanenia.NarutoShippuden.Mastery";

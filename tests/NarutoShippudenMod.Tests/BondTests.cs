@@ -11,7 +11,7 @@ using Record = StandIn.Record;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 17: the bonds with other mods' characters (KizunaMod): the signals he listens for and raises, the
+    // The bonds with other mods' characters (KizunaMod): the signals he listens for and raises, the
     // passive synergies, the eight bond parts, Naruto's Gift and the Valley actor.
     public class BondTests
     {

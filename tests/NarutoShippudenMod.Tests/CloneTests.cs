@@ -10,7 +10,7 @@ using Xunit;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 13: the shadow clones: summoned by the combo's finisher and the Rasen-Shuriken's backlash, their AI,
+    // The shadow clones: summoned by the combo's finisher and the Rasen-Shuriken's backlash, their AI,
     // the moves Naruto orders, and what they learn for him. His damage stat is 12, so a clone's is 4.2.
     public class CloneTests
     {

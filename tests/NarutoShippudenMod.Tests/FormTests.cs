@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 14: the forms (Four-Tails, Kurama Chakra Mode, Link Mode): the gauge, the form key, the skills
+    // The forms (Four-Tails, Kurama Chakra Mode, Link Mode): the gauge, the form key, the skills
     // swapped in, the phase, the drain and the way out.
     public class FormTests
     {

@@ -9,7 +9,7 @@ using Language = RoR2.Language;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 15: the three items, their texts, and the rival's drop tables.
+    // The three items, their texts, and the rival's drop tables.
     public class ItemTests
     {
         private static void Give(CharacterBody player, ItemDef item, int count = 1)

@@ -12,7 +12,7 @@ using Record = StandIn.Record;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 19: the network messages, the voice and the sound cues.
+    // The network messages, the voice and the sound cues.
     public class NetVoiceTests
     {
         private static List<string> Net() => Record.Of("net").Select(entry => entry.text).ToList();

@@ -14,7 +14,7 @@ using Xunit;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 11: waking the plug-in registers the survivor, its master, states, skills, tokens and config.
+    // Waking the plug-in registers the survivor, its master, states, skills, tokens and config.
     public class RegistrationTests
     {
         [Fact]
@@ -51,7 +51,7 @@ namespace NarutoShippudenMod.Tests
             Assert.Contains("Form key = X", config);
         }
 
-        // Issue 23: a monster of his body comes with his AI master, which sees the player at range and throws Fuma at him.
+        // A monster of his body comes with his AI master, which sees the player at range and throws Fuma at him.
         [Fact]
         public void HisMonsterMasterUsesASightSkillOnThePlayer()
         {

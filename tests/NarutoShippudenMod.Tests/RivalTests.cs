@@ -11,7 +11,7 @@ using Record = StandIn.Record;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 16: the rival boss, spawned by KizunaMod's encounter: entrance, brain, phase one with his army,
+    // The rival boss, spawned by KizunaMod's encounter: entrance, brain, phase one with his army,
     // the change into the Four-Tails or the Kurama branch, his death and rewards, and the dev commands.
     public class RivalTests
     {

@@ -9,7 +9,7 @@ using Xunit;
 
 namespace NarutoShippudenMod.Tests
 {
-    // Issue 12: the survivor's own skills, his passive wall run and his spawn intro, from the keys a player holds.
+    // The survivor's own skills, his passive wall run and his spawn intro, from the keys a player holds.
     // His damage stat is 12: a blow of 1.5 takes 18 from the monster.
     public class SkillTests
     {
