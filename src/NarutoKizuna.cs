@@ -132,8 +132,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (!signal.source) return;
             foreach (var naruto in Kizuna.Partners(signal.source, "QuaneniaNarutoShippudenBody"))
             {
-                // 900 is 30 squared, which matches waterCloneRange.
-                if ((naruto.corePosition - signal.point).sqrMagnitude > 900f) continue;
+                // The range is squared because it is compared with sqrMagnitude.
+                if ((naruto.corePosition - signal.point).sqrMagnitude > waterCloneRange * waterCloneRange) continue;
 
                 // Room is made for both clones before any is summoned, so the clone cap is not
                 // exceeded partway through the loop.

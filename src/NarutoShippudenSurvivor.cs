@@ -98,10 +98,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
 
             // Scaling must happen before AdditionalBodySetup, because hitboxes use the current
             // lossyScale. If the model is scaled afterward, every hitbox grows by 1.17.
-            characterModelObject.transform.localScale = Vector3.one * 1.17f;
+            characterModelObject.transform.localScale = Vector3.one * ShippudenStaticValues.modelScale;
             // The display prefab may be absent, so it is checked before scaling or adding
             // components. The same check appears wherever it is used.
-            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * 1.17f;
+            if (displayPrefab) displayPrefab.transform.localScale = Vector3.one * ShippudenStaticValues.modelScale;
 
             ShippudenStates.Init();
             ShippudenTokens.Init();
@@ -348,7 +348,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 activationState = new EntityStates.SerializableEntityStateType(typeof(RasenganForm)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 5f,
+                baseRechargeInterval = ShippudenStaticValues.rasenganCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 requiredStock = 1,
@@ -379,7 +379,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 activationState = new EntityStates.SerializableEntityStateType(typeof(FumaShuriken)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 6f,
+                baseRechargeInterval = ShippudenStaticValues.fumaCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 requiredStock = 1,
@@ -405,7 +405,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 activationState = new EntityStates.SerializableEntityStateType(typeof(TalkNoJutsu)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 14f,
+                baseRechargeInterval = ShippudenStaticValues.talkCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 requiredStock = 1,
@@ -440,7 +440,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 activationState = new EntityStates.SerializableEntityStateType(typeof(RasenShurikenForm)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 12f,
+                baseRechargeInterval = ShippudenStaticValues.rasenShurikenCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 requiredStock = 1,
@@ -465,7 +465,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 activationState = new EntityStates.SerializableEntityStateType(typeof(UzumakiRendan)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 10f,
+                baseRechargeInterval = ShippudenStaticValues.rendanCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 requiredStock = 1,
@@ -533,7 +533,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (experience > 0)
             {
                 // Each experience stack adds 6% attack speed, so 5 stacks give +0.30.
-                args.attackSpeedMultAdd += 0.06f * experience;
+                args.attackSpeedMultAdd += ShippudenStaticValues.experienceAttackSpeed * experience;
             }
         }
 
@@ -551,9 +551,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             // A killing blow whose force is within 1 of 800 (799 to 801) gets a second push along
             // the same direction at 2400, three times the original. It is applied after death, so
             // only the corpse is thrown.
-            if (!report.victim.alive && Mathf.Abs(damageInfo.force.magnitude - 800f) < 1f)
+            if (!report.victim.alive && Mathf.Abs(damageInfo.force.magnitude - ShippudenStaticValues.comboFinisherForce) < 1f)
             {
-                report.victim.TakeDamageForce(damageInfo.force.normalized * 2400f, true, false);
+                report.victim.TakeDamageForce(damageInfo.force.normalized * ShippudenStaticValues.comboFinisherKillForce, true, false);
             }
         }
     }

@@ -24,9 +24,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             rendan = Content.CreateAndAddUnlockbleDef("Skills.Quanenia.NarutoShippuden.Rendan", "QUANENIA_NARUTOSHIPPUDEN_SPECIAL_RENDAN_NAME", rendanIcon);
             talk = Content.CreateAndAddUnlockbleDef("Skills.Quanenia.NarutoShippuden.Talk", "QUANENIA_NARUTOSHIPPUDEN_UTILITY_TALK_NAME", talkIcon);
 
-            // The text says 10%, while the check uses ShippudenNeverGiveUpAchievement.lowHealth
-            // (0.1 × 100 = 10). If one changes, change the other too.
-            int percent = Mathf.RoundToInt(10f);
+            // The percentage in the text comes from ShippudenNeverGiveUpAchievement.lowHealth,
+            // the same threshold the check uses.
+            int percent = Mathf.RoundToInt(ShippudenNeverGiveUpAchievement.lowHealth * 100f);
             // The first argument must equal the achievement's identifier constant, or the name and
             // description tokens will not be found.
             Texts("QuaneniaNarutoShippudenNeverGiveUp", "Naruto: Never Give Up",

@@ -55,10 +55,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components {
             lastHealth = current;
 
             int chakra = FourTailsContent.chakraBuff ? body.GetBuffCount(FourTailsContent.chakraBuff) : 0;
-            const float full = 25f;
             // Speaks only on the frame chakra crosses up to 25 stacks, not while it stays full,
             // and at most every 30 seconds.
-            if (!transformed && now - born > settleTime && lastChakra < full && chakra >= full && now - lastReady > readyCooldown) {
+            if (!transformed && now - born > settleTime && lastChakra < FourTailsStaticValues.enterThreshold && chakra >= FourTailsStaticValues.enterThreshold && now - lastReady > readyCooldown) {
                 lastReady = now;
                 StormVoice.Say(gameObject, NarutoVoiceLines.AwakenReady, interrupt: false);
             }

@@ -271,7 +271,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items
         private static float Size(CharacterBody body)
         {
             // Radius over 0.5, clamped to 0.8–3: 0.3 gives 0.8, 1 gives 2, and 4 gives 3.
-            return Mathf.Clamp(body.radius / 0.5f, 0.8f, 3f);
+            return Mathf.Clamp(body.radius / referenceRadius, 0.8f, 3f);
         }
 
         // A copy of the full-crit overlay, tinted orange.
