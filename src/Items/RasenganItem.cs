@@ -265,7 +265,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items
 
             var orb = projectilePrefab.GetComponent<SphereCollider>();
             if (orb)
-                orb.radius = Mathf.Max(orb.radius, pullTime);
+                orb.radius = Mathf.Max(orb.radius, 0.6f);
 
             var projectileDamage = projectilePrefab.GetComponent<ProjectileDamage>();
             // Replaces whatever damage type the fireball carried.
@@ -363,7 +363,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items
                 if (ShippudenAssets.rasenShurikenGrindEffect)
                     EffectManager.SpawnEffect(ShippudenAssets.rasenShurikenGrindEffect, new EffectData()
                     {
-                        origin = transform.position + UnityEngine.Random.insideUnitSphere * cutRadius * pullTime,
+                        origin = transform.position + UnityEngine.Random.insideUnitSphere * cutRadius * 0.6f,
                         scale = 2f
                     }, true);
             }

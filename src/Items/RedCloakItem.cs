@@ -51,7 +51,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items
                 new Color(1f, 0.45f, 0.15f), true, false);
             cloakBuff = Content.CreateAndAddBuff("NarutoShippudenRedCloak",
                 bundle.LoadAsset<Sprite>("texNarutoShippudenRedCloakBuffIcon"),
-                new Color(1f, burnProc, 0.07f), false, false);
+                new Color(1f, 0.2f, 0.07f), false, false);
             burstSound = Content.CreateAndAddNetworkSounds(NarutoShippudenMod.Survivors.NarutoShippuden.FourTails.FourTailsSounds.burst);
             overlayMaterial = OverlayMaterial();
 
@@ -227,7 +227,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Items
                     EffectManager.SpawnEffect(FourTailsContent.burstEffect, new EffectData()
                     {
                         origin = body.corePosition,
-                        scale = burstScale * Size(body) * burnDamage
+                        scale = burstScale * Size(body) * 1.5f
                     }, true);
 
                 return true;
