@@ -217,7 +217,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (brothers.Count == 0) return;
 
             // Each victim has a 3s cooldown, tracked on fixed time.
-            if (lastLightningBurst.TryGetValue(victim, out float heard) && Time.fixedTime - heard < lightningBurstInterval) return;
+            if (lastLightningBurst.TryGetValue(victim, out float lastBurst) && Time.fixedTime - lastBurst < lightningBurstInterval) return;
             lastLightningBurst[victim] = Time.fixedTime;
 
             Vector3 core = target.corePosition;

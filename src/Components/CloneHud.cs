@@ -77,18 +77,18 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
             root.gameObject.SetActive(true);
 
             // Only four marks are drawn. A higher clone count still shows four.
-            int max = Mathf.Min(targetBody.GetBuffCount(ShippudenBuffs.cloneCountBuff), marks.Length);
-            if (lastCount >= 0 && max != lastCount)
+            int count = Mathf.Min(targetBody.GetBuffCount(ShippudenBuffs.cloneCountBuff), marks.Length);
+            if (lastCount >= 0 && count != lastCount)
             {
                 // Changed since last frame: spend or regain marks.
-                for (int i = Mathf.Min(max, lastCount); i < Mathf.Max(max, lastCount) && i < marks.Length; i++)
+                for (int i = Mathf.Min(count, lastCount); i < Mathf.Max(count, lastCount) && i < marks.Length; i++)
                 {
                     flashes[i] = flashDuration;
-                    fading[i] = max < lastCount;
+                    fading[i] = count < lastCount;
                 }
             }
 
-            lastCount = max;
+            lastCount = count;
 
             if (learnedLabel)
             {
@@ -107,7 +107,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
                 float t = flashes[i] / flashDuration;
                 // Lit marks flash from white. Spent marks fade from the flash color to empty.
                 // Regained marks that are unlit stay empty.
-                Color color = i < max
+                Color color = i < count
                     ? Color.Lerp(lit, Color.white, t)
                     : Color.Lerp(empty, gone, fading[i] ? t : 0f);
                 marks[i].color = color;
@@ -162,7 +162,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
 
             // Borrows the font of any HUD text, including inactive text. Without one,
             // TextMeshPro's default is kept.
-            TMPro.TextMeshProUGUI font = hud.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
+            TMPro.TextMeshProUGUI hudText = hud.GetComponentInChildren<TMPro.TextMeshProUGUI>(true);
             GameObject labelObject = new GameObject("NarutoLearnedLabel", typeof(RectTransform));
             RectTransform labelRect = labelObject.GetComponent<RectTransform>();
             labelRect.SetParent(root, false);
@@ -173,9 +173,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
             labelRect.sizeDelta = new Vector2(90f, markSize);
 
             learnedLabel = labelObject.AddComponent<TMPro.TextMeshProUGUI>();
-            if (font)
+            if (hudText)
             {
-                learnedLabel.font = font.font;
+                learnedLabel.font = hudText.font;
             }
             learnedLabel.fontSize = 22f;
             learnedLabel.fontStyle = TMPro.FontStyles.Bold;
@@ -209,8 +209,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components
                     float ring = Mathf.Clamp01((0.12f - Mathf.Abs(r - 0.82f)) / band);
 
                     // A spiral inside the ring: one turn per 0.35 of radius.
-                    float age = (Mathf.Atan2(ny, nx) / (Mathf.PI * 2f) + 0.5f) * 0.35f;
-                    float beam = Mathf.Repeat(r - age, 0.35f);
+                    float spiralOffset = (Mathf.Atan2(ny, nx) / (Mathf.PI * 2f) + 0.5f) * 0.35f;
+                    float beam = Mathf.Repeat(r - spiralOffset, 0.35f);
                     // The spiral is drawn only inside radius 0.78, so it stops just before the
                     // ring's outer part.
                     float sweep = r < 0.78f ? Mathf.Clamp01((0.06f - Mathf.Abs(beam - 0.175f)) / band) : 0f;

@@ -83,14 +83,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components {
             transform.rotation = Quaternion.LookRotation(-away, Vector3.up);
             if (weight <= 0f) return;
 
-            Vector3 up = transform.right;
+            Vector3 right = transform.right;
             for (int side = 0; side < 2; side++) {
                 if (!upper[side] || !lower[side] || !hand[side]) continue;
-                float go = side == 0 ? -1f : 1f;
+                float sideSign = side == 0 ? -1f : 1f;
                 // Each hand sits 0.13 to its side of the orb and 0.07 short of its centre toward
                 // the clone.
-                Vector3 on = last + up * (go * apart) + away * shortOf;
-                ArmReach.Reach(upper[side], lower[side], hand[side], Vector3.Lerp(hand[side].position, on, weight), Vector3.down + up * (go * 0.7f));
+                Vector3 grip = last + right * (sideSign * apart) + away * shortOf;
+                ArmReach.Reach(upper[side], lower[side], hand[side], Vector3.Lerp(hand[side].position, grip, weight), Vector3.down + right * (sideSign * 0.7f));
                 if (!index[side] || !little[side]) continue;
 
                 // The left hand's palm axis is flipped so both palms face the orb.

@@ -60,7 +60,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components {
                 foreach (var side in new[] { "l", "r" }) {
                     // a zero tip gives a height of 2 × 0.16 = 0.32, just the two caps, so this is
                     // a sphere centred on the calf joint
-                    if (bones.TryGetValue(P + side + " calf", out var cage)) cloakParts.Add(AddCapsule(colliderType, cage, Vector3.zero, 0, kneeRadius));
+                    if (bones.TryGetValue(P + side + " calf", out var calf)) cloakParts.Add(AddCapsule(colliderType, calf, Vector3.zero, 0, kneeRadius));
                 }
             }
 

@@ -119,10 +119,10 @@ namespace NarutoShippudenMod.Forms
 			if (FormController.DefinitionOf(attacker) != null)
 				return attacker;
 
-			var owner = attacker.master;
+			var attackerMaster = attacker.master;
 			// Only one hop: a minion whose owner is itself a minion earns nothing.
-			var owner2 = owner && owner.minionOwnership ? owner.minionOwnership.ownerMaster : null;
-			var body = owner2 ? owner2.GetBody() : null;
+			var ownerMaster = attackerMaster && attackerMaster.minionOwnership ? attackerMaster.minionOwnership.ownerMaster : null;
+			var body = ownerMaster ? ownerMaster.GetBody() : null;
 			return FormController.DefinitionOf(body) != null ? body : null;
 		}
 

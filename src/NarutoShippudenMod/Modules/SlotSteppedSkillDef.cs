@@ -22,9 +22,9 @@ namespace NarutoShippudenMod.Modules
             }
             // Restoring the step undoes any change the base update made to it, so only the grace
             // timer below resets it.
-            int shared = slotData.step;
+            int savedStep = slotData.step;
             base.OnFixedUpdate(skillSlot, deltaTime);
-            slotData.step = shared;
+            slotData.step = savedStep;
             // accumulates while the slot can execute, cleared otherwise
             slotData.resetTimer = skillSlot.CanExecute() ? slotData.resetTimer + deltaTime : 0f;
             if (slotData.resetTimer > stepGraceDuration)
