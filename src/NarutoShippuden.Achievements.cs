@@ -73,7 +73,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (unlockable) return unlockable; // prevents potential errors with multiple loadout functions
 
             // Created and named only once; later calls return this same def.
-            unlockable = Modules.Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Modules.Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             // names and descriptions
             string token = $"ACHIEVEMENT_{identifier.ToUpperInvariant()}";
@@ -110,7 +110,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         {
             if (unlockable) return unlockable; // prevents potential errors with multiple loadout functions
 
-            unlockable = Modules.Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Modules.Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             // names and descriptions
             string token = $"ACHIEVEMENT_{identifier.ToUpperInvariant()}";

@@ -21,8 +21,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             // These identifier strings must match the unlockableIdentifier constants of the
             // achievement classes below, because RegisterAchievement links an achievement to its
             // reward by that string.
-            rendan = Content.CreateAndAddUnlockbleDef("Skills.Quanenia.NarutoShippuden.Rendan", "QUANENIA_NARUTOSHIPPUDEN_SPECIAL_RENDAN_NAME", rendanIcon);
-            talk = Content.CreateAndAddUnlockbleDef("Skills.Quanenia.NarutoShippuden.Talk", "QUANENIA_NARUTOSHIPPUDEN_UTILITY_TALK_NAME", talkIcon);
+            rendan = Content.CreateAndAddUnlockableDef("Skills.Quanenia.NarutoShippuden.Rendan", "QUANENIA_NARUTOSHIPPUDEN_SPECIAL_RENDAN_NAME", rendanIcon);
+            talk = Content.CreateAndAddUnlockableDef("Skills.Quanenia.NarutoShippuden.Talk", "QUANENIA_NARUTOSHIPPUDEN_UTILITY_TALK_NAME", talkIcon);
 
             // The percentage in the text comes from ShippudenNeverGiveUpAchievement.lowHealth,
             // the same threshold the check uses.

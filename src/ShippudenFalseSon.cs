@@ -51,7 +51,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (unlockable)
                 return unlockable;
 
-            unlockable = Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             // The token is derived from the identifier, e.g.
             // ACHIEVEMENT_QUANENIANARUTOSHIPPUDENCLEARMERIDIANEVENT_NAME, and it has to match the

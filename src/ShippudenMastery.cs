@@ -29,7 +29,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             if (unlockable)
                 return unlockable;
 
-            unlockable = Content.CreateAndAddUnlockbleDef(unlockableIdentifier, skinNameToken, icon);
+            unlockable = Content.CreateAndAddUnlockableDef(unlockableIdentifier, skinNameToken, icon);
 
             var token = "ACHIEVEMENT_" + identifier.ToUpperInvariant();
             Modules.Language.Add(token + "_NAME", "Naruto (Shippuden): Mastery");

@@ -14,7 +14,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             // This name must equal unlockableIdentifier below, or the achievement grants a
             // different unlockable.
-            KuramaContent.unlockable = Modules.Content.CreateAndAddUnlockbleDef("Skills.Quanenia.NarutoShippuden.KuramaMode", "QUANENIA_NARUTOSHIPPUDEN_KURAMA_NAME", icon);
+            KuramaContent.unlockable = Modules.Content.CreateAndAddUnlockableDef("Skills.Quanenia.NarutoShippuden.KuramaMode", "QUANENIA_NARUTOSHIPPUDEN_KURAMA_NAME", icon);
 
             // The keys are derived from the identifier, for example
             // ACHIEVEMENT_QUANENIANARUTOSHIPPUDENKURAMALINK_NAME, so renaming the identifier moves

@@ -89,7 +89,7 @@ namespace NarutoShippudenMod.Modules
         /// identifier is the unlockable's name (what an achievement's RegisterAchievement names as
         /// its reward); nameToken and icon are shown where it is locked.
         /// </summary>
-        public static UnlockableDef CreateAndAddUnlockbleDef(string identifier, string nameToken, Sprite achievementIcon)
+        public static UnlockableDef CreateAndAddUnlockableDef(string identifier, string nameToken, Sprite achievementIcon)
         {
             UnlockableDef unlockableDef = ScriptableObject.CreateInstance<UnlockableDef>();
             unlockableDef.cachedName = identifier;
