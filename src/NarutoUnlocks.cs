@@ -60,8 +60,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         /// </summary>
         public static CharacterBody NarutoOf(NetworkUser user)
         {
-            CharacterBody body = (bool)user && (bool)user.master ? user.master.GetBody() : null;
-            if (!(bool)body || body.bodyIndex != BodyCatalog.FindBodyIndex("QuaneniaNarutoShippudenBody"))
+            CharacterBody body = user && user.master ? user.master.GetBody() : null;
+            if (!body || body.bodyIndex != BodyCatalog.FindBodyIndex("QuaneniaNarutoShippudenBody"))
             {
                 return null;
             }
@@ -75,7 +75,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         public static bool TeleporterFight()
         {
             TeleporterInteraction teleporter = TeleporterInteraction.instance;
-            return (bool)teleporter && (teleporter.isCharging || teleporter.isCharged);
+            return teleporter && (teleporter.isCharging || teleporter.isCharged);
         }
 
         /// <summary>
@@ -85,8 +85,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
         public static bool TeleporterBoss(CharacterMaster master)
         {
             TeleporterInteraction teleporter = TeleporterInteraction.instance;
-            CombatSquad squad = (bool)teleporter && (bool)teleporter.bossGroup ? teleporter.bossGroup.combatSquad : null;
-            return (bool)master && (bool)squad && squad.ContainsMember(master);
+            CombatSquad squad = teleporter && teleporter.bossGroup ? teleporter.bossGroup.combatSquad : null;
+            return master && squad && squad.ContainsMember(master);
         }
     }
 
@@ -161,7 +161,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 CharacterBody naruto = ShippudenSkillUnlocks.NarutoOf(networkUser);
                 // The alive check keeps a dead body, whose fraction is 0, from counting as falling
                 // low.
-                if ((bool)naruto && naruto.healthComponent.alive && naruto.healthComponent.combinedHealthFraction < lowHealth)
+                if (naruto && naruto.healthComponent.alive && naruto.healthComponent.combinedHealthFraction < lowHealth)
                 {
                     fellLow = true;
                 }
@@ -177,7 +177,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                 }
                 CharacterBody naruto = ShippudenSkillUnlocks.NarutoOf(networkUser);
                 // Naruto has to be alive at the moment of the kill.
-                if ((bool)naruto && (bool)naruto.healthComponent && naruto.healthComponent.alive)
+                if (naruto && naruto.healthComponent && naruto.healthComponent.alive)
                 {
                     Grant();
                 }
@@ -251,21 +251,21 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
                     return;
                 }
                 TeleporterInteraction teleporter = TeleporterInteraction.instance;
-                if (!(bool)teleporter || !teleporter.isCharging)
+                if (!teleporter || !teleporter.isCharging)
                 {
                     return;
                 }
                 CharacterBody naruto = ShippudenSkillUnlocks.NarutoOf(networkUser);
                 HoldoutZoneController zone = teleporter.holdoutZoneController;
                 // Dying, or having no body, during the charge rules out this teleporter.
-                if (!(bool)naruto || !naruto.healthComponent.alive)
+                if (!naruto || !naruto.healthComponent.alive)
                 {
                     clean = false;
                     return;
                 }
                 // With no zone, Naruto counts as inside. Time spent before first stepping in is
                 // free; only leaving after entering disqualifies.
-                if (!(bool)zone || zone.IsBodyInChargingRadius(naruto))
+                if (!zone || zone.IsBodyInChargingRadius(naruto))
                 {
                     entered = true;
                 }
@@ -277,7 +277,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
 
             private void OnDamageDealt(DamageReport report)
             {
-                if (!clean || report == null || !(bool)report.attackerBody || !ShippudenSkillUnlocks.TeleporterFight())
+                if (!clean || report == null || !report.attackerBody || !ShippudenSkillUnlocks.TeleporterFight())
                 {
                     return;
                 }
@@ -293,7 +293,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden
             private void OnCharged(TeleporterInteraction teleporter)
             {
                 CharacterBody naruto = ShippudenSkillUnlocks.NarutoOf(networkUser);
-                if (clean && entered && (bool)naruto && naruto.healthComponent.alive)
+                if (clean && entered && naruto && naruto.healthComponent.alive)
                 {
                     Grant();
                 }

@@ -212,7 +212,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Components {
         /// </summary>
         public static TalkPose Get(Transform model) {
             var existing = model.GetComponent<TalkPose>();
-            if ((bool)existing) return existing;
+            if (existing) return existing;
             var result = model.gameObject.AddComponent<TalkPose>();
             result.upper = ArmReach.Bone(model, "2nrt00t0 r upperarm");
             result.lower = ArmReach.Bone(model, "2nrt00t0 r forearm");
