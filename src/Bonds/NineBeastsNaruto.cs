@@ -77,7 +77,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             {
                 ringSealed = true;
                 foreach (RingClone ground in ring)
-                    if (ground.clone) ground.clone.Play("SealClone", 1.1666666f, 0.1f);
+                    if (ground.clone) ground.clone.Play("SealClone", sealClip / 0.4f, 0.1f);
             }
             if (Passed("leap")) Leap();
             // Clone i lands once NineDiveStart(i) plus the "dive" duration has passed; each clone

@@ -256,7 +256,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             //Naruto's sphere grows from its formed size up to full size.
             if (orb)
             {
-                float grown = 2.8f;
+                float grown = orbSize * 1.4f;
                 // This grows at leapArc times the target size per second, so going from 0.42 to
                 // 2.8 takes about 0.34 s.
                 orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, grown, grown * leapArc * Time.deltaTime);
@@ -264,7 +264,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
             //The clones' spheres grow to strike size, and charging clones
             //close in on the target.
-            float stroke = 2.24f;
+            float stroke = cloneOrbSize * 1.4f;
             float chargeTime = combo["cloneCharge"];
             foreach (FanClone each in fan)
             {

@@ -213,7 +213,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             {
                 //An arc up to the point above the target, peaking 3 m high.
                 return Vector3.Lerp(each.from, overPoint, fly) + Vector3.up
-                    * (4f * 3f * fly * (1f - fly));
+                    * (4f * leapArc * fly * (1f - fly));
             }
 
             //k == 3: a quadratic Bezier from its spot, bowed out to the
@@ -385,7 +385,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             }
 
             //The clones' spheres grow to their full size.
-            float half = 2.1f;
+            float half = cloneOrbSize * 1.4f;
             foreach (ShadowSwapNaruto.RowClone each in row)
                 if (each != null && each.orb)
                     each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, half, half * 2.5f * Time.deltaTime);

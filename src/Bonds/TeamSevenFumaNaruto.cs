@@ -206,7 +206,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             }
             if (orb)
             {
-                float size = 2.8f;
+                float size = orbSize * 1.4f;
                 orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, size, size * Time.deltaTime * 4f);
             }
         }

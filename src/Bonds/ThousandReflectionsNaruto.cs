@@ -100,7 +100,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // The clone stands 0.45 behind its mirror, away from the target, and is snapped to
                 // the ground.
                 Vector3 at = Kizuna.Ground(stop + level * behindGlass, 3f, 6f);
-                ScenicClone each = ScenicClone.Spawn(model, "SealClone", 0f, 1.1666666f);
+                ScenicClone each = ScenicClone.Spawn(model, "SealClone", 0f, sealClip / 0.4f);
                 if (each)
                 {
                     each.transform.SetPositionAndRotation(at, Quaternion.LookRotation(-level));
@@ -242,12 +242,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // parabolic arc.
                 float progress = Mathf.Clamp01((age - KizunaCombos.ReflectionLeap(combo, slot)) / Mathf.Max(0.05f, combo["cloneFlight"]));
                 // The lift 4.8·p·(1−p) is 0 at both ends and peaks at 1.2 when p is 0.5.
-                each.clone.transform.position = Vector3.Lerp(each.from, each.to, progress) + Vector3.up * (4.8f * progress * (1f - progress));
+                each.clone.transform.position = Vector3.Lerp(each.from, each.to, progress) + Vector3.up * (4f * leapArc * progress * (1f - progress));
             }
             if (!formed) return;
             if (orb)
             {
-                float target = 3.08f;
+                float target = orbSize * 1.4f;
                 // Grows at 0.9 of the target per second, so it reaches 3.08 from 0.42 in about a
                 // second.
                 orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, target, target * 0.9f * Time.deltaTime);

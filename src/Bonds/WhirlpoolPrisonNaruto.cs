@@ -185,7 +185,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
             if (!formed || !orb) return;
 
-            float target = 2.8f;
+            float target = orbSize * 1.4f;
             // The orb grows at 90% of the target size per second, so it takes about 1.1 s to reach
             // full size from zero.
             orb.transform.localScale = Vector3.one * Mathf.MoveTowards(

@@ -62,9 +62,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             if (isAuthority)
             {
                 SkillCancel.CancelCombo(gameObject);
-                // Launch speed is hardcoded to 30, the same value as FlightSpeed. Changing one
-                // without the other alters the course speed after the first turn.
-                velocity = GetAimRay().direction.normalized * 30f;
+                // Launch speed is FlightSpeed, so the course speed stays the same after the first
+                // turn.
+                velocity = GetAimRay().direction.normalized * FlightSpeed;
                 if (characterMotor)
                 {
                     // Unground lasts growTime (0.1 s), so the motor does not snap to the floor on

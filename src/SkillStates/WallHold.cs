@@ -15,7 +15,7 @@ internal static class WallHold
     public static void Hold(CharacterMotor motor, Vector3 into)
     {
         motor.moveDirection = Vector3.zero;
-        motor.velocity = into * 1f;
+        motor.velocity = into * ShippudenMain.stickSpeed;
     }
 
     public static void Release(CharacterMotor motor)
