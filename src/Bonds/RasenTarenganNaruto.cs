@@ -214,11 +214,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (each.clone)
             {
                 each.clone.Play("RasenganHitClone", 1.4f, 0f);
-                ScenicClone copy = each.clone;
                 // The sphere goes first and the clone 0.4 s later, so the hit animation can start
                 // before the clone disappears.
                 Object.Destroy(each.orb, 0.1f);
-                Object.Destroy(copy.gameObject, 0.4f);
+                Object.Destroy(each.clone.gameObject, 0.4f);
                 Puff(at + Vector3.up, 1f);
             }
 
