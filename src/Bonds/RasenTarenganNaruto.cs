@@ -105,11 +105,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         /// <summary>Drops a clone at each fan spot, facing the target.</summary>
         private void DropFan()
         {
-            Transform antler = GetModelTransform();
+            Transform model = GetModelTransform();
             for (int k = 0; k < 8; k++)
             {
                 Vector3 spot = KizunaCombos.TarenganCloneSpot(combo, target, forward, k);
-                ScenicClone copy = ScenicClone.Spawn(antler, "ArriveClone", 0f, 1f, 0f);
+                ScenicClone copy = ScenicClone.Spawn(model, "ArriveClone", 0f, 1f, 0f);
                 if (copy)
                 {
                     // Each clone faces the target along a direction flattened by Level, so it
@@ -183,11 +183,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // Clones pair up from the ends inward: with eight, k and 7-k share a wave, so 0
                 // and 7 go first, then 1 and 6, 2 and 5, and last 3 and 4. Only the count actually
                 // spawned is used.
-                int land = Mathf.Min(k, fan.Count - 1 - k);
+                int wave = Mathf.Min(k, fan.Count - 1 - k);
                 // A clone's charge starts at "waves" plus one "waveInterval" per pair step inward;
                 // with a waveInterval of 0.2, the inner pair starts 0.6 s after the outer pair.
-                float beamAt = combo["waves"] + land * combo["waveInterval"];
-                if (!each.charging && fixedAge >= beamAt)
+                float chargeAt = combo["waves"] + wave * combo["waveInterval"];
+                if (!each.charging && fixedAge >= chargeAt)
                 {
                     each.charging = true;
                     each.chargeStart = fixedAge;
@@ -263,12 +263,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
             //The clones' spheres grow to strike size, and charging clones
             //close in on the target.
-            float stroke = cloneOrbSize * 1.4f;
+            float cloneFull = cloneOrbSize * 1.4f;
             float chargeTime = combo["cloneCharge"];
             foreach (FanClone each in fan)
             {
                 if (formed && each.orb)
-                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, stroke, stroke * leapArc * Time.deltaTime);
+                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * leapArc * Time.deltaTime);
                 if (each.clone && each.charging && !each.struck)
                 {
                     // The charge is timed with age here but started with fixedAge, so t can start

@@ -111,8 +111,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (swapped && fixedAge < combo["clash"])
             {
                 //Eased down from above the target to grind height.
-                float up = Mathf.Pow((fixedAge - combo["swap"]) / Mathf.Max(0.05f, combo["clash"] - combo["swap"]), 2f);
-                Track(Vector3.Lerp(overPoint, target + Vector3.up * grindHeight, up), 150f);
+                float descent = Mathf.Pow((fixedAge - combo["swap"]) / Mathf.Max(0.05f, combo["clash"] - combo["swap"]), 2f);
+                Track(Vector3.Lerp(overPoint, target + Vector3.up * grindHeight, descent), 150f);
             }
             else if (swapped && fixedAge < combo["burst"])
             {
@@ -133,11 +133,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             PlayCrossfade("FullBody, Override", "CloneSeal", "Roll.playbackRate", 0.4f, 0.05f);
             Util.PlaySound(ShippudenSounds.clonePuff, gameObject);
 
-            Transform antler = GetModelTransform();
+            Transform model = GetModelTransform();
             for (int k = 0; k < clones; k++)
             {
                 Vector3 spot = KizunaCombos.SwapCloneStand(combo, target, forward, k);
-                ScenicClone copy = ScenicClone.Spawn(antler, "SealClone", 0f, sealClip / 0.4f, 0f);
+                ScenicClone copy = ScenicClone.Spawn(model, "SealClone", 0f, sealClip / 0.4f, 0f);
                 if (copy)
                 {
                     copy.transform.SetPositionAndRotation(spot, Quaternion.LookRotation(forward));
@@ -385,10 +385,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             }
 
             //The clones' spheres grow to their full size.
-            float half = cloneOrbSize * 1.4f;
+            float cloneFull = cloneOrbSize * 1.4f;
             foreach (ShadowSwapNaruto.RowClone each in row)
                 if (each != null && each.orb)
-                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, half, half * 2.5f * Time.deltaTime);
+                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * 2.5f * Time.deltaTime);
         }
 
         private void Burst()

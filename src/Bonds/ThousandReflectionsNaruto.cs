@@ -247,10 +247,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (!formed) return;
             if (orb)
             {
-                float target = orbSize * 1.4f;
-                // Grows at 0.9 of the target per second, so it reaches 3.08 from 0.42 in about a
+                float full = orbSize * 1.4f;
+                // Grows at 0.9 of full per second, so it reaches 3.08 from 0.42 in about a
                 // second.
-                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, target, target * 0.9f * Time.deltaTime);
+                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, full, full * 0.9f * Time.deltaTime);
             }
             float cloneTarget = 1.82f;
             foreach (MirrorClone each in row)

@@ -185,11 +185,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
             if (!formed || !orb) return;
 
-            float target = orbSize * 1.4f;
-            // The orb grows at 90% of the target size per second, so it takes about 1.1 s to reach
+            float full = orbSize * 1.4f;
+            // The orb grows at 90% of the full size per second, so it takes about 1.1 s to reach
             // full size from zero.
             orb.transform.localScale = Vector3.one * Mathf.MoveTowards(
-                orb.transform.localScale.x, target, target * 0.9f * Time.deltaTime);
+                orb.transform.localScale.x, full, full * 0.9f * Time.deltaTime);
         }
 
         public override void OnExit()

@@ -481,7 +481,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
             CharacterBody nearest = NearestEnemy(aimPoint, 15f, team);
             Vector3 aimed = nearest ? nearest.corePosition : aimPoint;
 
-            const float worldSq = 40f * 40f;
+            const float rangeSq = 40f * 40f;
             int order = 0;
             foreach (CharacterBody body in CloneBodiesOf(owner))
             {
@@ -494,7 +494,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
                     if (!enemy) continue;
                     point = enemy.corePosition;
                 }
-                else if ((body.corePosition - owner.corePosition).sqrMagnitude > worldSq) continue;
+                else if ((body.corePosition - owner.corePosition).sqrMagnitude > rangeSq) continue;
 
                 EntityStateMachine machine = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
                 // The pre-increment gives delays of 0.15, 0.30, 0.45 s and so on. PrioritySkill
@@ -789,11 +789,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
                             activity.lastEnemy = target.gameObject;
                             activity.lastStrike = now;
                         }
-                        float distance = (target.corePosition - body.corePosition).sqrMagnitude;
+                        float distanceSq = (target.corePosition - body.corePosition).sqrMagnitude;
                         // Idle means no hit for 4 s while more than 4 m away (16 is 4 squared).
                         // Reach is 25 m.
-                        bool idle = activity && now - activity.lastStrike > 4f && distance > 16f;
-                        if (distance > reachSq || idle)
+                        bool idle = activity && now - activity.lastStrike > 4f && distanceSq > 16f;
+                        if (distanceSq > reachSq || idle)
                         {
                             PopUpBy(body, target.footPosition, 2.5f);
                             if (activity) activity.lastStrike = now;

@@ -88,10 +88,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 // Pulled back behind the body for the whole flight.
                 if (cameraTargetParams && cameraTargetParams.cameraParams)
                 {
-                    CharacterCameraParamsData shushin = cameraTargetParams.cameraParams.data;
-                    shushin.idealLocalCameraPos = new Vector3(0f, 0f, -12f);
+                    CharacterCameraParamsData cameraData = cameraTargetParams.cameraParams.data;
+                    cameraData.idealLocalCameraPos = new Vector3(0f, 0f, -12f);
                     cameraHandle = cameraTargetParams.AddParamsOverride(
-                        new CameraTargetParams.CameraParamsOverrideRequest { cameraParamsData = shushin, priority = 0.6f },
+                        new CameraTargetParams.CameraParamsOverrideRequest { cameraParamsData = cameraData, priority = 0.6f },
                         0.2f
                     );
                     cameraOverridden = true;

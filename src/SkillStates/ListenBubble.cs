@@ -27,11 +27,11 @@ public class ListenBubble : MonoBehaviour
     public static void Show(Vector3 center, float radius)
     {
         if (!ShippudenBuffs.listeningBuff) return;
-        var range = radius * radius;
+        var rangeSq = radius * radius;
         foreach (var body in CharacterBody.readOnlyInstancesList)
         {
             if (!body || !body.HasBuff(ShippudenBuffs.listeningBuff)) continue;
-            if ((body.corePosition - center).sqrMagnitude > range) continue;
+            if ((body.corePosition - center).sqrMagnitude > rangeSq) continue;
             // One bubble per body; Show runs every 0.25 s and would stack them otherwise.
             if (body.GetComponent<ListenBubble>()) continue;
             body.gameObject.AddComponent<ListenBubble>();

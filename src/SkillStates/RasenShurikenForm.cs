@@ -43,11 +43,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             {
                 pose = HeldOutHand.Get(model);
                 pose.weight = 0f;
-                Vector3 sideways = model.forward;
-                sideways.y = 0f;
+                Vector3 flatForward = model.forward;
+                flatForward.y = 0f;
                 // Flattened forward keeps clones upright; a near-vertical facing falls back to
                 // world forward.
-                cast.cloneFacing = sideways.sqrMagnitude > 0.01f ? sideways.normalized : Vector3.forward;
+                cast.cloneFacing = flatForward.sqrMagnitude > 0.01f ? flatForward.normalized : Vector3.forward;
                 cast.clonePlaces[0] = pose.Beside(-cloneAside, cloneAhead);
                 cast.clonePlaces[1] = pose.Beside(cloneAside, cloneAhead);
                 cast.helper = Helper(model, -cloneAside);
@@ -232,9 +232,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             cast.clonesOwed = false;
             cast.DismissHelper(false);
             Quaternion facing = Quaternion.LookRotation(cast.cloneFacing);
-            foreach (Vector3 sat in cast.clonePlaces)
+            foreach (Vector3 place in cast.clonePlaces)
             {
-                Clones.ShadowClones.Summon(body, Clones.ShadowClones.OnGround(sat, 1f, 3f), facing, false);
+                Clones.ShadowClones.Summon(body, Clones.ShadowClones.OnGround(place, 1f, 3f), facing, false);
             }
         }
         public override void FixedUpdate()
@@ -370,20 +370,20 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
         private float age;
         public static void Begin(CharacterBody body, TeamIndex team, Vector3 position, int points)
         {
-            RasenShurikenSphere a = body.gameObject.AddComponent<RasenShurikenSphere>();
-            a.body = body;
-            a.team = team;
-            a.position = position;
-            a.points = points;
+            RasenShurikenSphere sphere = body.gameObject.AddComponent<RasenShurikenSphere>();
+            sphere.body = body;
+            sphere.team = team;
+            sphere.position = position;
+            sphere.points = points;
             // Radius is 7 plus 0.1 per point, capped at 12, e.g. 30 points gives 10.
-            a.radius = Mathf.Min(12f, 7f + 0.1f * points);
+            sphere.radius = Mathf.Min(12f, 7f + 0.1f * points);
             // Counts current clones plus the two being summoned, capped at 4, so cuts range from
             // 12 to 16.
             int taken = Mathf.Min(4, body.GetBuffCount(ShippudenBuffs.cloneCountBuff) + 2);
-            a.cuts = 8 + 2 * taken;
-            if (ShippudenAssets.rasenShurikenGrindEffect) EffectManager.SpawnEffect(ShippudenAssets.rasenShurikenGrindEffect, new EffectData { origin = position, scale = a.radius }, true);
+            sphere.cuts = 8 + 2 * taken;
+            if (ShippudenAssets.rasenShurikenGrindEffect) EffectManager.SpawnEffect(ShippudenAssets.rasenShurikenGrindEffect, new EffectData { origin = position, scale = sphere.radius }, true);
             EffectManager.SimpleSoundEffect(ShippudenAssets.rasenShurikenBurstSoundEvent.index, position, true);
-            ShakeEmitter.CreateSimpleShakeEmitter(position, new Wave { amplitude = 1.5f, frequency = 30f, cycleOffset = 0f }, 1f, a.radius * 3f, true);
+            ShakeEmitter.CreateSimpleShakeEmitter(position, new Wave { amplitude = 1.5f, frequency = 30f, cycleOffset = 0f }, 1f, sphere.radius * 3f, true);
         }
         private void FixedUpdate()
         {

@@ -208,16 +208,16 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             if (climbing)
             {
                 bool up = wallVelocity.y > 0.5f;
-                Vector3 sideways = intoWall;
+                Vector3 intoLedge = intoWall;
                 // Stopped before the vault, so gravity is back on for the upward shove.
                 StopClimbing();
 
-                if (grab && up && FindWall(shinHeight, sideways, out hit))
+                if (grab && up && FindWall(shinHeight, intoLedge, out hit))
                 {
                     // At least 9 m/s upward, so a slow body still clears the ledge.
-                    float sideSpeed = Mathf.Max(9f, ClimbSpeed());
-                    characterMotor.velocity = Vector3.up * sideSpeed +
-                                              sideways * characterBody.moveSpeed * ledgeForwardCoefficient;
+                    float vaultSpeed = Mathf.Max(9f, ClimbSpeed());
+                    characterMotor.velocity = Vector3.up * vaultSpeed +
+                                              intoLedge * characterBody.moveSpeed * ledgeForwardCoefficient;
                 }
             }
         }
