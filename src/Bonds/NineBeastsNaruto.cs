@@ -228,7 +228,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             foreach (RingClone each in ring)
                 if (each.clone) each.clone.Vanish(true);
             ring.Clear();
-            PlayCrossfade("FullBody, Override", "BufferEmpty", cloneLinger);
+            PlayCrossfade("FullBody, Override", "BufferEmpty", 0.3f);
             base.OnExit();
         }
     }

@@ -256,9 +256,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (orb)
             {
                 float grown = orbSize * 1.4f;
-                // This grows at leapArc times the target size per second, so going from 0.42 to
+                // This grows at 2.5 times the target size per second, so going from 0.42 to
                 // 2.8 takes about 0.34 s.
-                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, grown, grown * leapArc * Time.deltaTime);
+                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, grown, grown * 2.5f * Time.deltaTime);
             }
 
             //The clones' spheres grow to strike size, and charging clones
@@ -268,7 +268,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             foreach (FanClone each in fan)
             {
                 if (formed && each.orb)
-                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * leapArc * Time.deltaTime);
+                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * 2.5f * Time.deltaTime);
                 if (each.clone && each.charging && !each.struck)
                 {
                     // The charge is timed with age here but started with fixedAge, so t can start
@@ -294,7 +294,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
         private void Impact()
         {
-            PlayCrossfade("FullBody, Override", "RasenganAirLand", "Roll.playbackRate", apexSide, 0.04f);
+            PlayCrossfade("FullBody, Override", "RasenganAirLand", "Roll.playbackRate", 0.9f, 0.04f);
             // Destroying the sphere here means OnExit's check finds nothing to destroy afterwards.
             if (orb) Object.Destroy(orb);
 

@@ -57,7 +57,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 EffectManager.SpawnEffect(ShippudenAssets.clonePuffEffect, new EffectData
                 {
                     origin = at,
-                    scale = formedAt,
+                    scale = 1.2f,
                     genericBool = true
                 }, false);
         }
@@ -109,12 +109,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (NarutoKizuna.domeEffect)
                 EffectManager.SpawnEffect(NarutoKizuna.domeEffect, new EffectData
                 {
-                    origin = target + Vector3.up * formedAt,
+                    origin = target + Vector3.up * 1.2f,
                     scale = combo.radius * domeShare
                 }, false);
             Util.PlaySound(ShippudenSounds.rasenganForm, gameObject);
             // The tremor lasts until the burst.
-            ShakeEmitter.CreateSimpleShakeEmitter(target, new Wave { amplitude = formedAt, frequency = 20f, cycleOffset = 0f }, combo["burst"] - combo["thrust"], combo.radius * 3f, true);
+            ShakeEmitter.CreateSimpleShakeEmitter(target, new Wave { amplitude = 1.2f, frequency = 20f, cycleOffset = 0f }, combo["burst"] - combo["thrust"], combo.radius * 3f, true);
         }
 
         private void Burst()

@@ -157,7 +157,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             {
                 orb = Object.Instantiate(ShippudenAssets.rasenganOrbPrefab, at);
                 orb.transform.localPosition = Vector3.zero;
-                orb.transform.localScale = Vector3.one * grindHeight * 0.3f;
+                orb.transform.localScale = Vector3.one * 1.4f * 0.3f;
             }
 
             foreach (ShadowSwapNaruto.RowClone each in row)
@@ -236,7 +236,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             Vector3 at = Vector3.Lerp(spot, target, 0.6f) + Vector3.up;
             if (each.clone)
             {
-                each.clone.Play("RasenganHitClone", cloneOrbSize, 0f);
+                each.clone.Play("RasenganHitClone", 1.5f, 0f);
                 if (each.orb) Object.Destroy(each.orb, 0.1f);
                 Object.Destroy(each.clone.gameObject, 0.3f);
                 // Clearing clone keeps Place, Update and Vanish from touching it again after it is

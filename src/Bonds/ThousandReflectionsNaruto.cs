@@ -41,8 +41,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         {
             base.OnEnter();
             if (combo == null) return;
-            Puff(characterBody.corePosition, leapArc);
-            Puff(Appear(Frame(combo["narutoSide"], -combo["standDistance"])) + Vector3.up, leapArc);
+            Puff(characterBody.corePosition, 1.2f);
+            Puff(Appear(Frame(combo["narutoSide"], -combo["standDistance"])) + Vector3.up, 1.2f);
             // The drop starts underGlass (2.4) below the overhead point that KizunaCombos
             // computes.
             dropFrom = KizunaCombos.ReflectionOverhead(combo, target) - Vector3.up * underGlass;
@@ -145,7 +145,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         void Leap(MirrorClone each)
         {
             each.leapt = true;
-            if (each.clone) each.clone.Play("RasenganDashClone", strikeShort);
+            if (each.clone) each.clone.Play("RasenganDashClone", 1.3f);
             Util.PlaySound(ShippudenSounds.rasenganDash, gameObject);
         }
         void CloneStrike(MirrorClone each)

@@ -65,7 +65,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Clones
         /// Base orb scale is 0.7, or about 0.945 when empowered; the orb starts at 30% of this and
         /// grows to full size over the form time.
         /// </summary>
-        private float OrbScale => contactRadius * (empowered ? 1.35f : 1f) * 0.5f;
+        private float OrbScale => 1.4f * (empowered ? 1.35f : 1f) * 0.5f;
         private int DrillTicks => empowered ? 4 : 2;
         private float DrillDuration => empowered ? recoverDuration : 0.15f;
 

@@ -105,7 +105,7 @@ public class ListenBubble : MonoBehaviour
         facing.y = 0;
         var rotation = facing.sqrMagnitude > .001f ? Quaternion.LookRotation(facing.normalized) : Quaternion.identity;
         // Eye offsets scale with radius, never below 0.3.
-        var size = Mathf.Max(body.radius, tearSpeed);
+        var size = Mathf.Max(body.radius, .3f);
         for (var i = 0; i < 2; i++)
         {
             var tears = i == 0 ? tearsLeft : tearsRight;

@@ -109,10 +109,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 new IntroCamera.Shot(0f, 18f, 7.50f, 0.80f, 3.0f, 60f),
                 new IntroCamera.Shot(0.25f, 18f, 7.50f, 1.00f, 1.0f, 58f),
                 new IntroCamera.Shot(0.60f, 12f, 7.00f, 1.20f, 1.0f, 56f),
-                new IntroCamera.Shot(1.10f, -18f, 9.50f, flowAt, 1.0f, 58f),
+                new IntroCamera.Shot(1.10f, -18f, 9.50f, 2.60f, 1.0f, 58f),
                 new IntroCamera.Shot(2.30f, 10f, 9.00f, 2.20f, 1.1f, 58f),
                 new IntroCamera.Shot(2.90f, 6f, 5.20f, 1.40f, 1.25f, 48f),
-                new IntroCamera.Shot(duration, 4f, 4.80f, 1.40f, skippableAfter, 46f)
+                new IntroCamera.Shot(duration, 4f, 4.80f, 1.40f, 1.3f, 46f)
             });
             if (NetworkServer.active)
             {
@@ -162,7 +162,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             if (!landed && t >= landTime)
             {
                 landed = true;
-                Land(feet, duration, true);
+                Land(feet, 3.5f, true);
             }
             // A loop rather than an if, so a long frame that skips past both drop times still
             // drops both clones in order.
@@ -178,7 +178,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 ScenicClone clone = sideLanded < clones.Count ? clones[sideLanded] : null;
                 if (clone)
                 {
-                    Land(clone.transform.position, cloneSide, false);
+                    Land(clone.transform.position, 1.6f, false);
                 }
                 sideLanded++;
             }
@@ -335,7 +335,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             Util.PlaySound(ShippudenSounds.rasenganForm, gameObject);
             ShakeEmitter.CreateSimpleShakeEmitter(feet, new Wave
             {
-                amplitude = flareAt,
+                amplitude = 1.5f,
                 frequency = 18f,
                 cycleOffset = 0f
             }, 0.3f, 25f, true);
@@ -423,7 +423,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             {
                 characterBody.RemoveBuff(RoR2Content.Buffs.HiddenInvincibility);
             }
-            PlayCrossfade("FullBody, Override", "BufferEmpty", landTime);
+            PlayCrossfade("FullBody, Override", "BufferEmpty", 0.2f);
             base.OnExit();
         }
 

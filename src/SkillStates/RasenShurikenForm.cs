@@ -212,7 +212,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 // stays grounded.
                 if (base.characterMotor && direction.y > liftOff)
                 {
-                    base.characterMotor.Motor.ForceUnground(liftOff);
+                    base.characterMotor.Motor.ForceUnground(0.1f);
                 }
             }
             Components.LaunchFlight.Begin(base.characterBody, true);
@@ -323,7 +323,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             away = away.sqrMagnitude > 0.01f ? away.normalized : -(base.characterDirection ? base.characterDirection.forward : base.transform.forward);
             if (base.characterMotor)
             {
-                base.characterMotor.Motor.ForceUnground(liftOff);
+                base.characterMotor.Motor.ForceUnground(0.1f);
                 // Recoil throws the character 24 back and 11 up, away from the burst.
                 base.characterMotor.velocity = away * 24f + Vector3.up * 11f;
             }

@@ -244,7 +244,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
                 {
                      // Grounded motors stick to the floor, so upward launches have to leave the
                      // ground explicitly.
-                     characterMotor.Motor.ForceUnground(liftOff);
+                     characterMotor.Motor.ForceUnground(0.1f);
                 }
             }
 
@@ -300,8 +300,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             }
 
             // The dive's wind-up is over: the fall clip takes over.
-            if (dive && fixedAge >= liftOff
-                && fixedAge - Time.fixedDeltaTime < liftOff)
+            if (dive && fixedAge >= 0.1f
+                && fixedAge - Time.fixedDeltaTime < 0.1f)
             {
                 PlayCrossfade("FullBody, Override", "RasenganAirFall", 0.05f);
             }
@@ -407,7 +407,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.SkillStates
             {
                 Burst(hit.point, false);
             }
-            else if (characterMotor && characterMotor.isGrounded && fixedAge > liftOff)
+            else if (characterMotor && characterMotor.isGrounded && fixedAge > 0.1f)
             {
                 // Grounded once the dive is under way: burst at the feet.
                 Burst(characterBody.footPosition, false);

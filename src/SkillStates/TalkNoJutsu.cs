@@ -33,7 +33,7 @@ public class TalkNoJutsu : BaseSkillState
         }
         if (NarutoSfx.TalkFlute.Length > 0) Util.PlaySound(NarutoSfx.TalkFlute[0], gameObject);
         if (NetworkServer.active) characterBody.AddBuff(RoR2Content.Buffs.HiddenInvincibility);
-        StartAimMode(minimumAge);
+        StartAimMode(.2f);
     }
 
     public override void FixedUpdate()
@@ -99,7 +99,7 @@ public class TalkNoJutsu : BaseSkillState
         // Pairs with the AddBuff in OnEnter; both run only on the server.
         if (NetworkServer.active) characterBody.RemoveBuff(RoR2Content.Buffs.HiddenInvincibility);
         if (pose) pose.on = false;
-        PlayCrossfade("FullBody, Override", "BufferEmpty", bubbleScan);
+        PlayCrossfade("FullBody, Override", "BufferEmpty", .25f);
         base.OnExit();
     }
 
