@@ -105,11 +105,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         /// <summary>Drops a clone at each fan spot, facing the target.</summary>
         private void DropFan()
         {
-            Transform antler = GetModelTransform();
+            Transform model = GetModelTransform();
             for (int k = 0; k < 8; k++)
             {
                 Vector3 spot = KizunaCombos.TarenganCloneSpot(combo, target, forward, k);
-                ScenicClone copy = ScenicClone.Spawn(antler, "ArriveClone", 0f, 1f, 0f);
+                ScenicClone copy = ScenicClone.Spawn(model, "ArriveClone", 0f, 1f, 0f);
                 if (copy)
                 {
                     // Each clone faces the target along a direction flattened by Level, so it
@@ -183,11 +183,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // Clones pair up from the ends inward: with eight, k and 7-k share a wave, so 0
                 // and 7 go first, then 1 and 6, 2 and 5, and last 3 and 4. Only the count actually
                 // spawned is used.
-                int land = Mathf.Min(k, fan.Count - 1 - k);
+                int wave = Mathf.Min(k, fan.Count - 1 - k);
                 // A clone's charge starts at "waves" plus one "waveInterval" per pair step inward;
                 // with a waveInterval of 0.2, the inner pair starts 0.6 s after the outer pair.
-                float beamAt = combo["waves"] + land * combo["waveInterval"];
-                if (!each.charging && fixedAge >= beamAt)
+                float chargeAt = combo["waves"] + wave * combo["waveInterval"];
+                if (!each.charging && fixedAge >= chargeAt)
                 {
                     each.charging = true;
                     each.chargeStart = fixedAge;
@@ -214,11 +214,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (each.clone)
             {
                 each.clone.Play("RasenganHitClone", 1.4f, 0f);
-                ScenicClone copy = each.clone;
                 // The sphere goes first and the clone 0.4 s later, so the hit animation can start
                 // before the clone disappears.
                 Object.Destroy(each.orb, 0.1f);
-                Object.Destroy(copy.gameObject, 0.4f);
+                Object.Destroy(each.clone.gameObject, 0.4f);
                 Puff(at + Vector3.up, 1f);
             }
 
@@ -256,20 +255,20 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             //Naruto's sphere grows from its formed size up to full size.
             if (orb)
             {
-                float grown = 2.8f;
-                // This grows at leapArc times the target size per second, so going from 0.42 to
+                float grown = orbSize * 1.4f;
+                // This grows at 2.5 times the target size per second, so going from 0.42 to
                 // 2.8 takes about 0.34 s.
-                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, grown, grown * leapArc * Time.deltaTime);
+                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, grown, grown * 2.5f * Time.deltaTime);
             }
 
             //The clones' spheres grow to strike size, and charging clones
             //close in on the target.
-            float stroke = 2.24f;
+            float cloneFull = cloneOrbSize * 1.4f;
             float chargeTime = combo["cloneCharge"];
             foreach (FanClone each in fan)
             {
                 if (formed && each.orb)
-                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, stroke, stroke * leapArc * Time.deltaTime);
+                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * 2.5f * Time.deltaTime);
                 if (each.clone && each.charging && !each.struck)
                 {
                     // The charge is timed with age here but started with fixedAge, so t can start
@@ -295,7 +294,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
 
         private void Impact()
         {
-            PlayCrossfade("FullBody, Override", "RasenganAirLand", "Roll.playbackRate", apexSide, 0.04f);
+            PlayCrossfade("FullBody, Override", "RasenganAirLand", "Roll.playbackRate", 0.9f, 0.04f);
             // Destroying the sphere here means OnExit's check finds nothing to destroy afterwards.
             if (orb) Object.Destroy(orb);
 

@@ -111,8 +111,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             if (swapped && fixedAge < combo["clash"])
             {
                 //Eased down from above the target to grind height.
-                float up = Mathf.Pow((fixedAge - combo["swap"]) / Mathf.Max(0.05f, combo["clash"] - combo["swap"]), 2f);
-                Track(Vector3.Lerp(overPoint, target + Vector3.up * grindHeight, up), 150f);
+                float descent = Mathf.Pow((fixedAge - combo["swap"]) / Mathf.Max(0.05f, combo["clash"] - combo["swap"]), 2f);
+                Track(Vector3.Lerp(overPoint, target + Vector3.up * grindHeight, descent), 150f);
             }
             else if (swapped && fixedAge < combo["burst"])
             {
@@ -133,11 +133,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             PlayCrossfade("FullBody, Override", "CloneSeal", "Roll.playbackRate", 0.4f, 0.05f);
             Util.PlaySound(ShippudenSounds.clonePuff, gameObject);
 
-            Transform antler = GetModelTransform();
+            Transform model = GetModelTransform();
             for (int k = 0; k < clones; k++)
             {
                 Vector3 spot = KizunaCombos.SwapCloneStand(combo, target, forward, k);
-                ScenicClone copy = ScenicClone.Spawn(antler, "SealClone", 0f, sealClip / 0.4f, 0f);
+                ScenicClone copy = ScenicClone.Spawn(model, "SealClone", 0f, sealClip / 0.4f, 0f);
                 if (copy)
                 {
                     copy.transform.SetPositionAndRotation(spot, Quaternion.LookRotation(forward));
@@ -157,7 +157,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             {
                 orb = Object.Instantiate(ShippudenAssets.rasenganOrbPrefab, at);
                 orb.transform.localPosition = Vector3.zero;
-                orb.transform.localScale = Vector3.one * grindHeight * 0.3f;
+                orb.transform.localScale = Vector3.one * 1.4f * 0.3f;
             }
 
             foreach (ShadowSwapNaruto.RowClone each in row)
@@ -213,7 +213,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             {
                 //An arc up to the point above the target, peaking 3 m high.
                 return Vector3.Lerp(each.from, overPoint, fly) + Vector3.up
-                    * (4f * 3f * fly * (1f - fly));
+                    * (4f * leapArc * fly * (1f - fly));
             }
 
             //k == 3: a quadratic Bezier from its spot, bowed out to the
@@ -236,7 +236,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             Vector3 at = Vector3.Lerp(spot, target, 0.6f) + Vector3.up;
             if (each.clone)
             {
-                each.clone.Play("RasenganHitClone", cloneOrbSize, 0f);
+                each.clone.Play("RasenganHitClone", 1.5f, 0f);
                 if (each.orb) Object.Destroy(each.orb, 0.1f);
                 Object.Destroy(each.clone.gameObject, 0.3f);
                 // Clearing clone keeps Place, Update and Vanish from touching it again after it is
@@ -385,10 +385,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
             }
 
             //The clones' spheres grow to their full size.
-            float half = 2.1f;
+            float cloneFull = cloneOrbSize * 1.4f;
             foreach (ShadowSwapNaruto.RowClone each in row)
                 if (each != null && each.orb)
-                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, half, half * 2.5f * Time.deltaTime);
+                    each.orb.transform.localScale = Vector3.one * Mathf.MoveTowards(each.orb.transform.localScale.x, cloneFull, cloneFull * 2.5f * Time.deltaTime);
         }
 
         private void Burst()

@@ -41,8 +41,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         {
             base.OnEnter();
             if (combo == null) return;
-            Puff(characterBody.corePosition, leapArc);
-            Puff(Appear(Frame(combo["narutoSide"], -combo["standDistance"])) + Vector3.up, leapArc);
+            Puff(characterBody.corePosition, 1.2f);
+            Puff(Appear(Frame(combo["narutoSide"], -combo["standDistance"])) + Vector3.up, 1.2f);
             // The drop starts underGlass (2.4) below the overhead point that KizunaCombos
             // computes.
             dropFrom = KizunaCombos.ReflectionOverhead(combo, target) - Vector3.up * underGlass;
@@ -100,7 +100,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // The clone stands 0.45 behind its mirror, away from the target, and is snapped to
                 // the ground.
                 Vector3 at = Kizuna.Ground(stop + level * behindGlass, 3f, 6f);
-                ScenicClone each = ScenicClone.Spawn(model, "SealClone", 0f, 1.1666666f);
+                ScenicClone each = ScenicClone.Spawn(model, "SealClone", 0f, sealClip / 0.4f);
                 if (each)
                 {
                     each.transform.SetPositionAndRotation(at, Quaternion.LookRotation(-level));
@@ -145,7 +145,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
         void Leap(MirrorClone each)
         {
             each.leapt = true;
-            if (each.clone) each.clone.Play("RasenganDashClone", strikeShort);
+            if (each.clone) each.clone.Play("RasenganDashClone", 1.3f);
             Util.PlaySound(ShippudenSounds.rasenganDash, gameObject);
         }
         void CloneStrike(MirrorClone each)
@@ -242,15 +242,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Bonds
                 // parabolic arc.
                 float progress = Mathf.Clamp01((age - KizunaCombos.ReflectionLeap(combo, slot)) / Mathf.Max(0.05f, combo["cloneFlight"]));
                 // The lift 4.8·p·(1−p) is 0 at both ends and peaks at 1.2 when p is 0.5.
-                each.clone.transform.position = Vector3.Lerp(each.from, each.to, progress) + Vector3.up * (4.8f * progress * (1f - progress));
+                each.clone.transform.position = Vector3.Lerp(each.from, each.to, progress) + Vector3.up * (4f * leapArc * progress * (1f - progress));
             }
             if (!formed) return;
             if (orb)
             {
-                float target = 3.08f;
-                // Grows at 0.9 of the target per second, so it reaches 3.08 from 0.42 in about a
+                float full = orbSize * 1.4f;
+                // Grows at 0.9 of full per second, so it reaches 3.08 from 0.42 in about a
                 // second.
-                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, target, target * 0.9f * Time.deltaTime);
+                orb.transform.localScale = Vector3.one * Mathf.MoveTowards(orb.transform.localScale.x, full, full * 0.9f * Time.deltaTime);
             }
             float cloneTarget = 1.82f;
             foreach (MirrorClone each in row)
