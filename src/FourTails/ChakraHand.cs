@@ -48,12 +48,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         /// The arm appears at 0.18 seconds and its tip then moves at 160 units per second, so a 32
         /// unit reach lands at 0.18 + 0.2 = 0.38 seconds.
         /// </summary>
-        private float reachedAt => 0.18f + travel;
+        private float reachedAt => FourTailsStaticValues.handThrowTime + travel;
         /// <summary>
         /// The grabbed victim is dragged for 0.25 seconds after the hand reaches it, then the slam
         /// fires.
         /// </summary>
-        private float slamAt => reachedAt + 0.25f;
+        private float slamAt => reachedAt + FourTailsStaticValues.handPullDuration;
 
         public override void OnEnter()
         {
@@ -88,8 +88,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 searchOrigin = aimRay.origin,
                 searchDirection = aimRay.direction,
                 sortMode = BullseyeSearch.SortMode.Angle,
-                maxDistanceFilter = 35f,
-                maxAngleFilter = 12f
+                maxDistanceFilter = FourTailsStaticValues.handRange,
+                maxAngleFilter = FourTailsStaticValues.handAimAngle
             };
             search.RefreshCandidates();
             search.FilterOutGameObject(gameObject);
@@ -111,7 +111,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 RaycastHit hit;
                 // Walls closer than 6 units from his core (36 squared) count as a miss rather than
                 // a hook.
-                if (Physics.Raycast(aimRay, out hit, 35f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore) && (hit.point - characterBody.corePosition).sqrMagnitude >= 36f)
+                if (Physics.Raycast(aimRay, out hit, FourTailsStaticValues.handRange, LayerIndex.world.mask, QueryTriggerInteraction.Ignore) && (hit.point - characterBody.corePosition).sqrMagnitude >= FourTailsStaticValues.hookMinWorldDistance * FourTailsStaticValues.hookMinWorldDistance)
                 {
                     mode = Mode.HookWorld;
                     point = hit.point;
@@ -121,14 +121,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                     mode = Mode.Miss;
                     // A miss still needs somewhere for the arm to reach, so it uses the wall it
                     // hit or the full 35 unit range.
-                    point = hit.collider ? hit.point : aimRay.GetPoint(35f);
+                    point = hit.collider ? hit.point : aimRay.GetPoint(FourTailsStaticValues.handRange);
                 }
             }
 
             Vector3 from = hand ? hand.position : characterBody.corePosition;
             // The travel time is kept in seconds at 160 units per second, so for example 35 units
             // takes about 0.22 seconds.
-            travel = Vector3.Distance(from, point) / 160f;
+            travel = Vector3.Distance(from, point) / FourTailsStaticValues.handSpeed;
         }
 
         private Vector3 Target()
@@ -165,7 +165,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             }
 
             // The slammed check stops the arm being recreated after Slam destroys it.
-            if (!arm && fixedAge >= 0.18f && !slammed)
+            if (!arm && fixedAge >= FourTailsStaticValues.handThrowTime && !slammed)
             {
                 arm = ChakraArmLine.Create(hand);
             }
@@ -195,7 +195,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                     {
                         // The pull runs from 0 to 1 over the 0.25 seconds between reaching and
                         // slamming.
-                        Pull(Mathf.Clamp01((fixedAge - reachedAt) / 0.25f));
+                        Pull(Mathf.Clamp01((fixedAge - reachedAt) / FourTailsStaticValues.handPullDuration));
                     }
                     if (!slammed && fixedAge >= slamAt)
                     {
@@ -240,7 +240,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             {
                 // A zero travel time would divide by zero, so the tip then snaps straight to the
                 // target.
-                float t = travel > 0f ? Mathf.Clamp01((fixedAge - 0.18f) / travel) : 1f;
+                float t = travel > 0f ? Mathf.Clamp01((fixedAge - FourTailsStaticValues.handThrowTime) / travel) : 1f;
                 arm.tip = Vector3.Lerp(from, Target(), t);
             }
             else if (mode == Mode.Miss)
@@ -298,7 +298,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
         private Vector3 SlamPoint()
         {
-            Vector3 point = characterBody.footPosition + slamDirection * 3f;
+            Vector3 point = characterBody.footPosition + slamDirection * FourTailsStaticValues.handSlamDistance;
             RaycastHit hit;
             // The cast starts 2 units up and reaches 6 down, so it finds ground from 2 units above
             // to 4 below the slam spot.
@@ -374,9 +374,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = point + Vector3.up * 0.5f,
-                radius = 3.5f,
+                radius = FourTailsStaticValues.handSlamRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 6f * damageStat,
+                baseDamage = FourTailsStaticValues.handDamageCoefficient * damageStat,
                 baseForce = 600f,
                 bonusForce = Vector3.down * 600f,
                 crit = RollCrit(),

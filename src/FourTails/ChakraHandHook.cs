@@ -69,9 +69,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             float distance = to.magnitude;
             // The cast looks one tick of 55 units per second ahead plus 0.5, and a wall counts
             // only if it is hit more than 2.5 units before the target.
-            bool struck = distance > 0.01f && Physics.SphereCast(characterBody.corePosition, 0.5f, to / distance, out RaycastHit hit, 55f * Time.fixedDeltaTime + 0.5f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore) && hit.distance < distance - 2.5f;
+            bool struck = distance > 0.01f && Physics.SphereCast(characterBody.corePosition, 0.5f, to / distance, out RaycastHit hit, FourTailsStaticValues.hookSpeed * Time.fixedDeltaTime + 0.5f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore) && hit.distance < distance - FourTailsStaticValues.hookStop;
             // Reaching within 2.5 units, hitting a wall, or 0.9 seconds of flight ends the hook.
-            if (distance <= 2.5f || struck || fixedAge >= 0.9f)
+            if (distance <= FourTailsStaticValues.hookStop || struck || fixedAge >= FourTailsStaticValues.hookMaxDuration)
             {
                 outer.SetNextState(new ChakraHandSlam
                 {
@@ -82,7 +82,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             characterMotor.moveDirection = Vector3.zero;
             // Speed is held at 55 units per second toward the target every tick.
-            characterMotor.velocity = to / distance * 55f;
+            characterMotor.velocity = to / distance * FourTailsStaticValues.hookSpeed;
         }
 
         public override void Update()

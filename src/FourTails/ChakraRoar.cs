@@ -45,7 +45,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             // Invincibility is applied on the server only and lasts 1s, the same as roarDuration.
             if (NetworkServer.active)
             {
-                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, 1f);
+                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, FourTailsStaticValues.roarDuration);
             }
         }
 
@@ -119,7 +119,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 bonusForce = last ? Vector3.up * 600f : Vector3.zero,
                 crit = RollCrit(),
                 damageType = FourDamage.Burning(DamageTypeCombo.GenericSpecial),
-                procCoefficient = 0.75f
+                procCoefficient = FourTailsStaticValues.roarProcCoefficient
             }.Fire();
         }
 

@@ -30,7 +30,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             }
             cloak.body = body;
             // The first burn lands half a second after Begin.
-            cloak.tickTimer = 0.5f;
+            cloak.tickTimer = FourTailsStaticValues.cloakTickInterval;
         }
 
         public static void End(CharacterBody body)
@@ -49,12 +49,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 return;
             }
             HealthComponent health = body.healthComponent;
-            float floor = health.fullHealth * 0.1f;
+            float floor = health.fullHealth * FourTailsStaticValues.cloakBurnFloor;
             if (health.health > floor)
             {
                 // Writes health directly rather than dealing damage, so no damage event is raised
                 // and armor is ignored. 200 full health loses 3 per second and stops at 20.
-                health.Networkhealth = Mathf.Max(floor, health.health - 0.015f * health.fullHealth * Time.fixedDeltaTime);
+                health.Networkhealth = Mathf.Max(floor, health.health - FourTailsStaticValues.cloakSelfBurn * health.fullHealth * Time.fixedDeltaTime);
             }
 
             tickTimer -= Time.fixedDeltaTime;
@@ -64,7 +64,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             }
             // Added rather than set, so the half-second cadence does not drift with the frame
             // step.
-            tickTimer += 0.5f;
+            tickTimer += FourTailsStaticValues.cloakTickInterval;
             new BlastAttack
             {
                 attacker = gameObject,
@@ -72,13 +72,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 teamIndex = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None,
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = body.corePosition,
-                radius = 4f,
+                radius = FourTailsStaticValues.cloakRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 0.6f * body.damage,
+                baseDamage = FourTailsStaticValues.cloakDamageCoefficient * body.damage,
                 baseForce = 0f,
                 crit = body.RollCrit(),
                 damageType = DamageType.IgniteOnHit,
-                procCoefficient = 0.25f,
+                procCoefficient = FourTailsStaticValues.cloakProcCoefficient,
                 damageColorIndex = DamageColorIndex.Default
             }.Fire();
         }

@@ -258,7 +258,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 radius = radius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 baseDamage = FourTailsStaticValues.leapDamageCoefficient * damageStat,
-                baseForce = 1800f,
+                baseForce = FourTailsStaticValues.leapForce,
                 bonusForce = Vector3.up * 900f,
                 crit = RollCrit(),
                 damageType = FourDamage.Burning(DamageTypeCombo.GenericUtility),

@@ -131,7 +131,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             }
 
             // The shockwave is centred four units ahead of his feet and slightly raised.
-            Vector3 point = characterBody.footPosition + (FourDamage.Forward(this, characterDirection) * 4f) + (Vector3.up * 0.3f);
+            Vector3 point = characterBody.footPosition + (FourDamage.Forward(this, characterDirection) * FourTailsStaticValues.armSlamDistance) + (Vector3.up * 0.3f);
             EffectManager.SpawnEffect(FourTailsContent.slamEffect, new EffectData
             {
                 origin = point,
@@ -166,11 +166,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             hitboxGroupName = "FourAirGroup";
             damageType = FourDamage.Burning(DamageTypeCombo.GenericPrimary);
-            damageCoefficient = 2.2f;
+            damageCoefficient = FourTailsStaticValues.airArmDamageCoefficient;
             procCoefficient = 1f;
             pushForce = 250f;
             bonusForce = Vector3.zero;
-            baseDuration = 0.45f;
+            baseDuration = FourTailsStaticValues.airArmDuration;
 
             attackStartPercentTime = 0.20f;
             attackEndPercentTime = 0.68f;

@@ -76,7 +76,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         // A little above the body's core, so the wall scales outward around it.
         private static Vector3 Center(CharacterBody body)
         {
-            return body.corePosition + Vector3.up * 0.15f;
+            return body.corePosition + Vector3.up * FourTailsStaticValues.cocoonLift;
         }
 
         /// <summary>

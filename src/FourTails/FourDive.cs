@@ -89,11 +89,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             // The velocity is forced every tick, so gravity and steering have no effect during the
             // fall.
-            characterMotor.velocity = direction * 42f;
+            characterMotor.velocity = direction * FourTailsStaticValues.diveSpeed;
 
             // Ground contact counts only after 0.2 seconds so he can't land on the floor he
             // started from, and 2.5 seconds ends any dive that never touches down.
-            if (grounded && fixedAge > 0.2f || FourDamage.TouchesEnemy(characterBody, contactRadius) || fixedAge > 2.5f)
+            if (grounded && fixedAge > 0.2f || FourDamage.TouchesEnemy(characterBody, contactRadius) || fixedAge > FourTailsStaticValues.diveMaxDuration)
             {
                 Land();
             }
@@ -115,9 +115,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = point,
-                radius = 5f,
+                radius = FourTailsStaticValues.diveRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 3f * damageStat,
+                baseDamage = FourTailsStaticValues.diveDamageCoefficient * damageStat,
                 baseForce = 900f,
                 bonusForce = Vector3.up * 500f,
                 crit = RollCrit(),
@@ -128,7 +128,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             EffectManager.SpawnEffect(FourTailsContent.slamEffect, new EffectData
             {
                 origin = point,
-                scale = 5f
+                scale = FourTailsStaticValues.diveRadius
             }, true);
             EffectManager.SimpleSoundEffect(FourTailsContent.slamSound.index, point, true);
             ShakeEmitter.CreateSimpleShakeEmitter(point, new Wave

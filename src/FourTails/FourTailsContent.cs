@@ -85,9 +85,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 bodyName = bodyName,
                 formBuff = formBuff,
                 gaugeBuff = chakraBuff,
-                gaugeMax = 100f,
-                enterThreshold = 25f,
-                drainPerSecond = 5f,
+                gaugeMax = FourTailsStaticValues.gaugeMax,
+                enterThreshold = FourTailsStaticValues.enterThreshold,
+                drainPerSecond = FourTailsStaticValues.drainPerSecond,
                 key = key,
                 // the four slots: claws, hand, leap, roar.
                 primary = arms,
@@ -100,7 +100,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 skinRenderers = ShippudenSkins.Worn,
                 animatorParameter = "FourTails",
                 // the beast's own size, the camera pulled back to suit.
-                modelScale = 1.1f,
+                modelScale = FourTailsStaticValues.modelScale,
                 cameraPosition = new Vector3(0f, 0.3f, -12.5f),
                 cameraPivotOffset = 1.2f,
                 auraPrefab = auraPrefab,
@@ -177,7 +177,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
         // chakra left in the gauge at reversion is Learned.
         private static void OnServerLeftover(CharacterBody body, float left)
-            => Learned.Add(body, left * 100f * 0.5f);
+            => Learned.Add(body, left * 100f * FourTailsStaticValues.leftoverLearnedPerPercent);
 
         /// <summary>
         /// Runs for both directions of the swap. on is true when entering the form.
@@ -206,10 +206,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         {
             // Transformed: +25% move speed and +60 armor. The residue bonus below is separate and
             // works outside the form.
-            if (IsTransformed(sender)) { args.moveSpeedMultAdd += 0.25f; args.armorAdd += 60f; }
+            if (IsTransformed(sender)) { args.moveSpeedMultAdd += FourTailsStaticValues.moveSpeedBonus; args.armorAdd += FourTailsStaticValues.armorBonus; }
             // the Cloak's residue: an attack-speed edge.
             if (sender && KyuubiResidue.residueBuff && sender.HasBuff(KyuubiResidue.residueBuff))
-                args.attackSpeedMultAdd += 0.2f;
+                args.attackSpeedMultAdd += FourTailsStaticValues.residueAttackSpeed;
         }
 
         // taking damage charges his own gauge, dealing it while transformed heals him.
@@ -226,7 +226,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             // Heals 15% of the damage dealt, so 200 damage heals 30. It needs the form buff, this
             // definition, a living attacker and a target other than himself.
             if (IsTransformed(attacker) && attacker != victim && IsHim(attacker) && attacker.healthComponent && attacker.healthComponent.alive)
-                attacker.healthComponent.Heal(report.damageDealt * 0.15f, default, true);
+                attacker.healthComponent.Heal(report.damageDealt * FourTailsStaticValues.lifeSteal, default, true);
         }
 
         // a kill charges the gauge, more for elites and bosses.
@@ -237,7 +237,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             CharacterBody victim = report.victimBody;
             // Champion or boss gives 25 points (a full quarter). Elite gives 10. Anything else,
             // including a missing victim, gives 3.
-            float gain = victim && (victim.isChampion || victim.isBoss) ? 25f : victim && victim.isElite ? 10f : 3f;
+            float gain = victim && (victim.isChampion || victim.isBoss) ? FourTailsStaticValues.chakraPerBossKill : victim && victim.isElite ? FourTailsStaticValues.chakraPerEliteKill : FourTailsStaticValues.chakraPerKill;
             FormGauge.Add(report.attackerBody, gain);
         }
 
@@ -245,7 +245,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         private static void OnCloneBeaten(CharacterBody owner)
         {
             // Three points, the same as a plain kill.
-            if (IsHim(owner)) FormGauge.Add(owner, 3f);
+            if (IsHim(owner)) FormGauge.Add(owner, FourTailsStaticValues.chakraPerCloneBeaten);
         }
 
         private static void CreateSkills()
@@ -270,7 +270,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 activationState = new EntityStates.SerializableEntityStateType(typeof(ChakraHand)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.Skill,
-                baseRechargeInterval = 5f,
+                baseRechargeInterval = FourTailsStaticValues.handCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -288,7 +288,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 activationState = new EntityStates.SerializableEntityStateType(typeof(CraterLeap)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 5f,
+                baseRechargeInterval = FourTailsStaticValues.leapCooldown,
                 baseMaxStock = 1,
                 rechargeStock = 1,
                 isCombatSkill = false,
@@ -306,7 +306,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 activationState = new EntityStates.SerializableEntityStateType(typeof(ChakraRoar)),
                 activationStateMachineName = "Body",
                 interruptPriority = EntityStates.InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 10f,
+                baseRechargeInterval = FourTailsStaticValues.roarCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,

@@ -69,7 +69,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 ShadowClones.DismissClones(characterBody.master);
 
             // The cocoon is returned so Burst and OnExit can break it.
-            cocoon = FourCocoon.Create(characterBody, 2.5f, -1f);
+            cocoon = FourCocoon.Create(characterBody, FourTailsStaticValues.cocoonRadius, -1f);
             FormController.ShowNow(gameObject, true);
             PlayCrossfade("FullBody, Override", "FourEnter", "Roll.playbackRate", 22f / 31f, 0.05f);
             Util.PlaySound(FourTailsSounds.roar, gameObject);
@@ -79,7 +79,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             {
                 FormController.ServerEnter(characterBody);
                 // 0.7 s of invincibility outlasts the 0.6 s change.
-                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, 0.7f);
+                characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, FourTailsStaticValues.enterInvulnerability);
             }
 
             // whatever combo he was mid-way through unwinds into the form.
@@ -99,9 +99,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             }
 
             // The burst fires once, at 0.5 s, on every peer. The state leaves at 0.6 s.
-            if (!burst && fixedAge >= 0.5f) Burst();
+            if (!burst && fixedAge >= FourTailsStaticValues.enterBurstTime) Burst();
 
-            if (isAuthority && fixedAge >= 0.6f)
+            if (isAuthority && fixedAge >= FourTailsStaticValues.enterDuration)
                 outer.SetNextStateToMain();
         }
 
@@ -124,10 +124,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.AlwaysHit,
                 position = origin,
-                radius = 10f,
+                radius = FourTailsStaticValues.enterRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 3f * damageStat,
-                baseForce = 2000f,
+                baseDamage = FourTailsStaticValues.enterDamageCoefficient * damageStat,
+                baseForce = FourTailsStaticValues.enterForce,
                 bonusForce = Vector3.up * 600f,
                 crit = RollCrit(),
                 damageType = FourDamage.Burning(DamageTypeCombo.GenericSpecial),
@@ -137,7 +137,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             EffectManager.SpawnEffect(FourTailsContent.burstEffect, new EffectData
             {
                 origin = characterBody.footPosition,
-                scale = 10f
+                scale = FourTailsStaticValues.enterRadius
             }, true);
             EffectManager.SimpleSoundEffect(FourTailsContent.slamSound.index, characterBody.footPosition, true);
             ShakeEmitter.CreateSimpleShakeEmitter(origin, new Wave { amplitude = 3f, frequency = 25f, cycleOffset = 0f }, 0.4f, 30f, true);
@@ -155,7 +155,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         public override InterruptPriority GetMinimumInterruptPriority()
         {
             // Before 0.5 s only Death can interrupt, so the burst can't be skipped.
-            return fixedAge < 0.5f ? InterruptPriority.Death : InterruptPriority.Any;
+            return fixedAge < FourTailsStaticValues.enterBurstTime ? InterruptPriority.Death : InterruptPriority.Any;
         }
     }
 
@@ -169,7 +169,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             base.OnEnter();
 
             // This cocoon has a lifetime and is not kept, so nothing here bursts it.
-            FourCocoon.Create(characterBody, 1.6f, 0.12f);
+            FourCocoon.Create(characterBody, FourTailsStaticValues.revertCocoonRadius, FourTailsStaticValues.revertCocoonHold);
             FormController.ShowNow(gameObject, false);
             if (NetworkServer.active) FormController.ServerExit(characterBody);
             PlayCrossfade("FullBody, Override", "FourExit", "Roll.playbackRate", 0.6f, 0.05f);
@@ -184,7 +184,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             if (!isAuthority) return;
 
             // Ends at 0.4 s. From 0.15 s on, a skill request can end it early.
-            if (fixedAge >= 0.4f || fixedAge >= minimumAge && SkillCancel.Requested(skillLocator, inputBank, true))
+            if (fixedAge >= FourTailsStaticValues.exitDuration || fixedAge >= minimumAge && SkillCancel.Requested(skillLocator, inputBank, true))
                 outer.SetNextStateToMain();
         }
 
@@ -192,7 +192,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
         {
             // When the state is cut short, the exit animation is cleared so it doesn't keep
             // playing over the next state.
-            if (fixedAge < 0.4f)
+            if (fixedAge < FourTailsStaticValues.exitDuration)
                 PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             base.OnExit();
         }
@@ -233,7 +233,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 if (!chain.spent)
                 {
                     // The aim must point at least 35 degrees down.
-                    if (Components.AirChain.LookingDown(GetAimRay().direction, 35f))
+                    if (Components.AirChain.LookingDown(GetAimRay().direction, FourTailsStaticValues.diveAimAngle))
                     {
                         chain.spent = true;
                         EntityStateMachine body = EntityStateMachine.FindByCustomName(gameObject, "Body");

@@ -68,9 +68,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             // One second in form gives one second of residue, capped at 25. For example, 10 s in
             // form gives 10 s, and 40 s gives 25 s.
-            float duration = Mathf.Min((Time.fixedTime - entered) * 1f, 25f);
+            float duration = Mathf.Min((Time.fixedTime - entered) * FourTailsStaticValues.residueShare, FourTailsStaticValues.residueMax);
             // Stays under 2 s give nothing, and a dead body gets nothing.
-            if (duration >= 2f && body.healthComponent && body.healthComponent.alive)
+            if (duration >= FourTailsStaticValues.residueMin && body.healthComponent && body.healthComponent.alive)
             {
                 body.AddTimedBuff(residueBuff, duration);
             }
@@ -142,7 +142,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             {
                 attackerObject = attacker.gameObject,
                 victimObject = report.victim.gameObject,
-                totalDamage = report.damageInfo.damage * 1f,
+                totalDamage = report.damageInfo.damage * FourTailsStaticValues.residueBurnShare,
                 dotIndex = DotController.DotIndex.Burn,
                 damageMultiplier = 1f
             };
