@@ -100,7 +100,7 @@ public class KuramaBallArm : MonoBehaviour
         else
         {
             // the line reaches out to the target while it is held
-            var now = Mathf.Clamp01(age / 0.15f);
+            var now = Mathf.Clamp01(age / KuramaStaticValues.ballArmReachTime);
             // Eases out over 0.15s: halfway there the tip has covered 75% of the way.
             arm.tip = Vector3.Lerp(handAt, lastTip, 1f - (1f - now) * (1f - now));
         }

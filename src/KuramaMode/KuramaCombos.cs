@@ -81,7 +81,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             // Only the authority computes the lunge. Elsewhere it stays zero. Height is dropped so
             // the lunge stays horizontal.
-            if (base.isAuthority) lunge = AirFollow.Lunge(base.characterBody, base.GetAimRay(), base.GetTeam(), 14f, 25f, 1.6f, 8f);
+            if (base.isAuthority) lunge = AirFollow.Lunge(base.characterBody, base.GetAimRay(), base.GetTeam(), KuramaStaticValues.comboLungeRange, KuramaStaticValues.comboLungeAngle, KuramaStaticValues.comboLungeStop, KuramaStaticValues.comboLungeMax);
             lunge.y = 0f;
             hitboxGroupName = finisher ? "FourArmGroup" : "UzumakiWideGroup";
             damageType = DamageTypeCombo.GenericPrimary;
@@ -147,7 +147,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             int line = Mathf.Clamp(swingIndex, 0, states.Length - 1);
             hitboxGroupName = "FourAirGroup";
             damageType = DamageTypeCombo.GenericPrimary;
-            damageCoefficient = 1.5f;
+            damageCoefficient = KuramaStaticValues.airDamageCoefficient;
             procCoefficient = 1f;
             pushForce = 200f;
             bonusForce = Vector3.zero;

@@ -77,11 +77,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 formBuff = formBuff,
                 // she rides the four-tails chakra gauge
                 gaugeBuff = FourTailsContent.chakraBuff,
-                gaugeMax = 100f,
-                enterThreshold = 25f,
-                drainPerSecond = 5f,
-                power = 1.67f,
-                phasePower = new[] { 1.67f, 2.2f },
+                gaugeMax = KuramaStaticValues.gaugeMax,
+                enterThreshold = KuramaStaticValues.enterThreshold,
+                drainPerSecond = KuramaStaticValues.drainPerSecond,
+                power = KuramaStaticValues.formPower,
+                phasePower = new[] { KuramaStaticValues.formPower, KuramaStaticValues.linkFormPower },
                 key = FourTailsContent.key,
                 primary = flurry,
                 secondary = rasenrangan,
@@ -163,7 +163,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 activationState = new SerializableEntityStateType(typeof(Rasenrangan)),
                 activationStateMachineName = "Weapon2",
                 interruptPriority = InterruptPriority.Skill,
-                baseRechargeInterval = 10f,
+                baseRechargeInterval = KuramaStaticValues.orbsCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -180,8 +180,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 activationState = new SerializableEntityStateType(typeof(KuramaFlash)),
                 activationStateMachineName = "Body",
                 interruptPriority = InterruptPriority.PrioritySkill,
-                baseRechargeInterval = 5f,
-                baseMaxStock = 2,
+                baseRechargeInterval = KuramaStaticValues.flashCooldown,
+                baseMaxStock = KuramaStaticValues.flashCharges,
                 rechargeStock = 1,
                 requiredStock = 1,
                 stockToConsume = 1,
@@ -200,7 +200,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 activationState = new SerializableEntityStateType(typeof(Rasenkyugan)),
                 activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.Skill,
-                baseRechargeInterval = 14f,
+                baseRechargeInterval = KuramaStaticValues.ballCooldown,
                 baseMaxStock = 1,
                 isCombatSkill = true,
                 mustKeyPress = true,
@@ -362,7 +362,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             KuramaOrbs.ServerClear(body);
             FormGauge chakra = FormGauge.Of(body);
             if (chakra && chakra.value <= 0.01f && body.healthComponent && body.healthComponent.alive) {
-                body.AddTimedBuff(exhaustedBuff, 6f);
+                body.AddTimedBuff(exhaustedBuff, KuramaStaticValues.exhaustedDuration);
                 ShadowClones.DismissOwnClones(body);
             }
         }
@@ -371,7 +371,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
         private static void OnServerLeftover(CharacterBody body, float left) {
             // A left of 0.5 gives 0.5 × 100 × 0.2 = 10s; under 0.025 it comes to less than half a
             // second and is dropped.
-            float burn = left * 100f * 0.2f;
+            float burn = left * 100f * KuramaStaticValues.leftoverSharedPerPercent;
             if (!sharedBuff || burn < 0.5f) {
                 return;
             }
@@ -398,18 +398,18 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             }
             if (IsTransformed(sender)) {
                 // +30% move speed while transformed.
-                args.moveSpeedMultAdd += 0.30f;
+                args.moveSpeedMultAdd += KuramaStaticValues.moveSpeedBonus;
             }
             if (ballSlowBuff && sender.HasBuff(ballSlowBuff)) {
                 // a held Rasenkyugan roots her and hardens her
-                args.moveSpeedReductionMultAdd += 1f;
+                args.moveSpeedReductionMultAdd += KuramaStaticValues.ballMoveSlow;
                 // +100 armour halves incoming damage when she has no other armour.
-                args.armorAdd += 100f;
+                args.armorAdd += KuramaStaticValues.ballArmor;
             }
             if (Cloaked(sender)) {
                 // Cloaked clones get this attack speed on top of the health and damage from
                 // CloneStats.
-                args.attackSpeedMultAdd += 0.4f;
+                args.attackSpeedMultAdd += KuramaStaticValues.cloneAttackSpeed;
             }
         }
 
@@ -428,11 +428,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             }
             CharacterBody feeder = report.attackerBody;
             if (IsHim(feeder)) {
-                FormGauge.Add(feeder, 0.5f * proc);
+                FormGauge.Add(feeder, KuramaStaticValues.gaugePerProc * proc);
             } else if (ShadowClones.IsClone(feeder)) {
                 CharacterBody owner = OwnerOf(feeder);
                 if (IsHim(owner)) {
-                    FormGauge.Add(owner, 0.25f * proc);
+                    FormGauge.Add(owner, KuramaStaticValues.gaugePerCloneProc * proc);
                 }
             }
         }
@@ -453,8 +453,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             CharacterBody victim = report.victimBody;
             // Champion or boss is checked first, so an elite boss gives 25; a missing victim
             // counts as 3.
-            float amount = victim && (victim.isChampion || victim.isBoss) ? 25f
-                : victim && victim.isElite ? 10f : 3f;
+            float amount = victim && (victim.isChampion || victim.isBoss) ? KuramaStaticValues.gaugePerBossKill
+                : victim && victim.isElite ? KuramaStaticValues.gaugePerEliteKill : KuramaStaticValues.gaugePerKill;
             FormGauge.Add(attacker, amount);
         }
 

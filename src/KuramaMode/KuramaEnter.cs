@@ -40,7 +40,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 FormController.ServerEnter(base.characterBody);
                 // One second of hidden invincibility covers the transformation.
-                base.characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, 1f);
+                base.characterBody.AddTimedBuff(RoR2Content.Buffs.HiddenInvincibility, KuramaStaticValues.enterInvulnerability);
                 CallClones();
             }
 
@@ -55,7 +55,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             int existing = ShadowClones.CloneBodiesOf(base.characterBody)
                 .Count(clone => clone.master && !ShadowClones.Escorting(clone.master));
             // At four or more existing clones this is zero or negative, and the loop summons none.
-            int toSummon = 4 - existing;
+            int toSummon = KuramaStaticValues.clonesOnEnter - existing;
             Vector3 forward = base.characterDirection ? base.characterDirection.forward : base.transform.forward;
             forward.y = 0f;
             // Flattened facing can be near zero when looking straight up or down. It then falls
@@ -82,7 +82,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 Vector3 v = base.characterMotor.velocity;
                 base.characterMotor.velocity = new Vector3(v.x * 0.5f, v.y, v.z * 0.5f);
             }
-            if (base.isAuthority && base.fixedAge >= 0.9f)
+            if (base.isAuthority && base.fixedAge >= KuramaStaticValues.enterDuration)
             {
                 outer.SetNextStateToMain();
             }
@@ -92,7 +92,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             // When cut short before 0.9 s, this clears the full-body layer so the entry animation
             // does not linger.
-            if (base.fixedAge < 0.9f) base.PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
+            if (base.fixedAge < KuramaStaticValues.enterDuration) base.PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             base.OnExit();
         }
 

@@ -107,7 +107,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 if (depth < 0f || depth > distance + body.radius) continue;
                 if (depth >= pickedDepth) continue;
                 Vector3 lateral = offset - way * depth;
-                if (lateral.magnitude > body.radius + 1.2f) continue;
+                if (lateral.magnitude > body.radius + KuramaStaticValues.flashBumpWidth) continue;
                 // Walls are tested only up to the body's near rim. Max keeps the length at zero or
                 // more when Kurama stands inside that radius.
                 if (!Clear(center, center + way * Mathf.Max(0f, depth - body.radius))) continue;
@@ -144,13 +144,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 CharacterBody body = candidate.healthComponent.body;
                 Vector3 offset = body.corePosition - reach;
                 // On a flat sweep, bodies more than 8 above or below the struck core are ignored.
-                if (flat && Mathf.Abs(offset.y) > 8f) continue;
+                if (flat && Mathf.Abs(offset.y) > KuramaStaticValues.flashConeHeight) continue;
                 Vector3 measured = flat ? new Vector3(offset.x, 0f, offset.z) : offset;
                 float ahead1 = Vector3.Dot(measured, sweep);
-                if (ahead1 < -3f || ahead1 > reachTail + body.radius) continue;
+                if (ahead1 < -KuramaStaticValues.flashConeBack || ahead1 > reachTail + body.radius) continue;
                 // The allowed sideways spread grows with distance along the sweep. At 10 ahead
                 // with radius 1 it is 3 + 3.5 + 1 = 7.5.
-                float depth = 3f + 0.35f * Mathf.Max(0f, ahead1) + body.radius;
+                float depth = KuramaStaticValues.flashConeWidth + KuramaStaticValues.flashConeSpread * Mathf.Max(0f, ahead1) + body.radius;
                 Vector3 lateral = measured - sweep * ahead1;
                 if (lateral.magnitude > depth) continue;
                 if (!Clear(reach, body.corePosition)) continue;
@@ -235,7 +235,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (direction.sqrMagnitude < 0.01f) direction = transform.forward;
             // The stop sits one unit outside the rim. For a radius of 1.5 it is 2.5 from the
             // enemy's core, horizontally.
-            return enemy.corePosition - direction.normalized * (enemy.radius + 1f);
+            return enemy.corePosition - direction.normalized * (enemy.radius + KuramaStaticValues.flashStandOff);
         }
 
         private static bool Clear(Vector3 from, Vector3 to) {
@@ -243,7 +243,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             float distance = delta.magnitude;
             // Spans under 0.1 count as clear, which also keeps the division below from using a
             // near-zero length.
-            return distance < 0.1f || !Physics.SphereCast(from, 0.3f, delta / distance, out _, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
+            return distance < 0.1f || !Physics.SphereCast(from, RodRadius, delta / distance, out _, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
         }
 
         // The ground under feet if there is any within below, otherwise feet exactly.

@@ -26,7 +26,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 return;
             }
             // slow enough that a clone-less form isn't ticking every frame
-            timer = 0.5f;
+            timer = KuramaStaticValues.regenInterval;
 
             bool alive = body.healthComponent && body.healthComponent.alive;
             bool transformed = KuramaContent.IsTransformed(body) && alive;
@@ -65,12 +65,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (transformed) {
                 // Per-second rates are halved per 0.5s tick: 1.5%/s is 0.75% a tick, 7.5 health on
                 // 1000.
-                health.Heal(health.fullHealth * 0.015f * 0.5f, default(ProcChainMask), false);
+                health.Heal(health.fullHealth * KuramaStaticValues.regenPerSecond * KuramaStaticValues.regenInterval, default(ProcChainMask), false);
             }
             TeamIndex team = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None;
-            float allyRange = stageTwo ? 25f : 20f;
+            float allyRange = stageTwo ? LinkStaticValues.allyCloakRadius : KuramaStaticValues.allyRegenRadius;
             float range2 = allyRange * allyRange;
-            float fraction = 0.01f * 0.5f;
+            float fraction = KuramaStaticValues.allyRegenPerSecond * KuramaStaticValues.regenInterval;
             foreach (TeamComponent mate in TeamComponent.GetTeamMembers(team)) {
                 CharacterBody ally = mate ? mate.body : null;
                 // Skips herself, the dead, those out of range, and non-players outside phase two;

@@ -15,7 +15,7 @@ public class KuramaOrbFlight : MonoBehaviour
     /// <summary>
     /// time is the flight length, 0.25s unless the effect data carries one.
     /// </summary>
-    private float age, time = 0.25f;
+    private float age, time = KuramaStaticValues.orbFlightTime;
     private GameObject orb;
     private ChakraArmLine arm;
     private Transform root;
@@ -88,7 +88,7 @@ public class KuramaOrbFlight : MonoBehaviour
 
         // the first stretch belongs to the arm and not to the orb: it reaches from the chest
         // to the orb, which stays in its place until the throw begins
-        if (age < 0.12f)
+        if (age < KuramaStaticValues.orbReachTime)
         {
             // During the reach the start follows the moving slot. After 0.12s it stays at its last
             // value.
@@ -96,7 +96,7 @@ public class KuramaOrbFlight : MonoBehaviour
             if (orb) orb.transform.position = from;
             if (arm)
             {
-                var along = Mathf.Clamp01(age / 0.12f);
+                var along = Mathf.Clamp01(age / KuramaStaticValues.orbReachTime);
                 var start = root ? root.position : from;
                 // Eases out: halfway through the reach the tip is 75% of the way there.
                 arm.tip = Vector3.Lerp(start, from, 1f - (1f - along) * (1f - along));
@@ -104,7 +104,7 @@ public class KuramaOrbFlight : MonoBehaviour
             return;
         }
 
-        var progress = Mathf.Clamp01((age - 0.12f) / time);
+        var progress = Mathf.Clamp01((age - KuramaStaticValues.orbReachTime) / time);
         // The arc peaks 1.5 units up at progress 0.5.
         var position = Vector3.Lerp(from, to, progress) + Vector3.up * Mathf.Sin(progress * Mathf.PI) * 1.5f;
         if (orb)
@@ -124,7 +124,7 @@ public class KuramaOrbFlight : MonoBehaviour
             {
                 // After arrival the tip returns from the target to the chest over 0.18s, and then
                 // the line is removed.
-                var back = Mathf.Clamp01((age - 0.12f - time) / pullBack);
+                var back = Mathf.Clamp01((age - KuramaStaticValues.orbReachTime - time) / pullBack);
                 var start = root ? root.position : from;
                 arm.tip = Vector3.Lerp(to, start, back);
                 if (back >= 1f)

@@ -65,9 +65,9 @@ public class KuramaOrbs : MonoBehaviour
 
         var held = body.GetComponent<KuramaOrbs>();
         if (!held) held = body.gameObject.AddComponent<KuramaOrbs>();
-        held.expires = Time.fixedTime + 15f;
-        held.nextVolley = Time.fixedTime + 1f;
-        body.SetBuffCount(KuramaContent.orbsBuff.buffIndex, 5);
+        held.expires = Time.fixedTime + KuramaStaticValues.orbsDuration;
+        held.nextVolley = Time.fixedTime + KuramaStaticValues.orbsFirstDelay;
+        body.SetBuffCount(KuramaContent.orbsBuff.buffIndex, KuramaStaticValues.orbsMax);
     }
 
     // which of the five places the n-th orb goes: centre first, then out to the wings
@@ -137,7 +137,7 @@ public class KuramaOrbs : MonoBehaviour
         var speed = Mathf.Max(0.1f, body.attackSpeed);
         // At attack speed 1 a volley comes every 0.5s, at 2 every 0.25s. The 0.1 floor keeps the
         // divisor positive, capping the gap at 5s.
-        nextVolley = now + 0.5f / speed;
+        nextVolley = now + KuramaStaticValues.orbsInterval / speed;
 
         foreach (var hurtBox in targets)
         {
@@ -149,7 +149,7 @@ public class KuramaOrbs : MonoBehaviour
             // A target on cooldown is skipped and the orb goes to the next one. The cooldown is 2s
             // at attack speed 1.
             if (nextFor.TryGetValue(target, out var readyAt) && now < readyAt) continue;
-            nextFor[target] = now + 2f / speed;
+            nextFor[target] = now + KuramaStaticValues.orbsPerEnemyInterval / speed;
 
             // The highest filled place goes first: with five held this is SlotOf(4), slot 4.
             // Update removes the last drawn orb when the count drops, so the orb that disappears
@@ -161,7 +161,7 @@ public class KuramaOrbs : MonoBehaviour
             {
                 target = hurtBox,
                 lastSeen = hurtBox.transform.position,
-                at = now + 0.12f + 0.25f
+                at = now + KuramaStaticValues.orbReachTime + KuramaStaticValues.orbFlightTime
             });
 
             var launch = new EffectData
@@ -169,7 +169,7 @@ public class KuramaOrbs : MonoBehaviour
                 origin = SlotPoint(body, slot),
                 start = hurtBox.transform.position,
                 // rides along for free - how long the flight takes and which orb it is leaving
-                genericFloat = 0.25f,
+                genericFloat = KuramaStaticValues.orbFlightTime,
                 genericUInt = (uint)slot
             };
             // Lets clients find the thrower, so the flight starts from the slot as it moves.
@@ -193,7 +193,7 @@ public class KuramaOrbs : MonoBehaviour
             searchOrigin = body.corePosition,
             searchDirection = Vector3.forward,
             sortMode = BullseyeSearch.SortMode.Distance,
-            maxDistanceFilter = 25f,
+            maxDistanceFilter = KuramaStaticValues.orbsRange,
             maxAngleFilter = 180f
         };
         search.RefreshCandidates();
@@ -243,24 +243,24 @@ public class KuramaOrbs : MonoBehaviour
             teamIndex = body.teamComponent ? body.teamComponent.teamIndex : TeamIndex.None,
             attackerFiltering = AttackerFiltering.NeverHitSelf,
             position = at,
-            radius = 4f,
+            radius = KuramaStaticValues.orbRadius,
             falloffModel = BlastAttack.FalloffModel.None,
-            baseDamage = 3f * body.damage,
+            baseDamage = KuramaStaticValues.orbDamageCoefficient * body.damage,
             baseForce = 300f,
             crit = Util.CheckRoll(body.crit, body.master),
             damageType = DamageTypeCombo.GenericSecondary,
-            procCoefficient = 0.5f
+            procCoefficient = KuramaStaticValues.orbProcCoefficient
         }.Fire();
 
         EffectManager.SpawnEffect(
             ShippudenAssets.rasenganBlastEffect,
-            new EffectData { origin = at, scale = 4f },
+            new EffectData { origin = at, scale = KuramaStaticValues.orbRadius },
             true);
         EffectManager.SimpleSoundEffect(ShippudenAssets.rasenganBlastSoundEvent.index, at, true);
 
         // a connecting orb counts towards what has been learned
         if (blast.hitCount > 0)
-            Learned.Add(body, 1f);
+            Learned.Add(body, KuramaStaticValues.orbLearned);
     }
 
     // the point an arm reaches out from: the model's chest, or the body itself without one

@@ -33,7 +33,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!base.isAuthority) return;
             // && binds tighter than ||. The state ends at 0.35 s, or from 0.15 s on once a skill
             // cancel is requested.
-            if (base.fixedAge >= 0.35f || base.fixedAge >= minimumAge && SkillCancel.Requested(base.skillLocator, base.inputBank, true))
+            if (base.fixedAge >= KuramaStaticValues.exitDuration || base.fixedAge >= minimumAge && SkillCancel.Requested(base.skillLocator, base.inputBank, true))
             {
                 outer.SetNextStateToMain();
             }
@@ -42,7 +42,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void OnExit()
         {
             // Clears the full-body layer if the state ends before the animation window.
-            if (base.fixedAge < 0.35f) base.PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+            if (base.fixedAge < KuramaStaticValues.exitDuration) base.PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
             base.OnExit();
         }
 

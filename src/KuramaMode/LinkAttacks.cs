@@ -25,7 +25,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             base.OnEnter();
             // Attack speed shortens the wind-up but never lengthens it. At attack speed 1 the
             // divisor is 1, giving 0.22 s. At 3 it is 2, giving 0.11 s.
-            formTime = 0.22f / Mathf.Max(1f, attackSpeedStat * 0.5f + 0.5f);
+            formTime = LinkStaticValues.miniFormDuration / Mathf.Max(1f, attackSpeedStat * 0.5f + 0.5f);
             if (isAuthority)
             {
                 var weapon = EntityStateMachine.FindByCustomName(gameObject, "Weapon");
@@ -153,7 +153,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 // the dash.
                 characterMotor.velocity = direction * speed;
             }
-            var forward = characterBody.corePosition + direction * 1.3f;
+            var forward = characterBody.corePosition + direction * LinkStaticValues.miniThrustReach;
             var tip = ball ? ball.transform.position : forward;
             Vector3 surface;
             // World contact is checked before enemies, so a wall hit wins over an enemy in reach.
@@ -173,7 +173,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             GameObject best = null;
             float bestDistance = float.MaxValue;
             var team = GetTeam();
-            foreach (var collider in Physics.OverlapSphere(point, 1.5f, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
+            foreach (var collider in Physics.OverlapSphere(point, LinkStaticValues.miniContactRadius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
             {
                 var hurtBox = collider.GetComponent<HurtBox>();
                 if (!hurtBox || !hurtBox.healthComponent || !hurtBox.healthComponent.alive) continue;
@@ -267,7 +267,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 frozen = true;
             }
             // Deals 5× damageStat. A victim is passed only when the dash hit an enemy.
-            if (NetworkServer.active) LinkMiniZone.Spawn(gameObject, GetTeam(), point, damageStat * 5f, RollCrit(), onEnemy ? victim : null, direction);
+            if (NetworkServer.active) LinkMiniZone.Spawn(gameObject, GetTeam(), point, damageStat * LinkStaticValues.miniDamageCoefficient, RollCrit(), onEnemy ? victim : null, direction);
             if (isAuthority && characterMotor)
             {
                 characterMotor.moveDirection = Vector3.zero;
@@ -279,14 +279,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void FixedUpdate()
         {
             base.FixedUpdate();
-            if (frozen && fixedAge >= 0.07f) Unfreeze();
+            if (frozen && fixedAge >= LinkStaticValues.miniStrikeFreeze) Unfreeze();
             if (isAuthority && characterMotor) characterMotor.moveDirection = Vector3.zero;
-            if (isAuthority && onEnemy && fixedAge >= 0.1f)
+            if (isAuthority && onEnemy && fixedAge >= LinkStaticValues.miniRecoilStart)
             {
                 outer.SetNextState(new LinkMiniRecoil { direction = direction });
                 return;
             }
-            if (isAuthority && fixedAge >= 0.42f) outer.SetNextStateToMain();
+            if (isAuthority && fixedAge >= LinkStaticValues.miniStrikeDuration) outer.SetNextStateToMain();
         }
 
         void Unfreeze()
@@ -342,7 +342,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void OnEnter()
         {
             base.OnEnter();
-            PlayCrossfade("FullBody, Override", "LinkMiniRecoil", "Roll.playbackRate", 0.55f, 0.05f);
+            PlayCrossfade("FullBody, Override", "LinkMiniRecoil", "Roll.playbackRate", LinkStaticValues.miniRecoilDuration, 0.05f);
             if (characterDirection)
             {
                 var face = direction;
@@ -359,7 +359,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 // Ungrounding keeps the 7 units of upward speed from being cancelled by ground
                 // snapping.
                 characterMotor.Motor.ForceUnground(0.1f);
-                characterMotor.velocity = back * 13f + Vector3.up * 7f;
+                characterMotor.velocity = back * LinkStaticValues.miniRecoilSpeed + Vector3.up * LinkStaticValues.miniRecoilUp;
             }
         }
 
@@ -375,7 +375,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!isAuthority) return;
             if (characterMotor) characterMotor.moveDirection = Vector3.zero;
             // Ends at 0.55 s, or from 0.35 s onward as soon as the character lands.
-            if (fixedAge >= 0.55f || fixedAge > 0.35f && characterMotor && characterMotor.isGrounded) outer.SetNextStateToMain();
+            if (fixedAge >= LinkStaticValues.miniRecoilDuration || fixedAge > 0.35f && characterMotor && characterMotor.isGrounded) outer.SetNextStateToMain();
         }
 
         public override void OnExit()
@@ -406,7 +406,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
     {
         public static GameObject Hold(EntityState state, float size)
         {
-            var ball = BossVfx.BijuuBall(null, 0.32f);
+            var ball = BossVfx.BijuuBall(null, LinkStaticValues.miniHeldRadius);
             if (ball) ball.transform.localScale = Vector3.one * size;
             return ball;
         }
@@ -452,7 +452,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                     position = ray.origin,
                     rotation = Util.QuaternionSafeLookRotation(ray.direction),
                     owner = gameObject,
-                    damage = damageStat * 5f,
+                    damage = damageStat * LinkStaticValues.miniDamageCoefficient,
                     force = 0f,
                     crit = RollCrit(),
                     damageColorIndex = DamageColorIndex.Default

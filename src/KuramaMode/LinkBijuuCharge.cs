@@ -25,7 +25,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         /// <summary>
         /// Linked casts fill in 0.3 s, others in 2 s. Unlinked at 1 s, the charge is 0.5.
         /// </summary>
-        float Charge { get { return linked ? Mathf.Clamp01(age / 0.3f) : Mathf.Clamp01(age / 2f); } }
+        float Charge { get { return linked ? Mathf.Clamp01(age / 0.3f) : Mathf.Clamp01(age / LinkStaticValues.bijuuFullCharge); } }
 
         public override void OnEnter()
         {
@@ -34,7 +34,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             head = LinkHeadLook.Get(characterBody);
             head.Raise(LinkHeadLook.Mode.Bijuu);
             head.jawTarget = 1f;
-            ball = BossVfx.BijuuBall(null, 0.35f);
+            ball = BossVfx.BijuuBall(null, LinkStaticValues.bijuuHeldRadius);
             if (ball) ball.transform.position = head.MouthPoint;
             PlayCrossfade("FullBody, Override", "LinkBallRaise", "Roll.playbackRate", 0.3f, 0.08f);
             Util.PlaySound(LinkSounds.bijuuForm, gameObject);
@@ -57,8 +57,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 ball.transform.position = head.MouthPoint;
                 // At charge 0.5, size is 0.825 and scale is 0.825 / 0.35 ≈ 2.36. Scale is relative
                 // to the 0.35 the ball was created with.
-                float size = Mathf.Lerp(0.35f, 1.3f, Charge);
-                ball.transform.localScale = Vector3.one * (size / 0.35f);
+                float size = Mathf.Lerp(LinkStaticValues.bijuuHeldRadius, LinkStaticValues.bijuuHeldFullRadius, Charge);
+                ball.transform.localScale = Vector3.one * (size / LinkStaticValues.bijuuHeldRadius);
             }
             if (!full && Charge >= 1f)
             {
@@ -91,8 +91,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             // Unlinked casts fire charged at 3 s. A release after 0.25 s fires at once, charged
             // only if held at least 2 s.
-            if (fixedAge >= 3f) Fire(true);
-            else if (keyUp && fixedAge >= 0.25f) Fire(fixedAge >= 2f);
+            if (fixedAge >= LinkStaticValues.bijuuMaxHold) Fire(true);
+            else if (keyUp && fixedAge >= LinkStaticValues.bijuuMinCharge) Fire(fixedAge >= LinkStaticValues.bijuuFullCharge);
         }
 
         void Fire(bool charged)
@@ -100,11 +100,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             fired = true;
             var origin = head ? head.MouthPoint : characterBody.corePosition + Vector3.up;
             var ray = GetAimRay();
-            var aim = ray.origin + ray.direction * 90f;
+            var aim = ray.origin + ray.direction * LinkStaticValues.bijuuRange;
             RaycastHit hit;
             // Hits within 3 units are ignored so the shot does not converge right in front of the
             // camera. Without a hit, aim is 90 units along the ray.
-            if (Physics.Raycast(ray, out hit, 90f, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore) && hit.distance > 3f)
+            if (Physics.Raycast(ray, out hit, LinkStaticValues.bijuuRange, LayerIndex.world.mask | LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Ignore) && hit.distance > 3f)
                 aim = hit.point;
             var direction = aim - origin;
             // Falls back to the aim direction when the mouth sits on the aim point.

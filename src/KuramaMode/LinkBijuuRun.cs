@@ -96,7 +96,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                     LinkBodies.Move(target, direction * DragSpeed + toTip * PullStrength);
                 }
                 if (hitTick)
-                    LinkBodies.Hit(owner ? owner.gameObject : null, target, damage * 1f, crit, HitDurationFraction, DamageTypeCombo.GenericSpecial, Vector3.zero);
+                    LinkBodies.Hit(owner ? owner.gameObject : null, target, damage * LinkStaticValues.bijuuDragDamageCoefficient, crit, HitDurationFraction, DamageTypeCombo.GenericSpecial, Vector3.zero);
             }
             // The burst happens in the same tick the tip arrives, after that tick's drag and hit.
             if (reach >= length)
@@ -127,7 +127,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 }.Fire();
             }
             if (FourTailsContent.explosionEffect)
-                EffectManager.SpawnEffect(FourTailsContent.explosionEffect, new EffectData { origin = at, scale = 18f }, true);
+                EffectManager.SpawnEffect(FourTailsContent.explosionEffect, new EffectData { origin = at, scale = BurstRadius }, true);
             if (FourTailsContent.craterEffect)
                 EffectManager.SpawnEffect(FourTailsContent.craterEffect, new EffectData { origin = at, scale = 14.4f }, true);
             ShakeEmitter.CreateSimpleShakeEmitter(at, new Wave { amplitude = 4f, frequency = 20f, cycleOffset = 0f }, 0.6f, 72f, true);

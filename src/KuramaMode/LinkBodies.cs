@@ -79,8 +79,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (on)
             {
                 CharacterCameraParamsData data = target.cameraParams.data;
-                data.idealLocalCameraPos = new Vector3(0f, 1.5f, -22f);
-                data.pivotVerticalOffset = 3.2f;
+                data.idealLocalCameraPos = new Vector3(0f, LinkStaticValues.headCameraHeight, -LinkStaticValues.headCameraDistance);
+                data.pivotVerticalOffset = LinkStaticValues.headCameraPivot;
                 // Blends in over 0.3 seconds at priority 0.7; removal blends out over 0.5 seconds.
                 cameraHandle = target.AddParamsOverride(
                     new CameraTargetParams.CameraParamsOverrideRequest
@@ -101,7 +101,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         /// skull at size 1 is scaled by 1.85. The 0.01 floor keeps the scale above zero while it
         /// starts to grow.
         /// </summary>
-        private float Scale => 3.7f * size / length * Mathf.Max(0.01f, Ease(grow));
+        private float Scale => LinkStaticValues.skullLength * size / length * Mathf.Max(0.01f, Ease(grow));
 
         /// <summary>Where the head's mouth is now: on the head when there is
         /// one, otherwise a point in front of and above the body.</summary>
@@ -112,8 +112,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 if (head) return head.transform.TransformPoint(mouthLocal);
                 Vector3 forwardHere = Forward();
                 if (!body) return transform.position;
-                return body.footPosition + forwardHere * 2.6f * size
-                       + Vector3.up * 2.4f * size;
+                return body.footPosition + forwardHere * LinkStaticValues.bijuuMouthAhead * size
+                       + Vector3.up * LinkStaticValues.bijuuMouthHeight * size;
             }
         }
 
@@ -203,7 +203,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             bool alive = body && body.healthComponent && body.healthComponent.alive;
             // Seconds for a full change: 0.2 to grow in and 0.25 to shrink. A dead body's head
             // shrinks even while raised.
-            float speed = (raised && alive ? 0.2f : 0.25f);
+            float speed = (raised && alive ? LinkStaticValues.headAppearTime : LinkStaticValues.headVanishTime);
             grow = Mathf.MoveTowards(grow, raised && alive ? 1f : 0f, Time.deltaTime / Mathf.Max(0.01f, speed));
 
             // The camera is released as soon as the head is lowered, while it is still shrinking.
@@ -215,7 +215,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             Place();
 
-            float wanted = (mode == Mode.Bijuu ? 40f : 32f) * Mathf.Clamp01(jawTarget);
+            float wanted = (mode == Mode.Bijuu ? LinkStaticValues.bijuuJawOpen : LinkStaticValues.jawOpen) * Mathf.Clamp01(jawTarget);
             // At 400 degrees per second, a full 40-degree opening takes 0.1 seconds.
             jawOpen = Mathf.MoveTowards(jawOpen, wanted, Time.deltaTime * 400f);
             // Applied on top of the rest rotation taken in Make.
@@ -229,8 +229,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             float scale = Scale;
             // Set at the feet, with the skull's middle and bottom moved
             // along with the scale.
-            float back = 0.35f * size;
-            float down = -0.1f * size;
+            float back = LinkStaticValues.headAhead * size;
+            float down = LinkStaticValues.headBottom * size;
             // The head faces forward, so the skull's middle lands 0.35 * size ahead of the feet
             // and its bottom 0.1 * size below them, at any scale.
             Vector3 atRest = body.footPosition + forwardHere * (back - middle * scale) + Vector3.up * (down - bottom * scale);
@@ -309,7 +309,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         /// <summary>
         /// Seconds of pulling before the strike phase; raised to 0.7 when buried in a body.
         /// </summary>
-        private float implode = 0.5f;
+        private float implode = LinkStaticValues.miniImplodeTime;
         private CharacterBody stuck;  // what the burst is buried in, if anything
         private Vector3 push;         // which way it was going when it gave way
 
@@ -334,7 +334,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 // Buried in a body: the burst forms on it, takes longer to
                 // implode and deals a smaller first hit.
-                z.implode = 0.7f;
+                z.implode = LinkStaticValues.miniStuckImplodeTime;
                 e.transform.position = z.stuck.corePosition;
                 // The body it is buried in takes a fifth of the damage at once.
                 LinkBodies.Hit(owner, z.stuck, damage / 5f, crit, 0.5f, RoR2.DamageTypeCombo.GenericSecondary, Vector3.zero);
@@ -348,7 +348,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 EffectData burst = new EffectData
                 {
                     origin = e.transform.position,
-                    scale = 8f,
+                    scale = LinkStaticValues.miniBlastRadius,
                     genericFloat = z.implode
                 };
                 if (z.stuck) burst.SetNetworkedObjectReference(z.stuck.gameObject);
@@ -368,8 +368,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 // r runs from 0 to 1 over 0.3 seconds, growing the radius from 0.5 to 8; 0.15
                 // seconds in it is 4.25. The whole burst lasts implode + 0.3 seconds.
-                float r = Mathf.Clamp01((age - implode) / 0.3f);
-                Strike(Mathf.Lerp(0.5f, 8f, r));
+                float r = Mathf.Clamp01((age - implode) / LinkStaticValues.miniBlastGrowTime);
+                Strike(Mathf.Lerp(0.5f, LinkStaticValues.miniBlastRadius, r));
                 if (r >= 1f) Destroy(gameObject);
             }
         }
@@ -383,9 +383,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!stuck.healthComponent || !stuck.healthComponent.alive) { stuck = null; return; }
             // The body is pushed along only at the start, and never a
             // champion or a boss.
-            if (age < 0.22f && push != Vector3.zero &&
+            if (age < LinkStaticValues.miniPushTime && push != Vector3.zero &&
                 !stuck.isChampion && !stuck.isBoss)
-                LinkBodies.Move(stuck, push * 14f +
+                LinkBodies.Move(stuck, push * LinkStaticValues.miniPushSpeed +
                                         Vector3.up * (stuck.isFlying ? 0f : 3f));
             transform.position = stuck.corePosition;
         }
@@ -394,7 +394,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             Vector3 c = transform.position;
             // The pull reaches 10 units.
-            foreach (CharacterBody b in LinkBodies.Enemies(team, c, 10f))
+            foreach (CharacterBody b in LinkBodies.Enemies(team, c, LinkStaticValues.miniPullRadius))
             {
                 // The one it is buried in keeps its place.
                 if (b == stuck) continue;
@@ -431,7 +431,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 away = away.sqrMagnitude > 0.01f ? away.normalized : Vector3.up;
                 // Knockback of 1500 away from the middle and 600 upward; a body at the exact
                 // middle is knocked straight up.
-                LinkBodies.Hit(owner, b, damage, crit, 1f,
+                LinkBodies.Hit(owner, b, damage, crit, LinkStaticValues.miniProcCoefficient,
                                RoR2.DamageTypeCombo.GenericSecondary, away * 1500f + Vector3.up * 600f);
             }
         }

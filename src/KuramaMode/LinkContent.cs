@@ -36,7 +36,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         static AssetBundle bundle;
 
         // Form phase off the Mastery: 0 is Kurama's Chakra Mode, 1 is the Link Mode, from twenty Mastery on.
-        public static int Stage(CharacterBody body) => FormMastery.Level(body) >= 20 ? 1 : 0;
+        public static int Stage(CharacterBody body) => FormMastery.Level(body) >= LinkStaticValues.linkLevel ? 1 : 0;
         /// <summary>
         /// Link needs both the transformation and mastery of at least 20; mastery alone does
         /// nothing.
@@ -112,7 +112,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!sender) return;
             // Buff armour stacks with the Link bonus, so Bijuu guard inside the Link gives 120
             // armour.
-            if (allyCloakBuff && sender.HasBuff(allyCloakBuff)) args.armorAdd += 30f;
+            if (allyCloakBuff && sender.HasBuff(allyCloakBuff)) args.armorAdd += LinkStaticValues.allyCloakArmor;
             // A reduction add of 1 doubles the speed divisor, so the head guard halves movement
             // speed.
             if (headGuardBuff && sender.HasBuff(headGuardBuff)) args.moveSpeedReductionMultAdd += 1f;
@@ -126,7 +126,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             if (InLink(sender))
             {
-                args.armorAdd += 20f;
+                args.armorAdd += LinkStaticValues.linkArmor;
             }
         }
 
@@ -144,15 +144,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             miniBall = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkMiniBijuu", skillNameToken = p + "LINK_MINI_NAME",
                 skillDescriptionToken = p + "LINK_MINI_DESCRIPTION", skillIcon = Icon("texLinkMiniIcon", "texKuramaRasenranganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkMiniForm)), activationStateMachineName = "Body",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 4f, baseMaxStock = 2, rechargeStock = 1, requiredStock = 1, stockToConsume = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = false });
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.miniCooldown, baseMaxStock = LinkStaticValues.miniCharges, rechargeStock = 1, requiredStock = 1, stockToConsume = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = false });
             kuramaHead = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkHead", skillNameToken = p + "LINK_HEAD_NAME",
                 skillDescriptionToken = p + "LINK_HEAD_DESCRIPTION", skillIcon = Icon("texLinkHeadIcon", "texKuramaFlashIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkHeadGuard)), activationStateMachineName = "Weapon",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 8f, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.headCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
             bijuu = Skills.CreateSkillDef<LinkBijuuSkillDef>(new SkillDefInfo { skillName = "NarutoShippudenLinkBijuu", skillNameToken = p + "LINK_BIJUU_NAME",
                 skillDescriptionToken = p + "LINK_BIJUU_DESCRIPTION", skillIcon = Icon("texLinkBijuuIcon", "texKuramaRasenkyuganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkBijuuCharge)), activationStateMachineName = "Weapon",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 12f, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.bijuuCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
             // May be null, in which case the skill shows its normal icon.
             bijuu.comboIcon = Icon("texLinkBijuuComboIcon", null);
         }
@@ -201,8 +201,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             miniBurstEffect = Effect<LinkMiniBurstLook>("NarutoShippudenLinkMiniBurst", 3f);
             bijuuFlightEffect = Effect<LinkBijuuFlightLook>("NarutoShippudenLinkBijuuFlight", 6f);
-            miniProjectile = BallProjectile("NarutoShippudenLinkMiniBijuu", 0.45f, 75f, 70f, false);
-            quickProjectile = BallProjectile("NarutoShippudenLinkQuickBijuu", 0.6f, 90f, 90f, true);
+            miniProjectile = BallProjectile("NarutoShippudenLinkMiniBijuu", LinkStaticValues.miniBallRadius, LinkStaticValues.miniSpeed, LinkStaticValues.miniRange, false);
+            quickProjectile = BallProjectile("NarutoShippudenLinkQuickBijuu", LinkStaticValues.bijuuQuickRadius, LinkStaticValues.bijuuQuickSpeed, LinkStaticValues.bijuuRange, true);
         }
 
         static GameObject Effect<T>(string name, float lifetime) where T : MonoBehaviour
@@ -284,7 +284,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 {
                     explosion = ball.AddComponent<ProjectileImpactExplosion>();
                 }
-                explosion.blastRadius = 7f;
+                explosion.blastRadius = LinkStaticValues.bijuuQuickBlastRadius;
                 explosion.blastDamageCoefficient = 1f;
                 explosion.blastProcCoefficient = 1f;
                 // With no falloff, every target within the 7 m radius takes full damage.
@@ -418,7 +418,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 // Only the authority aims the lunge. Elsewhere it stays zero, so FixedUpdate moves
                 // nothing.
-                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), 16f, 25f, 1.8f, 9f);
+                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), LinkStaticValues.comboLungeRange, LinkStaticValues.comboLungeAngle, LinkStaticValues.comboLungeStop, LinkStaticValues.comboLungeMax);
             }
             // The ground lunge is kept flat so it never lifts or sinks the character.
             lunge.y = 0f;
@@ -495,7 +495,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             int beat = Mathf.Clamp(swingIndex, 0, 2);
             hitboxGroupName = "FourAirGroup";
             damageType = DamageTypeCombo.GenericPrimary;
-            damageCoefficient = 1.8f;
+            damageCoefficient = LinkStaticValues.airDamageCoefficient;
             procCoefficient = 1f;
             pushForce = 200f;
             bonusForce = Vector3.zero;

@@ -91,7 +91,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             // nextTick accumulates, so shoves keep 0.3 s spacing even if a tick runs late.
             if (fixedAge >= nextTick && fixedAge < 1.25f)
             {
-                nextTick += 0.3f;
+                nextTick += LinkStaticValues.headTickInterval;
                 Shove();
             }
             if (!bitten && fixedAge >= 1.25f)
@@ -99,7 +99,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 bitten = true;
                 Bite();
             }
-            if (fixedAge >= 1.5f) outer.SetNextStateToMain();
+            if (fixedAge >= LinkStaticValues.headDuration) outer.SetNextStateToMain();
         }
 
         Vector3 Forward()
@@ -114,7 +114,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             var forward = Forward();
             // Shove zone is centred 4 units ahead and 1.5 up with radius 4.5, and has no falloff.
-            var center = characterBody.footPosition + forward * 4f + Vector3.up * 1.5f;
+            var center = characterBody.footPosition + forward * LinkStaticValues.headShoveAhead + Vector3.up * 1.5f;
             new BlastAttack
             {
                 attacker = gameObject,
@@ -122,11 +122,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = center,
-                radius = 4.5f,
+                radius = LinkStaticValues.headShoveRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 1f * damageStat,
+                baseDamage = LinkStaticValues.headTickDamageCoefficient * damageStat,
                 baseForce = 0f,
-                bonusForce = forward * 2200f + Vector3.up * 300f,
+                bonusForce = forward * LinkStaticValues.headShove + Vector3.up * 300f,
                 crit = RollCrit(),
                 damageType = DamageTypeCombo.GenericUtility,
                 procCoefficient = 0.5f
@@ -148,9 +148,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = center,
-                radius = 4f,
+                radius = LinkStaticValues.biteRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 4f * damageStat,
+                baseDamage = LinkStaticValues.biteDamageCoefficient * damageStat,
                 baseForce = 800f,
                 crit = RollCrit(),
                 damageType = damageType,

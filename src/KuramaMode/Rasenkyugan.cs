@@ -37,7 +37,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             Util.PlaySound(ShippudenSounds.rasenShurikenForm, gameObject);
             StormVoice.Say(gameObject, NarutoVoiceLines.KuramaJutsu, 1f, true);
             if (ShippudenAssets.rasenganOrbPrefab) {
-                ball = Object.Instantiate(ShippudenAssets.rasenganOrbPrefab, characterBody.corePosition + Vector3.up * 2.6f, Quaternion.identity);
+                ball = Object.Instantiate(ShippudenAssets.rasenganOrbPrefab, characterBody.corePosition + Vector3.up * KuramaStaticValues.ballHeight, Quaternion.identity);
                 ball.transform.localScale = Vector3.one * 0.2f;
             }
             // The hands are only used when a ball exists. Without them, two arm lines stand in for
@@ -54,19 +54,19 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 foreach (ChakraArmLine a in new[] { leftArm, rightArm })
                     if (a) a.thickness = 0.55f;
             }
-            nextTick = 0.5f;     // it grinds as it grows: one tick every 0.5s during the charge
+            nextTick = KuramaStaticValues.ballTickInterval;     // it grinds as it grows: one tick every 0.5s during the charge
             nextGrab = 0.3f;     // first grab a beat in: the arms reach out as it has grown a little
             /* cleared again when the state ends */
-            if (NetworkServer.active && KuramaContent.ballSlowBuff) characterBody.AddTimedBuff(KuramaContent.ballSlowBuff, holdEnd + 0.45f);
+            if (NetworkServer.active && KuramaContent.ballSlowBuff) characterBody.AddTimedBuff(KuramaContent.ballSlowBuff, holdEnd + KuramaStaticValues.ballBurstDuration);
         }
 
         public override void Update() {
             base.Update();
             if (!ball || burst) return;             // the burst owns the ball from the press on; nothing should still be moving it
-            float grow = Mathf.Clamp01(age / 0.5f);                 // 0 -> 1 in the form time
+            float grow = Mathf.Clamp01(age / KuramaStaticValues.ballFormTime);                 // 0 -> 1 in the form time
             float full = Mathf.Clamp01(age / holdEnd);
             Vector3 corePosition = characterBody.corePosition;
-            Vector3 corePos = corePosition + Vector3.up * 2.6f;     // rides above the body
+            Vector3 corePos = corePosition + Vector3.up * KuramaStaticValues.ballHeight;     // rides above the body
             ball.transform.position = corePos;
             float g = Mathf.Lerp(0.2f, 0.88f, grow) + 0.72f * full * full;   // forms to 0.88, then swells to 1.6 by the end of the hold
             // The world scale runs from 0.6 at the start to 4.8 at 3.5s. At 0.5s, g = 0.88 +
@@ -93,7 +93,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 // Ticks fall at 0.5, 1.0, … 3.0s, so at most six. One tick per step at most, even
                 // after a stall.
                 if (fixedAge >= nextTick && fixedAge < holdEnd) {
-                    nextTick += 0.5f;
+                    nextTick += KuramaStaticValues.ballTickInterval;
                     Grind();
                 }
                 // A fresh press only counts after the key has been seen up. Otherwise, the press
@@ -105,7 +105,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 // fired from there.
                 if (fixedAge >= holdEnd || released) Burst();
             }
-            else if (fixedAge >= burstAt + 0.45f) {
+            else if (fixedAge >= burstAt + KuramaStaticValues.ballBurstDuration) {
                 outer.SetNextStateToMain();
             }
         }
@@ -116,14 +116,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
         /// </summary>
         private void Grind() {
             // Small, weak, and no force. It grinds in place; it does not push.
-            Vector3 pos = characterBody.corePosition + Vector3.up * 2.6f * 0.4f;
+            Vector3 pos = characterBody.corePosition + Vector3.up * KuramaStaticValues.ballHeight * 0.4f;
             new BlastAttack {
                 attacker = gameObject,
                 inflictor = gameObject,
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = pos,
-                radius = 6f,
+                radius = KuramaStaticValues.ballGrindRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 baseDamage = KuramaStaticValues.ballTickDamageCoefficient * damageStat,
                 baseForce = 0f,
@@ -187,13 +187,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 SetStateOnHurt st = victim.GetComponent<SetStateOnHurt>();                  // stunned while it is dragged: nothing left to fight with
                 // The stun covers the rest of the hold, the 0.45s burst tail and 0.2s more, and is
                 // never shorter than 0.5s. A catch at 1.0s gives 3.5 − 1 + 0.45 + 0.2 = 3.15s.
-                if (st && st.canBeStunned) st.SetStun(Mathf.Max(0.5f, holdEnd - fixedAge + 0.45f + 0.2f));
+                if (st && st.canBeStunned) st.SetStun(Mathf.Max(0.5f, holdEnd - fixedAge + KuramaStaticValues.ballBurstDuration + 0.2f));
             }
             NetworkIdentity identity = GetComponent<NetworkIdentity>();
             if (KuramaContent.ballArmEffect && identity) {
                 // genericUInt carries her netId and genericFloat the time left until the state
                 // ends.
-                EffectData data = new EffectData { origin = characterBody.corePosition, genericUInt = identity.netId.Value, genericFloat = holdEnd - fixedAge + 0.45f };
+                EffectData data = new EffectData { origin = characterBody.corePosition, genericUInt = identity.netId.Value, genericFloat = holdEnd - fixedAge + KuramaStaticValues.ballBurstDuration };
                 data.SetNetworkedObjectReference(victim.gameObject);
                 EffectManager.SpawnEffect(KuramaContent.ballArmEffect, data, true);
             }
@@ -212,7 +212,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 body.AddTimedBuff(RoR2Content.Buffs.Slow60, 0.3f);
                 return;
             }
-            if (fixedAge - c.at < 0.15f) return;                                            // the arm has to reach it first
+            if (fixedAge - c.at < KuramaStaticValues.ballArmReachTime) return;                                            // the arm has to reach it first
             // Dragged up to the ball's edge from the side it was caught on: along the ground it goes, and a flyer is held up in the air.
             Vector3 surface = characterBody.footPosition + c.way * (KuramaStaticValues.ballHoldRadius + body.radius);
             Vector3 feetToCenter = body.corePosition - body.footPosition;
@@ -221,7 +221,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             float distance = point.magnitude;
             // distance / fixedDeltaTime is the speed that closes the gap in one step, capped at 30
             // m/s. Within 0.4m the victim just matches her velocity.
-            Vector3 pull = distance < 0.4f ? velocity : point / distance * Mathf.Min(30f, distance / Time.fixedDeltaTime);
+            Vector3 pull = distance < 0.4f ? velocity : point / distance * Mathf.Min(KuramaStaticValues.ballDragSpeed, distance / Time.fixedDeltaTime);
             if (body.characterMotor) {
                 // Unground it so the motor does not snap it back to the floor while it is being
                 // lifted.

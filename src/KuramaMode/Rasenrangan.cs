@@ -33,7 +33,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             base.FixedUpdate();
             // Only the authority ends the state.
-            if (base.isAuthority && base.fixedAge >= 0.3f) outer.SetNextStateToMain();
+            if (base.isAuthority && base.fixedAge >= KuramaStaticValues.orbsGestureDuration) outer.SetNextStateToMain();
         }
 
         public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.Skill;
