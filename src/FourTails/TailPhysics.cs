@@ -13,11 +13,11 @@ public static class TailPhysics {
     /// <summary>
     /// Prepended to every root name and cut off again in Report.
     /// </summary>
-    const string P = "2nrt00t0 ";
+    const string rootPrefix = "2nrt00t0 ";
 
     //the root bone of each tail chain
     static readonly string[] roots = {
-        P+"tail_l01", P+"tail_l07", P+"tail_r01", P+"tail_r07",
+        rootPrefix+"tail_l01", rootPrefix+"tail_l07", rootPrefix+"tail_r01", rootPrefix+"tail_r07",
     };
 
     /// <summary>
@@ -98,7 +98,7 @@ public static class TailPhysics {
         foreach (Component bone in model.GetComponentsInChildren(boneType, true)) {
             Transform root = rootField!=null ? rootField.GetValue(bone) as Transform : null;
             if (!root || Array.IndexOf(roots, root.name)<0) continue;
-            text.Append($"{root.name.Substring(P.Length)} on={((Behaviour)bone).enabled}:");
+            text.Append($"{root.name.Substring(rootPrefix.Length)} on={((Behaviour)bone).enabled}:");
             // Follows only the first child at each level, one line per bone down the chain.
             for (Transform t = root; t; t = t.childCount>0 ? t.GetChild(0) : null) {
                 text.Append($" {t.localPosition.magnitude:0.00}/{t.lossyScale.x:0.00}");
