@@ -262,13 +262,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             float yaw = toward * Mathf.Deg2Rad;
             // This is a unit vector, because outward and forward are orthogonal unit vectors and
             // both the cos and sin pairs square-sum to 1.
-            Vector3 orthodrome = (outward * Mathf.Cos(yaw) - forward * Mathf.Sin(yaw)) * Mathf.Cos(tilt) - Vector3.up * Mathf.Sin(tilt);
-            Vector3 palmAxis = Vector3.ProjectOnPlane(Vector3.up + forward * 0.2f, orthodrome).normalized;
-            Quaternion handFrame = Quaternion.LookRotation(palmAxis, orthodrome);
+            Vector3 handOutward = (outward * Mathf.Cos(yaw) - forward * Mathf.Sin(yaw)) * Mathf.Cos(tilt) - Vector3.up * Mathf.Sin(tilt);
+            Vector3 palmAxis = Vector3.ProjectOnPlane(Vector3.up + forward * 0.2f, handOutward).normalized;
+            Quaternion handFrame = Quaternion.LookRotation(palmAxis, handOutward);
 
             // The fist moves from beside the chest to the ball's rim as reach grows; the palm
             // goal is offset from it in the hand's frame.
-            Vector3 fist = Vector3.Lerp(root + Vector3.up * 0.3f + outward * 0.2f, center + orthodrome * rim, reach);
+            Vector3 fist = Vector3.Lerp(root + Vector3.up * 0.3f + outward * 0.2f, center + handOutward * rim, reach);
             // Mirroring x by side keeps the two palm goals symmetric about the body.
             Vector3 palmGoal = fist - handFrame * new Vector3(palm.x * hand.side, palm.y, palm.z) * scale;
             Vector3 toFist = (outward * 0.75f + Vector3.up * 0.3f - forward * 0.6f).normalized;

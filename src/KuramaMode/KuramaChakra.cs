@@ -79,10 +79,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         private void LateUpdate()
         {
             float now = Time.time;
-            // The two weights sum to 1, so body stays within -1..1 and factor within 0.7..1.3. The
+            // The two weights sum to 1, so beat stays within -1..1 and factor within 0.7..1.3. The
             // second wave at 2.3 times the rate keeps the pulse from looking regular.
-            float body = 0.6f * Mathf.Sin(now * pulseRate) + 0.4f * Mathf.Sin(now * pulseRate * 2.3f + 1.1f);
-            float factor = 1f + pulseDepth * body;
+            float beat = 0.6f * Mathf.Sin(now * pulseRate) + 0.4f * Mathf.Sin(now * pulseRate * 2.3f + 1.1f);
+            float factor = 1f + pulseDepth * beat;
 
             foreach (SkinnedMeshRenderer renderer in renderers)
             {
@@ -112,7 +112,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 block.SetColor(emColor, new Color(baseline.r * factor, baseline.g * factor,
                                                   baseline.b * factor, baseline.a));
                 if (m.HasProperty(fresnelBoost))
-                    block.SetFloat(fresnelBoost, m.GetFloat(fresnelBoost) * (1f + 0.18f * body));
+                    block.SetFloat(fresnelBoost, m.GetFloat(fresnelBoost) * (1f + 0.18f * beat));
                 renderer.SetPropertyBlock(block);
             }
 

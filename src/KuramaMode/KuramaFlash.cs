@@ -129,11 +129,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             // The follow-through runs on from the struck body, flattened to the
             // aim's horizontal direction where there is one.
             Vector3 reach = picked.healthComponent.body.corePosition;
-            Vector3 swayed = new Vector3(way.x, 0f, way.z);
+            Vector3 flatAim = new Vector3(way.x, 0f, way.z);
             // The horizontal part exceeds 0.5 only when the aim is less than 60° from level.
             // Steeper aims sweep along the full 3D aim.
-            bool flat = swayed.magnitude > 0.5f;
-            Vector3 sweep = flat ? swayed.normalized : way;
+            bool flat = flatAim.magnitude > 0.5f;
+            Vector3 sweep = flat ? flatAim.normalized : way;
             float reachTail = Reach(reach, sweep, DashDistance);
 
             // Other bodies inside a cone widening along the follow-through, in
@@ -146,13 +146,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 // On a flat sweep, bodies more than 8 above or below the struck core are ignored.
                 if (flat && Mathf.Abs(offset.y) > KuramaStaticValues.flashConeHeight) continue;
                 Vector3 measured = flat ? new Vector3(offset.x, 0f, offset.z) : offset;
-                float ahead1 = Vector3.Dot(measured, sweep);
-                if (ahead1 < -KuramaStaticValues.flashConeBack || ahead1 > reachTail + body.radius) continue;
+                float alongSweep = Vector3.Dot(measured, sweep);
+                if (alongSweep < -KuramaStaticValues.flashConeBack || alongSweep > reachTail + body.radius) continue;
                 // The allowed sideways spread grows with distance along the sweep. At 10 ahead
                 // with radius 1 it is 3 + 3.5 + 1 = 7.5.
-                float depth = KuramaStaticValues.flashConeWidth + KuramaStaticValues.flashConeSpread * Mathf.Max(0f, ahead1) + body.radius;
-                Vector3 lateral = measured - sweep * ahead1;
-                if (lateral.magnitude > depth) continue;
+                float maxLateral = KuramaStaticValues.flashConeWidth + KuramaStaticValues.flashConeSpread * Mathf.Max(0f, alongSweep) + body.radius;
+                Vector3 lateral = measured - sweep * alongSweep;
+                if (lateral.magnitude > maxLateral) continue;
                 if (!Clear(reach, body.corePosition)) continue;
                 behind.Add(candidate);
             }
@@ -170,14 +170,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             }
 
             // He follows through past the last body, stopping short of any wall.
-            Vector3 get = reach + sweep * reachTail;
-            Vector3 advance = get - at;
+            Vector3 tailEnd = reach + sweep * reachTail;
+            Vector3 advance = tailEnd - at;
             float length = advance.magnitude;
             if (length > 0.1f && Physics.SphereCast(at, RodRadius, advance / length, out RaycastHit hit, length, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
-                get = at + (advance / length) * Mathf.Max(0f, hit.distance - RodRadius);
+                tailEnd = at + (advance / length) * Mathf.Max(0f, hit.distance - RodRadius);
             // A flat follow-through may drop onto ground up to 12 below; an aimed one snaps only
             // within the default 1.2.
-            stops.Add(flat ? Grounded(get - coreOffset, 12f) : Grounded(get - coreOffset));
+            stops.Add(flat ? Grounded(tailEnd - coreOffset, 12f) : Grounded(tailEnd - coreOffset));
         }
 
         // How far one can go from along the direction before hitting the world.

@@ -32,16 +32,16 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             bool transformed = KuramaContent.IsTransformed(body) && alive;
             // The leftover burn counts too, so clones keep the cloak while it lasts after she
             // reverts.
-            bool him = transformed || (alive && KuramaContent.Shared(body));
-            bool stageTwo = him && LinkContent.Stage(body) == 1;
+            bool cloakOn = transformed || (alive && KuramaContent.Shared(body));
+            bool stageTwo = cloakOn && LinkContent.Stage(body) == 1;
 
             foreach (CharacterBody clone in ShadowClones.CloneBodiesOf(body)) {
                 // Changed only on a mismatch. Stats are marked dirty so the clone's health, damage
                 // and attack speed are recomputed.
-                if (him && !clone.HasBuff(KuramaContent.cloneCloakBuff)) {
+                if (cloakOn && !clone.HasBuff(KuramaContent.cloneCloakBuff)) {
                     clone.AddBuff(KuramaContent.cloneCloakBuff);
                     clone.MarkAllStatsDirty();
-                } else if (!him && clone.HasBuff(KuramaContent.cloneCloakBuff)) {
+                } else if (!cloakOn && clone.HasBuff(KuramaContent.cloneCloakBuff)) {
                     clone.RemoveBuff(KuramaContent.cloneCloakBuff);
                     clone.MarkAllStatsDirty();
                 }
@@ -54,7 +54,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 }
             }
             // Clones are stripped in this same pass before it switches off; Link turns it back on.
-            if (!him) {
+            if (!cloakOn) {
                 enabled = false;
                 return;
             }

@@ -82,15 +82,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             Transform model = body.modelLocator ? body.modelLocator.modelTransform : null;
             // The overlay goes on the model, where the renderers are, and is
             // added to its CharacterModel.
-            CharacterModel sheetOwner = model ? model.GetComponent<CharacterModel>() : null;
+            CharacterModel characterModel = model ? model.GetComponent<CharacterModel>() : null;
             Material material = OverlayMaterial();
-            if (sheetOwner && material)
+            if (characterModel && material)
             {
                 overlay = TemporaryOverlayManager.AddOverlay(model.gameObject);
                 overlay.originalMaterial = material;
                 // The overlay keeps the material's own alpha instead of fading.
                 overlay.animateShaderAlpha = false;
-                overlay.AddToCharacterModel(sheetOwner);
+                overlay.AddToCharacterModel(characterModel);
             }
             if (KuramaContent.auraPrefab)
             {

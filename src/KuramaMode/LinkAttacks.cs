@@ -153,15 +153,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 // the dash.
                 characterMotor.velocity = direction * speed;
             }
-            var forward = characterBody.corePosition + direction * LinkStaticValues.miniThrustReach;
-            var tip = ball ? ball.transform.position : forward;
+            var ahead = characterBody.corePosition + direction * LinkStaticValues.miniThrustReach;
+            var tip = ball ? ball.transform.position : ahead;
             Vector3 surface;
             // World contact is checked before enemies, so a wall hit wins over an enemy in reach.
             if (TouchesWorld(out surface)) { Strike(surface, false, null); return; }
             // The ball tip is tried first, then the point 1.3 units ahead of the body.
-            var victim = Victim(tip) ?? Victim(forward);
-            if (victim != null) { Strike(forward, true, victim); return; }
-            if (fixedAge >= 20f / 56f) Strike(forward, false, null);
+            var victim = Victim(tip) ?? Victim(ahead);
+            if (victim != null) { Strike(ahead, true, victim); return; }
+            if (fixedAge >= 20f / 56f) Strike(ahead, false, null);
         }
 
         /// <summary>

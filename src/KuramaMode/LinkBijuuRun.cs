@@ -20,7 +20,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         private const float DragSpeed = 45f;
         private const float PullStrength = 8f;
         private const float HitInterval = 0.25f;
-        private const float HitDurationFraction = 0.3f;
+        private const float DragProcCoefficient = 0.3f;
         private const float BurstRadius = 18f;
         private const float BurstDamageCoefficient = 25f;
         private const float BossSlowDuration = 0.3f;
@@ -96,7 +96,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                     LinkBodies.Move(target, direction * DragSpeed + toTip * PullStrength);
                 }
                 if (hitTick)
-                    LinkBodies.Hit(owner ? owner.gameObject : null, target, damage * LinkStaticValues.bijuuDragDamageCoefficient, crit, HitDurationFraction, DamageTypeCombo.GenericSpecial, Vector3.zero);
+                    LinkBodies.Hit(owner ? owner.gameObject : null, target, damage * LinkStaticValues.bijuuDragDamageCoefficient, crit, DragProcCoefficient, DamageTypeCombo.GenericSpecial, Vector3.zero);
             }
             // The burst happens in the same tick the tip arrives, after that tick's drag and hit.
             if (reach >= length)
@@ -195,7 +195,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public static System.Collections.Generic.List<CharacterBody> Enemies(TeamIndex team, Vector3 at, float radius)
         {
             found.Clear();
-            var reach = radius * radius;
+            var radiusSquared = radius * radius;
             // Every team other than the caster's own is checked, but only teams hostile to it.
             for (var other = TeamIndex.Neutral; other < TeamIndex.Count; other++)
             {
@@ -208,7 +208,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                         continue;
                     // Let the body's own size count, so large bodies are caught
                     // as well as small ones.
-                    var threshold = reach + body.radius * body.radius + 2f * radius * body.radius;
+                    var threshold = radiusSquared + body.radius * body.radius + 2f * radius * body.radius;
                     if ((body.corePosition - at).sqrMagnitude <= threshold)
                         found.Add(body);
                 }

@@ -318,40 +318,40 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                                  GameObject stuckOn = null, Vector3 push = default)
         {
             if (!NetworkServer.active) return;
-            GameObject e = new GameObject("LinkMiniZone");
-            e.transform.position = at;
-            LinkMiniZone z = e.AddComponent<LinkMiniZone>();
-            z.owner = owner;
-            z.team = team;
-            z.damage = damage;
-            z.crit = crit;
-            z.stuck = stuckOn ? stuckOn.GetComponent<CharacterBody>() : null;
+            GameObject zoneObject = new GameObject("LinkMiniZone");
+            zoneObject.transform.position = at;
+            LinkMiniZone zone = zoneObject.AddComponent<LinkMiniZone>();
+            zone.owner = owner;
+            zone.team = team;
+            zone.damage = damage;
+            zone.crit = crit;
+            zone.stuck = stuckOn ? stuckOn.GetComponent<CharacterBody>() : null;
             // The push is kept level.
             push.y = 0f;
             // A push shorter than 0.1 after levelling is dropped.
-            z.push = push.sqrMagnitude > 0.01f ? push.normalized : Vector3.zero;
-            if (z.stuck)
+            zone.push = push.sqrMagnitude > 0.01f ? push.normalized : Vector3.zero;
+            if (zone.stuck)
             {
                 // Buried in a body: the burst forms on it, takes longer to
                 // implode and deals a smaller first hit.
-                z.implode = LinkStaticValues.miniStuckImplodeTime;
-                e.transform.position = z.stuck.corePosition;
+                zone.implode = LinkStaticValues.miniStuckImplodeTime;
+                zoneObject.transform.position = zone.stuck.corePosition;
                 // The body it is buried in takes a fifth of the damage at once.
-                LinkBodies.Hit(owner, z.stuck, damage / 5f, crit, 0.5f, RoR2.DamageTypeCombo.GenericSecondary, Vector3.zero);
-                RoR2.EffectManager.SimpleSoundEffect(ShippudenAssets.rasenganBlastSoundEvent.index, z.stuck.corePosition, true);
+                LinkBodies.Hit(owner, zone.stuck, damage / 5f, crit, 0.5f, RoR2.DamageTypeCombo.GenericSecondary, Vector3.zero);
+                RoR2.EffectManager.SimpleSoundEffect(ShippudenAssets.rasenganBlastSoundEvent.index, zone.stuck.corePosition, true);
                 if (ShippudenAssets.hitSparkEffect)
                     EffectManager.SpawnEffect(ShippudenAssets.hitSparkEffect,
-                        new EffectData { origin = z.stuck.corePosition, scale = 2f }, true);
+                        new EffectData { origin = zone.stuck.corePosition, scale = 2f }, true);
             }
             if (LinkContent.miniBurstEffect)
             {
                 EffectData burst = new EffectData
                 {
-                    origin = e.transform.position,
+                    origin = zoneObject.transform.position,
                     scale = LinkStaticValues.miniBlastRadius,
-                    genericFloat = z.implode
+                    genericFloat = zone.implode
                 };
-                if (z.stuck) burst.SetNetworkedObjectReference(z.stuck.gameObject);
+                if (zone.stuck) burst.SetNetworkedObjectReference(zone.stuck.gameObject);
                 EffectManager.SpawnEffect(LinkContent.miniBurstEffect, burst, true);
             }
         }

@@ -75,7 +75,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         static void Wire(FormDefinition definition)
         {
             if (definition == null) { Log.Error("the Kurama Link Mode: no Kurama Chakra Mode to add it to"); return; }
-            string p = "QUANENIA_NARUTOSHIPPUDEN_";
+            string prefix = "QUANENIA_NARUTOSHIPPUDEN_";
             // These are captured now, so phase 0 keeps the Chakra Mode camera even after the
             // definition is changed below.
             var chakraCamera = definition.cameraPosition;
@@ -91,8 +91,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             definition.cameraOf = body => Stage(body) == 1 ? (new Vector3(0f, 0.5f, -12.5f), 1.6f) : (chakraCamera, chakraPivot);
             // Phase 0 reuses the icon the definition already holds at this point.
             definition.phaseIcons = new[] { definition.icon, formIcon };
-            definition.phaseNameTokens = new[] { null, p + "LINK_NAME" };
-            definition.phaseDescriptionTokens = new[] { null, p + "LINK_DESCRIPTION" };
+            definition.phaseNameTokens = new[] { null, prefix + "LINK_NAME" };
+            definition.phaseDescriptionTokens = new[] { null, prefix + "LINK_DESCRIPTION" };
             definition.onPhaseChanged = OnPhaseChanged;
         }
 
@@ -132,25 +132,25 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
 
         static void CreateSkills()
         {
-            string p = "QUANENIA_NARUTOSHIPPUDEN_";
-            combo = Skills.CreateSkillDef<SlotSteppedSkillDef>(new SkillDefInfo("NarutoShippudenLinkCombo", p + "LINK_COMBO_NAME",
-                p + "LINK_COMBO_DESCRIPTION", Icon("texLinkComboIcon", "texKuramaFlurryIcon"), new SerializableEntityStateType(typeof(LinkPrimary)), "Weapon", true));
+            string prefix = "QUANENIA_NARUTOSHIPPUDEN_";
+            combo = Skills.CreateSkillDef<SlotSteppedSkillDef>(new SkillDefInfo("NarutoShippudenLinkCombo", prefix + "LINK_COMBO_NAME",
+                prefix + "LINK_COMBO_DESCRIPTION", Icon("texLinkComboIcon", "texKuramaFlurryIcon"), new SerializableEntityStateType(typeof(LinkPrimary)), "Weapon", true));
             // Five steps match the five entries LinkCombo clamps its index to; a higher count
             // would repeat the crush.
             combo.stepCount = 5;
             combo.stepGraceDuration = 0.6f;
             // Runs on the Body machine rather than Weapon. Two charges are held, and one comes
             // back every 4 s.
-            miniBall = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkMiniBijuu", skillNameToken = p + "LINK_MINI_NAME",
-                skillDescriptionToken = p + "LINK_MINI_DESCRIPTION", skillIcon = Icon("texLinkMiniIcon", "texKuramaRasenranganIcon"),
+            miniBall = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkMiniBijuu", skillNameToken = prefix + "LINK_MINI_NAME",
+                skillDescriptionToken = prefix + "LINK_MINI_DESCRIPTION", skillIcon = Icon("texLinkMiniIcon", "texKuramaRasenranganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkMiniForm)), activationStateMachineName = "Body",
                 interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.miniCooldown, baseMaxStock = LinkStaticValues.miniCharges, rechargeStock = 1, requiredStock = 1, stockToConsume = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = false });
-            kuramaHead = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkHead", skillNameToken = p + "LINK_HEAD_NAME",
-                skillDescriptionToken = p + "LINK_HEAD_DESCRIPTION", skillIcon = Icon("texLinkHeadIcon", "texKuramaFlashIcon"),
+            kuramaHead = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkHead", skillNameToken = prefix + "LINK_HEAD_NAME",
+                skillDescriptionToken = prefix + "LINK_HEAD_DESCRIPTION", skillIcon = Icon("texLinkHeadIcon", "texKuramaFlashIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkHeadGuard)), activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.headCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
-            bijuu = Skills.CreateSkillDef<LinkBijuuSkillDef>(new SkillDefInfo { skillName = "NarutoShippudenLinkBijuu", skillNameToken = p + "LINK_BIJUU_NAME",
-                skillDescriptionToken = p + "LINK_BIJUU_DESCRIPTION", skillIcon = Icon("texLinkBijuuIcon", "texKuramaRasenkyuganIcon"),
+            bijuu = Skills.CreateSkillDef<LinkBijuuSkillDef>(new SkillDefInfo { skillName = "NarutoShippudenLinkBijuu", skillNameToken = prefix + "LINK_BIJUU_NAME",
+                skillDescriptionToken = prefix + "LINK_BIJUU_DESCRIPTION", skillIcon = Icon("texLinkBijuuIcon", "texKuramaRasenkyuganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkBijuuCharge)), activationStateMachineName = "Weapon",
                 interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.bijuuCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
             // May be null, in which case the skill shows its normal icon.
@@ -240,8 +240,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             vfxAttributes.DoNotPool = true;
             vfxAttributes.vfxPriority = VFXAttributes.VFXPriority.Always;
             // Blocks until the fireball asset has loaded.
-            GameObject tailedBallHuge = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_LemurianBruiser.LemurianBigFireball_prefab).WaitForCompletion();
-            if (!tailedBallHuge)
+            GameObject fireballPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_LemurianBruiser.LemurianBigFireball_prefab).WaitForCompletion();
+            if (!fireballPrefab)
             {
                 Log.Error("the Kurama Link Mode: no Elder Lemurian fireball to build its Tailed Beast Balls on");
                 // Returning here leaves the projectile field null, and nothing is registered for
@@ -249,7 +249,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 return null;
             }
             // The projectile is network-registered, while its ghost is local only.
-            GameObject ball = PrefabAPI.InstantiateClone(tailedBallHuge, name, true);
+            GameObject ball = PrefabAPI.InstantiateClone(fireballPrefab, name, true);
             var ballController = ball.GetComponent<ProjectileController>();
             if (ballController)
             {

@@ -66,8 +66,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             float grow = Mathf.Clamp01(age / KuramaStaticValues.ballFormTime);                 // 0 -> 1 in the form time
             float full = Mathf.Clamp01(age / holdEnd);
             Vector3 corePosition = characterBody.corePosition;
-            Vector3 corePos = corePosition + Vector3.up * KuramaStaticValues.ballHeight;     // rides above the body
-            ball.transform.position = corePos;
+            Vector3 ballPosition = corePosition + Vector3.up * KuramaStaticValues.ballHeight;     // rides above the body
+            ball.transform.position = ballPosition;
             float g = Mathf.Lerp(0.2f, 0.88f, grow) + 0.72f * full * full;   // forms to 0.88, then swells to 1.6 by the end of the hold
             // The world scale runs from 0.6 at the start to 4.8 at 3.5s. At 0.5s, g = 0.88 +
             // 0.72×(0.5/3.5)² ≈ 0.895.
@@ -78,8 +78,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             // The tips stop spreading at 0.88m either side once formed, while the ball keeps
             // swelling.
             float offset = 0.88f * grow;
-            if (leftArm) leftArm.tip = corePos - right * offset;
-            if (rightArm) rightArm.tip = corePos + right * offset;
+            if (leftArm) leftArm.tip = ballPosition - right * offset;
+            if (rightArm) rightArm.tip = ballPosition + right * offset;
         }
 
         public override void FixedUpdate() {
