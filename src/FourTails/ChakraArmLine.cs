@@ -46,7 +46,7 @@ public class ChakraArmLine : MonoBehaviour {
                 new Keyframe(0.93f, 1.3f), new Keyframe(1f, 0.9f)), mat);
         line.core = Line(go.transform, "Core", points, 0.5f,
             new AnimationCurve(new Keyframe(0f, 0.6f), new Keyframe(0.85f, 0.75f),
-                new Keyframe(0.95f, fingerLength), new Keyframe(1f, 1.1f)), mat);
+                new Keyframe(0.95f, 1.5f), new Keyframe(1f, 1.1f)), mat);
         for (int i=0; i<fingers; i++) {
             line.claws[i] = Line(go.transform, "Claw"+i, 3, 0.34f,
                 new AnimationCurve(new Keyframe(0f, 1f), new Keyframe(1f, 0.1f)), mat);

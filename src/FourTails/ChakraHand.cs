@@ -395,7 +395,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 amplitude = 2.5f,
                 frequency = 25f,
                 cycleOffset = 0f
-            }, recoverDuration, 25f, true);
+            }, 0.3f, 25f, true);
         }
 
         private void DestroyArm()
@@ -424,7 +424,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             {
                 // This is skipped when slammed or hooking, because the slam or hook animation
                 // takes over.
-                PlayCrossfade("FullBody, Override", "BufferEmpty", missRetract);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
             base.OnExit();
         }

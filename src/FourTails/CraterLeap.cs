@@ -159,7 +159,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             if (!started && fixedAge >= startDuration)
             {
                 started = true;
-                PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
 
             bool grounded = characterMotor && characterMotor.isGrounded;
@@ -310,7 +310,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             // override layer is reset here.
             if (!started && !landed)
             {
-                PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
             if (marker)
             {

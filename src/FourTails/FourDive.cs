@@ -28,9 +28,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             if (isAuthority)
             {
-                // landDuration is also reused here as the forward weight, so the dive heads mostly
-                // downward at a ratio of 0.4 forward to 1 down before normalizing.
-                direction = (FourDamage.Forward(this, characterDirection) * landDuration + Vector3.down).normalized;
+                // The forward weight of 0.4 keeps the dive heading mostly downward, at a ratio of
+                // 0.4 forward to 1 down before normalizing.
+                direction = (FourDamage.Forward(this, characterDirection) * 0.4f + Vector3.down).normalized;
                 SkillCancel.CancelCombo(gameObject);
             }
 
