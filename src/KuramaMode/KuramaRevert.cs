@@ -42,7 +42,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void OnExit()
         {
             // Clears the full-body layer if the state ends before the animation window.
-            if (base.fixedAge < KuramaStaticValues.exitDuration) base.PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+            if (base.fixedAge < KuramaStaticValues.exitDuration) base.PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             base.OnExit();
         }
 

@@ -116,7 +116,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 }
                 // Without ungrounding, the motor would keep the character on the ground and an
                 // upward dash would not leave it.
-                if (characterMotor && direction.y > liftOff) characterMotor.Motor.ForceUnground(liftOff);
+                if (characterMotor && direction.y > liftOff) characterMotor.Motor.ForceUnground(0.1f);
             }
             // This runs on every peer. Non-authority peers get direction and fromAir through
             // OnDeserialize.
@@ -207,7 +207,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             struck = true;
             // Cuts velocity to a tenth so the character does not carry dash speed into the strike.
-            if (characterMotor) characterMotor.velocity *= liftOff;
+            if (characterMotor) characterMotor.velocity *= 0.1f;
             outer.SetNextState(new LinkMiniStrike { point = point, onEnemy = onEnemy, victim = victim, direction = direction });
         }
 
