@@ -63,7 +63,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 PlayCrossfade("FullBody, Override", "FourDiveFall", 0.05f);
             }
 
-            bool grounded = (bool)characterMotor && characterMotor.isGrounded;
+            bool grounded = characterMotor && characterMotor.isGrounded;
 
             //Other clients only play the landing once they see him grounded.
             if (!isAuthority)
