@@ -63,9 +63,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
 
             // her clones follow her cloak
             GameObject cloneBody = ShadowClones.cloneBodyPrefab;
-            // The clone prefab may not exist; the Unity bool cast also treats a destroyed object
+            // The clone prefab may not exist; Unity's bool test also treats a destroyed object
             // as absent.
-            if ((bool)cloneBody) {
+            if (cloneBody) {
                 cloneBody.AddComponent<KuramaCloneLook>();
             }
 

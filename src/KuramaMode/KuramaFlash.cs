@@ -173,7 +173,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             Vector3 tailEnd = reach + sweep * reachTail;
             Vector3 advance = tailEnd - at;
             float length = advance.magnitude;
-            if (length > 0.1f && Physics.SphereCast(at, RodRadius, advance / length, out RaycastHit hit, length, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (length > 0.1f && Physics.SphereCast(at, RodRadius, advance / length, out RaycastHit hit, length, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 tailEnd = at + (advance / length) * Mathf.Max(0f, hit.distance - RodRadius);
             // A flat follow-through may drop onto ground up to 12 below; an aimed one snaps only
             // within the default 1.2.
@@ -182,7 +182,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
 
         // How far one can go from along the direction before hitting the world.
         private static float Reach(Vector3 from, Vector3 direction, float distance) {
-            if (Physics.SphereCast(from, 0.4f, direction, out RaycastHit hit, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.SphereCast(from, 0.4f, direction, out RaycastHit hit, distance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 return Mathf.Max(0f, hit.distance - RodRadius);
             return distance;
         }
@@ -243,13 +243,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             float distance = delta.magnitude;
             // Spans under 0.1 count as clear, which also keeps the division below from using a
             // near-zero length.
-            return distance < 0.1f || !Physics.SphereCast(from, RodRadius, delta / distance, out _, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
+            return distance < 0.1f || !Physics.SphereCast(from, RodRadius, delta / distance, out _, distance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
         }
 
         // The ground under feet if there is any within below, otherwise feet exactly.
         private static Vector3 Grounded(Vector3 feet, float below = 1.2f) {
             // The ray starts one unit above feet, so ground up to one unit higher is also found.
-            if (Physics.Raycast(feet + Vector3.up, Vector3.down, out RaycastHit hit, below + 1f, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(feet + Vector3.up, Vector3.down, out RaycastHit hit, below + 1f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 return hit.point;
             return feet;
         }
@@ -410,7 +410,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (enemy && enemy.mainHurtBox) seats.Add(enemy.mainHurtBox);
 
             // entityPrecise with Collide is needed to reach hurtbox colliders, which are triggers.
-            if (UnityEngine.Physics.OverlapSphere(center, StrikeRadius, (int)LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide) is Collider[] near) {
+            if (UnityEngine.Physics.OverlapSphere(center, StrikeRadius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide) is Collider[] near) {
                 foreach (Collider area in near) {
                     HurtBox hurtBox = area.GetComponent<HurtBox>();
                     if (!hurtBox || !hurtBox.healthComponent || pending.Contains(hurtBox.healthComponent)) continue;

@@ -62,7 +62,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
         public const float orbDamageCoefficient = 3f;
         public const float orbRadius = 4f;
         public const float orbProcCoefficient = 0.5f;
-        public const float orbsFirstDelay = 1f * 1f;           // a beat before the first one
+        public const float orbsFirstDelay = 1f;                // a beat before the first one
         public const float orbReachTime = 0.12f;
         public const float orbFlightTime = 0.25f;
         public const float orbLearned = 1f;                  // per point learned

@@ -65,8 +65,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (!ball || burst) return;             // the burst owns the ball from the press on; nothing should still be moving it
             float grow = Mathf.Clamp01(age / KuramaStaticValues.ballFormTime);                 // 0 -> 1 in the form time
             float full = Mathf.Clamp01(age / holdEnd);
-            Vector3 corePosition = characterBody.corePosition;
-            Vector3 ballPosition = corePosition + Vector3.up * KuramaStaticValues.ballHeight;     // rides above the body
+            Vector3 ballPosition = characterBody.corePosition + Vector3.up * KuramaStaticValues.ballHeight;     // rides above the body
             ball.transform.position = ballPosition;
             float g = Mathf.Lerp(0.2f, 0.88f, grow) + 0.72f * full * full;   // forms to 0.88, then swells to 1.6 by the end of the hold
             // The world scale runs from 0.6 at the start to 4.8 at 3.5s. At 0.5s, g = 0.88 +
