@@ -212,8 +212,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             GameObject source = new GameObject(name);
             GameObject effect = PrefabAPI.InstantiateClone(source, name, false);
             Object.Destroy(source);
-            var destroy = effect.AddComponent<DestroyOnTimer>();
-            destroy.duration = lifetime;
+            effect.AddComponent<DestroyOnTimer>().duration = lifetime;
             effect.AddComponent<NetworkIdentity>();
             var attributes = effect.AddComponent<VFXAttributes>();
             attributes.vfxPriority = VFXAttributes.VFXPriority.Always;
