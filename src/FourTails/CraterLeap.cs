@@ -159,7 +159,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             if (!started && fixedAge >= startDuration)
             {
                 started = true;
-                PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
 
             bool grounded = characterMotor && characterMotor.isGrounded;
@@ -258,7 +258,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 radius = radius,
                 falloffModel = BlastAttack.FalloffModel.None,
                 baseDamage = FourTailsStaticValues.leapDamageCoefficient * damageStat,
-                baseForce = 1800f,
+                baseForce = FourTailsStaticValues.leapForce,
                 bonusForce = Vector3.up * 900f,
                 crit = RollCrit(),
                 damageType = FourDamage.Burning(DamageTypeCombo.GenericUtility),
@@ -310,7 +310,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             // override layer is reset here.
             if (!started && !landed)
             {
-                PlayCrossfade("FullBody, Override", "BufferEmpty", minimumAge);
+                PlayCrossfade("FullBody, Override", "BufferEmpty", 0.15f);
             }
             if (marker)
             {

@@ -28,9 +28,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             if (isAuthority)
             {
-                // landDuration is also reused here as the forward weight, so the dive heads mostly
-                // downward at a ratio of 0.4 forward to 1 down before normalizing.
-                direction = (FourDamage.Forward(this, characterDirection) * landDuration + Vector3.down).normalized;
+                // The forward weight of 0.4 keeps the dive heading mostly downward, at a ratio of
+                // 0.4 forward to 1 down before normalizing.
+                direction = (FourDamage.Forward(this, characterDirection) * 0.4f + Vector3.down).normalized;
                 SkillCancel.CancelCombo(gameObject);
             }
 
@@ -63,7 +63,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 PlayCrossfade("FullBody, Override", "FourDiveFall", 0.05f);
             }
 
-            bool grounded = (bool)characterMotor && characterMotor.isGrounded;
+            bool grounded = characterMotor && characterMotor.isGrounded;
 
             //Other clients only play the landing once they see him grounded.
             if (!isAuthority)
@@ -89,11 +89,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
 
             // The velocity is forced every tick, so gravity and steering have no effect during the
             // fall.
-            characterMotor.velocity = direction * 42f;
+            characterMotor.velocity = direction * FourTailsStaticValues.diveSpeed;
 
             // Ground contact counts only after 0.2 seconds so he can't land on the floor he
             // started from, and 2.5 seconds ends any dive that never touches down.
-            if (grounded && fixedAge > 0.2f || FourDamage.TouchesEnemy(characterBody, contactRadius) || fixedAge > 2.5f)
+            if (grounded && fixedAge > 0.2f || FourDamage.TouchesEnemy(characterBody, contactRadius) || fixedAge > FourTailsStaticValues.diveMaxDuration)
             {
                 Land();
             }
@@ -115,9 +115,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
                 teamIndex = GetTeam(),
                 attackerFiltering = AttackerFiltering.NeverHitSelf,
                 position = point,
-                radius = 5f,
+                radius = FourTailsStaticValues.diveRadius,
                 falloffModel = BlastAttack.FalloffModel.None,
-                baseDamage = 3f * damageStat,
+                baseDamage = FourTailsStaticValues.diveDamageCoefficient * damageStat,
                 baseForce = 900f,
                 bonusForce = Vector3.up * 500f,
                 crit = RollCrit(),
@@ -128,7 +128,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.FourTails
             EffectManager.SpawnEffect(FourTailsContent.slamEffect, new EffectData
             {
                 origin = point,
-                scale = 5f
+                scale = FourTailsStaticValues.diveRadius
             }, true);
             EffectManager.SimpleSoundEffect(FourTailsContent.slamSound.index, point, true);
             ShakeEmitter.CreateSimpleShakeEmitter(point, new Wave

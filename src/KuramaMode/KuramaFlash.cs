@@ -107,7 +107,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 if (depth < 0f || depth > distance + body.radius) continue;
                 if (depth >= pickedDepth) continue;
                 Vector3 lateral = offset - way * depth;
-                if (lateral.magnitude > body.radius + 1.2f) continue;
+                if (lateral.magnitude > body.radius + KuramaStaticValues.flashBumpWidth) continue;
                 // Walls are tested only up to the body's near rim. Max keeps the length at zero or
                 // more when Kurama stands inside that radius.
                 if (!Clear(center, center + way * Mathf.Max(0f, depth - body.radius))) continue;
@@ -129,11 +129,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             // The follow-through runs on from the struck body, flattened to the
             // aim's horizontal direction where there is one.
             Vector3 reach = picked.healthComponent.body.corePosition;
-            Vector3 swayed = new Vector3(way.x, 0f, way.z);
+            Vector3 flatAim = new Vector3(way.x, 0f, way.z);
             // The horizontal part exceeds 0.5 only when the aim is less than 60° from level.
             // Steeper aims sweep along the full 3D aim.
-            bool flat = swayed.magnitude > 0.5f;
-            Vector3 sweep = flat ? swayed.normalized : way;
+            bool flat = flatAim.magnitude > 0.5f;
+            Vector3 sweep = flat ? flatAim.normalized : way;
             float reachTail = Reach(reach, sweep, DashDistance);
 
             // Other bodies inside a cone widening along the follow-through, in
@@ -144,15 +144,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 CharacterBody body = candidate.healthComponent.body;
                 Vector3 offset = body.corePosition - reach;
                 // On a flat sweep, bodies more than 8 above or below the struck core are ignored.
-                if (flat && Mathf.Abs(offset.y) > 8f) continue;
+                if (flat && Mathf.Abs(offset.y) > KuramaStaticValues.flashConeHeight) continue;
                 Vector3 measured = flat ? new Vector3(offset.x, 0f, offset.z) : offset;
-                float ahead1 = Vector3.Dot(measured, sweep);
-                if (ahead1 < -3f || ahead1 > reachTail + body.radius) continue;
+                float alongSweep = Vector3.Dot(measured, sweep);
+                if (alongSweep < -KuramaStaticValues.flashConeBack || alongSweep > reachTail + body.radius) continue;
                 // The allowed sideways spread grows with distance along the sweep. At 10 ahead
                 // with radius 1 it is 3 + 3.5 + 1 = 7.5.
-                float depth = 3f + 0.35f * Mathf.Max(0f, ahead1) + body.radius;
-                Vector3 lateral = measured - sweep * ahead1;
-                if (lateral.magnitude > depth) continue;
+                float maxLateral = KuramaStaticValues.flashConeWidth + KuramaStaticValues.flashConeSpread * Mathf.Max(0f, alongSweep) + body.radius;
+                Vector3 lateral = measured - sweep * alongSweep;
+                if (lateral.magnitude > maxLateral) continue;
                 if (!Clear(reach, body.corePosition)) continue;
                 behind.Add(candidate);
             }
@@ -170,19 +170,19 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             }
 
             // He follows through past the last body, stopping short of any wall.
-            Vector3 get = reach + sweep * reachTail;
-            Vector3 advance = get - at;
+            Vector3 tailEnd = reach + sweep * reachTail;
+            Vector3 advance = tailEnd - at;
             float length = advance.magnitude;
-            if (length > 0.1f && Physics.SphereCast(at, RodRadius, advance / length, out RaycastHit hit, length, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
-                get = at + (advance / length) * Mathf.Max(0f, hit.distance - RodRadius);
+            if (length > 0.1f && Physics.SphereCast(at, RodRadius, advance / length, out RaycastHit hit, length, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+                tailEnd = at + (advance / length) * Mathf.Max(0f, hit.distance - RodRadius);
             // A flat follow-through may drop onto ground up to 12 below; an aimed one snaps only
             // within the default 1.2.
-            stops.Add(flat ? Grounded(get - coreOffset, 12f) : Grounded(get - coreOffset));
+            stops.Add(flat ? Grounded(tailEnd - coreOffset, 12f) : Grounded(tailEnd - coreOffset));
         }
 
         // How far one can go from along the direction before hitting the world.
         private static float Reach(Vector3 from, Vector3 direction, float distance) {
-            if (Physics.SphereCast(from, 0.4f, direction, out RaycastHit hit, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.SphereCast(from, 0.4f, direction, out RaycastHit hit, distance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 return Mathf.Max(0f, hit.distance - RodRadius);
             return distance;
         }
@@ -235,7 +235,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (direction.sqrMagnitude < 0.01f) direction = transform.forward;
             // The stop sits one unit outside the rim. For a radius of 1.5 it is 2.5 from the
             // enemy's core, horizontally.
-            return enemy.corePosition - direction.normalized * (enemy.radius + 1f);
+            return enemy.corePosition - direction.normalized * (enemy.radius + KuramaStaticValues.flashStandOff);
         }
 
         private static bool Clear(Vector3 from, Vector3 to) {
@@ -243,13 +243,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             float distance = delta.magnitude;
             // Spans under 0.1 count as clear, which also keeps the division below from using a
             // near-zero length.
-            return distance < 0.1f || !Physics.SphereCast(from, 0.3f, delta / distance, out _, distance, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
+            return distance < 0.1f || !Physics.SphereCast(from, RodRadius, delta / distance, out _, distance, LayerIndex.world.mask, QueryTriggerInteraction.Ignore);
         }
 
         // The ground under feet if there is any within below, otherwise feet exactly.
         private static Vector3 Grounded(Vector3 feet, float below = 1.2f) {
             // The ray starts one unit above feet, so ground up to one unit higher is also found.
-            if (Physics.Raycast(feet + Vector3.up, Vector3.down, out RaycastHit hit, below + 1f, (int)LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
+            if (Physics.Raycast(feet + Vector3.up, Vector3.down, out RaycastHit hit, below + 1f, LayerIndex.world.mask, QueryTriggerInteraction.Ignore))
                 return hit.point;
             return feet;
         }
@@ -410,7 +410,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             if (enemy && enemy.mainHurtBox) seats.Add(enemy.mainHurtBox);
 
             // entityPrecise with Collide is needed to reach hurtbox colliders, which are triggers.
-            if (UnityEngine.Physics.OverlapSphere(center, StrikeRadius, (int)LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide) is Collider[] near) {
+            if (UnityEngine.Physics.OverlapSphere(center, StrikeRadius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide) is Collider[] near) {
                 foreach (Collider area in near) {
                     HurtBox hurtBox = area.GetComponent<HurtBox>();
                     if (!hurtBox || !hurtBox.healthComponent || pending.Contains(hurtBox.healthComponent)) continue;

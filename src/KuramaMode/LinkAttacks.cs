@@ -25,7 +25,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             base.OnEnter();
             // Attack speed shortens the wind-up but never lengthens it. At attack speed 1 the
             // divisor is 1, giving 0.22 s. At 3 it is 2, giving 0.11 s.
-            formTime = 0.22f / Mathf.Max(1f, attackSpeedStat * 0.5f + 0.5f);
+            formTime = LinkStaticValues.miniFormDuration / Mathf.Max(1f, attackSpeedStat * 0.5f + 0.5f);
             if (isAuthority)
             {
                 var weapon = EntityStateMachine.FindByCustomName(gameObject, "Weapon");
@@ -116,7 +116,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 }
                 // Without ungrounding, the motor would keep the character on the ground and an
                 // upward dash would not leave it.
-                if (characterMotor && direction.y > liftOff) characterMotor.Motor.ForceUnground(liftOff);
+                if (characterMotor && direction.y > liftOff) characterMotor.Motor.ForceUnground(0.1f);
             }
             // This runs on every peer. Non-authority peers get direction and fromAir through
             // OnDeserialize.
@@ -153,15 +153,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 // the dash.
                 characterMotor.velocity = direction * speed;
             }
-            var forward = characterBody.corePosition + direction * 1.3f;
-            var tip = ball ? ball.transform.position : forward;
+            var ahead = characterBody.corePosition + direction * LinkStaticValues.miniThrustReach;
+            var tip = ball ? ball.transform.position : ahead;
             Vector3 surface;
             // World contact is checked before enemies, so a wall hit wins over an enemy in reach.
             if (TouchesWorld(out surface)) { Strike(surface, false, null); return; }
             // The ball tip is tried first, then the point 1.3 units ahead of the body.
-            var victim = Victim(tip) ?? Victim(forward);
-            if (victim != null) { Strike(forward, true, victim); return; }
-            if (fixedAge >= 20f / 56f) Strike(forward, false, null);
+            var victim = Victim(tip) ?? Victim(ahead);
+            if (victim != null) { Strike(ahead, true, victim); return; }
+            if (fixedAge >= 20f / 56f) Strike(ahead, false, null);
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             GameObject best = null;
             float bestDistance = float.MaxValue;
             var team = GetTeam();
-            foreach (var collider in Physics.OverlapSphere(point, 1.5f, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
+            foreach (var collider in Physics.OverlapSphere(point, LinkStaticValues.miniContactRadius, LayerIndex.entityPrecise.mask, QueryTriggerInteraction.Collide))
             {
                 var hurtBox = collider.GetComponent<HurtBox>();
                 if (!hurtBox || !hurtBox.healthComponent || !hurtBox.healthComponent.alive) continue;
@@ -207,7 +207,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         {
             struck = true;
             // Cuts velocity to a tenth so the character does not carry dash speed into the strike.
-            if (characterMotor) characterMotor.velocity *= liftOff;
+            if (characterMotor) characterMotor.velocity *= 0.1f;
             outer.SetNextState(new LinkMiniStrike { point = point, onEnemy = onEnemy, victim = victim, direction = direction });
         }
 
@@ -267,7 +267,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 frozen = true;
             }
             // Deals 5× damageStat. A victim is passed only when the dash hit an enemy.
-            if (NetworkServer.active) LinkMiniZone.Spawn(gameObject, GetTeam(), point, damageStat * 5f, RollCrit(), onEnemy ? victim : null, direction);
+            if (NetworkServer.active) LinkMiniZone.Spawn(gameObject, GetTeam(), point, damageStat * LinkStaticValues.miniDamageCoefficient, RollCrit(), onEnemy ? victim : null, direction);
             if (isAuthority && characterMotor)
             {
                 characterMotor.moveDirection = Vector3.zero;
@@ -279,14 +279,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void FixedUpdate()
         {
             base.FixedUpdate();
-            if (frozen && fixedAge >= 0.07f) Unfreeze();
+            if (frozen && fixedAge >= LinkStaticValues.miniStrikeFreeze) Unfreeze();
             if (isAuthority && characterMotor) characterMotor.moveDirection = Vector3.zero;
-            if (isAuthority && onEnemy && fixedAge >= 0.1f)
+            if (isAuthority && onEnemy && fixedAge >= LinkStaticValues.miniRecoilStart)
             {
                 outer.SetNextState(new LinkMiniRecoil { direction = direction });
                 return;
             }
-            if (isAuthority && fixedAge >= 0.42f) outer.SetNextStateToMain();
+            if (isAuthority && fixedAge >= LinkStaticValues.miniStrikeDuration) outer.SetNextStateToMain();
         }
 
         void Unfreeze()
@@ -342,7 +342,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         public override void OnEnter()
         {
             base.OnEnter();
-            PlayCrossfade("FullBody, Override", "LinkMiniRecoil", "Roll.playbackRate", 0.55f, 0.05f);
+            PlayCrossfade("FullBody, Override", "LinkMiniRecoil", "Roll.playbackRate", LinkStaticValues.miniRecoilDuration, 0.05f);
             if (characterDirection)
             {
                 var face = direction;
@@ -359,7 +359,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 // Ungrounding keeps the 7 units of upward speed from being cancelled by ground
                 // snapping.
                 characterMotor.Motor.ForceUnground(0.1f);
-                characterMotor.velocity = back * 13f + Vector3.up * 7f;
+                characterMotor.velocity = back * LinkStaticValues.miniRecoilSpeed + Vector3.up * LinkStaticValues.miniRecoilUp;
             }
         }
 
@@ -375,7 +375,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!isAuthority) return;
             if (characterMotor) characterMotor.moveDirection = Vector3.zero;
             // Ends at 0.55 s, or from 0.35 s onward as soon as the character lands.
-            if (fixedAge >= 0.55f || fixedAge > 0.35f && characterMotor && characterMotor.isGrounded) outer.SetNextStateToMain();
+            if (fixedAge >= LinkStaticValues.miniRecoilDuration || fixedAge > 0.35f && characterMotor && characterMotor.isGrounded) outer.SetNextStateToMain();
         }
 
         public override void OnExit()
@@ -406,7 +406,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
     {
         public static GameObject Hold(EntityState state, float size)
         {
-            var ball = BossVfx.BijuuBall(null, 0.32f);
+            var ball = BossVfx.BijuuBall(null, LinkStaticValues.miniHeldRadius);
             if (ball) ball.transform.localScale = Vector3.one * size;
             return ball;
         }
@@ -452,7 +452,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                     position = ray.origin,
                     rotation = Util.QuaternionSafeLookRotation(ray.direction),
                     owner = gameObject,
-                    damage = damageStat * 5f,
+                    damage = damageStat * LinkStaticValues.miniDamageCoefficient,
                     force = 0f,
                     crit = RollCrit(),
                     damageColorIndex = DamageColorIndex.Default

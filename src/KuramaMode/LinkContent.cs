@@ -36,7 +36,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         static AssetBundle bundle;
 
         // Form phase off the Mastery: 0 is Kurama's Chakra Mode, 1 is the Link Mode, from twenty Mastery on.
-        public static int Stage(CharacterBody body) => FormMastery.Level(body) >= 20 ? 1 : 0;
+        public static int Stage(CharacterBody body) => FormMastery.Level(body) >= LinkStaticValues.linkLevel ? 1 : 0;
         /// <summary>
         /// Link needs both the transformation and mastery of at least 20; mastery alone does
         /// nothing.
@@ -75,7 +75,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
         static void Wire(FormDefinition definition)
         {
             if (definition == null) { Log.Error("the Kurama Link Mode: no Kurama Chakra Mode to add it to"); return; }
-            string p = "QUANENIA_NARUTOSHIPPUDEN_";
+            string prefix = "QUANENIA_NARUTOSHIPPUDEN_";
             // These are captured now, so phase 0 keeps the Chakra Mode camera even after the
             // definition is changed below.
             var chakraCamera = definition.cameraPosition;
@@ -91,8 +91,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             definition.cameraOf = body => Stage(body) == 1 ? (new Vector3(0f, 0.5f, -12.5f), 1.6f) : (chakraCamera, chakraPivot);
             // Phase 0 reuses the icon the definition already holds at this point.
             definition.phaseIcons = new[] { definition.icon, formIcon };
-            definition.phaseNameTokens = new[] { null, p + "LINK_NAME" };
-            definition.phaseDescriptionTokens = new[] { null, p + "LINK_DESCRIPTION" };
+            definition.phaseNameTokens = new[] { null, prefix + "LINK_NAME" };
+            definition.phaseDescriptionTokens = new[] { null, prefix + "LINK_DESCRIPTION" };
             definition.onPhaseChanged = OnPhaseChanged;
         }
 
@@ -112,7 +112,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             if (!sender) return;
             // Buff armour stacks with the Link bonus, so Bijuu guard inside the Link gives 120
             // armour.
-            if (allyCloakBuff && sender.HasBuff(allyCloakBuff)) args.armorAdd += 30f;
+            if (allyCloakBuff && sender.HasBuff(allyCloakBuff)) args.armorAdd += LinkStaticValues.allyCloakArmor;
             // A reduction add of 1 doubles the speed divisor, so the head guard halves movement
             // speed.
             if (headGuardBuff && sender.HasBuff(headGuardBuff)) args.moveSpeedReductionMultAdd += 1f;
@@ -126,33 +126,33 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             if (InLink(sender))
             {
-                args.armorAdd += 20f;
+                args.armorAdd += LinkStaticValues.linkArmor;
             }
         }
 
         static void CreateSkills()
         {
-            string p = "QUANENIA_NARUTOSHIPPUDEN_";
-            combo = Skills.CreateSkillDef<SlotSteppedSkillDef>(new SkillDefInfo("NarutoShippudenLinkCombo", p + "LINK_COMBO_NAME",
-                p + "LINK_COMBO_DESCRIPTION", Icon("texLinkComboIcon", "texKuramaFlurryIcon"), new SerializableEntityStateType(typeof(LinkPrimary)), "Weapon", true));
+            string prefix = "QUANENIA_NARUTOSHIPPUDEN_";
+            combo = Skills.CreateSkillDef<SlotSteppedSkillDef>(new SkillDefInfo("NarutoShippudenLinkCombo", prefix + "LINK_COMBO_NAME",
+                prefix + "LINK_COMBO_DESCRIPTION", Icon("texLinkComboIcon", "texKuramaFlurryIcon"), new SerializableEntityStateType(typeof(LinkPrimary)), "Weapon", true));
             // Five steps match the five entries LinkCombo clamps its index to; a higher count
             // would repeat the crush.
             combo.stepCount = 5;
             combo.stepGraceDuration = 0.6f;
             // Runs on the Body machine rather than Weapon. Two charges are held, and one comes
             // back every 4 s.
-            miniBall = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkMiniBijuu", skillNameToken = p + "LINK_MINI_NAME",
-                skillDescriptionToken = p + "LINK_MINI_DESCRIPTION", skillIcon = Icon("texLinkMiniIcon", "texKuramaRasenranganIcon"),
+            miniBall = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkMiniBijuu", skillNameToken = prefix + "LINK_MINI_NAME",
+                skillDescriptionToken = prefix + "LINK_MINI_DESCRIPTION", skillIcon = Icon("texLinkMiniIcon", "texKuramaRasenranganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkMiniForm)), activationStateMachineName = "Body",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 4f, baseMaxStock = 2, rechargeStock = 1, requiredStock = 1, stockToConsume = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = false });
-            kuramaHead = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkHead", skillNameToken = p + "LINK_HEAD_NAME",
-                skillDescriptionToken = p + "LINK_HEAD_DESCRIPTION", skillIcon = Icon("texLinkHeadIcon", "texKuramaFlashIcon"),
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.miniCooldown, baseMaxStock = LinkStaticValues.miniCharges, rechargeStock = 1, requiredStock = 1, stockToConsume = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = false });
+            kuramaHead = Skills.CreateSkillDef(new SkillDefInfo { skillName = "NarutoShippudenLinkHead", skillNameToken = prefix + "LINK_HEAD_NAME",
+                skillDescriptionToken = prefix + "LINK_HEAD_DESCRIPTION", skillIcon = Icon("texLinkHeadIcon", "texKuramaFlashIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkHeadGuard)), activationStateMachineName = "Weapon",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 8f, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
-            bijuu = Skills.CreateSkillDef<LinkBijuuSkillDef>(new SkillDefInfo { skillName = "NarutoShippudenLinkBijuu", skillNameToken = p + "LINK_BIJUU_NAME",
-                skillDescriptionToken = p + "LINK_BIJUU_DESCRIPTION", skillIcon = Icon("texLinkBijuuIcon", "texKuramaRasenkyuganIcon"),
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.headCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
+            bijuu = Skills.CreateSkillDef<LinkBijuuSkillDef>(new SkillDefInfo { skillName = "NarutoShippudenLinkBijuu", skillNameToken = prefix + "LINK_BIJUU_NAME",
+                skillDescriptionToken = prefix + "LINK_BIJUU_DESCRIPTION", skillIcon = Icon("texLinkBijuuIcon", "texKuramaRasenkyuganIcon"),
                 activationState = new SerializableEntityStateType(typeof(LinkBijuuCharge)), activationStateMachineName = "Weapon",
-                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = 12f, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
+                interruptPriority = InterruptPriority.PrioritySkill, baseRechargeInterval = LinkStaticValues.bijuuCooldown, baseMaxStock = 1, isCombatSkill = true, mustKeyPress = true, cancelSprintingOnActivation = true });
             // May be null, in which case the skill shows its normal icon.
             bijuu.comboIcon = Icon("texLinkBijuuComboIcon", null);
         }
@@ -201,8 +201,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             }
             miniBurstEffect = Effect<LinkMiniBurstLook>("NarutoShippudenLinkMiniBurst", 3f);
             bijuuFlightEffect = Effect<LinkBijuuFlightLook>("NarutoShippudenLinkBijuuFlight", 6f);
-            miniProjectile = BallProjectile("NarutoShippudenLinkMiniBijuu", 0.45f, 75f, 70f, false);
-            quickProjectile = BallProjectile("NarutoShippudenLinkQuickBijuu", 0.6f, 90f, 90f, true);
+            miniProjectile = BallProjectile("NarutoShippudenLinkMiniBijuu", LinkStaticValues.miniBallRadius, LinkStaticValues.miniSpeed, LinkStaticValues.miniRange, false);
+            quickProjectile = BallProjectile("NarutoShippudenLinkQuickBijuu", LinkStaticValues.bijuuQuickRadius, LinkStaticValues.bijuuQuickSpeed, LinkStaticValues.bijuuRange, true);
         }
 
         static GameObject Effect<T>(string name, float lifetime) where T : MonoBehaviour
@@ -212,8 +212,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             GameObject source = new GameObject(name);
             GameObject effect = PrefabAPI.InstantiateClone(source, name, false);
             Object.Destroy(source);
-            var destroy = effect.AddComponent<DestroyOnTimer>();
-            destroy.duration = lifetime;
+            effect.AddComponent<DestroyOnTimer>().duration = lifetime;
             effect.AddComponent<NetworkIdentity>();
             var attributes = effect.AddComponent<VFXAttributes>();
             attributes.vfxPriority = VFXAttributes.VFXPriority.Always;
@@ -240,8 +239,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             vfxAttributes.DoNotPool = true;
             vfxAttributes.vfxPriority = VFXAttributes.VFXPriority.Always;
             // Blocks until the fireball asset has loaded.
-            GameObject tailedBallHuge = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_LemurianBruiser.LemurianBigFireball_prefab).WaitForCompletion();
-            if (!tailedBallHuge)
+            GameObject fireballPrefab = Addressables.LoadAssetAsync<GameObject>(RoR2BepInExPack.GameAssetPathsBetter.RoR2_Base_LemurianBruiser.LemurianBigFireball_prefab).WaitForCompletion();
+            if (!fireballPrefab)
             {
                 Log.Error("the Kurama Link Mode: no Elder Lemurian fireball to build its Tailed Beast Balls on");
                 // Returning here leaves the projectile field null, and nothing is registered for
@@ -249,7 +248,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 return null;
             }
             // The projectile is network-registered, while its ghost is local only.
-            GameObject ball = PrefabAPI.InstantiateClone(tailedBallHuge, name, true);
+            GameObject ball = PrefabAPI.InstantiateClone(fireballPrefab, name, true);
             var ballController = ball.GetComponent<ProjectileController>();
             if (ballController)
             {
@@ -284,7 +283,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
                 {
                     explosion = ball.AddComponent<ProjectileImpactExplosion>();
                 }
-                explosion.blastRadius = 7f;
+                explosion.blastRadius = LinkStaticValues.bijuuQuickBlastRadius;
                 explosion.blastDamageCoefficient = 1f;
                 explosion.blastProcCoefficient = 1f;
                 // With no falloff, every target within the 7 m radius takes full damage.
@@ -418,7 +417,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             {
                 // Only the authority aims the lunge. Elsewhere it stays zero, so FixedUpdate moves
                 // nothing.
-                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), 16f, 25f, 1.8f, 9f);
+                lunge = AirFollow.Lunge(characterBody, GetAimRay(), GetTeam(), LinkStaticValues.comboLungeRange, LinkStaticValues.comboLungeAngle, LinkStaticValues.comboLungeStop, LinkStaticValues.comboLungeMax);
             }
             // The ground lunge is kept flat so it never lifts or sinks the character.
             lunge.y = 0f;
@@ -495,7 +494,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode
             int beat = Mathf.Clamp(swingIndex, 0, 2);
             hitboxGroupName = "FourAirGroup";
             damageType = DamageTypeCombo.GenericPrimary;
-            damageCoefficient = 1.8f;
+            damageCoefficient = LinkStaticValues.airDamageCoefficient;
             procCoefficient = 1f;
             pushForce = 200f;
             bonusForce = Vector3.zero;
