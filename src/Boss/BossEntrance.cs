@@ -101,7 +101,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				{
 					// 4 clones plus 2 for each extra living player, e.g. 3 players give 8; without
 					// a run it counts as one player.
-					int extra = 4 + 2 * Mathf.Max(0,
+					int extra = NarutoBossValues.armyClones + NarutoBossValues.armyPerPlayer * Mathf.Max(0,
 						(Run.instance ? Run.instance.livingPlayerCount : 1) - 1);
 					var spots = NarutoBossClones.ArmySpots(base.characterBody, extra, out var idol);
 					foreach (var spot in spots)

@@ -96,15 +96,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             characterBody.subtitleNameToken = TOKEN + "SUBTITLE";
             // Stats grow by the level value per level after the first. For example, at level 11
             // max health is 2800 + 840 * 10 = 11200.
-            characterBody.baseMaxHealth = 2800f;
-            characterBody.levelMaxHealth = 840f;
+            characterBody.baseMaxHealth = NarutoBossValues.maxHealth;
+            characterBody.levelMaxHealth = NarutoBossValues.levelHealth;
             characterBody.baseRegen = 0f;
             characterBody.levelRegen = 0f;
-            characterBody.baseArmor = 20f;
+            characterBody.baseArmor = NarutoBossValues.armor;
             characterBody.levelArmor = 0f;
-            characterBody.baseDamage = 16f;
-            characterBody.levelDamage = 3.2f;
-            characterBody.baseMoveSpeed = 12f;
+            characterBody.baseDamage = NarutoBossValues.damage;
+            characterBody.levelDamage = NarutoBossValues.levelDamage;
+            characterBody.baseMoveSpeed = NarutoBossValues.moveSpeed;
             characterBody.levelMoveSpeed = 0f;
             characterBody.baseJumpCount = 1;
             characterBody.isChampion = true;
@@ -120,14 +120,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // The model, the direct children's offsets and the capsule are all scaled by the same
             // 2.5 so the collider matches the visible size. For example, a radius of 0.5 becomes
             // 1.25.
-            if (modelLocator && modelLocator.modelTransform) modelLocator.modelTransform.localScale *= 2.5f;
+            if (modelLocator && modelLocator.modelTransform) modelLocator.modelTransform.localScale *= NarutoBossValues.scale;
             // Only direct children are moved. Deeper transforms follow their parents.
-            foreach (Transform child in bodyPrefab.transform) child.localPosition *= 2.5f;
+            foreach (Transform child in bodyPrefab.transform) child.localPosition *= NarutoBossValues.scale;
             KinematicCharacterController.KinematicCharacterMotor motor = bodyPrefab.GetComponent<KinematicCharacterController.KinematicCharacterMotor>();
-            if (motor && motor.Capsule) motor.SetCapsuleDimensions(motor.CurrentCapsuleRadius * 2.5f, motor.CurrentCapsuleHeight * 2.5f, motor.CurrentCapsuleYOffset * 2.5f);
+            if (motor && motor.Capsule) motor.SetCapsuleDimensions(motor.CurrentCapsuleRadius * NarutoBossValues.scale, motor.CurrentCapsuleHeight * NarutoBossValues.scale, motor.CurrentCapsuleYOffset * NarutoBossValues.scale);
             CharacterMotor characterMotor = bodyPrefab.GetComponent<CharacterMotor>();
             // A large mass makes knockback move the boss very little.
-            if (characterMotor) characterMotor.mass = 3000f;
+            if (characterMotor) characterMotor.mass = NarutoBossValues.mass;
 
             SetStateOnHurt setStateOnHurt = bodyPrefab.GetComponent<SetStateOnHurt>();
             if (setStateOnHurt)
@@ -291,7 +291,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // bonuses.
             if (IsFourTails(sender))
             {
-                args.armorAdd += 10f;
+                args.armorAdd += NarutoBossValues.fourArmor;
                 args.damageMultAdd += 0.2f;
                 args.moveSpeedMultAdd += 0.33f;
             }

@@ -86,7 +86,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             machine = EntityStateMachine.FindByCustomName(gameObject, "Body");
             var now = Time.fixedTime;
-            ready[Pattern.Army] = now + 30f;
+            ready[Pattern.Army] = now + NarutoBossValues.armyCooldown;
             // The first pattern comes 11.4 to 14.4 seconds after start. Army is held back for
             // thirty seconds even then.
             nextPattern = now + 0.9f + 2.5f + Random.Range(8f, 11f);
@@ -117,7 +117,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             var now = Time.fixedTime;
             // Damage older than ten seconds, or from a destroyed body, drops out before Pick sums
             // it.
-            hurts.RemoveAll(hurt => now - hurt.at > 10f || !hurt.who);
+            hurts.RemoveAll(hurt => now - hurt.at > NarutoBossValues.damageMemory || !hurt.who);
 
             // Nothing while the phase is changing, another state runs or waits, the body is
             // immune, or its AI is switched off.
@@ -147,12 +147,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 nextPattern = now + (stage > 0 ? Random.Range(7f, 10f)
                     : phase == 1 ? Random.Range(8f, 11f) : Random.Range(7f, 10f));
                 // The basic attack waits at least 1.5 s after a pattern.
-                nextBasic = Mathf.Max(nextBasic, now + 1.5f);
+                nextBasic = Mathf.Max(nextBasic, now + NarutoBossValues.patternRest);
             }
             if (basicRunning) // the basic attack has ended
             {
                 basicRunning = false;
-                nextBasic = Mathf.Max(nextBasic, now + (stage > 0 ? 1.4f : phase == 1 ? 1.6f : 1.3f));
+                nextBasic = Mathf.Max(nextBasic, now + (stage > 0 ? NarutoBossKcmValues.basicRest : phase == 1 ? NarutoBossValues.basicRest1 : NarutoBossValues.basicRest2));
             }
 
             var arena = KizunaArena.current;
@@ -160,7 +160,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Aim(target);
             if (!target) return;
 
-            if (phase == 1 && !talked && Life() <= 0.1f)
+            if (phase == 1 && !talked && Life() <= NarutoBossValues.talkBelow)
             {
                 talked = true;
                 Begin(Pattern.Talk, now);
@@ -171,10 +171,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             var onFooting = Footing(target, now, out var ground);
             var apart = BossStrike.Flat(ground - body.footPosition).magnitude;
             // A height gap of up to six metres counts as the same level.
-            var level = Mathf.Abs(ground.y - body.footPosition.y) <= 6f;
+            var level = Mathf.Abs(ground.y - body.footPosition.y) <= NarutoBossValues.levelHeight;
             // A target with footing on another level, too far away, or no longer being closed in on
             // is leapt after once it has stayed so for a moment.
-            if (!(onFooting && (!level || apart > 30f || Stuck(now, apart))))
+            if (!(onFooting && (!level || apart > NarutoBossValues.leapDistance || Stuck(now, apart))))
             {
                 apartSince = -1f;
             }
@@ -182,7 +182,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 apartSince = now;
             }
-            else if (now - apartSince >= (phase == 1 ? 1.2f : 0.8f) && now >= nextLeap)
+            else if (now - apartSince >= (phase == 1 ? NarutoBossValues.chaseDelay1 : NarutoBossValues.chaseDelay2) && now >= nextLeap)
             {
                 apartSince = -1f;
                 // Only phase one on the same level within 55 m catapults. That starts a pattern,
@@ -191,7 +191,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     Begin(Pattern.Catapult, now);
                 else
                 {
-                    nextLeap = now + 4f;
+                    nextLeap = now + NarutoBossValues.leapCooldown;
                     Log.Info($"the rival leaps after {target.GetDisplayName()} ({(level ? "far" : "another level")}, {apart:0} m)");
                     // Outside phase one with no stage, the fox leaps chase the target's object;
                     // otherwise the leap aims at the ground point found above.
@@ -211,7 +211,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (elite != Pattern.None) { Begin(elite, now); return; }
             }
             // Reach grows with the target's size: a 2 m radius gives 11 m.
-            if (level && apart < 9f + target.radius && now >= nextBasic)
+            if (level && apart < NarutoBossValues.basicReach + target.radius && now >= nextBasic)
             {
                 basicRunning = true;
                 // basicStep alternates the claws between steps 0 and 1.
@@ -233,7 +233,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // Only one airborne body is tracked, so switching target restarts the three-second
             // clock.
             if (airborne != of) { airborne = of; airSince = now; }
-            if (now - airSince > 3f) return false;
+            if (now - airSince > NarutoBossValues.airSettle) return false;
 
             // The cast starts half a metre above the feet so it cannot begin inside the ground.
             // The tuple writes the hit point into ground only when the cast hits; on a miss ground
@@ -257,7 +257,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return false;
             }
             // Within twelve metres it is never stuck, however long it stalls.
-            return distance > 12f && now - nearestAt > 3f;
+            return distance > 12f && now - nearestAt > NarutoBossValues.stuckTime;
         }
 
         // Whether any of the master's AI is enabled.
@@ -297,7 +297,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // seconds ago or has at least sixty percent of the top damage. For example, 600
             // against a top of 900 is kept, since 600 >= 540; 500 is not.
             if (target && biggest != target && BossStrike.Foe(target, team)
-                && (now - pickedAt < 4f || (hurt.TryGetValue(target, out var mine) ? mine : 0f) >= biggestHurt * 0.6f))
+                && (now - pickedAt < NarutoBossValues.targetHold || (hurt.TryGetValue(target, out var mine) ? mine : 0f) >= biggestHurt * NarutoBossValues.targetSwitchShare))
                 return target;
 
             // The four-second hold restarts only on an actual switch.
@@ -379,14 +379,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (Ready(Pattern.KcmOrbs, now) && (!NarutoBossKcm.orbsBuff || body.GetBuffCount(NarutoBossKcm.orbsBuff) == 0))
                     choices.Add(Pattern.KcmOrbs);
                 // KcmBall waits at least twelve seconds into the phase.
-                if (level && Ready(Pattern.KcmBall, now) && now - phaseAt >= 12f && distance <= 30f)
+                if (level && Ready(Pattern.KcmBall, now) && now - phaseAt >= NarutoBossKcmValues.ballFirstAfter && distance <= 30f)
                     choices.Add(Pattern.KcmBall);
-                if (Ready(Pattern.KcmClones, now) && NarutoBossKcm.GoldenClones(body).Count < 3)
+                if (Ready(Pattern.KcmClones, now) && NarutoBossKcm.GoldenClones(body).Count < NarutoBossKcmValues.clonesMax)
                     choices.Add(Pattern.KcmClones);
             }
             else if (stage == 2)
             {
-                if (life <= 0.66f && Ready(Pattern.LinkBijuu, now))
+                if (life <= NarutoBossKcmValues.bijuuBelow && Ready(Pattern.LinkBijuu, now))
                     choices.Add(Pattern.LinkBijuu);
                 if (level && Ready(Pattern.LinkHead, now) && distance <= 25f)
                     choices.Add(Pattern.LinkHead);
@@ -397,36 +397,36 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 if (level && NarutoBossClones.Of(body, BossCloneRole.Role.Army).Count < 2 && Ready(Pattern.Army, now))
                     return Pattern.Army; // the opening gambit
-                if (life <= 0.66f && arena != null && Ready(Pattern.Squads, now))
+                if (life <= NarutoBossValues.squadsBelow && arena != null && Ready(Pattern.Squads, now))
                     choices.Add(Pattern.Squads);
-                if (level && Ready(Pattern.Big, now) && distance >= 8f && distance <= 40f)
+                if (level && Ready(Pattern.Big, now) && distance >= NarutoBossValues.bigMinDistance && distance <= NarutoBossValues.bigMaxDistance)
                     choices.Add(Pattern.Big);
-                if (level && life <= 0.66f && Ready(Pattern.Rendan, now) && distance <= 30f)
+                if (level && life <= NarutoBossValues.rendanBelow && Ready(Pattern.Rendan, now) && distance <= NarutoBossValues.rendanRange)
                     choices.Add(Pattern.Rendan);
-                if (level && Ready(Pattern.Fuma, now) && distance >= 15f)
+                if (level && Ready(Pattern.Fuma, now) && distance >= NarutoBossValues.fumaMinDistance)
                     choices.Add(Pattern.Fuma);
-                if (life <= 0.33f && Ready(Pattern.Sky, now)) // a third of his life
+                if (life <= NarutoBossValues.skyBelow && Ready(Pattern.Sky, now)) // a third of his life
                     choices.Add(Pattern.Sky);
-                if (level && life <= 0.75f && Ready(Pattern.RasenShuriken, now) && distance >= 6f && distance <= 40f)
+                if (level && life <= NarutoBossValues.rasenShurikenBelow && Ready(Pattern.RasenShuriken, now) && distance >= NarutoBossValues.rasenShurikenMinDistance && distance <= NarutoBossValues.rasenShurikenMaxDistance)
                     choices.Add(Pattern.RasenShuriken);
                 if (Ready(Pattern.CloneRasengan, now) && ClonesNear(target)) choices.Add(Pattern.CloneRasengan);
-                if (level && Ready(Pattern.HengeFuma, now) && distance >= 16f)
+                if (level && Ready(Pattern.HengeFuma, now) && distance >= NarutoBossValues.hengeFumaMinDistance)
                     choices.Add(Pattern.HengeFuma);
-                if (level && Ready(Pattern.Catapult, now) && distance >= 16f && distance <= 55f)
+                if (level && Ready(Pattern.Catapult, now) && distance >= NarutoBossValues.catapultMinDistance && distance <= NarutoBossValues.catapultMaxDistance)
                     choices.Add(Pattern.Catapult);
             }
             else
             {
                 // This skips the cooldown check, but Begin still starts the cooldown.
-                if (!forcedBijuu && life <= 0.2f) { forcedBijuu = true; return Pattern.Bijuu; } // once
-                if (life <= 0.5f && Ready(Pattern.Bijuu, now)) choices.Add(Pattern.Bijuu);
+                if (!forcedBijuu && life <= NarutoBossValues.bijuuForcedBelow) { forcedBijuu = true; return Pattern.Bijuu; } // once
+                if (life <= NarutoBossValues.bijuuBelow && Ready(Pattern.Bijuu, now)) choices.Add(Pattern.Bijuu);
                 if (level && Ready(Pattern.Sweep, now) && distance <= 30f) choices.Add(Pattern.Sweep);
                 if (level && Ready(Pattern.Slam, now) && distance <= 30f) choices.Add(Pattern.Slam); // the claw-slam
                 if (Ready(Pattern.Fox, now)) // the fox needs no level ground
                     choices.Add(Pattern.Fox);
                 if (level && Ready(Pattern.Roar, now))
                     choices.Add(Pattern.Roar);
-                if (level && Ready(Pattern.Hand, now) && distance >= 10f && distance <= 35f)
+                if (level && Ready(Pattern.Hand, now) && distance >= NarutoBossValues.handMinDistance && distance <= NarutoBossValues.handMaxDistance)
                     choices.Add(Pattern.Hand);
             }
             // A sole choice may repeat the last pattern.
@@ -439,14 +439,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         /// </summary>
         private static float Cooldown(Pattern pattern) => pattern switch
         {
-            Pattern.Army => 30f, Pattern.Squads => 40f, Pattern.Big => 25f,
-            Pattern.Rendan => 30f, Pattern.Fuma => 20f,
-            Pattern.Sky => 35f, Pattern.Sweep => 12f, Pattern.Slam => 10f, Pattern.Fox => 25f,
-            Pattern.Roar => 15f, Pattern.Hand => 18f, Pattern.Bijuu => 45f,
-            Pattern.RasenShuriken => 32f, Pattern.CloneRasengan => 24f, Pattern.HengeFuma => 22f,
-            Pattern.Catapult => 14f,
-            Pattern.KcmFlash => 14f, Pattern.KcmOrbs => 22f, Pattern.KcmClones => 28f, Pattern.KcmBall => 30f,
-            Pattern.LinkHead => 16f, Pattern.LinkMini => 12f, Pattern.LinkBijuu => 30f,
+            Pattern.Army => NarutoBossValues.armyCooldown, Pattern.Squads => NarutoBossValues.squadsCooldown, Pattern.Big => NarutoBossValues.bigCooldown,
+            Pattern.Rendan => NarutoBossValues.rendanCooldown, Pattern.Fuma => NarutoBossValues.fumaCooldown,
+            Pattern.Sky => NarutoBossValues.skyCooldown, Pattern.Sweep => NarutoBossValues.sweepCooldown, Pattern.Slam => NarutoBossValues.slamCooldown, Pattern.Fox => NarutoBossValues.foxCooldown,
+            Pattern.Roar => NarutoBossValues.roarCooldown, Pattern.Hand => NarutoBossValues.handCooldown, Pattern.Bijuu => NarutoBossValues.bijuuCooldown,
+            Pattern.RasenShuriken => NarutoBossValues.rasenShurikenCooldown, Pattern.CloneRasengan => NarutoBossValues.cloneRasenganCooldown, Pattern.HengeFuma => NarutoBossValues.hengeFumaCooldown,
+            Pattern.Catapult => NarutoBossValues.catapultCooldown,
+            Pattern.KcmFlash => NarutoBossKcmValues.flashCooldown, Pattern.KcmOrbs => NarutoBossKcmValues.orbsCooldown, Pattern.KcmClones => NarutoBossKcmValues.clonesCooldown, Pattern.KcmBall => NarutoBossKcmValues.ballCooldown,
+            Pattern.LinkHead => NarutoBossKcmValues.headCooldown, Pattern.LinkMini => NarutoBossKcmValues.miniCooldown, Pattern.LinkBijuu => NarutoBossKcmValues.bijuuCooldown,
             _ => 5f
         };
 

@@ -40,7 +40,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             string forced = NarutoBossKcm.forcedBranch;
             // A forced "four" always gives the Four-Tails, and "kcm" always gives Kurama.
             // Otherwise it is an even coin flip.
-            bool kcm = forced == "kcm" || (forced != "four" && Random.value < 0.5f);
+            bool kcm = forced == "kcm" || (forced != "four" && Random.value < NarutoBossKcmValues.kcmChance);
             Log.Info("the Naruto rival's second phase: " + (kcm ? "the Kurama branch" : "the Four-Tails"));
             // The Four-Tails keeps the boss's own settings. Only the Kurama branch changes them.
             if (!kcm) return;

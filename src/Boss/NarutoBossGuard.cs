@@ -39,7 +39,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (!health) return 1f;
                 // The cloak is 30% of full health, at least 1: 3000 for 10000 health. The floor
                 // keeps cloak / Full from dividing by zero.
-                return Mathf.Max(1f, health.fullHealth * 0.3f);
+                return Mathf.Max(1f, health.fullHealth * NarutoBossKcmValues.cloakShare);
             }
         }
 
@@ -66,7 +66,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             int stage = NarutoBossKcm.Stage(body);
             // Exposure in either mode, or being down, speeds his pace 2.5×.
-            rival.paceBoost = (stage > 0 && NarutoBossKcm.Exposed(body)) || NarutoBossMechanics.Down(body) ? 2.5f : 1f;
+            rival.paceBoost = (stage > 0 && NarutoBossKcm.Exposed(body)) || NarutoBossMechanics.Down(body) ? NarutoBossKcmValues.windowPace : 1f;
 
             if (stage != 1 || rival.changing)
             {
@@ -86,8 +86,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             cloak = Mathf.Min(cloak, Full);
 
             // the cloak knits back after three quiet seconds, in a second and a half
-            if (!broken && Time.fixedTime - lastHit >= 3f && cloak < Full)
-                cloak = Mathf.Min(Full, cloak + Full * Time.fixedDeltaTime / 1.5f);
+            if (!broken && Time.fixedTime - lastHit >= NarutoBossKcmValues.cloakRegenDelay && cloak < Full)
+                cloak = Mathf.Min(Full, cloak + Full * Time.fixedDeltaTime / NarutoBossKcmValues.cloakRegenTime);
 
             rival.SetGuard(broken ? 0f : cloak / Full, NarutoBossKcm.gold);
             cloakShown = true;
@@ -152,13 +152,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Vector3 facing = BossStrike.Flat(body.characterDirection ? body.characterDirection.forward : body.transform.forward);
             // An attacker within half a unit, or with no direction, counts as in front. The 75°
             // limit applies on each side, so the front spans 150°.
-            return toAttacker.sqrMagnitude < 0.25f || Vector3.Angle(facing, toAttacker) <= 75f;
+            return toAttacker.sqrMagnitude < 0.25f || Vector3.Angle(facing, toAttacker) <= NarutoBossKcmValues.guardHalfAngle;
         }
 
         private void Spark(Vector3 at, float scale)
         {
             // At most one spark every 0.12 seconds, so rapid hits don't flood effects.
-            if (Time.fixedTime - lastSpark < 0.12f) return;
+            if (Time.fixedTime - lastSpark < NarutoBossKcmValues.sparkEvery) return;
             lastSpark = Time.fixedTime;
             GameObject effect = KuramaMode.KuramaContent.flashEffect ? KuramaMode.KuramaContent.flashEffect : ShippudenAssets.hitSparkEffect;
             if (effect) EffectManager.SpawnEffect(effect, new EffectData { origin = at, scale = scale }, true);

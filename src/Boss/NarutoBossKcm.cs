@@ -128,17 +128,17 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 case 1: // the Chakra Mode: less health, more armor, damage and speed
                     // Health is multiplied while the others are added. For example, 10000 health
                     // becomes 6000 in the Chakra Mode and 8000 in the Link Mode.
-                    args.healthTotalMult *= 0.6f;
-                    args.armorAdd += 5f;
-                    args.damageMultAdd += 0.15f;
-                    args.moveSpeedMultAdd += 0.25f;
+                    args.healthTotalMult *= NarutoBossKcmValues.kcmHealth;
+                    args.armorAdd += NarutoBossKcmValues.kcmArmor;
+                    args.damageMultAdd += NarutoBossKcmValues.kcmDamage;
+                    args.moveSpeedMultAdd += NarutoBossKcmValues.kcmMoveSpeed;
                     break;
 
                 case 2: // the Link Mode
-                    args.healthTotalMult *= 0.8f;
-                    args.armorAdd += 10f;
-                    args.damageMultAdd += 0.25f;
-                    args.moveSpeedMultAdd += 0.17f;
+                    args.healthTotalMult *= NarutoBossKcmValues.linkHealth;
+                    args.armorAdd += NarutoBossKcmValues.linkArmor;
+                    args.damageMultAdd += NarutoBossKcmValues.linkDamage;
+                    args.moveSpeedMultAdd += NarutoBossKcmValues.linkMoveSpeed;
                     break;
             }
         }

@@ -44,7 +44,7 @@ public static class NarutoBossMechanics
         obj.transform.SetParent(model, false);
         obj.layer = LayerIndex.entityPrecise.intVal;
         var collider = obj.AddComponent<SphereCollider>();
-        collider.radius = 2f / Mathf.Max(0.0001f, Mathf.Abs(model.lossyScale.x));
+        collider.radius = NarutoBossValues.sealRadius / Mathf.Max(0.0001f, Mathf.Abs(model.lossyScale.x));
         // The collider starts off; NarutoBossSeal turns it on only while the beast rears.
         collider.enabled = false;
         var box = obj.AddComponent<HurtBox>();

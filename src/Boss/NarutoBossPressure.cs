@@ -76,7 +76,7 @@ public class NarutoBossArmyGuard : MonoBehaviour, IOnIncomingDamageServerReceive
         if (!target) return;
         // A 100 hit becomes 50 on him and 50 on the nearest clone. The clone's share has no procs
         // or force, and bypasses armor and one-shot protection.
-        float shifted = info.damage * 0.5f;
+        float shifted = info.damage * NarutoBossValues.armyShare;
         info.damage -= shifted;
         target.healthComponent.TakeDamage(new DamageInfo
         {
@@ -86,7 +86,7 @@ public class NarutoBossArmyGuard : MonoBehaviour, IOnIncomingDamageServerReceive
             damageColorIndex = DamageColorIndex.Item,
         });
         // The return effect is throttled to once every 0.25s.
-        if (Time.fixedTime - lastMote >= 0.25f)
+        if (Time.fixedTime - lastMote >= NarutoBossValues.shareFx)
         {
             lastMote = Time.fixedTime;
             BossVfx.Return(body.corePosition, target.gameObject, 0.35f);
@@ -179,7 +179,7 @@ public class NarutoBossSeal : MonoBehaviour, IOnIncomingDamageServerReceiver
         forward.y = 0f;
         forward = forward.sqrMagnitude > 0.001f ? forward.normalized : Vector3.forward;
         // Out past the chest.
-        seal.transform.position = chest.position + forward * 2.4f + Vector3.up * 0.3f;
+        seal.transform.position = chest.position + forward * NarutoBossValues.sealAhead + Vector3.up * NarutoBossValues.sealUp;
         if (!glyph || !glyph.activeSelf) return;
         glyph.transform.rotation = Quaternion.LookRotation(forward) * Quaternion.Euler(90f, 0f, 0f);
         float pulse = 1f + 0.08f * Mathf.Sin(Time.time * 9f);
@@ -192,7 +192,7 @@ public class NarutoBossSeal : MonoBehaviour, IOnIncomingDamageServerReceiver
     /// Threshold is 6% of full health, at least 1. For example, 20000 health gives 1200; without a
     /// health component, 1000 gives 60.
     /// </summary>
-    private float Threshold => Mathf.Max(1f, (body && body.healthComponent ? body.healthComponent.fullHealth : 1000f) * 0.06f);
+    private float Threshold => Mathf.Max(1f, (body && body.healthComponent ? body.healthComponent.fullHealth : 1000f) * NarutoBossValues.sealShare);
 
     private void FixedUpdate()
     {

@@ -26,7 +26,7 @@ public class BossExhausted : BossState
         base.FixedUpdate();
         Hold();
         // Only the authority ends the state; the server clears the buff in OnExit.
-        if (isAuthority && fixedAge >= 4f) outer.SetNextStateToMain();
+        if (isAuthority && fixedAge >= NarutoBossValues.exhaustedTime) outer.SetNextStateToMain();
     }
 
     public override void OnExit()
@@ -62,7 +62,7 @@ public class BossSealed : FourState
     {
         base.FixedUpdate();
         Hold();
-        if (isAuthority && fixedAge >= 5f) outer.SetNextStateToMain();
+        if (isAuthority && fixedAge >= NarutoBossValues.sealedTime) outer.SetNextStateToMain();
     }
 
     public override void OnExit()

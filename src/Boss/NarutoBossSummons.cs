@@ -31,7 +31,7 @@ public class BossArmy : BossState
                 // Aims for 4 clones with one player, plus 2 for each extra, minus those still
                 // standing. At least 2 are always dropped. For example, 3 players with 1 standing
                 // gives 4 + 4 − 1 = 7.
-                int count = 4 + 2 * (players - 1) - NarutoBossClones.Of(characterBody, BossCloneRole.Role.Army).Count;
+                int count = NarutoBossValues.armyClones + NarutoBossValues.armyPerPlayer * (players - 1) - NarutoBossClones.Of(characterBody, BossCloneRole.Role.Army).Count;
                 // Each clone is dropped facing the spot ArmySpots returns, flattened.
                 foreach (var spot in NarutoBossClones.ArmySpots(characterBody, Mathf.Max(2, count), out var facing))
                     NarutoBossClones.Drop(characterBody, spot, BossStrike.Flat(facing - spot));
