@@ -46,7 +46,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			var target = TargetBody;
 			if (target)
-				Turn(target.footPosition, blow == 0 ? 180f : 30f);
+				Turn(target.footPosition, blow == 0 ? 180f : NarutoBossValues.comboTurn);
 
 			var land = ShippudenAnimator.ClipLength(states[blow]);
 			if (blow == 0)
@@ -54,11 +54,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				// the first blow stretches its wind-up so the hit lands at 0.65s; e.g. a hit
 				// fraction of 0.5 plays the clip as if it ran 1.3s. After the hit, Pace returns it
 				// to its normal rate.
-				hitAt = 0.65f;
-				duration = 0.65f + NarutoBossValues.comboDurations[0]
+				hitAt = NarutoBossValues.comboWindup;
+				duration = NarutoBossValues.comboWindup + NarutoBossValues.comboDurations[0]
 					* (1 - NarutoBossValues.comboHits[0]);
-				clipRate = land * NarutoBossValues.comboHits[0] / 0.65f;
-				Play(states[0], 0.65f / NarutoBossValues.comboHits[0], 0.12f);
+				clipRate = land * NarutoBossValues.comboHits[0] / NarutoBossValues.comboWindup;
+				Play(states[0], NarutoBossValues.comboWindup / NarutoBossValues.comboHits[0], 0.12f);
 			}
 			else
 			{
@@ -88,7 +88,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (recovering)
 			{
 				Hold();
-				if (base.isAuthority && swing >= 0.9f)
+				if (base.isAuthority && swing >= NarutoBossValues.comboRecover)
 					outer.SetNextStateToMain();
 				return;
 			}
@@ -146,7 +146,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			// inside.
 			var apex = base.characterBody.corePosition - Forward * 1.5f;
 			var forward = Forward;
-			var halfAngle = last ? 95f : 70f;
+			var halfAngle = last ? NarutoBossValues.comboLastHalfAngle : NarutoBossValues.comboHalfAngle;
 
 			const float ThudRange = 600f;
 			const float FinisherRange = 3600f;

@@ -35,7 +35,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (base.isAuthority && base.characterMotor)
 			{
 				base.characterMotor.Motor.ForceUnground(0.2f);
-				PlaceFeet(landing + Vector3.up * 45f);
+				PlaceFeet(landing + Vector3.up * NarutoBossValues.entranceHeight);
 			}
 
 			var target = NearestPlayer();
@@ -43,7 +43,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				Face(target.footPosition);
 
 			KizunaBossCinematic.Play(base.characterBody, KizunaBossCinematic.Kind.Arrival,
-				0.9f + clip + 1f + 0.5f);
+				NarutoBossValues.entranceFall + clip + 1f + 0.5f);
 		}
 
 		private CharacterBody NearestPlayer()
@@ -79,9 +79,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			if (!landed)
 			{
-				var fall = Mathf.Clamp01(base.fixedAge / 0.9f);
+				var fall = Mathf.Clamp01(base.fixedAge / NarutoBossValues.entranceFall);
 				// ease-in fall from 45 up, landing at 0.9s.
-				PlaceFeet(Vector3.Lerp(landing + Vector3.up * 45f, landing, fall * fall));
+				PlaceFeet(Vector3.Lerp(landing + Vector3.up * NarutoBossValues.entranceHeight, landing, fall * fall));
 				if (fall >= 1)
 					Land();
 				return;
@@ -127,8 +127,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				return;
 
 			BossStrike.Blast(base.characterBody, landing,
-				8f, 1.5f,
-				2500f, 600f,
+				NarutoBossValues.entranceRadius, NarutoBossValues.entranceDamage,
+				NarutoBossValues.entranceForce, 600f,
 				DamageTypeCombo.Generic, 1f);
 
 			if (ShippudenAssets.impactEffect)

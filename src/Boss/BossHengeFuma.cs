@@ -35,14 +35,14 @@ public class BossHengeFuma : BossState
         Vector3 target = body ? body.footPosition : characterBody.footPosition + Forward * 25f;
         direction = BossStrike.Flat(target - characterBody.footPosition);
         // Aims 10m past the target; the total is capped at 55m below.
-        float intended = direction.magnitude + 10f;
+        float intended = direction.magnitude + NarutoBossValues.hengeFumaPast;
         // With the target almost straight under him (less than 0.1m flat), the direction falls
         // back to Forward.
         direction = direction.sqrMagnitude > 0.01f ? direction.normalized : Forward;
         Face(characterBody.footPosition + direction);
 
         start = characterBody.footPosition;
-        run = BossStrike.Reach(start, direction, Mathf.Min(intended, 55f));
+        run = BossStrike.Reach(start, direction, Mathf.Min(intended, NarutoBossValues.hengeFumaMaxRun));
         Puff();
         Util.PlaySound(ShippudenSounds.fumaThrow, gameObject);
         Say(NarutoVoiceLines.Fuma);
@@ -94,13 +94,13 @@ public class BossHengeFuma : BossState
         if (landed)
         {
             Hold();
-            if (isAuthority && fixedAge - landedAt >= 1.2f) outer.SetNextStateToMain();
+            if (isAuthority && fixedAge - landedAt >= NarutoBossValues.hengeFumaRest) outer.SetNextStateToMain();
             return;
         }
         if (!flying)
         {
             Hold();
-            if (fixedAge >= 1.1f)
+            if (fixedAge >= NarutoBossValues.hengeFumaWarning)
             {
                 flying = true;
                 flyAt = fixedAge;
@@ -111,7 +111,7 @@ public class BossHengeFuma : BossState
         }
         // Distance grows at 45 m/s, e.g. 22.5m after 0.5s. It is clamped to run, so his feet stop
         // at the end of the path.
-        float dist = (fixedAge - flyAt) * 45f;
+        float dist = (fixedAge - flyAt) * NarutoBossValues.hengeFumaSpeed;
         PlaceFeet(BossVfx.Ground(start + direction * Mathf.Min(dist, run), 3f, 6f));
         if (NetworkServer.active)
         {
@@ -120,7 +120,7 @@ public class BossHengeFuma : BossState
             // The same cut set is passed on every tick. Knockback throws each body toward
             // whichever side of the path it stands on, plus upward.
             BossStrike.Hit(characterBody,
-                body => BossStrike.InStrip(at - direction * 2f, direction, 4f, 3.5f, body, 8f), 3f,
+                body => BossStrike.InStrip(at - direction * 2f, direction, 4f, 3.5f, body, 8f), NarutoBossValues.hengeFumaDamage,
                 body => ((Vector3.Dot(body.corePosition - at, aside) > 0f ? aside : -aside) * 1400f) + Vector3.up * 400f,
                 DamageTypeCombo.GenericUtility, 1f, cut, ShippudenAssets.hitSparkEffect);
         }

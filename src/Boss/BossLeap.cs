@@ -23,7 +23,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			// the landing is put on the ground near the destination, then to one side of it, clear
 			// of the body there.
 			to = Short(base.characterBody.footPosition, BossVfx.Ground(destination, 6f, 30f));
-			leap = KizunaLeap.Plan(base.characterBody.footPosition, to, 30f, 0.8f, 2.6f, -1f);
+			leap = KizunaLeap.Plan(base.characterBody.footPosition, to, NarutoBossValues.leapSpeed, NarutoBossValues.leapMinTime, NarutoBossValues.leapMaxTime, -1f);
 			duration = leap.Duration;
 
 			Face(to);
@@ -47,7 +47,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (landed)
 			{
 				Hold();
-				if (base.isAuthority && base.fixedAge - landedAt >= 1f)
+				if (base.isAuthority && base.fixedAge - landedAt >= NarutoBossValues.leapRecover)
 					outer.SetNextStateToMain();
 				return;
 			}
@@ -80,8 +80,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (!NetworkServer.active)
 				return;
 
-			var reach = 6f;
-			BossStrike.Blast(base.characterBody, to, reach, 2f, 1600f, 400f,
+			var reach = NarutoBossValues.leapRadius;
+			BossStrike.Blast(base.characterBody, to, reach, NarutoBossValues.leapDamage, NarutoBossValues.leapForce, 400f,
 				DamageTypeCombo.Generic, 1f);
 
 			if (ShippudenAssets.impactEffect)
@@ -92,7 +92,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			// four-tails landings also start a puddle run at the landing point.
 			if (Four)
-				BossStrike.PuddleRun.Begin(base.characterBody, to, 6f);
+				BossStrike.PuddleRun.Begin(base.characterBody, to, NarutoBossValues.puddleRadius);
 		}
 
 		public override void OnExit()

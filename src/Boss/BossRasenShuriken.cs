@@ -18,7 +18,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
     public class BossRasenShuriken : BossState, IRasenganCast
     {
         const float startScale = 0.2f, cloneAside = 0.58f, cloneAhead = 0.1f, heldBy = 0.15f, heldUntil = 0.82f;
-        static float HandScale => 1.3f;
+        static float HandScale => NarutoBossValues.rasenShurikenHandScale;
 
         Vector3 direction, start;
         float run;
@@ -39,9 +39,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             direction = direction.sqrMagnitude > 0.01f ? direction.normalized : Forward;
             Face(characterBody.footPosition + direction);
             start = characterBody.footPosition;
-            run = BossStrike.Reach(start, direction, 45f);
+            run = BossStrike.Reach(start, direction, NarutoBossValues.rasenShurikenMaxRun);
 
-            Play("RasenShurikenForm", 1.8f, 0.08f, "RasenganForm");
+            Play("RasenShurikenForm", NarutoBossValues.rasenShurikenForm, 0.08f, "RasenganForm");
             Util.PlaySound(ShippudenSounds.rasenShurikenForm, gameObject);
             Say(NarutoVoiceLines.RasenShuriken, true);
 
@@ -77,7 +77,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.Update();
             // t runs from 0 to 1 across the 1.8 s form.
-            float t = Mathf.Clamp01(age / 1.8f);
+            float t = Mathf.Clamp01(age / NarutoBossValues.rasenShurikenForm);
             if (pose && !charging)
             {
                 // the hold ramps up over the first 15% of the form (0.27 s), stays full, and ramps
@@ -94,11 +94,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (!charging)
             {
                 Hold();
-                if (fixedAge >= 1.8f) Charge();
+                if (fixedAge >= NarutoBossValues.rasenShurikenForm) Charge();
                 return;
             }
             // reached is the distance covered since the dash began; 0.5 s in it is 18 units.
-            float reached = (fixedAge - chargeAt) * 36f;
+            float reached = (fixedAge - chargeAt) * NarutoBossValues.rasenShurikenSpeed;
             Vector3 loft = start + direction * Mathf.Min(reached, run);
             // feet are placed on every instance each tick so the dash looks the same everywhere.
             PlaceFeet(BossVfx.Ground(loft, 3f, 6f));
@@ -141,7 +141,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 HealthComponent own = characterBody.healthComponent;
                 // the boss pays 4% of full health; NonLethal keeps this from killing it, and proc
                 // 0 keeps it from triggering items.
-                if (own && own.alive) own.TakeDamage(new DamageInfo { damage = own.fullHealth * 0.04f, position = characterBody.corePosition, procCoefficient = 0f, damageColorIndex = DamageColorIndex.Item, damageType = DamageType.NonLethal | DamageType.BypassArmor | DamageType.BypassBlock });
+                if (own && own.alive) own.TakeDamage(new DamageInfo { damage = own.fullHealth * NarutoBossValues.rasenShurikenBacklash, position = characterBody.corePosition, procCoefficient = 0f, damageColorIndex = DamageColorIndex.Item, damageType = DamageType.NonLethal | DamageType.BypassArmor | DamageType.BypassBlock });
                 // only helpers still present become army clones, placed on the ground under them.
                 foreach (ScenicClone helper in helpers)
                 {
@@ -237,12 +237,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 foreach (CharacterBody clone in NarutoBossClones.Of(characterBody, BossCloneRole.Role.Army))
                 {
-                    if ((clone.corePosition - lock_.corePosition).sqrMagnitude > 40f * 40f) continue;
+                    if ((clone.corePosition - lock_.corePosition).sqrMagnitude > NarutoBossValues.cloneRasenganReach * NarutoBossValues.cloneRasenganReach) continue;
                     clones.Add(clone);
                 }
             }
             // with 3 clones this is 0.3 + 1.35 + 0.3 = 1.95 s; with none it still lasts 1.05 s.
-            duration = firstOrder + Mathf.Max(1, clones.Count) * 0.45f + firstOrder;
+            duration = firstOrder + Mathf.Max(1, clones.Count) * NarutoBossValues.cloneRasenganGap + firstOrder;
         }
 
         public override void FixedUpdate()
@@ -253,7 +253,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // order times pass in one tick.
             if (NetworkServer.active)
             {
-                while (ordered < clones.Count && fixedAge >= firstOrder + ordered * 0.45f) Order(clones[ordered++]);
+                while (ordered < clones.Count && fixedAge >= firstOrder + ordered * NarutoBossValues.cloneRasenganGap) Order(clones[ordered++]);
             }
             if (isAuthority && fixedAge >= duration) outer.SetNextStateToMain();
         }

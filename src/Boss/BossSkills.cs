@@ -52,7 +52,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             start = base.characterBody.footPosition;
             run = Reach(start, direction);
             end = start + direction * run;
-            Play("BossBigForm", 1.5f, 0.08f, "RasenganForm");
+            Play("BossBigForm", NarutoBossValues.bigFormTime, 0.08f, "RasenganForm");
             helper = ScenicClone.Spawn(base.GetModelTransform(), "BossBigFormClone", 1.5f, 0.46666667f, 0f);
             Util.PlaySound(ShippudenSounds.rasenganForm, base.gameObject);
             Say(NarutoVoiceLines.Rasengan, false);
@@ -81,7 +81,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             }
         }
 
-        static float Reach(Vector3 from, Vector3 way) => BossStrike.Reach(from, way, 60f);
+        static float Reach(Vector3 from, Vector3 way) => BossStrike.Reach(from, way, NarutoBossValues.bigMaxRun);
 
         public override void Update()
         {
@@ -90,7 +90,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // holds it at full size from 1.5 s on.
             if (orb && !charging)
                 orb.transform.localScale = Vector3.one * orbFull *
-                    Mathf.Lerp(0.2f, 1f, Mathf.Clamp01(age / 1.5f));
+                    Mathf.Lerp(0.2f, 1f, Mathf.Clamp01(age / NarutoBossValues.bigFormTime));
         }
 
         public override void FixedUpdate()
@@ -99,7 +99,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (bursting)
             {
                 Hold();
-                if (isAuthority && fixedAge - burstAt >= 1.6f)
+                if (isAuthority && fixedAge - burstAt >= NarutoBossValues.bigRest)
                     outer.SetNextStateToMain();
                 return;
             }
@@ -110,27 +110,27 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 const float interval = 0.2f;
                 // The first blow lands at once, then at 0.2, 0.4 and 0.6 s. The loop catches up if
                 // one fixed step spans more than one blow.
-                while (ticks < 4 && fixedAge - drillAt >= interval * ticks)
+                while (ticks < NarutoBossValues.bigDrillTicks && fixedAge - drillAt >= interval * ticks)
                 {
                     ticks++;
                     if (NetworkServer.active)
                     {
                         Vector3 point = drillPoint;
                         BossStrike.Hit(base.characterBody,
-                            body => (body.corePosition - point).sqrMagnitude < 16f, 1f, null,
+                            body => (body.corePosition - point).sqrMagnitude < 16f, NarutoBossValues.bigDrillDamage, null,
                             DamageTypeCombo.GenericSecondary, 0.5f, null,
                             ShippudenAssets.hitSparkEffect);
                         EffectManager.SimpleSoundEffect(ShippudenAssets.comboHitSoundEvent.index, point, true);
                     }
                 }
-                if (fixedAge - drillAt >= 0.8f)
+                if (fixedAge - drillAt >= NarutoBossValues.bigDrillTime)
                     Burst(drillPoint, true);
                 return;
             }
             if (!charging)
             {
                 Hold();
-                if (fixedAge >= 1.5f)
+                if (fixedAge >= NarutoBossValues.bigFormTime)
                 {
                     charging = true;
                     chargeAt = fixedAge;
@@ -142,7 +142,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return;
             }
             // At 34 units per second, a 60-unit run takes about 1.76 s.
-            float travel = (fixedAge - chargeAt) * 34f;
+            float travel = (fixedAge - chargeAt) * NarutoBossValues.bigSpeed;
             Vector3 along = start + direction * Mathf.Min(travel, run);
             PlaceFeet(BossVfx.Ground(along, 3f, 6f));
             // Ball position: 2.4 units up and just ahead of the body's edge. Contact and the miss
@@ -186,8 +186,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return;
             BossStrike.Hit(base.characterBody,
                 body => (body.corePosition - at).sqrMagnitude <
-                    (10f + body.radius) * (10f + body.radius), caught ? 6f : 5f,
-                BossStrike.Away(at, 3000f, 1500f), DamageTypeCombo.GenericSecondary, 1f, null, null);
+                    (NarutoBossValues.bigBurstRadius + body.radius) * (NarutoBossValues.bigBurstRadius + body.radius), caught ? NarutoBossValues.bigBurstDamage : NarutoBossValues.bigMissDamage,
+                BossStrike.Away(at, NarutoBossValues.bigBurstForce, NarutoBossValues.bigBurstLift), DamageTypeCombo.GenericSecondary, 1f, null, null);
             if (ShippudenAssets.rasenganBlastEffect)
                 EffectManager.SpawnEffect(ShippudenAssets.rasenganBlastEffect,
                     new EffectData { origin = at, scale = 10f }, true);
@@ -231,7 +231,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (prey)
                 Face(prey.footPosition);
             // The kneel runs 0.9 s, matching the launch time in FixedUpdate.
-            Play("BossKneel", 0.9f, 0.1f, "Land");
+            Play("BossKneel", NarutoBossValues.catapultWindup, 0.1f, "Land");
             Util.PlaySound(ShippudenSounds.rasenganForm, base.gameObject);
             StormVoice.Say(base.gameObject, NarutoVoiceLines.Grunt, 0.6f, false);
             Transform root = GetModelTransform();
@@ -246,14 +246,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (landed)
             {
                 Hold();
-                if (isAuthority && fixedAge - landedAt >= 1.3f)
+                if (isAuthority && fixedAge - landedAt >= NarutoBossValues.catapultRest)
                     outer.SetNextStateToMain();
                 return;
             }
             if (!flying)
             {
                 Hold();
-                if (fixedAge >= 0.9f)
+                if (fixedAge >= NarutoBossValues.catapultWindup)
                     Launch();
                 return;
             }
@@ -275,11 +275,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Vector3 to_ = BossStrike.Flat(to - from);
             // Only the horizontal distance is capped, at 60, keeping its direction. A target 90
             // units away becomes a point 60 units out at the boss's own height, before grounding.
-            if (to_.magnitude > 60f)
-                to = from + to_.normalized * 60f;
+            if (to_.magnitude > NarutoBossValues.catapultMaxRun)
+                to = from + to_.normalized * NarutoBossValues.catapultMaxRun;
             Vector3 go = Short(from, BossVfx.Ground(to, 6f, 30f));
             Face(go);
-            leap = KizunaLeap.Plan(from, go, 60f, 0.35f, clipBehind, 3f);
+            leap = KizunaLeap.Plan(from, go, NarutoBossValues.catapultSpeed, 0.35f, clipBehind, NarutoBossValues.catapultHop);
             Play("BossBigDash", leap.Duration, 0.05f, "RasenganDash");
             Util.PlaySound(ShippudenSounds.rasenganDash, base.gameObject);
             if (helper)
@@ -310,7 +310,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (!UnityEngine.Networking.NetworkServer.active)
                 return;
             Vector3 at = base.characterBody.footPosition;
-            BossStrike.Blast(base.characterBody, at, 7f, 3.5f, 2600f, 900f, DamageTypeCombo.GenericUtility, 1f);
+            BossStrike.Blast(base.characterBody, at, NarutoBossValues.catapultRadius, NarutoBossValues.catapultDamage, NarutoBossValues.catapultForce, NarutoBossValues.catapultLift, DamageTypeCombo.GenericUtility, 1f);
             if (ShippudenAssets.impactEffect)
                 EffectManager.SpawnEffect(ShippudenAssets.impactEffect,
                     new EffectData { origin = at, scale = 7f }, true);
@@ -348,7 +348,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             center = BossVfx.Ground(prey ? prey.footPosition : base.characterBody.footPosition + Forward * 8f,
                 3f, 10f);
             Face(center);
-            Play("BossSeal", 2f, 0.1f, "ShadowSeal");
+            Play("BossSeal", NarutoBossValues.rendanWindow, 0.1f, "ShadowSeal");
             Say(NarutoVoiceLines.Finisher, true);
             if (!NetworkServer.active)
                 return;
@@ -358,7 +358,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             for (int i = 0; i < ringClones; i++)
             {
                 float angle = (phase + 360f * i / ringClones) * Mathf.Deg2Rad;
-                Vector3 spot = BossVfx.Ground(center + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * 6f,
+                Vector3 spot = BossVfx.Ground(center + new Vector3(Mathf.Cos(angle), 0f, Mathf.Sin(angle)) * NarutoBossValues.rendanRadius,
                     4f, 10f);
                 Vector3 facing = BossStrike.Flat(center - spot);
                 CharacterBody clone = NarutoBossClones.Summon(base.characterBody, spot, facing, BossCloneRole.Role.Ring, 1f);
@@ -379,7 +379,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Hold();
             // The decision falls at 2 s, when the seal animation ends. It runs only on the server.
             // Clients stop here and follow the server's next state.
-            if (!decided && fixedAge >= 2f)
+            if (!decided && fixedAge >= NarutoBossValues.rendanWindow)
             {
                 decided = true;
                 decidedAt = fixedAge;
@@ -405,7 +405,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // The target must stand within the 6-unit ring radius horizontally and be less than 5
             // units above the centre. Any depth below passes.
             bool caught = prey && prey.healthComponent && prey.healthComponent.alive &&
-                BossStrike.Flat(prey.footPosition - center).magnitude <= 6f &&
+                BossStrike.Flat(prey.footPosition - center).magnitude <= NarutoBossValues.rendanRadius &&
                 prey.footPosition.y - center.y < 5f;
             this.caught = caught && ring.Count == ringClones;
             // The ring clones vanish either way
@@ -457,10 +457,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             base.FixedUpdate();
             Hold();
             // Kicks land at 0.1, 0.4, 0.7 and 1.0 s. The loop catches up if a step skips past one.
-            while (kicked < 4 && fixedAge >= firstKick + kicked * 0.3f)
+            while (kicked < NarutoBossValues.rendanKicks && fixedAge >= firstKick + kicked * NarutoBossValues.rendanKickGap)
                 Kick(kicked++);
             // The heel drop follows at 1.3 s, 0.3 s after the last kick.
-            if (isAuthority && kicked >= 4 && fixedAge >= firstKick + 4 * 0.3f)
+            if (isAuthority && kicked >= NarutoBossValues.rendanKicks && fixedAge >= firstKick + NarutoBossValues.rendanKicks * NarutoBossValues.rendanKickGap)
             {
                 CharacterBody prey = TargetBody;
                 Vector3 up = base.characterBody.footPosition;
@@ -494,8 +494,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Util.PlaySound(ShippudenSounds.comboSwing, base.gameObject);
             if (!NetworkServer.active)
                 return;
-            BossStrike.Hit(base.characterBody, body => body == prey, 1f,
-                body => Vector3.up * 8f * BossStrike.Mass(body),
+            BossStrike.Hit(base.characterBody, body => body == prey, NarutoBossValues.rendanKickDamage,
+                body => Vector3.up * NarutoBossValues.rendanKickRise * BossStrike.Mass(body),
                 DamageTypeCombo.GenericSpecial, 1f, null, ShippudenAssets.hitSparkEffect);
             EffectManager.SimpleSoundEffect(ShippudenAssets.comboHitSoundEvent.index, prey.corePosition, true);
         }
@@ -548,7 +548,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (landed)
             {
                 Hold();
-                if (isAuthority && fixedAge - landedAt >= 1.2f)
+                if (isAuthority && fixedAge - landedAt >= NarutoBossValues.rendanRest)
                     outer.SetNextStateToMain();
                 return;
             }
@@ -573,8 +573,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     Vector3 heel = base.characterBody.corePosition;
                     BossStrike.Hit(base.characterBody,
                         body => body == prey || (body.corePosition - heel).sqrMagnitude < 36f,
-                        5f,
-                        body => Vector3.down * 2500f,
+                        NarutoBossValues.rendanHeelDamage,
+                        body => Vector3.down * NarutoBossValues.rendanHeelForce,
                         DamageTypeCombo.GenericSpecial, 1f, null,
                         ShippudenAssets.hitSparkEffect);
                     EffectManager.SimpleSoundEffect(ShippudenAssets.comboFinisherHitSoundEvent.index, heel, true);
@@ -595,7 +595,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 Util.PlaySound(ShippudenSounds.diveKickLand, base.gameObject);
                 if (NetworkServer.active)
                 {
-                    BossStrike.Blast(base.characterBody, landing, 5f, 2f, 1600f, 300f,
+                    BossStrike.Blast(base.characterBody, landing, NarutoBossValues.rendanHeelRadius, 2f, 1600f, 300f,
                         DamageTypeCombo.GenericSpecial, 1f);
                     if (ShippudenAssets.impactEffect)
                         EffectManager.SpawnEffect(ShippudenAssets.impactEffect,

@@ -53,7 +53,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (landed)
 			{
 				Hold();
-				if (base.isAuthority && base.fixedAge - landedAt >= 1.8f)
+				if (base.isAuthority && base.fixedAge - landedAt >= NarutoBossValues.skyRest)
 					outer.SetNextStateToMain();
 				return;
 			}
@@ -77,7 +77,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 						: from;
 					// the peak is 40 above the higher pair of feet, e.g. start y 0 and target y 10
 					// give a peak at y 50.
-					top.y = Mathf.Max(from.y, head.y) + 40f;
+					top.y = Mathf.Max(from.y, head.y) + NarutoBossValues.skyHeight;
 
 					Play("BossFall", 1f, 0.1f, "DiveKickFall");
 					Util.PlaySound("Play_acrid_shift_jump", base.gameObject);
@@ -91,7 +91,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			if (!formed)
 			{
-				var risen = Mathf.Clamp01((base.fixedAge - launchAt) / 1f);
+				var risen = Mathf.Clamp01((base.fixedAge - launchAt) / NarutoBossValues.skyRise);
 				// ease-out rise, 1-(1-t)^2: halfway through the second he is already 75% of the
 				// way up.
 				PlaceFeet(Vector3.Lerp(from, top, 1f - (1f - risen) * (1f - risen)));
@@ -103,7 +103,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					var target = TargetBody;
 					var head = target ? target.footPosition : from;
 					BossVfx.Warn(BossVfx.Shape.Circle, head, Vector3.forward, 10f, 2.7f, BossVfx.red,
-						0f, target ? target.gameObject : null, 0.8f);
+						0f, target ? target.gameObject : null, NarutoBossValues.skyLock);
 				}
 
 				if (risen >= 1f)
@@ -136,7 +136,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (!diving)
 			{
 				PlaceFeet(top);
-				if (base.fixedAge - formAt >= 1f)
+				if (base.fixedAge - formAt >= NarutoBossValues.skyForm)
 				{
 					diving = true;
 					diveAt = base.fixedAge;
@@ -145,7 +145,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					// stands then, not at launch.
 					landing = Short(top, BossVfx.Ground(target ? target.footPosition : from, 4f, 60f));
 					Face(landing);
-					Play("RasenganAirFall", 0.7f, 0.05f);
+					Play("RasenganAirFall", NarutoBossValues.skyDive, 0.05f);
 					Util.PlaySound(ShippudenSounds.rasenganDash, base.gameObject);
 				}
 				return;
@@ -173,19 +173,19 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (!NetworkServer.active)
 				return;
 
-			const float knock = 2600f;
+			const float knock = NarutoBossValues.skyForce;
 			const float lift = 800f;
 
 			BossStrike.Hit(base.characterBody,
-				body => BossStrike.InCircle(landing, 5f * 2f, body, 8f, 4f),
-				7f,
+				body => BossStrike.InCircle(landing, NarutoBossValues.skyRadius, body, 8f, 4f),
+				NarutoBossValues.skyDamage,
 				BossStrike.Away(landing, knock, lift),
 				DamageTypeCombo.GenericSecondary,
 				1f);
 
 			if (ShippudenAssets.rasenganBlastEffect)
 				EffectManager.SpawnEffect(ShippudenAssets.rasenganBlastEffect,
-					new EffectData { origin = landing, scale = 5f * 2f }, true);
+					new EffectData { origin = landing, scale = NarutoBossValues.skyRadius }, true);
 			if (FourTailsContent.craterEffect)
 				EffectManager.SpawnEffect(FourTailsContent.craterEffect,
 					new EffectData { origin = landing, scale = 4f * 2f }, true);

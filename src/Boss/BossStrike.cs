@@ -313,7 +313,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 Vector3 at = BossVfx.FumaPath(from, far, right, t);
                 // The blade deals damage only during the first 80% of its path, which with 2.6 s
                 // is about 2.08 s.
-                if (t < 0.8f)
+                if (t < NarutoBossValues.hengeShare)
                 {
                     Hit(owner, delegate (CharacterBody body)
                               {
@@ -324,7 +324,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 }
 
                 // At 80% the run ends: the owner swaps in at the blade's current point.
-                if (!henged && t >= 0.8f)
+                if (!henged && t >= NarutoBossValues.hengeShare)
                 {
                     henged = true;
                     NarutoBossClones.Henge(owner, at);
@@ -508,10 +508,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                                          Vector3 way = Flat(at - body.corePosition);
                                          // The pull is horizontal toward the centre, plus lift.
                                          // Within 1 unit flat, only the lift applies.
-                                         way = way.sqrMagnitude > 1f ? way.normalized * 6f : Vector3.zero;
+                                         way = way.sqrMagnitude > 1f ? way.normalized * NarutoBossValues.rasenShurikenPull : Vector3.zero;
                                          // Scaling by mass gives every target the same pull,
                                          // whatever its weight.
-                                         return (way + Vector3.up * 2f) * Mass(body);
+                                         return (way + Vector3.up * NarutoBossValues.rasenShurikenPullLift) * Mass(body);
                                      }, DamageTypeCombo.GenericSpecial, GrindProcCoefficient);
                     // The sound plays on cuts 1, 3 and 5, and only when something was struck.
                     if (struck > 0 && cuts % 2 == 1 && ShippudenAssets.fumaHitSoundEvent)

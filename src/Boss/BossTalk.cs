@@ -24,14 +24,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             CharacterBody aim = TargetBody;
             if (aim) Face(aim.footPosition);
             // the circle matches the 16-unit radius Listen uses and the 1.6 s before it starts.
-            if (NetworkServer.active) BossVfx.Warn(BossVfx.Shape.Circle, characterBody.footPosition, Forward, 16f, 1.6f, BossVfx.orange);
+            if (NetworkServer.active) BossVfx.Warn(BossVfx.Shape.Circle, characterBody.footPosition, Forward, NarutoBossValues.talkRadius, NarutoBossValues.talkWarning, BossVfx.orange);
         }
 
         public override void FixedUpdate()
         {
             base.FixedUpdate();
             Hold();
-            if (!talking && fixedAge >= 1.6f)
+            if (!talking && fixedAge >= NarutoBossValues.talkWarning)
             {
                 talking = true;
                 // guarded because the flute list may be empty.
@@ -41,7 +41,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 // the 1 s buffs are renewed every 0.4 s so they never lapse mid-talk, and run out
                 // within 1 s after the state ends.
-                nextHold = fixedAge + 0.4f;
+                nextHold = fixedAge + NarutoBossValues.talkRefresh;
                 Listen();
             }
             if (isAuthority && fixedAge >= 5.6f) outer.SetNextStateToMain();
@@ -66,10 +66,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             foreach (CharacterBody body in new System.Collections.Generic.List<CharacterBody>(CharacterBody.readOnlyInstancesList))
             {
                 if (!BossStrike.Foe(body, team)) continue;
-                if (!BossStrike.InCircle(at, 16f, body, 8f, 6f)) continue;
-                body.AddTimedBuff(RoR2Content.Buffs.Entangle, 1f);
-                body.AddTimedBuff(DLC2Content.Buffs.DisableAllSkills, 1f);
-                if (ShippudenBuffs.listeningBuff) body.AddTimedBuff(ShippudenBuffs.listeningBuff, 1f);
+                if (!BossStrike.InCircle(at, NarutoBossValues.talkRadius, body, 8f, 6f)) continue;
+                body.AddTimedBuff(RoR2Content.Buffs.Entangle, NarutoBossValues.talkHold);
+                body.AddTimedBuff(DLC2Content.Buffs.DisableAllSkills, NarutoBossValues.talkHold);
+                if (ShippudenBuffs.listeningBuff) body.AddTimedBuff(ShippudenBuffs.listeningBuff, NarutoBossValues.talkHold);
             }
         }
 

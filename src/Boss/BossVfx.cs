@@ -662,7 +662,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 seed = data.genericUInt;
 
                 trailMaterial = Chakra(new Color(0.9f, 0.95f, 1f) * 1.5f, 0.8f, true, 0f, 0.3f);
-                for (int i = 0; i < 6; i++)
+                for (int i = 0; i < NarutoBossValues.kunaiPerVolley; i++)
                 {
                     // the kunai are not children of the effect, so OnDestroy removes them itself.
                     GameObject thrown = MeshObject("Kunai", null, kunaiMesh, BossVfx.steel);

@@ -24,8 +24,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             float level = Mathf.Max(1f, boss.level);
             // Example at level 5: health 140 + 42·4 = 308, damage 6 + 1.2·4 = 10.8. Level is
             // clamped to at least 1, so both are never below their level-1 values.
-            float maxHealth = health > 0f ? health : 140f + 42f * (level - 1f);
-            float damage = 6f + 1.2f * (level - 1f);
+            float maxHealth = health > 0f ? health : NarutoBossValues.cloneHealth + NarutoBossValues.cloneLevelHealth * (level - 1f);
+            float damage = NarutoBossValues.cloneDamage + NarutoBossValues.cloneLevelDamage * (level - 1f);
             // The facing is flattened so clones stand upright. A near-zero facing gives the
             // identity rotation instead of a LookRotation on a zero vector.
             forward.y = 0f;
@@ -98,7 +98,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         /// drop reads as a clone appearing.</summary>
         public static CharacterBody Drop(CharacterBody boss, Vector3 feet, Vector3 facing)
         {
-            CharacterBody body = Summon(boss, feet + Vector3.up * 14f, facing, BossCloneRole.Role.Army);
+            CharacterBody body = Summon(boss, feet + Vector3.up * NarutoBossValues.armyDrop, facing, BossCloneRole.Role.Army);
             if (!body) return null;
             ShadowClones.Puff(body.corePosition, 1.2f);
             EntityStateMachine bodyState = EntityStateMachine.FindByCustomName(body.gameObject, "Body");
@@ -216,7 +216,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 Squad squad = new Squad { station = station };
                 Vector3 inward = BossStrike.Flat(pillar - station).normalized;
                 Vector3 ringAxis = Vector3.Cross(Vector3.up, inward);
-                for (int i = 0; i < 3; i++)
+                for (int i = 0; i < NarutoBossValues.squadClones; i++)
                 {
                     Vector3 spot = BossVfx.Ground(station + ringAxis * (i - 1f) * 2.2f, 8f, 20f);
                     CharacterBody clone = Summon(boss, spot, inward, BossCloneRole.Role.Squad);
@@ -256,7 +256,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     return;
                 }
                 volley++;
-                next = age + 2f;
+                next = age + NarutoBossValues.volleyGap;
                 List<CharacterBody> foes = NarutoBossBrain.Foes(boss.teamComponent ? boss.teamComponent.teamIndex : TeamIndex.Monster);
                 // A volley with no foes is still counted, so an empty field doesn't stretch the
                 // run.
@@ -289,17 +289,17 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     // The visual volley and the damage use the same seed, so the six hit points
                     // below line up with where the kunai land. The kunai leave at the 0.2 s windup
                     // and fly 1.3 s, landing at 1.5 s.
-                    BossStrike.After(windup, () => BossVfx.Kunai(from, surface, 6f, flight, seed));
+                    BossStrike.After(windup, () => BossVfx.Kunai(from, surface, NarutoBossValues.volleyRadius, flight, seed));
                     BossStrike.After(1.5f, () =>
                     {
                         if (!owner) return;
-                        for (int i = 0; i < 6; i++)
+                        for (int i = 0; i < NarutoBossValues.kunaiPerVolley; i++)
                         {
-                            Vector3 point = BossVfx.KunaiPoint(surface, 6f, seed, i);
+                            Vector3 point = BossVfx.KunaiPoint(surface, NarutoBossValues.volleyRadius, seed, i);
                             // Damage lands at 1.5 s, when the kunai arrive. The boss is captured
                             // in a local and re-checked, because it may have died during the
                             // delay.
-                            BossStrike.Hit(owner, body => BossStrike.InCircle(point, 1.6f, body, 3f, 2f), 0.8f, null, DamageTypeCombo.Generic, 0.5f, null, null);
+                            BossStrike.Hit(owner, body => BossStrike.InCircle(point, NarutoBossValues.kunaiRadius, body, 3f, 2f), NarutoBossValues.kunaiDamage, null, DamageTypeCombo.Generic, 0.5f, null, null);
                         }
                     });
                 }
@@ -479,8 +479,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     BossStrike.After(0.33f, () =>
                     {
                         if (!owner) return;
-                        BossStrike.Hit(owner, body => BossStrike.InSector(at, forward, 4f, 75f, body, 6f), 2.5f,
-                            body => forward * 2200f + Vector3.up * 600f, DamageTypeCombo.GenericUtility, 1f,
+                        BossStrike.Hit(owner, body => BossStrike.InSector(at, forward, NarutoBossValues.hengeRadius, 75f, body, 6f), NarutoBossValues.hengeDamage,
+                            body => forward * NarutoBossValues.hengeForce + Vector3.up * 600f, DamageTypeCombo.GenericUtility, 1f,
                             null, ShippudenAssets.hitSparkEffect);
                     });
                 }
