@@ -65,8 +65,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // bounds it, so it can run on more than one tick.
             if (kneeling && !rising && fixedAge - kneelAt >= 0.6f && fixedAge - kneelAt < 0.7f)
                 Play("BossKneel", 1f, 0.1f, "Land");
-            if (kneeling && !rising && fixedAge - kneelAt >= 2.2f) Rise();
-            if (rising && !burst && fixedAge - riseAt >= 2.6f) Burst();
+            if (kneeling && !rising && fixedAge - kneelAt >= NarutoBossValues.awakenKneel) Rise();
+            if (rising && !burst && fixedAge - riseAt >= NarutoBossValues.awakenRise) Burst();
             if (!burst || done) return;
             // Without a clearing: burst at 4.8 s, finish at 5.4 s after entry.
             if (!moving) // no clearing: answer in place and end the sequence
@@ -75,7 +75,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return;
             }
             // The clearing duel: bound to the clearing
-            if (!bounding && !down && fixedAge - burstAt >= 0.35f) Bound();
+            if (!bounding && !down && fixedAge - burstAt >= NarutoBossValues.awakenLeapDelay) Bound();
             if (bounding)
             {
                 // Clamped so the last tick lands exactly on the leap's end point, which then
@@ -84,7 +84,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 PlaceFeet(bound.At(t));
                 if (t >= 1f) Down();
             }
-            else if (down && fixedAge - downAt >= 1.2f) Finish();
+            else if (down && fixedAge - downAt >= NarutoBossValues.awakenLanded) Finish();
         }
         private void Finish()
         {
@@ -101,7 +101,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         private void Bound()
         {
             bounding = true; boundAt = fixedAge;
-            bound = KizunaLeap.Plan(characterBody.footPosition, clearing, 90, 1.1f, 3.2f, 24);
+            bound = KizunaLeap.Plan(characterBody.footPosition, clearing, 90, 1.1f, NarutoBossValues.awakenLeapLongest, 24);
             Face(clearing);
             Play("BossFourLeap", bound.Duration, 0.05f, "FourLeapStart");
             Say(NarutoVoiceLines.FourLeap, false);
@@ -161,8 +161,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 // A fan of ±35° around the away direction: three foes land at -35°, 0° and 35°; a
                 // single foe gets 0°, avoiding a divide by zero.
-                var angle = foes.Count > 1 ? Mathf.Lerp(-35, 35, i / (float)(foes.Count - 1)) : 0f;
-                var landing = BossVfx.Ground(clearing + Quaternion.AngleAxis(angle, Vector3.up) * away * 16, 15, 30);
+                var angle = foes.Count > 1 ? Mathf.Lerp(-NarutoBossValues.awakenSpreadAngle, NarutoBossValues.awakenSpreadAngle, i / (float)(foes.Count - 1)) : 0f;
+                var landing = BossVfx.Ground(clearing + Quaternion.AngleAxis(angle, Vector3.up) * away * NarutoBossValues.awakenSpread, 15, 30);
                 // Bodies without a motor cannot be thrown, so they are teleported to the landing
                 // point instead.
                 if (foes[i].characterMotor) arena.Throw(foes[i], landing);
@@ -203,7 +203,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // The impact point is his feet at the moment of the burst.
             var at = characterBody.footPosition;
             if (moving) Move();
-            else BossStrike.Hit(characterBody, body => BossStrike.InCircle(at, 15, body, 10, 6), 3, BossStrike.Away(at, 3200, 700), DamageTypeCombo.Generic);
+            else BossStrike.Hit(characterBody, body => BossStrike.InCircle(at, NarutoBossValues.awakenRadius, body, 10, 6), NarutoBossValues.awakenDamage, BossStrike.Away(at, NarutoBossValues.awakenForce, 700), DamageTypeCombo.Generic);
             if (FourTailsContent.burstEffect) EffectManager.SpawnEffect(FourTailsContent.burstEffect, new EffectData { origin = characterBody.corePosition, scale = 15 }, true);
             if (FourTailsContent.roarRingEffect) EffectManager.SpawnEffect(FourTailsContent.roarRingEffect, new EffectData { origin = at, scale = 15 }, true);
             BossStrike.Shake(at, 4f, 0.8f, 120);

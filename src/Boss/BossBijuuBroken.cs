@@ -39,7 +39,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 {
                     attacker = null,
                     inflictor = gameObject,
-                    damage = healthComponent.fullCombinedHealth * 0.1f,
+                    damage = healthComponent.fullCombinedHealth * NarutoBossValues.bijuuSelfDamage,
                     crit = false,
                     position = at,
                     force = Vector3.zero,
@@ -55,7 +55,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Hold();
 
             // He stays stunned in place for three seconds before returning to his main state.
-            if (isAuthority && fixedAge >= 3f)
+            if (isAuthority && fixedAge >= NarutoBossValues.bijuuStun)
                 outer.SetNextStateToMain();
         }
 

@@ -25,13 +25,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             CharacterBody boss = TargetBody;
             Face(boss ? boss.footPosition : FloorCenter);
 
-            Play("BossFourCharge", 3f, 0.1f, "FourRoar");
+            Play("BossFourCharge", NarutoBossValues.bijuuCharge, 0.1f, "FourRoar");
             Say(NarutoVoiceLines.FourGrunt, true);
             Util.PlaySound(FourTailsSounds.roarStart, gameObject);
             Util.PlaySound(ShippudenSounds.rasenShurikenForm, gameObject);
 
             mouth = Child("FourMouth") ?? Child("Head");
-            ball = BossVfx.BijuuBall(null, 6f);
+            ball = BossVfx.BijuuBall(null, NarutoBossValues.bijuuChargeRadius);
             Place(0f);
 
             // Health is measured from entry, so damage taken before the charge doesn't count
@@ -55,7 +55,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.Update();
             // Runs on the render age so the growth looks smooth between fixed ticks.
-            Place(Mathf.Clamp01(age / 3f));
+            Place(Mathf.Clamp01(age / NarutoBossValues.bijuuCharge));
         }
 
         public override void FixedUpdate()
@@ -67,7 +67,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             // hit for 8% of his whole health while charging, the ball is broken
             if (healthComponent && startHealth - healthComponent.combinedHealth >=
-                0.08f * healthComponent.fullCombinedHealth)
+                NarutoBossValues.bijuuBreak * healthComponent.fullCombinedHealth)
             {
                 // Checked before the timer, so a break on the same tick as the three-second mark
                 // still wins. Example: with 10000 full combined health, 800 damage breaks it.
@@ -75,7 +75,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return;
             }
 
-            if (fixedAge >= 3f)
+            if (fixedAge >= NarutoBossValues.bijuuCharge)
                 outer.SetNextState(new BossBijuuFire { target = target });
         }
 

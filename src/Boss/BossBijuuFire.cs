@@ -26,7 +26,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             Play("BossFourFire", duration, 0.05f, "FourRoar");
             mouth = Child("FourMouth") ?? Child("Head");
-            ball = BossVfx.BijuuBall(null, 4f);
+            ball = BossVfx.BijuuBall(null, NarutoBossValues.bijuuBallRadius);
             if (ball) ball.transform.position = Mouth();
         }
 
@@ -89,14 +89,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             // The 1.2-second warning matches both the ball's travel time and the delay before
             // Explode. Keep the three equal.
-            BossVfx.Warn(BossVfx.Shape.Circle, at, Vector3.forward, 18f,
-                1.2f, BossVfx.red);
-            BossVfx.Bijuu(Mouth(), at, 1.2f, 4f);
+            BossVfx.Warn(BossVfx.Shape.Circle, at, Vector3.forward, NarutoBossValues.bijuuRadius,
+                NarutoBossValues.bijuuFlight, BossVfx.red);
+            BossVfx.Bijuu(Mouth(), at, NarutoBossValues.bijuuFlight, NarutoBossValues.bijuuBallRadius);
 
             // Captures the body now, because this state may have exited by the time the delayed
             // blast runs.
             CharacterBody owner = characterBody;
-            BossStrike.After(1.2f, () => Explode(owner, at));
+            BossStrike.After(NarutoBossValues.bijuuFlight, () => Explode(owner, at));
         }
 
         // The fox's explosion: a strong blast at its heart and a weaker one in the
@@ -112,27 +112,27 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // Inner ring within 18 units: 7× damage, strong knockback, full proc. Hits only bodies
             // exposed to a point 3 units above ground.
             BossStrike.Hit(owner,
-                body => BossStrike.InCircle(at, 18f, body,
+                body => BossStrike.InCircle(at, NarutoBossValues.bijuuRadius, body,
                     14f, 8f)
                         && BossStrike.Exposed(heart, body),
-                7f, BossStrike.Away(at, 4000f,
+                NarutoBossValues.bijuuDamage, BossStrike.Away(at, NarutoBossValues.bijuuForce,
                     1500f),
                 combo, 1f);
 
             // Outer band from 18 to 35 units leaves out the inner ring, so no body takes both
             // hits. It deals 2× damage at half proc.
             BossStrike.Hit(owner,
-                body => BossStrike.InCircle(at, 35f, body,
+                body => BossStrike.InCircle(at, NarutoBossValues.bijuuOuterRadius, body,
                            20f, 10f)
-                        && !BossStrike.InCircle(at, 18f, body,
+                        && !BossStrike.InCircle(at, NarutoBossValues.bijuuRadius, body,
                            14f, 8f)
                         && BossStrike.Exposed(heart, body),
-                2f, BossStrike.Away(at, 1600f, 600f),
+                NarutoBossValues.bijuuOuterDamage, BossStrike.Away(at, 1600f, 600f),
                 combo, 0.5f);
 
             if (FourTailsContent.explosionEffect)
                 EffectManager.SpawnEffect(FourTailsContent.explosionEffect,
-                    new EffectData { origin = at, scale = 18f }, true);
+                    new EffectData { origin = at, scale = NarutoBossValues.bijuuRadius }, true);
             // Crater scale is 0.8 of the blast's 18.
             if (FourTailsContent.craterEffect)
                 EffectManager.SpawnEffect(FourTailsContent.craterEffect,

@@ -18,7 +18,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             ChakraArmLine line = ChakraArmLine.Create(Child(hand));
             if (!line) return null;
-            line.thickness = 2.2f;
+            line.thickness = NarutoBossValues.armThickness;
             arms.Add(line);
             return line;
         }
@@ -87,7 +87,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         }
 
         /// <summary>Maps state age to sweep progress: a third of the way in by 0.55 s, then slower afterwards.</summary>
-        private float Share(float time) => time < 0.55f ? 0.33f * time / 0.55f : 0.33f + (time - 0.55f) / 0.90f;
+        private float Share(float time) => time < NarutoBossValues.clawWindup ? NarutoBossValues.clawHit * time / NarutoBossValues.clawWindup : NarutoBossValues.clawHit + (time - NarutoBossValues.clawWindup) / 0.90f;
 
         public override void Update()
         {
@@ -95,10 +95,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (!arm) return;
             float share = Mathf.Clamp01(Share(age));
             // The arm reaches out while the sweep crosses from one side to the other, then retracts slowly.
-            float t = Mathf.Clamp01((share - 0.33f + 0.12f) / 0.24f);
+            float t = Mathf.Clamp01((share - NarutoBossValues.clawHit + 0.12f) / 0.24f);
             // Reach grows to the full 12 m at 0.55 s, exactly when Strike fires. It then falls
             // back to the 1.5 m floor by share 0.73, about 0.91 s.
-            float retract = share < 0.33f ? share / 0.33f : Mathf.Clamp01(1f - (share - 0.33f) / 0.40f);
+            float retract = share < NarutoBossValues.clawHit ? share / NarutoBossValues.clawHit : Mathf.Clamp01(1f - (share - NarutoBossValues.clawHit) / 0.40f);
             arm.tip = Reach(forward, Mathf.Lerp(60f, -60f, t) * side, Mathf.Max(1.5f, 12f * retract));
         }
 
@@ -106,13 +106,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.FixedUpdate();
             Hold();
-            if (!paced && fixedAge >= 0.55f)
+            if (!paced && fixedAge >= NarutoBossValues.clawWindup)
             {
                 paced = true;
-                Pace(State, 0.9f);
+                Pace(State, NarutoBossValues.clawDuration);
                 Util.PlaySound(FourTailsSounds.clawSwing, gameObject);
             }
-            if (!struck && fixedAge >= 0.55f)
+            if (!struck && fixedAge >= NarutoBossValues.clawWindup)
             {
                 struck = true;
                 Strike();
@@ -129,8 +129,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Vector3 apex = characterBody.corePosition - forward * 1.5f;
             Vector3 way = forward;
             int hits = BossStrike.Hit(characterBody,
-                body => BossStrike.InSector(apex, way, 13.5f, 70f, body, 8f), 2.2f,
-                body => way * 1200f + Vector3.up * 300f, Burning(DamageTypeCombo.GenericPrimary), 1f,
+                body => BossStrike.InSector(apex, way, 13.5f, NarutoBossValues.clawHalfAngle, body, 8f), NarutoBossValues.clawDamage,
+                body => way * NarutoBossValues.clawForce + Vector3.up * 300f, Burning(DamageTypeCombo.GenericPrimary), 1f,
                 null, FourTailsContent.clawHitEffect);
             // The hit sound plays only when something was struck.
             if (hits > 0 && FourTailsContent.clawHitSound)

@@ -62,7 +62,7 @@ public class BossSweep : FourState
     {
         // This is zero until 1.2 s and one at 1.55 s. Halfway, at 1.375 s, the eased value is 0.5
         // and the angle is 0, straight ahead.
-        float reach = Mathf.Clamp01((time - 1.2f) / 0.35f);
+        float reach = Mathf.Clamp01((time - NarutoBossValues.sweepWarning) / NarutoBossValues.sweepTime);
         float from = clockwise ? -halfAngle : halfAngle;
         // cubic in/out: slow to strike, a pause either side
         return Mathf.Lerp(from, -from, reach * reach * (3f - 2f * reach));
@@ -74,7 +74,7 @@ public class BossSweep : FourState
         // Wider than the ±90 of the swing, so the wind-up sits beyond the edge the arc starts
         // from.
         float side = clockwise ? -110f : 110f;
-        if (age < 1.2f)
+        if (age < NarutoBossValues.sweepWarning)
         {
             // Reach out over and past the target to either side and come back down to
             // the ground, so he sees the full width and stands on it.
@@ -87,7 +87,7 @@ public class BossSweep : FourState
         }
         float angle = Angle(age);
         // The reach shrinks back to 3 between 1.55 s and 1.95 s, after the swing has finished.
-        float back = Mathf.Clamp01((age - 1.2f - 0.35f) / 0.4f);
+        float back = Mathf.Clamp01((age - NarutoBossValues.sweepWarning - NarutoBossValues.sweepTime) / 0.4f);
         if (first) first.tip = Reach(forward, angle, Mathf.Lerp(30f, 3f, back),
             1.5f);
         if (second) second.tip = Reach(forward, angle + (clockwise ? -12f : 12f),
@@ -100,7 +100,7 @@ public class BossSweep : FourState
         Hold();
         // The window runs one extra tick past 1.55 s so the last check happens with the arm at its
         // far end.
-        if (fixedAge >= 1.2f && fixedAge <= 1.2f + 0.35f + Time.fixedDeltaTime)
+        if (fixedAge >= NarutoBossValues.sweepWarning && fixedAge <= NarutoBossValues.sweepWarning + NarutoBossValues.sweepTime + Time.fixedDeltaTime)
         {
             // True only on the first tick inside the window, so the swing sound plays once.
             if (fixedAge - Time.fixedDeltaTime < 1.2f)
@@ -122,7 +122,7 @@ public class BossSweep : FourState
         bool turn = clockwise;
         if (BossStrike.Hit(characterBody, body =>
         {
-            if (!BossStrike.InCircle(center, 30f, body, 7f, 5f)) return false;
+            if (!BossStrike.InCircle(center, NarutoBossValues.sweepRadius, body, 7f, 5f)) return false;
             Vector3 to = BossStrike.Flat(body.footPosition - center);
             // Anyone within 3 units of the centre is hit whatever their bearing.
             if (to.sqrMagnitude < 9f) return true; // him
@@ -130,7 +130,7 @@ public class BossSweep : FourState
             // Only bodies between the starting edge and the arm's current angle count; anyone
             // ahead of the arm waits for a later tick.
             return turn ? angle >= from && angle <= now : angle <= from && angle >= now;
-        }, 3f, body => // out and sideways so he comes up off the ground
+        }, NarutoBossValues.sweepDamage, body => // out and sideways so he comes up off the ground
         {
             Vector3 side = BossStrike.Flat(body.corePosition - center);
             // Someone standing on the centre has no direction of their own, so they are sent the
@@ -196,7 +196,7 @@ public class BossSlam : FourState
         start = characterBody.footPosition + direction * 1.5f;
 
         // The strike lands a little past halfway through the move.
-        duration = 1.3f / hitShare;
+        duration = NarutoBossValues.slamWarning / hitShare;
         Play("BossFourSlam", duration, 0.08f, "FourClaw3");
         Say(NarutoVoiceLines.FourGrunt);
         arm = Arm("HandR");
@@ -207,8 +207,8 @@ public class BossSlam : FourState
         base.Update();
         if (!arm) return;
         Vector3 overHead = characterBody.footPosition + Vector3.up * 20f + direction * 4f;
-        Vector3 far = start + direction * 30f + Vector3.up * 0.6f;
-        if (age < 1.3f)
+        Vector3 far = start + direction * NarutoBossValues.slamLength + Vector3.up * 0.6f;
+        if (age < NarutoBossValues.slamWarning)
         {
             // Hold up over his head before coming down forward.
             float up = Mathf.Clamp01(age / 1.04f);
@@ -230,7 +230,7 @@ public class BossSlam : FourState
     {
         base.FixedUpdate();
         Hold();
-        if (!struck && fixedAge >= 1.3f)
+        if (!struck && fixedAge >= NarutoBossValues.slamWarning)
         {
             // The flag is set first so the strike happens only once, however many ticks pass 1.3
             // s.
@@ -248,17 +248,17 @@ public class BossSlam : FourState
         if (!NetworkServer.active) return; // the server hurts; the crash is seen everywhere
         Vector3 from = start;
         Vector3 way = direction;
-        BossStrike.Hit(characterBody, body => BossStrike.InStrip(from, way, 30f, 2f, body, 6f),
-            2f * 2f, body => way * 1200f + Vector3.up * 400f, Burning(DamageTypeCombo.GenericSecondary),
+        BossStrike.Hit(characterBody, body => BossStrike.InStrip(from, way, NarutoBossValues.slamLength, 2f, body, 6f),
+            NarutoBossValues.slamDamage, body => way * NarutoBossValues.slamForce + Vector3.up * 400f, Burning(DamageTypeCombo.GenericSecondary),
             1f, null, FourTailsContent.clawHitEffect);
         // One impact alone read as the arm's own motion; three down the reach say
         // it landed.
-        for (int i = 0; i < 3; i++)
+        for (int i = 0; i < NarutoBossValues.slamPuddles; i++)
         {
             // The three impacts are centred at 5, 15 and 25 along the 30-unit reach.
-            Vector3 point = BossVfx.Ground(start + direction * (30f * (i + 0.5f) / 3f),
+            Vector3 point = BossVfx.Ground(start + direction * (NarutoBossValues.slamLength * (i + 0.5f) / 3f),
                 3f, 8f);
-            BossStrike.PuddleRun.Begin(characterBody, point, 3.5f);
+            BossStrike.PuddleRun.Begin(characterBody, point, NarutoBossValues.slamPuddleRadius);
             if (FourTailsContent.slamEffect)
                 EffectManager.SpawnEffect(FourTailsContent.slamEffect, new EffectData
                 {

@@ -35,7 +35,7 @@ public class BossRoar : FourState
         Hold();
         // A while rather than an if, so a long tick that passes two thresholds still sends both
         // waves. Waves go out at 1.0, 1.75 and 2.5 s.
-        while (waves < 3 && fixedAge >= 1f + 0.75f * waves)
+        while (waves < NarutoBossValues.roarWaves && fixedAge >= NarutoBossValues.roarWarning + NarutoBossValues.roarGap * waves)
         {
             // The roar line plays with the first wave only.
             if (waves == 0)
@@ -118,9 +118,9 @@ public class BossHand : FourState
     {
         if (time < 1f) return 1.5f;
         // The arm runs out at 120 units a second from 1 s, so a 41-unit reach takes about 0.34 s.
-        float shown = Mathf.Min(length, (time - 1f) * 120f);
+        float shown = Mathf.Min(length, (time - 1f) * NarutoBossValues.handSpeed);
         if (stopAt >= 0f) shown = Mathf.Min(shown, stopAt);
-        float back = 1f + length / 120f;
+        float back = 1f + length / NarutoBossValues.handSpeed;
         // The full reach is done at back; the arm holds 0.3 s, then comes home over 0.3 s. With a
         // length of 26, back ≈ 1.22 s and the arm is home at about 1.82 s.
         float home = Mathf.Clamp01((time - back - 0.3f) / 0.3f);
@@ -149,7 +149,7 @@ public class BossHand : FourState
         // gone its full length empty.
         if (NetworkServer.active && thrown && !caught && stopAt < 0f) Grab();
         // The move ends 0.1 s after the arm is back home.
-        if (isAuthority && fixedAge >= 1f + length / 120f + 0.7f)
+        if (isAuthority && fixedAge >= 1f + length / NarutoBossValues.handSpeed + 0.7f)
             outer.SetNextStateToMain();
     }
 
@@ -188,8 +188,8 @@ public class BossHand : FourState
 
         // Toss them back out and up, burned as they go.
         BossStrike.Hit(characterBody, body => ReferenceEquals(body, prey),
-            3f,
-            body => outward.normalized * 4200f + Vector3.up * 1800f, Burning(DamageTypeCombo.GenericUtility),
+            NarutoBossValues.handDamage,
+            body => outward.normalized * NarutoBossValues.handThrow + Vector3.up * NarutoBossValues.handLift, Burning(DamageTypeCombo.GenericUtility),
             1f, null, FourTailsContent.clawHitEffect);
         if (FourTailsContent.grabSound)
             EffectManager.SimpleSoundEffect(FourTailsContent.grabSound.index,

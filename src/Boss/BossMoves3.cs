@@ -126,7 +126,7 @@ public class BossFoxJump : FourState
     {
         // 45 units gives 0.5, which is raised to 1.1 s; 135 units gives 1.5 s; anything past 180
         // is capped at 2 s.
-        return Mathf.Clamp((to - from).magnitude / 90f, 1.1f, 2f);
+        return Mathf.Clamp((to - from).magnitude / NarutoBossValues.foxSpeed, NarutoBossValues.foxMinFlight, NarutoBossValues.foxMaxFlight);
     }
 
     /// <summary>A station to go to: the nearest stand to here or close enough to matter, any but his current one.</summary>
@@ -144,7 +144,7 @@ public class BossFoxJump : FourState
             if (i == except) continue;
             // Any station within 40 of the nearest is a choice. If the nearest is 10 away,
             // stations up to 50 away qualify.
-            if ((stands[i] - from).magnitude <= nearest + 40f) candidates.Add(i);
+            if ((stands[i] - from).magnitude <= nearest + NarutoBossValues.foxStationSlack) candidates.Add(i);
         }
         // This happens only when the excepted station is the only one. Returning it lets Next see
         // there is nowhere else to go.
@@ -157,7 +157,7 @@ public class BossFoxJump : FourState
         base.OnEnter();
         Vector3 from = characterBody.footPosition;
         leap = KizunaLeap.Plan(from, onto ? Short(from, destination) : destination,
-            90f, flight, flight, height);
+            NarutoBossValues.foxSpeed, flight, flight, height);
         Face(destination);
         if (onto)
             Play(fallB ? "BossFourFallB" : "BossFourFallA", flight, 0.05f, "FourDiveFall");
@@ -171,7 +171,7 @@ public class BossFoxJump : FourState
         // The 12-unit mark matches the 12-unit circle that is hurt on landing.
         if (warn && NetworkServer.active)
             BossVfx.Warn(BossVfx.Shape.Circle, destination, Vector3.forward,
-                12f, flight, BossVfx.red, 0f, target, Mathf.Min(1.3f, flight * 0.6f));
+                12f, flight, BossVfx.red, 0f, target, Mathf.Min(NarutoBossValues.foxWarning, flight * 0.6f));
     }
 
     public override void FixedUpdate()
@@ -226,9 +226,9 @@ public class BossFoxJump : FourState
         // The sound plays everywhere; the damage and the effects below come only from the server.
         if (!NetworkServer.active) return;
         BossStrike.Hit(characterBody,
-            body => BossStrike.InCircle(at, 12f, body, 8f, 5f),
-            5f,
-            BossStrike.Away(at, 2400f, 700f),
+            body => BossStrike.InCircle(at, NarutoBossValues.foxRadius, body, 8f, 5f),
+            NarutoBossValues.foxDamage,
+            BossStrike.Away(at, NarutoBossValues.foxForce, 700f),
             Burning(DamageTypeCombo.GenericUtility), 1f, null, null);
         if (FourTailsContent.explosionEffect)
             EffectManager.SpawnEffect(FourTailsContent.explosionEffect, new EffectData
@@ -265,7 +265,7 @@ public class BossFoxJump : FourState
             outer.SetNextState(Up(characterBody, again, visitsLeft - 1));
             return;
         }
-        outer.SetNextState(new BossRest { duration = 1.5f, target = target });
+        outer.SetNextState(new BossRest { duration = NarutoBossValues.foxRest, target = target });
     }
 
     public override void OnExit()
@@ -332,7 +332,7 @@ public class BossFoxRoar : FourState
         // The mark lasts through the roar plus the flight, so it stays until he lands. The jump
         // that follows gets warn false and draws no second mark.
         BossVfx.Warn(BossVfx.Shape.Circle, at, Vector3.forward, 12f, 0.8f + flight,
-            BossVfx.red, 0f, prey, 1.3f);
+            BossVfx.red, 0f, prey, NarutoBossValues.foxWarning);
     }
 
     public override void FixedUpdate()
@@ -340,7 +340,7 @@ public class BossFoxRoar : FourState
         base.FixedUpdate();
         Hold();
         // The leap follows after 0.8 s of roar.
-        if (isAuthority && fixedAge >= 0.8f)
+        if (isAuthority && fixedAge >= NarutoBossValues.foxRoar)
             outer.SetNextState(BossFoxJump.Onto(characterBody, prey, characterBody.footPosition,
                 visitsLeft, station, false));
     }
