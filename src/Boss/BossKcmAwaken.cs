@@ -70,8 +70,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             // Timeline: flare at 1.8 s, burst 1.5 s later (3.3 s). He then finishes 0.6 s later,
             // or flashes at 3.8 s, lands at about 4.25 s and finishes 1.1 s after landing.
-            if (!flared && fixedAge >= 1.8f) Flare();
-            if (flared && !burst && fixedAge - flareAt >= 1.5f) Burst();
+            if (!flared && fixedAge >= NarutoBossKcmValues.kcmKneel) Flare();
+            if (flared && !burst && fixedAge - flareAt >= NarutoBossKcmValues.kcmFlare) Burst();
 
             if (burst && !done)
             {
@@ -85,17 +85,17 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 }
 
                 // A beat after the burst, he flashes to the clearing.
-                if (!flashing && !down && fixedAge - burstAt >= 0.5f)
+                if (!flashing && !down && fixedAge - burstAt >= NarutoBossKcmValues.kcmFlashDelay)
                     Flash();
                 if (flashing)
                 {
                     // The flash takes 0.45 s. The sine puts an arc on top of the straight line,
                     // peaking 6 units up at the halfway point and back to 0 at both ends.
-                    float t = Mathf.Clamp01((fixedAge - flashAt) / 0.45f);
+                    float t = Mathf.Clamp01((fixedAge - flashAt) / NarutoBossKcmValues.kcmFlashTime);
                     PlaceFeet(Vector3.Lerp(flashFrom, clearing, t) + Vector3.up * Mathf.Sin(t * Mathf.PI) * 6f);
                     if (t >= 1f) Down();
                 }
-                else if (down && fixedAge - downAt >= 1.1f)
+                else if (down && fixedAge - downAt >= NarutoBossKcmValues.kcmLanded)
                 {
                     Finish();
                 }
@@ -150,7 +150,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             else
             {
                 BossStrike.Hit(characterBody,
-                    body => BossStrike.InCircle(foot, 14f, body, 10f, 6f),
+                    body => BossStrike.InCircle(foot, NarutoBossKcmValues.kcmBurstRadius, body, 10f, 6f),
                     3f, BossStrike.Away(foot, 3200f, 700f),
                     DamageTypeCombo.Generic, 1f, null, null);
             }
@@ -318,7 +318,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             // The head rises on guard with its jaw half open.
             head = LinkHeadLook.Get(characterBody);
-            head.size = 2.4f;
+            head.size = NarutoBossKcmValues.headSize;
             head.Raise(LinkHeadLook.Mode.Guard);
             head.jawTarget = 0.4f;
             KizunaArena.current?.Tremble(2.4f);
@@ -340,8 +340,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 Util.PlaySound(LinkSounds.headRoar, gameObject);
             }
 
-            if (!burst && fixedAge >= 2.4f) Burst();
-            if (burst && !done && fixedAge >= 2.4f + 1.2f)
+            if (!burst && fixedAge >= NarutoBossKcmValues.linkGather) Burst();
+            if (burst && !done && fixedAge >= NarutoBossKcmValues.linkGather + NarutoBossKcmValues.linkAfter)
             {
                 done = true;
                 if (NetworkServer.active)
@@ -358,15 +358,15 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             burst = true;
             KizunaBossCinematic.Stop(characterBody);
             if (head) head.Lower();
-            Play("LinkBallChannel", 1.2f, 0.05f, "BossGather");
+            Play("LinkBallChannel", NarutoBossKcmValues.linkAfter, 0.05f, "BossGather");
             Util.PlaySound(FourTailsSounds.burst, gameObject);
             Say(NarutoVoiceLines.LinkHead, true);
 
             if (!NetworkServer.active) return;
             Vector3 foot = characterBody.footPosition;
             BossStrike.Hit(characterBody,
-                body => BossStrike.InCircle(foot, 12f, body, 10f, 6f),
-                4f, BossStrike.Away(foot, 3000f, 900f),
+                body => BossStrike.InCircle(foot, NarutoBossKcmValues.linkBurstRadius, body, 10f, 6f),
+                NarutoBossKcmValues.linkBurstDamage, BossStrike.Away(foot, NarutoBossKcmValues.linkBurstForce, NarutoBossKcmValues.linkBurstLift),
                 DamageTypeCombo.Generic, 1f, null, null);
 
             // The Kurama burst shell plus the tailed burst.
@@ -564,14 +564,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         protected override float[] Durations => NarutoBossKcmValues.comboDurations;
         protected override float[] Hits => NarutoBossKcmValues.comboHits;
         protected override float[] Damages => NarutoBossKcmValues.comboDamages;
-        protected override float Windup(bool last) => 0.6f;
-        protected override float Reach => 7f;
-        protected override float HalfAngle(bool last) => last ? 80f : 65f;
+        protected override float Windup(bool last) => NarutoBossKcmValues.comboWindup;
+        protected override float Reach => NarutoBossKcmValues.comboReach;
+        protected override float HalfAngle(bool last) => last ? NarutoBossKcmValues.comboLastHalfAngle : NarutoBossKcmValues.comboHalfAngle;
 
         protected override Vector3 Push(bool last, Vector3 forward) =>
             last
-                ? forward * 2400f + Vector3.up * 1800f
-                : forward * 700f;
+                ? forward * NarutoBossKcmValues.comboLastForce + Vector3.up * NarutoBossKcmValues.comboLastLift
+                : forward * NarutoBossKcmValues.comboForce;
 
         protected override string[] FinisherLine => NarutoVoiceLines.KuramaFinisher;
     }
@@ -584,14 +584,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         protected override float[] Damages => NarutoBossKcmValues.linkDamages;
 
         // The finisher winds up longer than the first blow.
-        protected override float Windup(bool last) => last ? 0.7f : 0.55f;
-        protected override float Reach => 8f;
-        protected override float HalfAngle(bool last) => last ? 110f : 70f;
+        protected override float Windup(bool last) => last ? NarutoBossKcmValues.linkLastWindup : NarutoBossKcmValues.linkWindup;
+        protected override float Reach => NarutoBossKcmValues.linkReach;
+        protected override float HalfAngle(bool last) => last ? NarutoBossKcmValues.linkLastHalfAngle : NarutoBossKcmValues.linkHalfAngle;
 
         protected override Vector3 Push(bool last, Vector3 forward) =>
             last
-                ? forward * 2600f + Vector3.up * 1200f
-                : forward * 800f;
+                ? forward * NarutoBossKcmValues.linkLastForce + Vector3.up * NarutoBossKcmValues.linkLastLift
+                : forward * NarutoBossKcmValues.linkForce;
 
         protected override string[] FinisherLine => NarutoVoiceLines.LinkFinisher;
 
@@ -629,10 +629,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // gives two passes. At or below half health there are three.
             float fraction = health && health.fullHealth > 0f ? health.health / health.fullHealth : 1f;
             // Below half health he dashes three times.
-            count = fraction <= 0.5f
-                ? 3
-                : 2;
-            Warn(0.8f);
+            count = fraction <= NarutoBossKcmValues.flashLowBelow
+                ? NarutoBossKcmValues.flashCountLow
+                : NarutoBossKcmValues.flashCount;
+            Warn(NarutoBossKcmValues.flashWarning);
         }
 
         private void Warn(float time)
@@ -649,8 +649,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
             // He overshoots the target by 10, kept within 12 to 60. A target 20 away gives a
             // 30-unit dash.
-            float wanted = Mathf.Clamp(toward.magnitude + 10f,
-                12f, 60f);
+            float wanted = Mathf.Clamp(toward.magnitude + NarutoBossKcmValues.flashPast,
+                NarutoBossKcmValues.flashMinRun, NarutoBossKcmValues.flashMaxRun);
             // Never end past a wall.
             float reach = Mathf.Max(6f, BossStrike.Reach(from, dir, wanted));
             // At least 6 units even when a wall is closer.
@@ -670,7 +670,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             stepAt = fixedAge;
 
             Play("KcmFlash", 0.6f, 0.02f, "BossFall");
-            KuramaFlashStreak.Draw(from + Vector3.up * 2f, to + Vector3.up * 2f, 0.2f);
+            KuramaFlashStreak.Draw(from + Vector3.up * 2f, to + Vector3.up * 2f, NarutoBossKcmValues.flashTime);
             if (isAuthority && characterMotor)
                 characterMotor.Motor.ForceUnground();
 
@@ -687,10 +687,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // strip, not while he slides. Bodies exactly on the line are pushed to the +across
             // side.
             BossStrike.Hit(characterBody,
-                body => BossStrike.InStrip(start, travel, length, 1.5f, body, 8f),
-                4f,
+                body => BossStrike.InStrip(start, travel, length, NarutoBossKcmValues.flashHalfWidth, body, 8f),
+                NarutoBossKcmValues.flashDamage,
                 body => (Vector3.Dot(body.corePosition - start, across) >= 0f ? across : -across)
-                        * 2200f + Vector3.up * 700f,
+                        * NarutoBossKcmValues.flashForce + Vector3.up * NarutoBossKcmValues.flashLift,
                 DamageTypeCombo.Generic, 1f, null, KuramaContent.flashEffect);
         }
 
@@ -708,8 +708,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
                 case Step.Dash:
                     // Slide along the path.
-                    PlaceFeet(Vector3.Lerp(from, to, Mathf.Clamp01(age / 0.2f)));
-                    if (age >= 0.2f)
+                    PlaceFeet(Vector3.Lerp(from, to, Mathf.Clamp01(age / NarutoBossKcmValues.flashTime)));
+                    if (age >= NarutoBossKcmValues.flashTime)
                     {
                         // This snaps to the end point on the tick that closes the 0.2 s slide.
                         PlaceFeet(to);
@@ -719,13 +719,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                         if (done < count)
                         {
                             // The echo: a quicker beat before the next pass, telegraphed the same way.
-                            Warn(0.5f);
+                            Warn(NarutoBossKcmValues.flashNextWarning);
                         }
                         else
                         {
                             step = Step.Rest;
                             stepAt = fixedAge;
-                            Play("KcmFlashEnd", 1.2f, 0.03f, "Land");
+                            Play("KcmFlashEnd", NarutoBossKcmValues.flashRest, 0.03f, "Land");
                             Util.PlaySound(KuramaSounds.flashEnd, gameObject);
                         }
                     }
@@ -733,7 +733,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
                 case Step.Rest:
                     Hold();
-                    if (isAuthority && age >= 1.2f)
+                    if (isAuthority && age >= NarutoBossKcmValues.flashRest)
                         outer.SetNextStateToMain();
                     break;
             }
@@ -778,7 +778,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.FixedUpdate();
             Hold();
-            if (isAuthority && fixedAge >= 0.9f)
+            if (isAuthority && fixedAge >= NarutoBossKcmValues.orbsGesture)
                 outer.SetNextStateToMain();
         }
 

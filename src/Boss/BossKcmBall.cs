@@ -42,7 +42,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 hands.ball = ball.transform;
                 hands.grow = 0f;
             }
-            nextGrab = 0.5f;
+            nextGrab = NarutoBossKcmValues.ballGrabEvery;
             nextSwallow = 1f;
             // The slow lasts 3.5s. Burst and exit both clear it early.
             if (NetworkServer.active && KuramaContent.ballSlowBuff)
@@ -51,7 +51,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
         private Vector3 BallCenter
         {
-            get { return characterBody.corePosition + Vector3.up * 7f; }
+            get { return characterBody.corePosition + Vector3.up * NarutoBossKcmValues.ballHeight; }
         }
 
         public override void Update()
@@ -63,7 +63,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 PlayCrossfade("Gesture, Override", "KcmBallHold", 0.1f);
             // t reaches full size at 0.8s, and grow reaches it at 3.2s, the burst time.
             float t = Mathf.Clamp01(age / 0.8f);
-            float grow = Mathf.Clamp01(age / 3.2f);
+            float grow = Mathf.Clamp01(age / NarutoBossKcmValues.ballHold);
             ball.transform.position = BallCenter;
             // The scale goes from 0.15 × 12 = 1.8 at entry to (0.55 + 0.45) × 12 = 12 at 3.2s.
             // Each swallowed clone adds 15%, so two clones make it 15.6.
@@ -82,11 +82,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (NetworkServer.active) ServerHold();
                 // Burst runs on every peer so each one drops its orb. Damage, effects and buff
                 // clearing happen only on the server.
-                if (this.fixedAge >= 3.2f) Burst();
+                if (this.fixedAge >= NarutoBossKcmValues.ballHold) Burst();
                 return;
             }
             // Waits 1.4s after the burst before returning to main.
-            if (isAuthority && this.fixedAge - burstAt >= 1.4f) outer.SetNextStateToMain();
+            if (isAuthority && this.fixedAge - burstAt >= NarutoBossKcmValues.ballRest) outer.SetNextStateToMain();
         }
 
         private void ServerHold()
@@ -97,10 +97,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 return !body || !body.healthComponent || !body.healthComponent.alive;
             });
             // Catches one foe every 0.5s, up to four, and stops catching at 2.6s.
-            if (this.fixedAge >= nextGrab && caught.Count < 4
+            if (this.fixedAge >= nextGrab && caught.Count < NarutoBossKcmValues.ballArms
                 && this.fixedAge < 2.6f)
             {
-                nextGrab = this.fixedAge + 0.5f;
+                nextGrab = this.fixedAge + NarutoBossKcmValues.ballGrabEvery;
                 CharacterBody next = NextToCatch();
                 if (next) Catch(next);
             }
@@ -132,7 +132,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             CharacterBody best = null;
             // Holds a squared distance, so only foes within 30 units count. The nearest uncaught
             // foe wins.
-            float range = 30f * 30f;
+            float range = NarutoBossKcmValues.ballPullRadius * NarutoBossKcmValues.ballPullRadius;
             foreach (CharacterBody body in NarutoBossBrain.Foes(GetTeam()))
             {
                 if (caught.Contains(body)) continue;
@@ -168,7 +168,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (victim.characterMotor)
             {
                 PhysForceInfo info = PhysForceInfo.Create();
-                info.force = dir * 7f;
+                info.force = dir * NarutoBossKcmValues.ballPullSpeed;
                 info.massIsOne = true;
                 info.doNotExceed = true;
                 victim.characterMotor.ApplyForceImpulse(ref info);
@@ -177,7 +177,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             {
                 // Bodies without a motor have their velocity set directly instead of being given
                 // an impulse.
-                victim.rigidbody.velocity = dir * 7f;
+                victim.rigidbody.velocity = dir * NarutoBossKcmValues.ballPullSpeed;
             }
         }
 
@@ -192,14 +192,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Vector3 center = characterBody.corePosition + Vector3.up * 1f;
             // Each swallowed clone adds 2 units of radius and 25% damage. Three clones give radius
             // 16 and coefficient 7 × 1.75 = 12.25.
-            float radius = 10f + 2f * swallowed;
+            float radius = NarutoBossKcmValues.ballRadius + NarutoBossKcmValues.ballRadiusPerClone * swallowed;
             if (NetworkServer.active)
             {
-                float damage = 7f * (1f + 0.25f * swallowed);
+                float damage = NarutoBossKcmValues.ballDamage * (1f + NarutoBossKcmValues.ballPerClone * swallowed);
                 BossStrike.Hit(characterBody, delegate(CharacterBody body)
                 {
                     return BossStrike.InCircle(center, radius, body, radius, radius);
-                }, damage, BossStrike.Away(center, 3200f, 1200f),
+                }, damage, BossStrike.Away(center, NarutoBossKcmValues.ballForce, NarutoBossKcmValues.ballLift),
                 DamageTypeCombo.Generic, 1f);
                 EffectManager.SpawnEffect(ShippudenAssets.rasenShurikenBlastEffect,
                     new EffectData { origin = center, scale = radius }, true);

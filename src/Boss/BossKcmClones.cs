@@ -14,7 +14,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         public override void OnEnter()
         {
             base.OnEnter();
-            Play("BossSeal", 1.1f, 0.1f, "ShadowSeal");
+            Play("BossSeal", NarutoBossKcmValues.clonesSeal, 0.1f, "ShadowSeal");
             Say(NarutoVoiceLines.MultiClone, true);
         }
 
@@ -29,7 +29,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 called = true;
                 if (NetworkServer.active) Call();
             }
-            if (isAuthority && this.fixedAge >= 1.1f) outer.SetNextStateToMain();
+            if (isAuthority && this.fixedAge >= NarutoBossKcmValues.clonesSeal) outer.SetNextStateToMain();
         }
 
         private void Call()
@@ -39,11 +39,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             int existing = NarutoBossKcm.GoldenClones(characterBody).Count;
             // Caps the living clones at three. One player and one clone gives min(2, 2) = 2. With
             // three clones already alive the count is 0 and nothing spawns.
-            int count = Mathf.Min(2 + (players - 1), 3 - existing);
+            int count = Mathf.Min(NarutoBossKcmValues.clonesCount + (players - 1), NarutoBossKcmValues.clonesMax - existing);
             HealthComponent health = characterBody.healthComponent;
             // Each clone gets 4% of his full health, at least 1. If he has no health component,
             // each gets 100.
-            float hp = health ? Mathf.Max(1f, health.fullHealth * 0.04f) : 100f;
+            float hp = health ? Mathf.Max(1f, health.fullHealth * NarutoBossKcmValues.clonesHealth) : 100f;
             Vector3 facing = Forward;
             for (int i = 0; i < count; i++)
             {

@@ -58,7 +58,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 Util.PlaySound(KuramaSounds.transform, gameObject);
                 Say(NarutoVoiceLines.KuramaAwaken, false);
             }
-            if (!relit && this.fixedAge >= 5f) Relight();
+            if (!relit && this.fixedAge >= NarutoBossKcmValues.withdrawnTime) Relight();
             if (relit && isAuthority && this.fixedAge >= 5.5f) outer.SetNextStateToMain();
         }
 
@@ -74,13 +74,13 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Vector3 at = characterBody.footPosition;
             BossStrike.Hit(characterBody, delegate(CharacterBody body)
             {
-                return BossStrike.InCircle(at, 10f, body,
+                return BossStrike.InCircle(at, NarutoBossKcmValues.relightRadius, body,
                     8f, 5f);
-            }, 3f, BossStrike.Away(at, 2600f, 900f),
+            }, NarutoBossKcmValues.relightDamage, BossStrike.Away(at, NarutoBossKcmValues.relightForce, NarutoBossKcmValues.relightLift),
             DamageTypeCombo.Generic, 1f);
             if (KuramaContent.enterBurstEffect)
                 EffectManager.SpawnEffect(KuramaContent.enterBurstEffect,
-                    new EffectData { origin = at, scale = 10f }, true);
+                    new EffectData { origin = at, scale = NarutoBossKcmValues.relightRadius }, true);
             BossStrike.Shake(at, 2.5f, 0.4f, 60f);
         }
 

@@ -19,10 +19,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.OnEnter();
             head = LinkHeadLook.Get(characterBody);
-            head.size = 2.4f;
+            head.size = NarutoBossKcmValues.headSize;
             head.Raise(LinkHeadLook.Mode.Guard);
             head.jawTarget = 0.25f;
-            Play("LinkHeadPose", 4f, 0.12f, "BufferEmpty");
+            Play("LinkHeadPose", NarutoBossKcmValues.headDuration, 0.12f, "BufferEmpty");
             Util.PlaySound(LinkSounds.headRoar, gameObject);
             Say(NarutoVoiceLines.LinkHead, false);
             // Shoves start at 0.6s and repeat every 0.5s while the head tracks. That gives six
@@ -45,7 +45,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 // He creeps forward at 0.45 speed while turning. From 3.4s, horizontal speed is
                 // zeroed and only falling is kept, so the bite lands where he aimed.
                 bool turning = this.fixedAge < 3.4f;
-                characterMotor.moveDirection = turning ? Forward * 0.45f : Vector3.zero;
+                characterMotor.moveDirection = turning ? Forward * NarutoBossKcmValues.headWalk : Vector3.zero;
                 if (!turning)
                     characterMotor.velocity = new Vector3(0f, Mathf.Min(0f, characterMotor.velocity.y), 0f);
             }
@@ -59,22 +59,22 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (NetworkServer.active && this.fixedAge >= nextShove
                 && this.fixedAge < 3.4f)
             {
-                nextShove += 0.5f;
+                nextShove += NarutoBossKcmValues.headTick;
                 Vector3 forward = Forward;
                 // The shove circle sits 6 units ahead of his feet.
-                Vector3 snout = characterBody.footPosition + forward * 6f;
+                Vector3 snout = characterBody.footPosition + forward * NarutoBossKcmValues.headShoveAhead;
                 BossStrike.Hit(characterBody, delegate(CharacterBody body)
                 {
-                    return BossStrike.InCircle(snout, 6f, body,
+                    return BossStrike.InCircle(snout, NarutoBossKcmValues.headShoveRadius, body,
                         8f, 4f);
-                }, 1.5f, delegate(CharacterBody body)
+                }, NarutoBossKcmValues.headShoveDamage, delegate(CharacterBody body)
                 {
                     // Pushes along his facing at the moment of the shove, not away from the
                     // circle's center.
-                    return forward * 1800f + Vector3.up * 400f;
+                    return forward * NarutoBossKcmValues.headShove + Vector3.up * 400f;
                 }, DamageTypeCombo.Generic, 0.5f);
             }
-            if (!bitten && this.fixedAge >= 4f) Bite();
+            if (!bitten && this.fixedAge >= NarutoBossKcmValues.headDuration) Bite();
             if (bitten && isAuthority && this.fixedAge >= 4.5f) outer.SetNextStateToMain();
         }
 
@@ -93,10 +93,10 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             BossStrike.Hit(characterBody, delegate(CharacterBody body)
             {
                 return BossStrike.InSector(apex, forward, 9.5f,
-                    60f, body, 6f);
-            }, 6.5f, delegate(CharacterBody body)
+                    NarutoBossKcmValues.biteHalfAngle, body, 6f);
+            }, NarutoBossKcmValues.biteDamage, delegate(CharacterBody body)
             {
-                return forward * 2400f + Vector3.up * 600f;
+                return forward * NarutoBossKcmValues.biteForce + Vector3.up * 600f;
             }, combo, 1f, null, ShippudenAssets.hitSparkEffect);
             // Without a head, the mouth is placed 5 units ahead of his core.
             Vector3 mouth = head ? head.MouthPoint : characterBody.corePosition + forward * 5f;

@@ -34,7 +34,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             Util.PlaySound(ShippudenSounds.rasenganForm, gameObject);
             // Speaks only before the first throw.
             if (thrown == 0) Say(NarutoVoiceLines.LinkMini, false);
-            held = BossVfx.BijuuBall(null, 1.4f);
+            held = BossVfx.BijuuBall(null, NarutoBossKcmValues.miniBallSize);
         }
 
         public override void Update()
@@ -60,12 +60,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (aim) Turn(aim.footPosition, 200f * Time.fixedDeltaTime);
                 // Throws 0.7s after forming. With no aim the throw still counts, but no zone is
                 // made.
-                if (this.fixedAge - formAt >= 0.7f) Throw(aim);
+                if (this.fixedAge - formAt >= NarutoBossKcmValues.miniForm) Throw(aim);
                 return;
             }
             if (this.fixedAge < nextFormAt) return;
             // Two throws, with a 0.8s pause after each.
-            if (thrown < 2) { Form(); return; }
+            if (thrown < NarutoBossKcmValues.miniCount) { Form(); return; }
             if (isAuthority) outer.SetNextStateToMain();
         }
 
@@ -92,18 +92,18 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (NetworkServer.active && aim)
             {
                 Vector3 at = BossVfx.Ground(aim.footPosition, 3f, 30f);
-                BossVfx.Bijuu(from, at, 0.6f, 1.4f);
+                BossVfx.Bijuu(from, at, NarutoBossKcmValues.miniFlight, NarutoBossKcmValues.miniBallSize);
                 // The callback runs 0.6s later and may fire after this state has exited. It uses
                 // only the captured body and point.
                 CharacterBody owner = characterBody;
                 // The delay matches the 0.6 passed to the flight effect.
-                BossStrike.After(0.6f, delegate
+                BossStrike.After(NarutoBossKcmValues.miniFlight, delegate
                 {
                     BossLinkMiniZone.Collapse(owner, at);
                 });
             }
             formAt = -1f;
-            nextFormAt = this.fixedAge + 0.8f;
+            nextFormAt = this.fixedAge + NarutoBossKcmValues.miniGap;
         }
 
         public override void OnExit()
@@ -147,7 +147,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (!owner) { Destroy(gameObject); return; }
             Vector3 at = transform.position;
             // Pulls every 0.1s until 0.7s, which is seven pulls.
-            if (age >= nextPull && age < 0.7f)
+            if (age >= nextPull && age < NarutoBossKcmValues.miniCollapse)
             {
                 nextPull = age + 0.1f;
                 foreach (CharacterBody victim in NarutoBossBrain.Foes(
@@ -157,19 +157,19 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     float distance = toward.magnitude;
                     // Only foes between 1 and 10 flat units away are pulled. The lower bound keeps
                     // the division off a near-zero distance.
-                    if (distance > 10f || distance < 1f) continue;
+                    if (distance > NarutoBossKcmValues.miniPullRadius || distance < 1f) continue;
                     if (!victim.characterMotor) continue;
                     PhysForceInfo info = PhysForceInfo.Create();
-                    info.force = (toward / distance) * 9f;
+                    info.force = (toward / distance) * NarutoBossKcmValues.miniPull;
                     info.massIsOne = true;
                     info.doNotExceed = true;
                     victim.characterMotor.ApplyForceImpulse(ref info);
                 }
             }
             // The blast runs once at 0.7s. The zone is then destroyed, so it cannot fire again.
-            if (age < 0.7f) return;
-            BossStrike.Blast(owner, at, 8f, 4.5f,
-                2000f, 900f, DamageTypeCombo.Generic, 1f);
+            if (age < NarutoBossKcmValues.miniCollapse) return;
+            BossStrike.Blast(owner, at, NarutoBossKcmValues.miniRadius, NarutoBossKcmValues.miniDamage,
+                NarutoBossKcmValues.miniForce, NarutoBossKcmValues.miniLift, DamageTypeCombo.Generic, 1f);
             if (LinkContent.miniBurstEffect)
                 EffectManager.SpawnEffect(LinkContent.miniBurstEffect,
                     new EffectData { origin = at, scale = 8f }, true);
