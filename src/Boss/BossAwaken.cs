@@ -149,11 +149,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             foreach (var body in CharacterBody.readOnlyInstancesList)
                 if (BossStrike.Foe(body, team))
                 {
-                    var owner = body.master;
-                    var controller = owner && owner.minionOwnership ? owner.minionOwnership.ownerMaster : null;
+                    var master = body.master;
+                    var ownerMaster = master && master.minionOwnership ? master.minionOwnership.ownerMaster : null;
                     // Only player bodies and minions whose owner master is a player's are thrown;
                     // other foes stay where they are.
-                    if (body.isPlayerControlled || (controller && controller.playerCharacterMasterController))
+                    if (body.isPlayerControlled || (ownerMaster && ownerMaster.playerCharacterMasterController))
                         foes.Add(body);
                 }
 

@@ -28,8 +28,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (isAuthority)
             {
                 KizunaMod.KizunaArena arena = KizunaMod.KizunaArena.current;
-                CharacterBody boss = TargetBody;
-                Vector3 aim = boss ? boss.footPosition : start;
+                CharacterBody prey = TargetBody;
+                Vector3 aim = prey ? prey.footPosition : start;
                 // Fallback spot 25 units behind him, used when there is no arena.
                 Vector3 destination = start - Forward * 25f;
 

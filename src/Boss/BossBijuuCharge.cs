@@ -22,8 +22,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         {
             base.OnEnter();
 
-            CharacterBody boss = TargetBody;
-            Face(boss ? boss.footPosition : FloorCenter);
+            CharacterBody prey = TargetBody;
+            Face(prey ? prey.footPosition : FloorCenter);
 
             Play("BossFourCharge", NarutoBossValues.bijuuCharge, 0.1f, "FourRoar");
             Say(NarutoVoiceLines.FourGrunt, true);

@@ -65,7 +65,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
         private void Fire()
         {
-            CharacterBody boss = TargetBody;
+            CharacterBody prey = TargetBody;
 
             // aimed at the middle of the players near the target
             Vector3 middle = Vector3.zero;
@@ -76,7 +76,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             foreach (CharacterBody body in NarutoBossBrain.Foes(GetTeam()))
             {
                 if (!body.isPlayerControlled) continue;
-                if (boss && (body.footPosition - boss.footPosition).sqrMagnitude >
+                if (prey && (body.footPosition - prey.footPosition).sqrMagnitude >
                     25f * 25f)
                     continue;
 
@@ -84,7 +84,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 gauged++;
             }
 
-            Vector3 at = gauged > 0 ? middle / gauged : (boss ? boss.footPosition : FloorCenter);
+            Vector3 at = gauged > 0 ? middle / gauged : (prey ? prey.footPosition : FloorCenter);
             at = BossVfx.Ground(at, 4f, 60f);
 
             // The 1.2-second warning matches both the ball's travel time and the delay before

@@ -48,7 +48,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (target)
 				Turn(target.footPosition, blow == 0 ? 180f : NarutoBossValues.comboTurn);
 
-			var land = ShippudenAnimator.ClipLength(states[blow]);
+			var clipLength = ShippudenAnimator.ClipLength(states[blow]);
 			if (blow == 0)
 			{
 				// the first blow stretches its wind-up so the hit lands at 0.65s; e.g. a hit
@@ -57,14 +57,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				hitAt = NarutoBossValues.comboWindup;
 				duration = NarutoBossValues.comboWindup + NarutoBossValues.comboDurations[0]
 					* (1 - NarutoBossValues.comboHits[0]);
-				clipRate = land * NarutoBossValues.comboHits[0] / NarutoBossValues.comboWindup;
+				clipRate = clipLength * NarutoBossValues.comboHits[0] / NarutoBossValues.comboWindup;
 				Play(states[0], NarutoBossValues.comboWindup / NarutoBossValues.comboHits[0], 0.12f);
 			}
 			else
 			{
 				duration = NarutoBossValues.comboDurations[blow];
 				hitAt = duration * NarutoBossValues.comboHits[blow];
-				clipRate = land / duration;
+				clipRate = clipLength / duration;
 				Play(states[blow], duration, 0.06f);
 				Util.PlaySound(ShippudenSounds.comboSwing, base.gameObject);
 			}
@@ -148,8 +148,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			var forward = Forward;
 			var halfAngle = last ? NarutoBossValues.comboLastHalfAngle : NarutoBossValues.comboHalfAngle;
 
-			const float ThudRange = 600f;
-			const float FinisherRange = 3600f;
+			const float ThudForce = 600f;
+			const float FinisherForce = 3600f;
 			const float FinisherLift = 700f;
 
 			var hit = BossStrike.Hit(base.characterBody,
@@ -157,8 +157,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					8.5f,
 					halfAngle, body, 6f),
 				NarutoBossValues.comboDamages[blow],
-				body => last ? forward * FinisherRange + Vector3.up * FinisherLift
-					: forward * ThudRange,
+				body => last ? forward * FinisherForce + Vector3.up * FinisherLift
+					: forward * ThudForce,
 				DamageTypeCombo.GenericPrimary,
 				1f,
 				null,

@@ -49,16 +49,16 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 		private CharacterBody NearestPlayer()
 		{
 			CharacterBody best = null;
-			var reach = float.PositiveInfinity;
+			var nearest = float.PositiveInfinity;
 			foreach (var body in CharacterBody.readOnlyInstancesList)
 			{
 				// only living player bodies count; on a tie the first one found is kept.
 				if (!body.isPlayerControlled || !body.healthComponent || !body.healthComponent.alive)
 					continue;
 				var distance = (body.corePosition - landing).sqrMagnitude;
-				if (distance >= reach)
+				if (distance >= nearest)
 					continue;
-				reach = distance;
+				nearest = distance;
 				best = body;
 			}
 			return best;
@@ -101,11 +101,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				{
 					// 4 clones plus 2 for each extra living player, e.g. 3 players give 8; without
 					// a run it counts as one player.
-					int extra = NarutoBossValues.armyClones + NarutoBossValues.armyPerPlayer * Mathf.Max(0,
+					int count = NarutoBossValues.armyClones + NarutoBossValues.armyPerPlayer * Mathf.Max(0,
 						(Run.instance ? Run.instance.livingPlayerCount : 1) - 1);
-					var spots = NarutoBossClones.ArmySpots(base.characterBody, extra, out var idol);
+					var spots = NarutoBossClones.ArmySpots(base.characterBody, count, out var center);
 					foreach (var spot in spots)
-						NarutoBossClones.Drop(base.characterBody, spot, BossStrike.Flat(idol - spot));
+						NarutoBossClones.Drop(base.characterBody, spot, BossStrike.Flat(center - spot));
 				}
 			}
 

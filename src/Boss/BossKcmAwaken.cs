@@ -447,14 +447,14 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             duration = windup + Durations[blow] * (1f - hit);
             // The clip is played over windup / hit seconds, so its hit fraction falls at the end
             // of the windup. With 0.6 / 0.4 that is 1.5 s, and 40 % of 1.5 is 0.6.
-            float rate = windup / hit;
+            float playTime = windup / hit;
 
-            Play(States[blow], rate, 0.08f, "BufferEmpty");
+            Play(States[blow], playTime, 0.08f, "BufferEmpty");
             Animator animator = GetModelAnimator();
-            // This holds the rate parameter Play left on the animator, scaled by rate, for the
+            // This holds the rate parameter Play left on the animator, scaled by playTime, for the
             // rescale at the hit marker. With no animator it falls back to the blow's own
             // duration.
-            clip = animator ? animator.GetFloat("Roll.playbackRate") * rate : Durations[blow];
+            clip = animator ? animator.GetFloat("Roll.playbackRate") * playTime : Durations[blow];
 
             // Close the ground to Reach - 2 during the windup, capped per blow.
             lunge = Vector3.zero;

@@ -52,11 +52,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				return;
 			}
 
-			var rise = Mathf.Clamp01(base.fixedAge / duration);
-			// `rise` is the fraction of flight time, clamped so the last frame lands exactly.
-			PlaceFeet(leap.At(rise));
+			var progress = Mathf.Clamp01(base.fixedAge / duration);
+			// `progress` is the fraction of flight time, clamped so the last frame lands exactly.
+			PlaceFeet(leap.At(progress));
 
-			if (!falling && leap.Falling(rise))
+			if (!falling && leap.Falling(progress))
 			{
 				falling = true;
 				// the four-tails leap plays one clip for the whole flight, so only the plain leap
@@ -65,7 +65,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					Play("BossFall", 1f, 0.15f, "DiveKickFall");
 			}
 
-			if (rise >= 1f)
+			if (progress >= 1f)
 				Land();
 		}
 

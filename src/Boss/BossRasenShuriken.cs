@@ -232,12 +232,12 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             base.OnEnter();
             Play("BossSeal", 1f, 0.1f, "ShadowSeal");
             Say(NarutoVoiceLines.Rasengan, true);
-            CharacterBody lock_ = TargetBody;
-            if (NetworkServer.active && lock_)
+            CharacterBody prey = TargetBody;
+            if (NetworkServer.active && prey)
             {
                 foreach (CharacterBody clone in NarutoBossClones.Of(characterBody, BossCloneRole.Role.Army))
                 {
-                    if ((clone.corePosition - lock_.corePosition).sqrMagnitude > NarutoBossValues.cloneRasenganReach * NarutoBossValues.cloneRasenganReach) continue;
+                    if ((clone.corePosition - prey.corePosition).sqrMagnitude > NarutoBossValues.cloneRasenganReach * NarutoBossValues.cloneRasenganReach) continue;
                     clones.Add(clone);
                 }
             }
@@ -260,11 +260,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
         void Order(CharacterBody clone)
         {
-            CharacterBody lock_ = TargetBody;
+            CharacterBody prey = TargetBody;
             EntityStateMachine machine = clone ? EntityStateMachine.FindByCustomName(clone.gameObject, "Body") : null;
             // a dead clone or one with no Body machine is skipped, but still uses its time slot.
-            if (!lock_ || !machine || !clone.healthComponent || !clone.healthComponent.alive) return;
-            Vector3 to = BossStrike.Flat(lock_.footPosition - clone.footPosition);
+            if (!prey || !machine || !clone.healthComponent || !clone.healthComponent.alive) return;
+            Vector3 to = BossStrike.Flat(prey.footPosition - clone.footPosition);
             // aims 2 units past the target, capped at 18 units from the clone.
             float reach = Mathf.Min(to.magnitude + 2f, 18f);
             to = to.sqrMagnitude > 0.01f ? to.normalized : Forward;

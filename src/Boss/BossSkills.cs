@@ -272,11 +272,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             CharacterBody prey = TargetBody;
             // With no target, the leap goes 30 units straight ahead.
             Vector3 to = prey ? prey.footPosition : from + Forward * 60f * 0.5f;
-            Vector3 to_ = BossStrike.Flat(to - from);
+            Vector3 flat = BossStrike.Flat(to - from);
             // Only the horizontal distance is capped, at 60, keeping its direction. A target 90
             // units away becomes a point 60 units out at the boss's own height, before grounding.
-            if (to_.magnitude > NarutoBossValues.catapultMaxRun)
-                to = from + to_.normalized * NarutoBossValues.catapultMaxRun;
+            if (flat.magnitude > NarutoBossValues.catapultMaxRun)
+                to = from + flat.normalized * NarutoBossValues.catapultMaxRun;
             Vector3 go = Short(from, BossVfx.Ground(to, 6f, 30f));
             Face(go);
             leap = KizunaLeap.Plan(from, go, NarutoBossValues.catapultSpeed, 0.35f, clipBehind, NarutoBossValues.catapultHop);
@@ -365,9 +365,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 if (!clone)
                     continue;
                 ShadowClones.Puff(clone.corePosition, 1.2f);
-                EntityStateMachine body = EntityStateMachine.FindByCustomName(clone.gameObject, "Body");
-                if (body)
-                    body.SetInterruptState(new BossCloneStand { anchor = spot, facing = facing.normalized, ring = true },
+                EntityStateMachine machine = EntityStateMachine.FindByCustomName(clone.gameObject, "Body");
+                if (machine)
+                    machine.SetInterruptState(new BossCloneStand { anchor = spot, facing = facing.normalized, ring = true },
                         InterruptPriority.Death);
                 ring.Add(clone);
             }
@@ -463,11 +463,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             if (isAuthority && kicked >= NarutoBossValues.rendanKicks && fixedAge >= firstKick + NarutoBossValues.rendanKicks * NarutoBossValues.rendanKickGap)
             {
                 CharacterBody prey = TargetBody;
-                Vector3 up = base.characterBody.footPosition;
+                Vector3 feet = base.characterBody.footPosition;
                 // The apex is 2 units above the target's feet. If the target is gone, it is 10
                 // units above the centre.
                 Vector3 apex = (prey ? prey.footPosition : center + Vector3.up * 8f) + Vector3.up * 2f;
-                outer.SetNextState(new BossHeelDrop { target = target, from = up, apex = apex, landing = Short(up, center),
+                outer.SetNextState(new BossHeelDrop { target = target, from = feet, apex = apex, landing = Short(feet, center),
                     rise = rise, fall = fall });
             }
         }

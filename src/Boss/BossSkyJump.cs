@@ -68,16 +68,16 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					launchAt = base.fixedAge;
 
 					var target = TargetBody;
-					var head = target ? target.footPosition : from;
+					var aimFeet = target ? target.footPosition : from;
 					// the peak only drifts toward the target when their heights differ by more
 					// than 6; it goes three quarters of the way there, else it stays over the
 					// start.
-					top = Mathf.Abs(head.y - from.y) > 6f
-						? Vector3.Lerp(from, head, 0.75f)
+					top = Mathf.Abs(aimFeet.y - from.y) > 6f
+						? Vector3.Lerp(from, aimFeet, 0.75f)
 						: from;
 					// the peak is 40 above the higher pair of feet, e.g. start y 0 and target y 10
 					// give a peak at y 50.
-					top.y = Mathf.Max(from.y, head.y) + NarutoBossValues.skyHeight;
+					top.y = Mathf.Max(from.y, aimFeet.y) + NarutoBossValues.skyHeight;
 
 					Play("BossFall", 1f, 0.1f, "DiveKickFall");
 					Util.PlaySound("Play_acrid_shift_jump", base.gameObject);
@@ -101,8 +101,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				{
 					warned = true;
 					var target = TargetBody;
-					var head = target ? target.footPosition : from;
-					BossVfx.Warn(BossVfx.Shape.Circle, head, Vector3.forward, 10f, 2.7f, BossVfx.red,
+					var aimFeet = target ? target.footPosition : from;
+					BossVfx.Warn(BossVfx.Shape.Circle, aimFeet, Vector3.forward, 10f, 2.7f, BossVfx.red,
 						0f, target ? target.gameObject : null, NarutoBossValues.skyLock);
 				}
 

@@ -206,9 +206,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // basic attack below may run meanwhile.
             if (forced != Pattern.None || now >= nextPattern)
             {
-                var elite = forced != Pattern.None ? forced : Choose(phase, stage, now, apart, level, arena);
+                var chosen = forced != Pattern.None ? forced : Choose(phase, stage, now, apart, level, arena);
                 forced = Pattern.None;
-                if (elite != Pattern.None) { Begin(elite, now); return; }
+                if (chosen != Pattern.None) { Begin(chosen, now); return; }
             }
             // Reach grows with the target's size: a 2 m radius gives 11 m.
             if (level && apart < NarutoBossValues.basicReach + target.radius && now >= nextBasic)
@@ -456,33 +456,33 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             ready[pattern] = now + Cooldown(pattern);
             last = pattern;
             patternRunning = true;
-            var gate = target ? target.gameObject : null;
+            var targetObject = target ? target.gameObject : null;
             var state = pattern switch
             {
                 Pattern.Army => (EntityState)new BossArmy(),
                 Pattern.Squads => new BossSquads(),
-                Pattern.Big => new BossBigRasengan { target = gate },
-                Pattern.Rendan => new BossRendan { target = gate },
-                Pattern.Fuma => new BossFuma { target = gate },
-                Pattern.Sky => new BossSkyJump { target = gate },
-                Pattern.Sweep => new BossSweep { target = gate },
-                Pattern.Slam => new BossSlam { target = gate },
+                Pattern.Big => new BossBigRasengan { target = targetObject },
+                Pattern.Rendan => new BossRendan { target = targetObject },
+                Pattern.Fuma => new BossFuma { target = targetObject },
+                Pattern.Sky => new BossSkyJump { target = targetObject },
+                Pattern.Sweep => new BossSweep { target = targetObject },
+                Pattern.Slam => new BossSlam { target = targetObject },
                 Pattern.Fox => new BossFoxLeaps(),
                 Pattern.Roar => new BossRoar(),
-                Pattern.Hand => new BossHand { target = gate },
-                Pattern.Bijuu => new BossBijuu { target = gate },
-                Pattern.RasenShuriken => new BossRasenShuriken { target = gate },
-                Pattern.CloneRasengan => new BossCloneRasengans { target = gate },
-                Pattern.HengeFuma => new BossHengeFuma { target = gate },
-                Pattern.Talk => new BossTalk { target = gate },
-                Pattern.Catapult => new BossCatapult { target = gate },
-                Pattern.KcmFlash => new BossKcmFlash { target = gate },
-                Pattern.KcmOrbs => new BossKcmRasenrangan { target = gate },
-                Pattern.KcmClones => new BossKcmClones { target = gate },
-                Pattern.KcmBall => new BossKcmBall { target = gate },
-                Pattern.LinkHead => new BossLinkHead { target = gate },
-                Pattern.LinkMini => new BossLinkMini { target = gate },
-                Pattern.LinkBijuu => new BossLinkBijuu { target = gate },
+                Pattern.Hand => new BossHand { target = targetObject },
+                Pattern.Bijuu => new BossBijuu { target = targetObject },
+                Pattern.RasenShuriken => new BossRasenShuriken { target = targetObject },
+                Pattern.CloneRasengan => new BossCloneRasengans { target = targetObject },
+                Pattern.HengeFuma => new BossHengeFuma { target = targetObject },
+                Pattern.Talk => new BossTalk { target = targetObject },
+                Pattern.Catapult => new BossCatapult { target = targetObject },
+                Pattern.KcmFlash => new BossKcmFlash { target = targetObject },
+                Pattern.KcmOrbs => new BossKcmRasenrangan { target = targetObject },
+                Pattern.KcmClones => new BossKcmClones { target = targetObject },
+                Pattern.KcmBall => new BossKcmBall { target = targetObject },
+                Pattern.LinkHead => new BossLinkHead { target = targetObject },
+                Pattern.LinkMini => new BossLinkMini { target = targetObject },
+                Pattern.LinkBijuu => new BossLinkBijuu { target = targetObject },
                 _ => null
             };
             if (state == null) return;

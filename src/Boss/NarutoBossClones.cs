@@ -270,9 +270,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                     // shifts each volley. With 2 foes, volley 1 gives squad 0 foe 1 and squad 1
                     // foe 0; volley 2 swaps them. Squads with no clones left don't advance the
                     // offset.
-                    CharacterBody best = foes[(spread++ + volley) % foes.Count];
+                    CharacterBody foe = foes[(spread++ + volley) % foes.Count];
                     Vector2 jitter = Random.insideUnitCircle * 2.5f;
-                    Vector3 surface = BossVfx.Ground(best.footPosition + new Vector3(jitter.x, 0f, jitter.y), 3f, 10f);
+                    Vector3 surface = BossVfx.Ground(foe.footPosition + new Vector3(jitter.x, 0f, jitter.y), 3f, 10f);
                     float windup = 0.2f;
                     float flight = 1.5f - windup;
                     uint seed = (uint)Random.Range(1, int.MaxValue);
