@@ -448,7 +448,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
         public override void OnEnter()
         {
             base.OnEnter();
-            Play("BossSeal", 1f, firstKick, "ShadowSeal");
+            Play("BossSeal", 1f, 0.1f, "ShadowSeal");
             Say(NarutoVoiceLines.Finisher, false);
         }
 

@@ -549,7 +549,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                 transform.rotation = data.rotation;
 
                 Color hot = color * 1.1f;
-                outlineMaterial = FromAbove(Chakra(hot, 1f, false, flash, 0.3f));
+                outlineMaterial = FromAbove(Chakra(hot, 1f, false, 0.25f, 0.3f));
                 fillMaterial = FromAbove(Chakra(hot, 1f, false, 0.1f, 0.3f));
 
                 Color inside = new Color(1f, 1f, 1f, 0.1f);
@@ -579,7 +579,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
                         break;
                     default:
                         // rim is 0.12 of the size, up to 0.6: a circle of size 3 gets 0.36.
-                        outlineMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.6f, size * lift), inside, edge);
+                        outlineMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.6f, size * 0.12f), inside, edge);
                         fillMesh = Flat(CircleOutline(size, 72), Vector2.zero, Mathf.Min(0.4f, size * 0.08f), insideFaint, edgeFaint);
                         break;
                 }
