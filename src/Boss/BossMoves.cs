@@ -42,7 +42,7 @@ public class BossSweep : FourState
         // Face the target, or the way he was already going: the arc is measured from
         // wherever he is facing when this starts.
         var prey = TargetBody;
-        if ((bool)prey) Face(prey.footPosition);
+        if (prey) Face(prey.footPosition);
         forward = Forward;
         apex = characterBody.footPosition;
         // Only the authority rolls the side. Other peers get it through OnSerialize, so the arms

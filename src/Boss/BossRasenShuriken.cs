@@ -268,9 +268,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
             // aims 2 units past the target, capped at 18 units from the clone.
             float reach = Mathf.Min(to.magnitude + 2f, 18f);
             to = to.sqrMagnitude > 0.01f ? to.normalized : Forward;
-            float delay = 0.9f;
             // Death priority makes the clone drop whatever it is doing.
-            machine.SetInterruptState(new Clones.CloneRasengan { target = clone.corePosition + to * reach, delay = delay }, InterruptPriority.Death);
+            machine.SetInterruptState(new Clones.CloneRasengan { target = clone.corePosition + to * reach, delay = 0.9f }, InterruptPriority.Death);
         }
 
         public override void OnExit()

@@ -574,8 +574,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
                 next = BurnS;
                 Vector3 core = body.corePosition;
-                float reach = Radius;
-                Hit(body, delegate (CharacterBody victim) { return (victim.corePosition - core).sqrMagnitude < (reach + victim.radius) * (reach + victim.radius); },
+                Hit(body, delegate (CharacterBody victim) { return (victim.corePosition - core).sqrMagnitude < (Radius + victim.radius) * (Radius + victim.radius); },
                     BurnCoefficient, null, DamageTypeCombo.Generic, BurnProcCoefficient);
             }
         }
