@@ -35,7 +35,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (base.isAuthority && base.characterMotor)
 			{
 				base.characterMotor.Motor.ForceUnground(0.2f);
-				PlaceFeet(landing + Vector3.up * 45f);
+				PlaceFeet(landing + Vector3.up * NarutoBossValues.entranceHeight);
 			}
 
 			var target = NearestPlayer();
@@ -43,22 +43,22 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				Face(target.footPosition);
 
 			KizunaBossCinematic.Play(base.characterBody, KizunaBossCinematic.Kind.Arrival,
-				0.9f + clip + 1f + 0.5f);
+				NarutoBossValues.entranceFall + clip + 1f + 0.5f);
 		}
 
 		private CharacterBody NearestPlayer()
 		{
 			CharacterBody best = null;
-			var reach = float.PositiveInfinity;
+			var nearest = float.PositiveInfinity;
 			foreach (var body in CharacterBody.readOnlyInstancesList)
 			{
 				// only living player bodies count; on a tie the first one found is kept.
 				if (!body.isPlayerControlled || !body.healthComponent || !body.healthComponent.alive)
 					continue;
 				var distance = (body.corePosition - landing).sqrMagnitude;
-				if (distance >= reach)
+				if (distance >= nearest)
 					continue;
-				reach = distance;
+				nearest = distance;
 				best = body;
 			}
 			return best;
@@ -79,9 +79,9 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			if (!landed)
 			{
-				var fall = Mathf.Clamp01(base.fixedAge / 0.9f);
+				var fall = Mathf.Clamp01(base.fixedAge / NarutoBossValues.entranceFall);
 				// ease-in fall from 45 up, landing at 0.9s.
-				PlaceFeet(Vector3.Lerp(landing + Vector3.up * 45f, landing, fall * fall));
+				PlaceFeet(Vector3.Lerp(landing + Vector3.up * NarutoBossValues.entranceHeight, landing, fall * fall));
 				if (fall >= 1)
 					Land();
 				return;
@@ -101,11 +101,11 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				{
 					// 4 clones plus 2 for each extra living player, e.g. 3 players give 8; without
 					// a run it counts as one player.
-					int extra = 4 + 2 * Mathf.Max(0,
+					int count = NarutoBossValues.armyClones + NarutoBossValues.armyPerPlayer * Mathf.Max(0,
 						(Run.instance ? Run.instance.livingPlayerCount : 1) - 1);
-					var spots = NarutoBossClones.ArmySpots(base.characterBody, extra, out var idol);
+					var spots = NarutoBossClones.ArmySpots(base.characterBody, count, out var center);
 					foreach (var spot in spots)
-						NarutoBossClones.Drop(base.characterBody, spot, BossStrike.Flat(idol - spot));
+						NarutoBossClones.Drop(base.characterBody, spot, BossStrike.Flat(center - spot));
 				}
 			}
 
@@ -127,8 +127,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 				return;
 
 			BossStrike.Blast(base.characterBody, landing,
-				8f, 1.5f,
-				2500f, 600f,
+				NarutoBossValues.entranceRadius, NarutoBossValues.entranceDamage,
+				NarutoBossValues.entranceForce, 600f,
 				DamageTypeCombo.Generic, 1f);
 
 			if (ShippudenAssets.impactEffect)

@@ -23,7 +23,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			// the landing is put on the ground near the destination, then to one side of it, clear
 			// of the body there.
 			to = Short(base.characterBody.footPosition, BossVfx.Ground(destination, 6f, 30f));
-			leap = KizunaLeap.Plan(base.characterBody.footPosition, to, 30f, 0.8f, 2.6f, -1f);
+			leap = KizunaLeap.Plan(base.characterBody.footPosition, to, NarutoBossValues.leapSpeed, NarutoBossValues.leapMinTime, NarutoBossValues.leapMaxTime, -1f);
 			duration = leap.Duration;
 
 			Face(to);
@@ -47,16 +47,16 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (landed)
 			{
 				Hold();
-				if (base.isAuthority && base.fixedAge - landedAt >= 1f)
+				if (base.isAuthority && base.fixedAge - landedAt >= NarutoBossValues.leapRecover)
 					outer.SetNextStateToMain();
 				return;
 			}
 
-			var rise = Mathf.Clamp01(base.fixedAge / duration);
-			// `rise` is the fraction of flight time, clamped so the last frame lands exactly.
-			PlaceFeet(leap.At(rise));
+			var progress = Mathf.Clamp01(base.fixedAge / duration);
+			// `progress` is the fraction of flight time, clamped so the last frame lands exactly.
+			PlaceFeet(leap.At(progress));
 
-			if (!falling && leap.Falling(rise))
+			if (!falling && leap.Falling(progress))
 			{
 				falling = true;
 				// the four-tails leap plays one clip for the whole flight, so only the plain leap
@@ -65,7 +65,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 					Play("BossFall", 1f, 0.15f, "DiveKickFall");
 			}
 
-			if (rise >= 1f)
+			if (progress >= 1f)
 				Land();
 		}
 
@@ -80,8 +80,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 			if (!NetworkServer.active)
 				return;
 
-			var reach = 6f;
-			BossStrike.Blast(base.characterBody, to, reach, 2f, 1600f, 400f,
+			var reach = NarutoBossValues.leapRadius;
+			BossStrike.Blast(base.characterBody, to, reach, NarutoBossValues.leapDamage, NarutoBossValues.leapForce, 400f,
 				DamageTypeCombo.Generic, 1f);
 
 			if (ShippudenAssets.impactEffect)
@@ -92,7 +92,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.Boss
 
 			// four-tails landings also start a puddle run at the landing point.
 			if (Four)
-				BossStrike.PuddleRun.Begin(base.characterBody, to, 6f);
+				BossStrike.PuddleRun.Begin(base.characterBody, to, NarutoBossValues.puddleRadius);
 		}
 
 		public override void OnExit()
