@@ -60,6 +60,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
             CreateEffects();
             CreateSkills();
             AddStates();
+            R2API.Networking.NetworkingAPI.RegisterMessageType<Rasenkyugan.BurstMessage>();
 
             // her clones follow her cloak
             GameObject cloneBody = ShadowClones.cloneBodyPrefab;

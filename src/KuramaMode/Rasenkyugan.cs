@@ -5,6 +5,8 @@ using NarutoShippudenMod.Forms;
 using NarutoShippudenMod.Modules;
 using NarutoShippudenMod.Survivors.NarutoShippuden.Clones;
 using NarutoShippudenMod.Survivors.NarutoShippuden.FourTails;
+using R2API.Networking;
+using R2API.Networking.Interfaces;
 using RoR2;
 using UnityEngine;
 using UnityEngine.Networking;
@@ -101,7 +103,7 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
                 // Presses before 0.7s are ignored.
                 if (keyUp && inputBank && inputBank.skill4.justPressed && fixedAge > 0.7f) released = true;   // a second press is the one to burst it
                 // Burst is only reached on the authority, so the burst blast and its effects are
-                // fired from there.
+                // fired from there; a remote caster's server hears of it by message.
                 if (fixedAge >= holdEnd || released) Burst();
             }
             else if (fixedAge >= burstAt + KuramaStaticValues.ballBurstDuration) {
@@ -240,6 +242,8 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
         private void Burst() {
             burst = true;
             burstAt = fixedAge;
+            // A remote caster tells the server, whose copy of this state does the grabs and the drag.
+            if (!NetworkServer.active) new BurstMessage(gameObject).Send(NetworkDestination.Server);
             float clones = ShadowClones.CloneBodiesOf(characterBody).Count;
             int points = Learned.Known(characterBody);
             Learned.SpendFromAuthority(characterBody);
@@ -289,5 +293,24 @@ namespace NarutoShippudenMod.Survivors.NarutoShippuden.KuramaMode {
         }
 
         public override InterruptPriority GetMinimumInterruptPriority() => InterruptPriority.PrioritySkill;
+
+        // Tells the server that a remote caster burst the ball, so it lets go of the caught.
+        internal class BurstMessage : INetMessage {
+            private GameObject caster;
+
+            public BurstMessage() { }
+            public BurstMessage(GameObject caster) { this.caster = caster; }
+
+            public void Serialize(NetworkWriter writer) => writer.Write(caster);
+            public void Deserialize(NetworkReader reader) => caster = reader.ReadGameObject();
+
+            public void OnReceived() {
+                EntityStateMachine machine = caster ? EntityStateMachine.FindByCustomName(caster, "Weapon") : null;
+                if (NetworkServer.active && machine && machine.state is Rasenkyugan hold) {
+                    hold.burst = true;
+                    hold.DropBall();
+                }
+            }
+        }
     }
 }
